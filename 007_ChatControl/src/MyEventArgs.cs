@@ -1,0 +1,16 @@
+using System;
+
+using STMcommon_Lib.InternalData;
+
+namespace ChatControl
+{
+    /// <summary>
+    /// Delegate to define format of chat event handler
+    /// </summary>
+    /// <param name="sender">Object which makes an event occur</param>
+    /// <param name="e">Class of data</param>   
+    public delegate void MyChatEventHandler(object sender, MyEventArgs e);
+
+   
+
+}

@@ -1,0 +1,5 @@
+namespace EvbeVel
+{
+	public enum ConnectionStatus
+	{Connected=0,Disconnected,Reconnected,Reconnecting};
+}

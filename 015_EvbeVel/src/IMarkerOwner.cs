@@ -1,0 +1,10 @@
+using System.Runtime.InteropServices;
+
+namespace EvbeVel
+{
+	[InterfaceType(ComInterfaceType.InterfaceIsDual)]
+	public interface IMarkerOwner
+	{
+		int OnMarkerClosed();
+	}
+}

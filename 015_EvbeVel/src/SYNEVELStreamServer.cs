@@ -1,0 +1,24 @@
+using System;
+
+namespace EvbeVel
+{
+	[Serializable]
+	public partial class SYNEVELStreamServer : IComparable
+	{
+		#region Data-fields
+		public string name;
+		public bool isAlive;
+		public string[] availableSources;
+		public SYNEVELStreamFileList files;
+		public SYNEVELStreamStatusList streams;
+		#endregion
+
+		//Methods
+		#region Misc functions
+		public override string ToString()
+		{
+			return name;
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,9 @@
+namespace RequestKinds
+{
+	internal enum RequestKind
+	{
+		NewLocal = 0,
+		SettingsForm = 1,
+		Command = 2
+	}
+}

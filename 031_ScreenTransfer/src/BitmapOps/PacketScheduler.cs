@@ -1,0 +1,37 @@
+using System;
+using System.Collections.Generic;
+
+namespace BitmapOps
+{
+	class PacketScheduler
+	{
+		private static long nextBatchId;
+		private SortedList<long, Queue<F>> pendingBatches;
+
+		public PacketScheduler() {
+			nextBatchId = 0;
+			pendingBatches = new SortedList<long, Queue<F>>();
+		}
+
+		private static long CurrentMilliseconds() {
+			return DateTime.Now.Ticks / 10000;
+		}
+
+		public byte[] GetPendingPacket() {
+			return null;
+		}
+
+		public void SendPackets(byte[][] packetsToSend) {
+			var curTime = CurrentMilliseconds();
+			var queuingPacket = new Queue<F>(packetsToSend.Length);
+			
+			for (int i = 0; i < packetsToSend.Length; i++) {
+				F newPacket = new F(nextBatchId, curTime, i, packetsToSend.Length);
+				queuingPacket.Enqueue(newPacket);
+			}
+
+			pendingBatches.Add(nextBatchId, queuingPacket);
+			nextBatchId++;
+		}
+	}
+}

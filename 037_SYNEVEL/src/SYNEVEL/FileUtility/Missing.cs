@@ -1,0 +1,13 @@
+namespace SYNEVEL.FileUtility
+{
+	public class Missing
+	{
+		public Missing()
+		{
+		}
+
+		public int Pos;
+
+		public int Len;
+	}
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace MixerControl
+{
+	public class AudioDevice
+	{
+		public string FullName;
+		public string DeviceName;
+		public string LineName;
+		public DeviceType Type;
+		public bool IsDefault;
+		public string HardwareId;
+		
+		[return: MarshalAs(UnmanagedType.U1)]
+		public override bool Equals(object obj)
+		{
+			bool result;
+			if (obj == null)
+			{
+				result = false;
+			}
+			else
+			{
+				result = obj.GetHashCode() == this.GetHashCode();
+            }
+			return result;
+		}
+
+		public override int GetHashCode()
+		{
+			int result;
+			if (this.FullName == null)
+			{
+				result = 0;
+			}
+			else
+			{
+				result = this.FullName.GetHashCode();
+			}
+			return result;
+		}
+
+		public override string ToString()
+		{
+			string result;
+			if (this.FullName == null)
+			{
+				result = "";
+			}
+			else
+			{
+				result = this.FullName;
+			}
+			return result;
+		}
+	}
+}

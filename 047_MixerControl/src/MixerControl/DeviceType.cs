@@ -1,0 +1,9 @@
+namespace MixerControl
+{
+	public enum DeviceType
+	{
+        Capture,
+		Playback,
+		CaptureAndPlayback
+	}
+}

@@ -1,0 +1,10 @@
+namespace MixerControl
+{
+	public enum StudyAudioDevice
+	{
+        Playback,
+		Microphone,
+        LineIn,
+		Loopback
+	}
+}

@@ -1,0 +1,12 @@
+using Pridelio.ActivationTool.Core.Offline.Base;
+
+namespace Pridelio.ActivationTool.Core.Offline.Processes
+{
+	internal class ActivationRequestProcess : RequestProcess
+	{
+		protected override void Complete(OfflineFlowData context)
+		{
+			this.FinishFlow(context, context.ProcessHelper.HandleOfflineActivation());
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace Pridelio.Shared
+{
+    public interface IApplicationSharedAction
+    {
+        void LicenseValidationResult(ValidationResult result);
+        string[] GetSWIDs();
+    }
+}

@@ -1,0 +1,5 @@
+namespace SliderControl
+{
+    public enum EventTypeSlider { None, MouseDown, MouseUp, MouseMoved, MouseEnter, MouseLeave, SliderMovingAreaMouseDown, SliderMovingAreaMouseUp,
+        SliderMovingAreaDoubleClick, RightMouseUp,TimerMove}
+}

@@ -1,0 +1,7 @@
+namespace SliderControl
+{
+    public delegate void MyEventHandler(object sender, MyEventArgs e);
+        
+    
+
+}

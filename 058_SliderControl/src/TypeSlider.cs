@@ -1,0 +1,4 @@
+namespace SliderControl
+{
+    public enum TypeSlider { None, Horizontal, Vertical }
+}

@@ -1,0 +1,7 @@
+namespace IXVIRO.OperationInterfaces
+{
+	public interface IUpdateOperations
+	{
+		IXVIRO.Events.IUpdateEvents	Events			{ get; }
+	}
+}
