@@ -19,6 +19,11 @@ namespace EvbeVel
 		{
 			return name;
 		}
+
+		public int CompareTo(object obj)
+		{
+			return string.Compare(name, (obj as SYNEVELStreamServer)?.name, StringComparison.Ordinal);
+		}
 		#endregion
 	}
 }
