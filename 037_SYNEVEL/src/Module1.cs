@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using SYNEVEL.FileUtility;
 
+namespace SYNEVEL.FileUtility {
 internal class Module1
 {
 	// Helpers
@@ -58,4 +59,5 @@ internal class Module1
 		result.Len = array[2] - num2;
 		return result;
 	}
+}
 }

@@ -4,7 +4,7 @@ using System.Threading;
 using SYNEVEL.FileUtility;
 using System.Collections;
 using App.FileTransfer;
-using Commands;
+using SYNEVEL.FileUtility.Commands;
 using FileShares;
 
 namespace Buffering

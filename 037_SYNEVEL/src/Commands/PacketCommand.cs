@@ -1,4 +1,4 @@
-namespace Commands
+namespace SYNEVEL.FileUtility.Commands
 {	
 	#region Transfer protocol definitions
 	internal enum PacketCommand

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Collections;
 
-namespace Commands
+namespace SYNEVEL.FileUtility.Commands
 {
   /// <summary>
   /// WatchEntry, contains data for a watch on a

@@ -676,6 +676,10 @@ namespace FileShares
             {
                 return saveTo;
             }
+            set
+            {
+                SetSaveTo(value);
+            }
         }
 
         /// <summary>
@@ -731,6 +735,10 @@ namespace FileShares
             get
             {
                 return timeout;
+            }
+            set
+            {
+                SetTimeout(value);
             }
         }
 
@@ -1219,9 +1227,9 @@ namespace FileShares
             {
                 if (SaveTo == null)
                 {
-                    // A backslash in Filename is the test for a usable path. A name without one
-                    // aborts with StreamNotSet.
-                    if (Filename.IndexOf("\\") != -1)
+                    // A directory separator in Filename is the test for a usable path. A name
+                    // without one aborts with StreamNotSet.
+                    if (Filename.IndexOf(Path.DirectorySeparatorChar) != -1)
                     {
                         LoggerClient.Log.LogInformation("File", "FILE: " + "Filename for stream (1): " + Filename);
                         LoggerClient.Log.LogInformation("File", "FILE: " + "Checking Hash...");

@@ -78,6 +78,24 @@ namespace FileShares
 			return result;
 		}
 
-		public static object SharedState;
+		public static string GetFileName(string a_File)
+		{
+			if (a_File == null)
+			{
+				return null;
+			}
+			return a_File.Substring(a_File.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
+		}
+
+		public static string GetDisplayName(string a_File)
+		{
+			if (a_File == null)
+			{
+				return "(none)";
+			}
+			return GetFileName(a_File);
+		}
+
+		public static object SharedState = new object();
 	}
 }

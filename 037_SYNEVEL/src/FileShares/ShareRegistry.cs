@@ -246,13 +246,13 @@ namespace FileShares
     /// <summary>
     /// NormalizePath,
     /// removes whitespaces and and slashes from the path end,
-    /// then adds a single '\' slash and returns the result
+    /// then adds a single directory separator and returns the result
     /// </summary>
     /// <param name="a_Path">Path to adjust</param>
     /// <returns>Adjusted path</returns>
     public static string NormalizePath(string a_Path)
     {
-      return a_Path.TrimEnd(new char[] { '\\', ' ' }) + '\\';
+      return a_Path.TrimEnd(new char[] { '\\', '/', ' ' }) + System.IO.Path.DirectorySeparatorChar;
     }
 
     #endregion The folder shares

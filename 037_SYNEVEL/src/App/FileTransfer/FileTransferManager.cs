@@ -8,7 +8,7 @@ using System.Threading;
 using EvbeVel;
 using SYNEVEL.FileUtility;
 using Buffering;
-using Commands;
+using SYNEVEL.FileUtility.Commands;
 using FileShares;
 using Networking;
 
@@ -156,16 +156,16 @@ namespace App.FileTransfer {
                                 share = FindShare(a_Classroom, a_Dest, path);
                                 if (share == null) {
                                     transfer = FileTransfer2.CreateReceiveTransfer(this, a_Classroom, a_Dest, a_Sender, fileName, fileSize, remoteId);
-                                    transfer.Tag = tag;
-                                    transfer.Error = FileTransferError.PathNotShared;
+                                    transfer.SetTag(tag);
+                                    transfer.SetError(FileTransferError.PathNotShared);
                                     transfer.Abort();
                                     break;
                                 }
                                 path = share.Path;
                                 if (!IsInsideFolder(path, fileName)) {
                                     transfer = FileTransfer2.CreateReceiveTransfer(this, a_Classroom, a_Dest, a_Sender, fileName, fileSize, remoteId);
-                                    transfer.Tag = tag;
-                                    transfer.Error = FileTransferError.PathNotShared;
+                                    transfer.SetTag(tag);
+                                    transfer.SetError(FileTransferError.PathNotShared);
                                     transfer.Abort();
                                     break;
                                 }
@@ -175,9 +175,9 @@ namespace App.FileTransfer {
                         }
                         transfer = FileTransfer2.CreateReceiveTransfer(this, a_Classroom, a_Dest, a_Sender, path + fileName, fileSize, remoteId);
                         transfer.Hash = hash;
-                        transfer.Tag = tag;
+                        transfer.SetTag(tag);
                         RegisterTransfer(transfer);
-                        transfer.Status = FileTransferStatus.Waiting;
+                        transfer.SetStatus(FileTransferStatus.Waiting);
                         RaiseStartTransfer(new StartTransferEventArgs(transfer));
                     } else if (type == FileTransferType.Receive) {
                         prop = packet.GetType(9);
@@ -217,6 +217,9 @@ namespace App.FileTransfer {
                         Logger.LoggerClient.Log.LogInformation("File", "FILE: " + "Error! Got continue but could not find corresponding transfer");
                     } else {
                         transfer.ContinueTransfer(a_Sender, false);
+                        if (transfer.Type == FileTransferType.Send) {
+                            SendTransferMethod(transfer, a_Sender);
+                        }
                     }
                     break;
                 case PacketCommand.Data:
@@ -250,9 +253,9 @@ namespace App.FileTransfer {
                         if (prop != null) {
                             tag = SerializationHelper.DeserializeFromBytes(prop.Data);
                         }
-                        transfer.Tag = tag;
-                        transfer.Error = error;
-                        transfer.Status = FileTransferStatus.Aborted;
+                        transfer.SetTag(tag);
+                        transfer.SetError(error);
+                        transfer.SetStatus(FileTransferStatus.Aborted);
                     }
                     break;
                 case PacketCommand.ShareList:
@@ -309,6 +312,7 @@ namespace App.FileTransfer {
                             path = prop.ValueString;
                         }
                         ListenFolderFor(a_Classroom, a_Dest, a_Sender, path);
+                        SendFileList(a_Classroom, a_Dest, a_Sender, path);
                     }
                     break;
                 case PacketCommand.Missing:
@@ -417,7 +421,7 @@ namespace App.FileTransfer {
                 case PacketCommand.TransferMethod:
                     if (transfer == null) {
                         Logger.LoggerClient.Log.LogInformation("File", "FILE: " + "Error! Got transfer method but could not find corresponding transfer");
-                    } else {
+                    } else if (transfer.IP == null) {
                         prop = packet.GetType(14);
                         if (prop != null) {
                             ip = prop.ValueString;
@@ -436,9 +440,9 @@ namespace App.FileTransfer {
                         if (prop != null) {
                             useMulticast = Convert.ToBoolean(prop.Value);
                         }
-                        transfer.IP = ip;
-                        transfer.Port = port;
-                        transfer.UseMulticast = useMulticast;
+                        transfer.SetIp(ip);
+                        transfer.SetPort(port);
+                        transfer.SetUseMulticast(useMulticast);
                         transfer.HandshakeString = handshake;
                         transfer.StartNetworking();
                     }
@@ -479,7 +483,7 @@ namespace App.FileTransfer {
 
         public void RemoveShare(object a_Classroom, object a_Dest, string a_Name) {
             Logger.LoggerClient.Log.LogInformation("File", "FILE: " + string.Format("Remove share: to {0}, name: {1}", a_Dest.ToString(), a_Name));
-            ShareItem share = new ShareItem(null, a_Name, 0);
+            ShareItem share = new ShareItem("", a_Name, 0);
             share.AddCompareObject(new ShareCompareObject(a_Classroom, a_Dest));
             m_Shares.RemoveShare(share);
         }
@@ -737,7 +741,7 @@ namespace App.FileTransfer {
             packet.Add(prop);
             prop = new RawPacket.Property(9, name);
             packet.Add(prop);
-            prop = new RawPacket.Property(18, isShared);
+            prop = new RawPacket.Property(18, (object)isShared);
             packet.Add(prop);
             m_Owner.SendData(a_Classroom, a_Receiver, packet.Data, SerializationHelper.PacketClass);
         }

@@ -217,7 +217,7 @@ namespace SYNEVEL.FileUtility
 				raise_eventShareListReceived(a_Args);
 			if (m_Owner != null)
 				m_Owner.OnShareListReceived(a_Args.Classroom,
-						a_Args.Destination,
+						a_Args.Sender,
 						a_Args.Shares);
 		}
 
