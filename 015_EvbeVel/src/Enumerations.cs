@@ -23,7 +23,22 @@ namespace EvbeVel
 		SYNEVEL_UTIL_BROWSER				= 14,
 		SYNEVEL_UTIL_MASTERBROWSER		= 15,
 		SYNEVEL_UTIL_GHOSTBROWSER		= 16,
-		SYNEVEL_UTIL_THUMB_CAP			= 17
+		SYNEVEL_UTIL_THUMB_CAP			= 17,
+		// The names that the senders (037, 065) and the client's dispatch (003) use.
+		cam_files						= SYNEVEL_UTIL_FILE,
+		UT_File							= SYNEVEL_UTIL_FILE,
+		cam_whiteboard					= SYNEVEL_UTIL_WHITEBOARD,
+		Whiteboard						= SYNEVEL_UTIL_WHITEBOARD,
+		cam_extapp						= SYNEVEL_UTIL_EXT_APP,
+		cam_thumbCapture				= SYNEVEL_UTIL_THUMB_CAP
+	};
+
+	/// <summary>
+	/// The machine's own utility in a topology: the classroom state (the number left free in etUtilType).
+	/// </summary>
+	public enum Utility
+	{
+		Study = 12
 	};
 
 	/// <summary>

@@ -18,6 +18,9 @@ namespace EvbeVel
 			m_strWindowText = a_strWindowText;
 			m_strWindowHandle = a_strHandle;
 		}
+		public SYNEVELApplicationInfo(string a_strAppname) : this(a_strAppname, string.Empty, string.Empty)
+		{
+		}
 		public SYNEVELApplicationInfo()
 		{
 			

@@ -55,14 +55,20 @@ namespace EvbeVel
 			m_etPropValueType = etPropValueType.ptUndefined;
 		}
 
-		public long op_int()
+		public int op_int()
+		{
+			return Convert.ToInt32(m_strValue);
+		}
+
+		public long op_long()
 		{
 			return Convert.ToInt64(m_strValue);
 		}
 
-		public int op_long()
+		public bool op_bool()
 		{
-			return Convert.ToInt32(m_strValue);
+			bool value;
+			return bool.TryParse(m_strValue, out value) ? value : op_long() != 0;
 		}
 	}
 
@@ -216,6 +222,11 @@ namespace EvbeVel
 	{
 		public string m_sGroupID;
 		public SYNEVELGroupData m_synevelGroupData;
+
+		public SYNEVELGroup()
+		{
+			m_synevelGroupData = new SYNEVELGroupData();
+		}
 
 		public SYNEVELGroup(int a_GroupId)
 		{

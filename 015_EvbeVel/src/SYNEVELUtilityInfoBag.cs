@@ -20,6 +20,9 @@ namespace EvbeVel
 			this.m_Id =(etUtilType)a_ID;
 			this.m_UtilDescription = a_Desc;
 		}
+		public SYNEVELUtilityInfo(int a_ID) : this(a_ID, null)
+		{
+		}
 		public SYNEVELUtilityInfo(string a_Desc)
 		{
 			this.m_Id =(etUtilType)(-1);

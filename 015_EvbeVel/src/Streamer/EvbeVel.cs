@@ -90,30 +90,40 @@ namespace Streamer
 		{
 			public partial class Source
 			{
+				public const string Live = "live";
+				public const string Local = "local";
+				public const string All = "all";
 			}
 
 			public partial class Config
 			{
+				public const string Show = "show";
 			}
 
 			public partial class Quality
 			{
+				public const string Best = "best";
 			}
 
 			public partial class Size
 			{
+				public const string D1 = "d1";
 			}
 
 			public partial class Deinterlace
 			{
+				public const string Scale = "scale";
+				public const string X = "x";
 			}
 
 			public partial class Norm
 			{
+				public const string PAL = "pal";
 			}
 
 			public partial class Input
 			{
+				public const string SVideo1 = "svideo1";
 			}
 		}
 
@@ -186,6 +196,7 @@ namespace Streamer
 
 		public class Templates
 		{
+			public const string ErrorLoginFailed = "Login failed";
 		}
 	}
 }

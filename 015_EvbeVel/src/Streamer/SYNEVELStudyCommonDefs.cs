@@ -19,7 +19,17 @@ namespace Streamer
 		SetMulticastBase=11,
 		GetMulticastBase=12,
 		PauseOrContinue=13,
-		Rename=14
+		Rename=14,
+		// The names the bridge (021) and the client (003) use for the same commands.
+		Start=Play,
+		StartStop=PauseOrContinue,
+		StreamStatusList=Status,
+		Administrator_State=Status,
+		StreamFileList=List,
+		File_List=List,
+		GetMmsFileURLIP=GetStreamSDP,
+		Stream_Info=GetStreamSDP,
+		Stop_Stream=Stop
 	}
 
 	/// <summary>
@@ -57,7 +67,18 @@ namespace Streamer
 		Input=27,
 		OldFilename=28,
 		NewFilename=29,
-		LocalStreamerId=30
+		LocalStreamerId=30,
+		StreamName=31,
+		Public=32,
+		Player=33,
+		// The names the bridge (021) and the client (003) use for the same properties.
+		etype_StreamId=Id,
+		etype_Source=Source,
+		etype_IP=Ip,
+		ServerName=Ip,
+		ServerNumber=LocalStreamerId,
+		etype_Address=StreamSdpAddress,
+		MmsURLIP=StreamSdpAddress
 	}
 
 }
