@@ -5,6 +5,7 @@ using Buffering;
 using Logger;
 using Protocol;
 using Roundabout;
+using Common = Roundabout.Common;
 
 namespace Concurrency
 {

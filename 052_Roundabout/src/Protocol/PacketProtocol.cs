@@ -322,4 +322,14 @@ namespace Protocol
       Time = 10,
     }
   }
+
+  /// <summary>
+  /// Fields of the finder's lookup packets (the server's RawPacket.RawPropertyTypes).
+  /// </summary>
+  public static class PacketType
+  {
+    public const int ConnectionType = RawPacket.RawPropertyTypes.PacketType;
+    public const int ServerPort = RawPacket.RawPropertyTypes.Port;
+    public const int ServerName = RawPacket.RawPropertyTypes.ServerName;
+  }
 }

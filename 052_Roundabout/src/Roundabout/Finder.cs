@@ -99,6 +99,7 @@ namespace Roundabout {
                 settingDword = (Int32)roundaboutKey.GetValue("BroadcastReplyPort", (Int32)(-1));
                 if(settingDword != -1)
                     m_settings.BroadcastReplyPort = settingDword;
+                m_settings.BroadcastAddress = (String)roundaboutKey.GetValue("BroadcastAddress", m_settings.BroadcastAddress);
                 roundaboutKey.Close();
 
                 Logger.LoggerClient.Log.LogInformation("Roundabout_Finder", "Loaded settings: BroadcastPort = " + m_settings.BroadcastPort + ", BroadcastReplyPort = " + m_settings.BroadcastReplyPort);
@@ -141,7 +142,7 @@ namespace Roundabout {
 
                 lock(m_finderClients) {
                     foreach(UdpClient ud in m_finderClients.Values) {
-                        ud.Send(buf, buf.Length, new IPEndPoint(IPAddress.Broadcast, m_settings.BroadcastPort));
+                        ud.Send(buf, buf.Length, new IPEndPoint(IPAddress.Parse(m_settings.BroadcastAddress), m_settings.BroadcastPort));
                     }
                 }
             } catch(Exception) {

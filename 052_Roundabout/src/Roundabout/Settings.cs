@@ -6,6 +6,7 @@ namespace Roundabout
         public int Port = 6310;
         public int BroadcastPort = 6311;
         public int BroadcastReplyPort = 6312;
+        public string BroadcastAddress = "255.255.255.255";
         public int Timeout = 45000;
         public int SenderThreads = 50;
 
