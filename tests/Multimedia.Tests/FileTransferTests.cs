@@ -1,0 +1,116 @@
+using System.IO;
+using System.Linq;
+using SYNEVEL.FileUtility;
+using Xunit;
+
+namespace Multimedia.Tests
+{
+	public class FileTransferTests
+	{
+		static string Text(int kb) => string.Concat(Enumerable.Range(0, kb * 64).Select(i => i.ToString("D15") + "\n"));
+
+		[Fact]
+		public void TutorSendsAFileIntoTheStudentsSharedFolderOverTcp()
+		{
+			using (var room = new Classroom())
+			{
+				var tutor = room.Join("tutor");
+				var student = room.Join("student");
+				student.Files.Share(Classroom.Room, Classroom.Session, student.Folder, "inbox", 0);
+				student.Next("share");
+				student.OnTransfer = t => t.Continue();
+				string text = Text(200);
+
+				tutor.Files.Send(Classroom.Room, "all", "inbox", tutor.File("lesson.txt", text), "127.0.0.1", "tag");
+
+				var transfer = (IFileTransfer)student.Next("ended")[1];
+				Assert.Equal(FileTransferStatus.Completed, transfer.Status);
+				Assert.Equal(text, File.ReadAllText(student.File("lesson.txt")));
+			}
+		}
+	
+
+		[Fact]
+		public void StudentGetsAFileFromTheTutorsShareOverMulticast()
+		{
+			using (var room = new Classroom())
+			{
+				var tutor = room.Join("tutor");
+				var student = room.Join("student");
+				tutor.Files.Share(Classroom.Room, Classroom.Session, tutor.Folder, "material", 0);
+				tutor.Next("share");
+				string text = Text(50);
+				tutor.File("words.txt", text);
+				string saveTo = student.File("copy.txt");
+				student.OnTransfer = t => { t.SaveTo = new FileStream(saveTo, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite); t.Continue(); };
+
+				student.Files.Get(Classroom.Room, "tutor", "material", "words.txt", "239.255.42.99", null);
+
+				var transfer = (IFileTransfer)student.Next("ended")[1];
+				Assert.Equal(FileTransferStatus.Completed, transfer.Status);
+				Assert.Equal(text, File.ReadAllText(saveTo));
+			}
+		}
+	
+
+		[Fact]
+		public void StudentListsTheTutorsSharesAndTheFilesOfOne()
+		{
+			using (var room = new Classroom())
+			{
+				var tutor = room.Join("tutor");
+				var student = room.Join("student");
+				tutor.File("a.txt", "a");
+				tutor.File("b.txt", "b");
+				tutor.Files.Share(Classroom.Room, Classroom.Session, tutor.Folder, "material", 0);
+				tutor.Next("share");
+
+				student.Files.GetShareList(Classroom.Room, "tutor");
+				var shares = student.Next("shares");
+				Assert.Equal("tutor", shares[1]);
+				Assert.Equal(new[] { "material" }, ((object[])shares[2]).Select(x => ((IShareItem)x).Name));
+
+				student.Files.GetShareFileList(Classroom.Room, "tutor", "material");
+				var files = student.Next("files");
+				Assert.Equal("material", files[2]);
+				Assert.True((bool)files[4]);
+				Assert.Equal(new[] { "a.txt", "b.txt" }, ((object[])files[3]).Select(x => ((FileInfo)x).Name).OrderBy(x => x));
+			}
+		}
+
+		[Fact]
+		public void AWatchedShareTellsItsListenersWhenItsFilesChange()
+		{
+			using (var room = new Classroom())
+			{
+				var tutor = room.Join("tutor");
+				var student = room.Join("student");
+				tutor.Files.Share(Classroom.Room, Classroom.Session, tutor.Folder, "material", 0);
+				tutor.Next("share");
+				tutor.Files.WatchFolder(Classroom.Room, Classroom.Session, "material");
+				tutor.PollEvery(100);
+
+				student.Files.GetShareFileList(Classroom.Room, "tutor", "material");
+				var first = student.Next("updated");
+				Assert.Equal(new object[] { "tutor", "material", true }, first.Skip(1));
+				tutor.File("new.txt", "n");
+				student.Next("updated");
+			}
+		}
+	
+
+		[Fact]
+		public void TheTrackerReportsTheGapsBetweenOverlappingPiecesInAWindow()
+		{
+			var tracker = new TransferTracker(100);
+			tracker.Add(50, 10);
+			tracker.Add(0, 20);
+			tracker.Add(10, 15);
+			tracker.Add(0, 5);
+			string Gaps(System.Collections.ArrayList l) => string.Join(" ", l.Cast<Missing>().Select(m => m.Pos + "+" + m.Len));
+			Assert.Equal("25+25 60+40", Gaps(tracker.GetMissing()));
+			Assert.Equal("30+20 60+10", Gaps(tracker.GetMissing(30, 40)));
+			Assert.Equal("", Gaps(tracker.GetMissing(52, 5)));
+		}
+	}
+}
