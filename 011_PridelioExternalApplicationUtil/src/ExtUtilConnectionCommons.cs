@@ -80,20 +80,20 @@ namespace Pridelio.ExternalApplicationUtil
         
 		#region Socket stuff
 
-		internal class StateObject
+		internal class SocketStateObject
 		{
 			// Size of receive buffer.
 			public const int BufferSize = 131072;
 
 			// Client  socket.
-			public Socket workSocket = null;
+			public Socket clientSocket = null;
 
 			// Receive buffer.
 			public byte[] buffer = new byte[BufferSize];
 
 			// Received data.
-			public DynamicByteQueue message = new DynamicByteQueue();
-		} // End of class StateObject
+			public DynamicByteQueue dataQueue = new DynamicByteQueue();
+		} // End of class SocketStateObject
         
         #endregion // Socket stuff
     

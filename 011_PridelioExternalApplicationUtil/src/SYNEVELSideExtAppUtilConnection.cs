@@ -33,7 +33,7 @@ namespace Pridelio.ExternalApplicationUtil
             : base(type, ownerObject)
 		{
 			this.sessions = new ExtUtilConnectionCommons.UtilSessionContainer();
-			socketHandler = global::A.A.af(this);
+			socketHandler = ServerSocketHandler.GetServerSocketHandler(this);
 		}
 
 		#endregion // Constructors
