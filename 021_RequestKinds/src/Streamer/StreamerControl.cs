@@ -92,6 +92,75 @@ namespace Streamer
 			}
 		}
 
+		/// <summary>
+		/// Sets the folder of the local streamers' settings files; the first call creates a local
+		/// streamer for each video device and lists it as a server with its number.
+		/// </summary>
+		public void SetLocalStreamerConfigFilePath(string a_Path)
+		{
+			configPath = a_Path;
+			if (sessions != null)
+			{
+				return;
+			}
+			sessions = new ArrayList();
+			ArrayList devices = StreamerSession.GetVideoDevices();
+			for (int i = 0; i < devices.Count; i++)
+			{
+				Hashtable server = new Hashtable();
+				server[Properties.ServerName] = devices[i].ToString();
+				server[Properties.ServerNumber] = i;
+				AddServer(server);
+				StreamCommandRequest cmd = new StreamCommandRequest();
+				cmd.Source = RequestKind.NewLocal;
+				cmd.StreamerIndex = i;
+				cmd.StreamerName = devices[i].ToString();
+				EnqueueRequest(cmd);
+			}
+		}
+
+		public ArrayList GetServers()
+		{
+			Monitor.Enter(servers);
+			try
+			{
+				return servers.Clone() as ArrayList;
+			}
+			finally
+			{
+				Monitor.Exit(servers);
+			}
+		}
+
+		/// <summary>
+		/// Runs a command on a local streamer and waits for it; a_GetProps receives the set
+		/// properties and the ones the command returns.
+		/// </summary>
+		public void SendCommand(Hashtable a_Server, Commands a_Command, Hashtable a_SetProps, ref Hashtable a_GetProps)
+		{
+			if (sessions == null || !a_Server.ContainsKey(Properties.ServerNumber))
+			{
+				throw new CommandUnknownException();
+			}
+			Hashtable properties = a_GetProps ?? new Hashtable();
+			if (a_SetProps != null && a_SetProps != properties)
+			{
+				foreach (DictionaryEntry entry in a_SetProps)
+				{
+					properties[entry.Key] = entry.Value;
+				}
+			}
+			a_GetProps = properties;
+			StreamCommandRequest cmd = new StreamCommandRequest();
+			cmd.Source = RequestKind.Command;
+			cmd.StreamerIndex = Convert.ToInt32(a_Server[Properties.ServerNumber]);
+			cmd.Command = a_Command;
+			cmd.Properties = new StreamerProperties(properties);
+			cmd.CompletionEvent = new AutoResetEvent(initialState: false);
+			EnqueueRequest(cmd);
+			cmd.CompletionEvent.WaitOne(10000, exitContext: false);
+		}
+
 		public void ShowLocalStreamerSettingsForm(int a_iStreamerId)
 		{
 			if (sessions != null)
@@ -239,6 +308,7 @@ namespace Streamer
 
 		public void Dispose()
 		{
+			SetActive(a_Activate: false);
 			GC.SuppressFinalize(this);
 		}
 	}

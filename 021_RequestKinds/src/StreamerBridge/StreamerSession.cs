@@ -63,7 +63,7 @@ namespace StreamerBridge
 				a_FileList = new ArrayList();
 				break;
 			case Streamer.Commands.GetMmsFileURLIP:
-				a_Properties.set_Property(Streamer.Properties.MmsURLIP, container.Streamer.GetMmsURLIP());
+				a_Properties[Streamer.Properties.MmsURLIP] = container.Streamer.GetMmsURLIP();
 				break;
 			case Streamer.Commands.StartStop:
 				if (isRunning)
