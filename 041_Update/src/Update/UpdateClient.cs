@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Threading;
 using Roundabout;
-using Roundabout.ClientEvents;
+using static Roundabout.ClientEvents;
 using UpdateProtocol;
 
 namespace Update
@@ -48,6 +48,7 @@ namespace Update
 		public event UpdateReceiveError eUpdateReceiveError;
 
 		private ExtensionInterface		mExtInterface = null;
+		private string					mVersion = null;
 		private string					mUpdateFile = null;
 		private string					mLocalUpdateFile = null;
 		private string					mCopyLocation = null;
@@ -64,10 +65,10 @@ namespace Update
 
 			if (copyLocation == null)
 				throw new InvalidOperationException("Need a copy location for the update");
-			mUpdateFile = aVersion;
+			mVersion = aVersion;
 			mCopyLocation = copyLocation;
-			if (!mCopyLocation.EndsWith("\\"))
-				mCopyLocation += "\\";
+			if (!mCopyLocation.EndsWith(Path.DirectorySeparatorChar.ToString()))
+				mCopyLocation += Path.DirectorySeparatorChar;
 			mExtInterface = extInterface;
 			mExtInterface.DataReceived += new DataReceivedCallback(OnDataReceived);
 		}
@@ -100,8 +101,6 @@ namespace Update
 				return;
 			mLocalUpdateFile = srcUpdateFile.ValueString;
 			mUpdateFile = updateFile.ValueString;
-			if ( !mLocalUpdateFile.EndsWith("\\"))
-				mLocalUpdateFile += "\\";
 			
 			mThread = new Thread(new ThreadStart(DoUpdate));
 			mThread.Start();
@@ -113,21 +112,21 @@ namespace Update
 				if (!IsInsideCopyLocation(mUpdateFile))
 					throw new InvalidOperationException("Update file must be located inside the copy location");
 				if (eUpdateReceiveStarted != null) 
-					eUpdateReceiveStarted(mLocalUpdateFile + mUpdateFile, mCopyLocation + mUpdateFile);
-				File.Copy(mLocalUpdateFile + mUpdateFile, mCopyLocation + mUpdateFile, true);
+					eUpdateReceiveStarted(Path.Combine(mLocalUpdateFile, mUpdateFile), Path.Combine(mCopyLocation, mUpdateFile));
+				File.Copy(Path.Combine(mLocalUpdateFile, mUpdateFile), Path.Combine(mCopyLocation, mUpdateFile), true);
 				if (eUpdateReceiveFinished != null) 
-					eUpdateReceiveFinished(mLocalUpdateFile + mUpdateFile, mCopyLocation + mUpdateFile);
+					eUpdateReceiveFinished(Path.Combine(mLocalUpdateFile, mUpdateFile), Path.Combine(mCopyLocation, mUpdateFile));
 			}
 			catch (Exception e) 
 			{
 				if (eUpdateReceiveError != null) 
-					eUpdateReceiveError(mLocalUpdateFile + mUpdateFile, mCopyLocation + mUpdateFile, e.ToString());
+					eUpdateReceiveError(Path.Combine(mLocalUpdateFile, mUpdateFile), Path.Combine(mCopyLocation, mUpdateFile), e.ToString());
 			}
 		}
 		private bool IsInsideCopyLocation(string file)
 		{
 			string basePath = Path.GetFullPath(mCopyLocation);
-			string fullPath = Path.GetFullPath(mCopyLocation + file);
+			string fullPath = Path.GetFullPath(Path.Combine(mCopyLocation, file));
 			return fullPath.Length > basePath.Length
 				&& fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase);
 		}
@@ -139,7 +138,7 @@ namespace Update
 			if ((eUpdateReceiveStarted == null) || (eUpdateReceiveFinished == null) || (eUpdateReceiveError == null))
 				throw new InvalidOperationException("Cannot query update before Update events are hooked");
 			RawPacket p = new RawPacket();
-			p.Add(new RawPacket.Property((int)PacketField.QueryUpdate, mUpdateFile));
+			p.Add(new RawPacket.Property((int)PacketField.QueryUpdate, mVersion));
 			mExtInterface.SendDataToServer(p.Data, (int)p.DataLen);
 		}
 	}

@@ -2,7 +2,7 @@ using System;
 using System.Reflection;
 using Microsoft.Win32;
 using Roundabout;
-using Roundabout.ClientEvents;
+using static Roundabout.ClientEvents;
 using Logger;
 using UpdateProtocol;
 

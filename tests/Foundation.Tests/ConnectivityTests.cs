@@ -1,0 +1,91 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Microsoft.Win32;
+using Roundabout;
+using Xunit;
+
+public class ConnectivityTests
+{
+    internal static ConnectivityClient Connect(int port, string customInfo)
+    {
+        ConnectivityClient client = new ConnectivityClient();
+        client.UserCustomInfo = customInfo;
+        ManualResetEvent connected = new ManualResetEvent(false);
+        client.Connected += reconnected => connected.Set();
+        client.Port = port;
+        client.Connect("127.0.0.1");
+        Assert.True(connected.WaitOne(10000), "client did not connect");
+        return client;
+    }
+
+    [Fact]
+    public void TwoClientsExchangeDataThroughAnExtension()
+    {
+        ConnectivityServer server = new ConnectivityServer();
+        server.ClientListenPort = 26310;
+        server.BroadcastListenPort = 26311;
+        ExtensionInterface serverExt = server.GetExtensionInterface("Test");
+        string atServer = null;
+        ManualResetEvent serverGot = new ManualResetEvent(false);
+        serverExt.DataReceived += (from, data) => { atServer = Encoding.UTF8.GetString(data); serverGot.Set(); };
+        server.Start();
+        ConnectivityClient a = Connect(26310, "a"), b = Connect(26310, "b");
+        try
+        {
+            ExtensionInterface extA = a.GetExtensionInterface("Test"), extB = b.GetExtensionInterface("Test");
+            string atB = null;
+            ManualResetEvent bGot = new ManualResetEvent(false);
+            extB.DataReceived += (from, data) => { atB = Encoding.UTF8.GetString(data); bGot.Set(); };
+
+            byte[] hello = Encoding.UTF8.GetBytes("to server");
+            extA.SendDataToServer(hello, hello.Length);
+            Assert.True(serverGot.WaitOne(10000), "server got nothing");
+            Assert.Equal("to server", atServer);
+
+            byte[] toB = Encoding.UTF8.GetBytes("to b");
+            extA.SendData(b.Me.UniqueId, toB, toB.Length);
+            Assert.True(bGot.WaitOne(10000), "b got nothing from a");
+            Assert.Equal("to b", atB);
+
+            bGot.Reset();
+            byte[] fromServer = Encoding.UTF8.GetBytes("to all");
+            serverExt.SendDataToAll(fromServer, fromServer.Length);
+            Assert.True(bGot.WaitOne(10000));
+            Assert.Equal("to all", atB);
+        }
+        finally
+        {
+            a.Dispose(); b.Dispose(); server.Dispose();
+        }
+    }
+
+    [Fact]
+    public void FinderFindsTheServerOnTheConfiguredBroadcastAddress()
+    {
+        using (RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\Pridelio\\Shared components\\Study Server"))
+        {
+            key.SetValue("BroadcastAddress", "127.0.0.1");
+        }
+        ConnectivityServer server = new ConnectivityServer();
+        server.ClientListenPort = 26320;
+        server.BroadcastListenPort = 26321;
+        server.Name = "Lab";
+        server.Start();
+        Finder finder = new Finder();
+        finder.BroadcastPort = 26321;
+        try
+        {
+            finder.Run = true;
+            Finder.LookupItem[] found = new Finder.LookupItem[0];
+            for (int i = 0; i < 100 && found.Length == 0; i++) { Thread.Sleep(100); found = finder.GetServerList(); }
+            Assert.Contains(found, item => item.Name == "Lab" && item.IP.Port == 26320);
+        }
+        finally
+        {
+            finder.Run = false;
+            server.Dispose();
+        }
+    }
+}
