@@ -62,6 +62,31 @@ public class ConnectivityTests
     }
 
     [Fact]
+    public void AClientReconnectsAfterALostConnectionAndHearsOfLeavers()
+    {
+        ConnectivityServer server = new ConnectivityServer();
+        server.ClientListenPort = 26350;
+        server.BroadcastListenPort = 26351;
+        server.Start();
+        ConnectivityClient a = Connect(26350, "a"), b = Connect(26350, "b");
+        try
+        {
+            ManualResetEvent left = new ManualResetEvent(false), reconnected = new ManualResetEvent(false);
+            a.ClientLeft += client => left.Set();
+            a.Connected += again => { if (again) reconnected.Set(); };
+            b.Dispose();
+            Assert.True(left.WaitOne(10000), "no ClientLeft");
+            a.Debug_ForceReconnect();
+            Assert.True(reconnected.WaitOne(10000), "no reconnect");
+            Assert.True(a.IsConnected);
+        }
+        finally
+        {
+            a.Dispose(); server.Dispose();
+        }
+    }
+
+    [Fact]
     public void FinderFindsTheServerOnTheConfiguredBroadcastAddress()
     {
         using (RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\Pridelio\\Shared components\\Study Server"))
