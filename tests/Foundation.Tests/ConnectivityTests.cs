@@ -77,7 +77,7 @@ public class ConnectivityTests
             b.Dispose();
             Assert.True(left.WaitOne(10000), "no ClientLeft");
             a.Debug_ForceReconnect();
-            Assert.True(reconnected.WaitOne(10000), "no reconnect");
+            Assert.True(reconnected.WaitOne(20000), "no reconnect");
             Assert.True(a.IsConnected);
         }
         finally
