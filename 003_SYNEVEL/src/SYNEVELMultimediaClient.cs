@@ -197,19 +197,6 @@ namespace SYNEVEL
         private const short ATTR_CAPTUE_CARD_IN_USE = 19;
         private const short ATTR_MULTICAST_LOOPBACK = 20;
 
-        // Thread execution state flags.
-        private const uint ES_CONTINUOUS = 0x80000000;
-        private const uint ES_SYSTEM_REQUIRED = 0x00000001;
-
-        [DllImport("kernel32.dll")]
-        private static extern uint SetThreadExecutionState(uint esFlags);
-
-        [DllImport("kernel32.dll")]
-        private static extern uint GetTickCount();
-
-        [DllImport("kernel32.dll")]
-        private static extern void Sleep(uint dwMilliseconds);
-
         #endregion  // Private Variable Declarations.
 
         #region IDisposable
@@ -428,6 +415,10 @@ namespace SYNEVEL
 		//
 		public int EnumUtility( SYNEVELUtilityInfoBag a_Utilities )
 		{
+			if (a_Utilities == null)
+				return 1;
+
+			CreateUtilities( a_Utilities );
 			return Defs.err_success;
         }
 
@@ -757,7 +748,7 @@ namespace SYNEVEL
 			if ( a_pType == null )
 				return 2;
 
-			SYNEVELProperty retVal = new SYNEVELProperty( a_pType.ToString(), (SYNEVELPropertyValue)null );
+			SYNEVELProperty retVal = new SYNEVELProperty( a_pType.ToString(), new SYNEVELPropertyValue() );
 		
 			int result;
 
@@ -820,9 +811,9 @@ namespace SYNEVEL
 
                 if (m_Mixer != null)
                 {
-                    System.Enum currentDevice = new StudyAudioDevice();
-                    m_Mixer.GetActiveCaptureDevice(currentDevice);
-                    device = m_Mixer.GetAssociatedDevice((StudyAudioDevice)currentDevice);
+                    StudyAudioDevice currentDevice;
+                    m_Mixer.GetActiveCaptureDevice(out currentDevice);
+                    device = m_Mixer.GetAssociatedDevice(currentDevice);
                     if (device != null)
                     {
                         deviceName = device.DeviceName;
@@ -1079,7 +1070,7 @@ namespace SYNEVEL
 			// send command
 			StreamerCtrlSendCommand( a_pServer, Commands.Stream_Info, aux, ref aux );
 
-			a_pAddress = new StreamerProperties( aux ).get_Property(Streamer.Properties.etype_Address);
+			a_pAddress = new StreamerProperties( aux )[Streamer.Properties.etype_Address];
 
 			return result;
 		}
@@ -1576,15 +1567,15 @@ namespace SYNEVEL
 			}
 			else if (a_Property.m_Name.Equals(EvbeVelDefs.SYNEVEL_SCREEN_THUMB_WIDTH))
 			{
-				m_ThumbCapture.ThumbnailWidth = a_Property.m_Value.op_long();
+				m_ThumbCapture.ThumbnailWidth = (int)a_Property.m_Value.op_long();
 			}
 			else if (a_Property.m_Name.Equals(EvbeVelDefs.SYNEVEL_SCREEN_THUMB_HEIGHT))
 			{
-				m_ThumbCapture.ThumbnailHeight = a_Property.m_Value.op_long();
+				m_ThumbCapture.ThumbnailHeight = (int)a_Property.m_Value.op_long();
 			}
 			else if (a_Property.m_Name.Equals(EvbeVelDefs.SYNEVEL_SCREEN_THUMB_INTV))
 			{
-				m_ThumbCapture.Interval = a_Property.m_Value.op_long();
+				m_ThumbCapture.Interval = (int)a_Property.m_Value.op_long();
 			}
 
 
@@ -1734,8 +1725,6 @@ namespace SYNEVEL
 						m_Server.Start( strSource, useMulticast, aProperties );
 					}
 				} else {
-					SetThreadExecutionState( ES_CONTINUOUS | ES_SYSTEM_REQUIRED );
-
 					if ( a_ScreenView != null && strSource != null )
 					{
 						if ( m_ScreenClient == null )
@@ -1791,8 +1780,6 @@ namespace SYNEVEL
 				} 
 				else 
 				{
-					SetThreadExecutionState( ES_CONTINUOUS );
-
 					ScreenTransfer.Client client = m_ScreenClient;
 					if ( client != null )
 					{
@@ -1887,7 +1874,7 @@ namespace SYNEVEL
 
 			EvbeVelDefs.MarkerProperty type = (EvbeVelDefs.MarkerProperty)Convert.ToInt32(a_PropertyType);
 
-			m_Marker.SetProperty(type, a_PropertyValue);
+			m_Marker.SetProperty((MarkerTool.MarkerToolCanvas.Property)type, a_PropertyValue);
 
 			return Defs.err_success;
 		}
@@ -2299,10 +2286,10 @@ namespace SYNEVEL
 		///	<param name="a_Volume">the volume range from 0 to 100</param>    
 		/// </summary>
  		//
-        public virtual unsafe void SYNEVELGetMixerDeviceVolume(int a_Device, float* a_Volume)
+        public virtual void SYNEVELGetMixerDeviceVolume(int a_Device, ref float a_Volume)
         {
             if (m_Mixer != null)
-                *a_Volume = m_Mixer.GetVolume((MixerControl.StudyAudioDevice)a_Device);
+                a_Volume = m_Mixer.GetVolume((MixerControl.StudyAudioDevice)a_Device);
         }
 
 		//
@@ -2505,7 +2492,7 @@ namespace SYNEVEL
 
 			m_Whiteboards.TryGetValue( cs, out client );
 
-			client.SetProperty( a_pClassRoom, a_pSession, iPropType, a_PropertyValue );
+			client.SetProperty( a_pClassRoom, a_pSession, (Whiteboard.Client.Property)iPropType, a_PropertyValue );
 			return Defs.err_success;
 		}
 
@@ -2527,7 +2514,7 @@ namespace SYNEVEL
 
 			m_Whiteboards.TryGetValue( cs, out client );
 
-			a_PropertyValue = client.GetProperty( a_pClassRoom, a_pSession, iPropType, a_PropertyValue );
+			a_PropertyValue = client.GetProperty( a_pClassRoom, a_pSession, (Whiteboard.Client.Property)iPropType, a_PropertyValue );
 			return Defs.err_success;
 		}
 
@@ -2883,20 +2870,20 @@ namespace SYNEVEL
 
             System.Threading.ThreadPool.GetAvailableThreads(out iWorkerThreads, out iCompletionPorts);
 
-            long startTC = GetTickCount();
+            long startTC = Environment.TickCount;
 
             if (iWorkerThreads == 0)
             {
                 do
                 {
-                    Sleep(50);
+                    System.Threading.Thread.Sleep(50);
                     System.Threading.ThreadPool.GetAvailableThreads(out iWorkerThreads, out iCompletionPorts);
                 }
                 while (iWorkerThreads == 0);
             }
 
             System.Threading.ThreadPool.QueueUserWorkItem(InvokeMethod, state);
-            long endTC = GetTickCount();
+            long endTC = Environment.TickCount;
         }
 
         #endregion
@@ -3068,6 +3055,7 @@ namespace SYNEVEL
 								if(m_Client!=null && servers[i].Name.ToLowerInvariant().Equals(m_strCrossroad.ToLowerInvariant()))
 								{
 									Logger.LoggerClient.Log.LogInformation("SYNEVEL", $"SYNEVEL found server {m_strCrossroad}. Connecting to IP: {servers[i].IP.ToString()}");
+									m_Client.Port = servers[i].IP.Port;
 									m_Client.Connect(servers[i].IP.Address.ToString());
 									m_Thread = null;
 									return;
