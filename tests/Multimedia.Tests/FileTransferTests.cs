@@ -100,6 +100,40 @@ namespace Multimedia.Tests
 	
 
 		[Fact]
+		public void AFileOutsideTheShareIsRefusedAndTheRefusalDeletesNothingOnTheStudentsSide()
+		{
+			using (var room = new Classroom())
+			{
+				var tutor = room.Join("tutor");
+				var student = room.Join("student");
+				string share = Directory.CreateDirectory(Path.Combine(tutor.Folder, "share")).FullName;
+				File.WriteAllText(Path.Combine(share, "ok.txt"), "ok");
+				tutor.File("secret.txt", "secret");
+				tutor.Files.Share(Classroom.Room, Classroom.Session, share, "material", 0);
+				tutor.Next("share");
+				string mine = Path.GetFullPath("secret.txt");
+				File.WriteAllText(mine, "mine");
+				student.OnTransfer = t => { t.SaveTo = new FileStream(student.File(t.Filename), FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite); t.Continue(); };
+				try
+				{
+					student.Files.Get(Classroom.Room, "tutor", "material", "../secret.txt", "127.0.0.1", null);
+					student.Files.Get(Classroom.Room, "tutor", "material", "secret.txt", "127.0.0.1", null);
+					System.Threading.Thread.Sleep(500);
+					student.Files.Get(Classroom.Room, "tutor", "material", "ok.txt", "127.0.0.1", null);
+
+					Assert.Equal("ok.txt", ((IFileTransfer)student.Next("start")[1]).Filename);
+					student.Next("ended");
+					Assert.False(File.Exists(student.File("secret.txt")));
+					Assert.Equal("mine", File.ReadAllText(mine));
+				}
+				finally
+				{
+					File.Delete(mine);
+				}
+			}
+		}
+
+		[Fact]
 		public void TheTrackerReportsTheGapsBetweenOverlappingPiecesInAWindow()
 		{
 			var tracker = new TransferTracker(100);

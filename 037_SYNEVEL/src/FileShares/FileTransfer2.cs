@@ -381,20 +381,21 @@ namespace FileShares
                 saveTo.Dispose();
                 saveTo = null;
             }
-            // An aborted receive removes the partly written file. This runs after saveTo is
-            // closed, because the stream was opened without FileShare.Delete and the delete would
-            // fail while it was still open.
+            // An aborted receive removes the partly written file, the one saveTo wrote; a transfer
+            // that never opened one deletes nothing. This runs after saveTo is closed, because the
+            // stream was opened without FileShare.Delete and the delete would fail while it was
+            // still open.
             if (type == FileTransferType.Receive)
             {
                 FileTransferStatus status = this.status;
                 if (status == FileTransferStatus.Aborted)
                 {
-                    string filename = Filename;
+                    string filename = stream2 != null ? stream2.Name : null;
                     if (filename != null)
                     {
                         try
                         {
-                            File.Delete(Filename);
+                            File.Delete(filename);
                         }
                         catch (Exception exception)
                         {

@@ -240,7 +240,7 @@ namespace App.FileTransfer {
                     if (type == FileTransferType.Send) {
                         transfer = FileTransfer2.CreateSendTransfer(this, a_Classroom, a_Dest, fileName, 0);
                     } else if (type == FileTransferType.Receive) {
-                        transfer = FileTransfer2.CreateReceiveTransfer(this, a_Classroom, a_Dest, a_Sender, path + fileName, 0, 0);
+                        transfer = FileTransfer2.CreateReceiveTransfer(this, a_Classroom, a_Dest, a_Sender, path + fileName, 0, remoteId);
                     }
                     prop = packet.GetType(16);
                     if (prop != null) {
