@@ -10,12 +10,6 @@ using System.Drawing.Drawing2D;
 
 namespace DrawControl
 {
-	public delegate void GraphAddedHandler(GraphBase graph);
-	public delegate void GraphChangedHandler(ArrayList graph);
-	public delegate void PasteEnabledHandler(bool isEnabled);
-	public delegate void UndoEnabledHandler(bool isEnabled);
-	public delegate void ContextMenuColorAndWidthHandler(int left, System.Drawing.Point point);
-
 	public class Canvas : System.Windows.Forms.UserControl
 	{
 		#region Event Fields
@@ -212,6 +206,10 @@ namespace DrawControl
 		}
 		internal GraphBase ResizedObject
 		{
+			get
+			{
+				return resizedObject;
+			}
 			set
 			{
 				resizedObject = value;
@@ -597,7 +595,7 @@ namespace DrawControl
 				oldCursorArea = Cursor.Clip;
 				Cursor.Clip = ownerBounds;
 				// send the mouse messages to the active util instance
-				utilities[(int)activeUtil].CanvasMouseDown(this, e);
+				utilities[(int)activeUtil].Mouse_Down(this, e);
 			}
 			// if right mouse button is down and owner is whiteboard open popup window
 			if(e.Button == MouseButtons.Right && ownerType == OwnerType.Whiteboard)
@@ -692,9 +690,9 @@ namespace DrawControl
 		private void Canvas_MouseMove(object sender, MouseEventArgs e)
 		{
 			if(e.Button == MouseButtons.Left)
-				utilities[(int)activeUtil].CanvasMouseMove(this, e);
+				utilities[(int)activeUtil].Mouse_Move(this, e);
 			else if(e.Button ==System.Windows.Forms.MouseButtons.None)
-				utilities[(int)activeUtil].CanvasMouseMove(this, e);
+				utilities[(int)activeUtil].Mouse_Move(this, e);
 		}
 
 		private void Canvas_MouseUp(object sender, MouseEventArgs e)
@@ -703,7 +701,7 @@ namespace DrawControl
 			{
 				// free cursor hot area
 				Cursor.Clip = oldCursorArea;
-				utilities[(int)activeUtil].CanvasMouseUp(this, e);
+				utilities[(int)activeUtil].Mouse_Up(this, e);
 				if(movedObjects != null)
 				{
 					if(connected)
@@ -736,7 +734,7 @@ namespace DrawControl
 		}
 		private void Canvas_DoubleClick(object sender, System.EventArgs e)
 		{
-			utilities[(int)activeUtil].CanvasDoubleClick(this, e);
+			utilities[(int)activeUtil].Mouse_Double_Click(this, e);
 		}
 		#endregion
 		#region Public Methods
@@ -787,7 +785,7 @@ namespace DrawControl
 		{
 			graphs.UnSelect(this);
 			activeUtil = active;
-			utilities[(int)activeUtil].CanvasActivated(this);
+			utilities[(int)activeUtil].Mouse_Tool_Changed(this);
 			this.Controls.Clear();
 			this.Refresh();
 		}
@@ -1221,7 +1219,7 @@ namespace DrawControl
 			int count=graphs.SelectionCount;
 			for(int i=0; i<count; i++)
 			{
-				GraphBase g = graphs.GetGraph(i);
+				GraphBase g = graphs.GetSelectedGraph(i);
 				copyGraph.Add(g.GetCopyOfGraph());
 			}
 			IDataObject dataObj = new DataObject(myFormat.Name, copyGraph);

@@ -1,8 +1,8 @@
 /*
  * Keeps a freehand curve as an ordered list of points plus two corner points that track its
- * bounding box. F adds points one at a time and widens the box as it goes. b shifts every point
+ * bounding box. SetAddPoints adds points one at a time and widens the box as it goes. Move shifts every point
  * and recomputes the box, and C and the handle methods work from the same list. CreateObjects
- * turns the points into a widened GraphicsPath and Region for the area, while B paints the same
+ * turns the points into a widened GraphicsPath and Region for the area, while Draw paints the same
  * points; both treat a list of exactly two points as a single dot. Saving and loading write the
  * list and both corners under keys that end in an order number.
  */
@@ -31,7 +31,7 @@ namespace DrawControl
 		/// </summary>
 		ArrayList m_pointArray;
 		/// <summary>
-		/// Corners of the bounding box that d and E read; the LeftTop and RightBottom setters only
+		/// Corners of the bounding box that both MyBounds read; the LeftTop and RightBottom setters only
 		/// ever widen them.
 		/// </summary>
 		Point m_leftTop = Point.Empty, m_rightBottom = Point.Empty;
@@ -49,7 +49,7 @@ namespace DrawControl
 
 		/// <summary>
 		/// Returns the live list rather than a copy, so points added through it bypass the corner
-		/// updates that F performs.
+		/// updates that SetAddPoints performs.
 		/// </summary>
 		internal ArrayList PointArray
 		{
@@ -124,7 +124,7 @@ namespace DrawControl
 			this.InitSerialized(info);
 		} // GraphFreeHand constructor
 
-		internal void F(Point point)
+		internal void SetAddPoints(Point point)
 		{
 			// Appends the point and folds it into the bounding box; with corners (10,10) and
 			// (40,30), adding (50,5) gives (10,5) and (50,30).
@@ -150,7 +150,7 @@ namespace DrawControl
 			areaPath = new GraphicsPath();
 
 			// With exactly two points the area is a square of side penWidth at the first point,
-			// matching the dot that B paints; the second point is ignored.
+			// matching the dot that Draw paints; the second point is ignored.
 			if (m_pointArray.Count == 2)
 			{
 				IEnumerator ptEnumerator = m_pointArray.GetEnumerator();
@@ -183,7 +183,7 @@ namespace DrawControl
 					X = x; Y = y;
 				} // for
 				// A tension of 0 makes AddCurve join the points with straight segments, the same
-				// shape that B draws.
+				// shape that Draw draws.
 				areaPath.AddCurve(pointArray, 0f);
 				// Flatten turns any remaining curve pieces into line segments before the path is
 				// widened into a 7-pixel band.
@@ -205,7 +205,7 @@ namespace DrawControl
 		/// <param name="g">
 		/// Image, which it is necessary to draw on.
 		/// </param>
-		internal override void B(Canvas canvas, Graphics g)
+		internal override void Draw(Canvas canvas, Graphics g)
 		{
 			int X = 0, Y = 0;
 			// High-quality smoothing is set on the caller's Graphics and stays set after this
@@ -257,7 +257,7 @@ namespace DrawControl
 		/// <param name="shiftY">
 		/// shifting of y-coordinate of point
 		/// </param>
-		internal override void b(int shiftX, int shiftY)
+		internal override void Move(int shiftX, int shiftY)
 		{
 			// The corners are reseeded before the loop, then every point is shifted in place and
 			// folded back into them, so the box follows the move.
@@ -274,7 +274,7 @@ namespace DrawControl
 				RightBottom = (Point)m_pointArray[i];
 			} // for
 			Invalidate();
-		} // b
+		} // Move
 
 		/// <summary>
 		/// This is a virtual method to change the coordinates of object.
@@ -297,7 +297,7 @@ namespace DrawControl
 			// (10,20), a call with x1 40 and y1 50 shifts every point by (30,30). x2 and y2 play
 			// no part.
 			Point g = (Point)m_pointArray[0];
-			b(x1 - g.X, y1 - g.Y);
+			Move(x1 - g.X, y1 - g.Y);
 		} // C
 
 		internal override Point c(int handleNumber)
@@ -312,11 +312,11 @@ namespace DrawControl
 		/// <summary>
 		/// This override does nothing, so dragging a handle leaves the curve unchanged.
 		/// </summary>
-		internal override void D(Point point, int handleNumber)
+		internal override void ChangePoints(Point point, int handleNumber)
 		{
-		} // D
+		} // ChangePoints
 
-		internal override Rectangle d()
+		internal override Rectangle MyBounds()
 		{
 			// Width and height are the absolute distances between the corners; with (10,10) and
 			// (40,30) the result is (10,10,30,20).
@@ -325,7 +325,7 @@ namespace DrawControl
 			return new Rectangle(m_leftTop, size);
 		}
 
-		internal override Rectangle E(Canvas canvas)
+		internal override Rectangle MyBounds(Canvas canvas)
 		{
 			// The same box grown by 10 on every side: (10,10) and (40,30) give (0,0,50,40).
 			Size size = new Size(Math.Abs(m_rightBottom.X - m_leftTop.X) + 20,

@@ -1,5 +1,5 @@
 /*
- * Holds the drawing's shapes in one ArrayList whose index 0 is the front: A paints from the last
+ * Holds the drawing's shapes in one ArrayList whose index 0 is the front: PaintAllGraphs paints from the last
  * entry to the first, so earlier entries end up on top. Shapes are found by position, by their
  * place among the selected shapes, or by their Guid stamp, and each shape's Selected flag marks
  * whether it is selected. Each bulk edit of the selected shapes (delete, colour, width, font,
@@ -20,11 +20,11 @@ namespace DrawControl
 	/// This is internal class. It encapsulates array in that all objects of the library are saved.
 	/// </summary>
 	[Serializable]
-	public class GraphList
+	public class GraphList : ISerializable
 	{
 		/// <summary>
-		/// Shapes in depth order with the front first; A(GraphBase) puts new shapes at the front
-		/// and a(GraphBase) puts them at the back.
+		/// Shapes in depth order with the front first; Add(GraphBase) puts new shapes at the front
+		/// and AddToEnd(GraphBase) puts them at the back.
 		/// </summary>
 		ArrayList m_arrayGraphs;
 
@@ -71,7 +71,7 @@ namespace DrawControl
 
 			GraphList graphList;
 			graphList = (GraphList)Assembly.GetExecutingAssembly().CreateInstance(info.GetString(string.Format(CultureInfo.InvariantCulture, "{0}{1}", "Type", 0)));
-			graphList.a(info, 0);
+			graphList.LoadFromStream(info, 0);
 
 			this.m_arrayGraphs = graphList.m_arrayGraphs;
 		} // GraphList constructor
@@ -82,7 +82,7 @@ namespace DrawControl
 		/// <param name="g">
 		/// Image, where all elements yet may be have drawn by past delimiters.
 		/// </param>
-		internal void A(Canvas canvas, Graphics g)
+		internal void PaintAllGraphs(Canvas canvas, Graphics g)
 		{
 			// Walking from the last index down to 0 paints back to front, so index 0 is drawn last
 			// and covers the rest. Each selected shape gets G right after it is drawn, so its
@@ -91,11 +91,11 @@ namespace DrawControl
 			for (i --; i >= 0; i --)
 			{
 				GraphBase tGraph = (GraphBase)m_arrayGraphs[i];
-				tGraph.B(canvas, g);
+				tGraph.Draw(canvas, g);
 				if (tGraph.Selected)
 					tGraph.G(g);
 			}
-		} // A
+		} // PaintAllGraphs
 
 		/// <summary> 
 		/// This is index property, which gets an object of class GraphBase. If required index
@@ -115,7 +115,7 @@ namespace DrawControl
 		/// <summary> 
 		/// This method is the internal mechanism of cleaning the array.
 		/// </summary>
-		internal void dg()
+		internal void Clear()
 		{
 			m_arrayGraphs.Clear();
 		} // Clear
@@ -126,7 +126,7 @@ namespace DrawControl
 		/// <returns>
 		/// _arrayGraphs[i]
 		/// </returns>
-		internal GraphBase A(int index)
+		internal GraphBase GetSelectedGraph(int index)
 		{
 			// index counts only selected shapes, in list order: with shapes A, B, C, D where B and
 			// D are selected, index 0 gives B, index 1 gives D and index 2 gives null.
@@ -149,7 +149,7 @@ namespace DrawControl
 		/// <returns>
 		/// _arrayGraphs[i]
 		/// </returns>
-		internal GraphBase A(Guid lStamp)
+		internal GraphBase GetGraph(Guid lStamp)
 		{
 			// Returns the first shape with the stamp, or null when none matches.
 			for (int i = 0; i < m_arrayGraphs.Count; i ++)
@@ -163,7 +163,7 @@ namespace DrawControl
 		/// <summary> 
 		/// This is tactical method.
 		/// </summary>
-		internal void A(GraphBase graph)
+		internal void Add(GraphBase graph)
 		{
 			// Inserting at 0 places the shape in front of all the others.
 			m_arrayGraphs.Insert(0, graph);
@@ -172,7 +172,7 @@ namespace DrawControl
 		/// <summary> 
 		/// This is tactical method.
 		/// </summary>
-		internal void A(GraphBase graph, int index)
+		internal void Add(GraphBase graph, int index)
 		{
 			// ArrayList.Insert throws when index is negative or above Count; an index equal to
 			// Count appends at the back.
@@ -182,7 +182,7 @@ namespace DrawControl
 		/// <summary> 
 		/// This is structural method, which add new member in the array of graphs.
 		/// </summary>
-		internal void a(GraphBase graph)
+		internal void AddToEnd(GraphBase graph)
 		{
 			// Appending puts the shape behind all the others.
 			m_arrayGraphs.Add(graph);
@@ -191,7 +191,7 @@ namespace DrawControl
 		/// <summary> 
 		/// This is structural method, which select all members of array.
 		/// </summary>
-		internal void a()
+		internal void SelectAll()
 		{
 			foreach (GraphBase graph in m_arrayGraphs)
 				graph.Selected = true;
@@ -200,7 +200,7 @@ namespace DrawControl
 		/// <summary> 
 		/// This is structural method, which unselect all members of array and clear selection controls.
 		/// </summary>
-		internal void A(Canvas canvas)
+		internal void UnSelect(Canvas canvas)
 		{
 			foreach (GraphBase graph in m_arrayGraphs)
 				graph.Selected = false;
@@ -211,11 +211,11 @@ namespace DrawControl
 		/// <summary> 
 		/// This is structural method to select members of array in selection area.
 		/// </summary>
-		internal void A(Canvas canvas, Rectangle rectangle)
+		internal void SelectionOn(Canvas canvas, Rectangle rectangle)
 		{
 			// The old selection is dropped first, so afterwards only shapes for which f returns
 			// true for the rectangle are selected.
-			A(canvas);
+			UnSelect(canvas);
 			foreach (GraphBase graph in m_arrayGraphs)
 				if (graph.f(rectangle))
 					graph.Selected = true;
@@ -224,7 +224,7 @@ namespace DrawControl
 		/// <summary> 
 		/// This is structural method, which select the member of array by stamp.
 		/// </summary>
-		internal void dh(Guid stamp)
+		internal void SelectGraph(Guid stamp)
 		{
 			// Every shape with the stamp is selected, and shapes that were already selected stay
 			// selected.
@@ -240,7 +240,7 @@ namespace DrawControl
 		/// <summary> 
 		/// This method deletes the selected members from array.
 		/// </summary>
-		internal void a(Canvas canvas)
+		internal void DeleteSelected(Canvas canvas)
 		{
 			// Each undo entry is a two-element list holding the shape and its index before
 			// removal.
@@ -258,7 +258,7 @@ namespace DrawControl
 					arrayRemember.Add(graph_property);
 					arrayStamps.Add(tGraph.Stamp);
 					// Removal goes by stamp, so every entry with the same stamp is dropped.
-					A(canvas, tGraph.Stamp);
+					DeleteGraph(canvas, tGraph.Stamp);
 				}
 			} // for
 			// Canvas child controls are cleared whether or not anything was deleted.
@@ -284,7 +284,7 @@ namespace DrawControl
 		/// <param id="stamp">
 		/// Identifier of deleting object.
 		/// </param>
-		internal void A(Canvas canvas, Guid stamp)
+		internal void DeleteGraph(Canvas canvas, Guid stamp)
 		{
 			// The backward walk keeps RemoveAt from skipping the entry that slides into a removed
 			// slot.
@@ -301,9 +301,9 @@ namespace DrawControl
 		/// <param id="stamp">
 		/// Identifier of deleting object.
 		/// </param>
-		internal void a(Guid stamp)
+		internal void DeleteGraph(Guid stamp)
 		{
-			// Removes every entry with the stamp, like A(Canvas, Guid) but without a canvas; a
+			// Removes every entry with the stamp, like DeleteGraph(Canvas, Guid) but without a canvas; a
 			// stamp that matches nothing leaves the list unchanged.
 			for (int i = m_arrayGraphs.Count - 1; i >= 0; i --)
 			{
@@ -327,7 +327,7 @@ namespace DrawControl
 		/// <param id="y2">
 		/// y-coordinate of down-right point of rectangular, where object must have located
 		/// </param>
-		internal void A(Guid stamp, int x1, int y1, int x2, int y2)
+		internal void ResizeGraph(Guid stamp, int x1, int y1, int x2, int y2)
 		{
 			// C is called on every shape with the stamp, and each shape decides how to use the
 			// four coordinates; GraphFreeHand, for example, uses only x1 and y1.
@@ -346,7 +346,7 @@ namespace DrawControl
 		/// <param name="color">
 		/// color for repainting
 		/// </param>
-		internal void A(Canvas canvas, Color color)
+		internal void SetPenColor(Canvas canvas, Color color)
 		{
 			// Old colours are added in the same order as the stamps, so the i-th colour belongs to
 			// the i-th stamp.
@@ -370,7 +370,7 @@ namespace DrawControl
 				t1.Add(arrayStamps); t1.Add(arrayColors);
 				canvas.UndoColor = t1;
 				canvas.SetUndoStatus(true);
-				canvas.A(arrayStamps, color);
+				canvas.ColorChanged(arrayStamps, color);
 			}
 		} // SetColor
 
@@ -380,7 +380,7 @@ namespace DrawControl
 		/// <param name="width">
 		/// value of thickness for square pen
 		/// </param>
-		internal void A(Canvas canvas, int width)
+		internal void SetPenWidth(Canvas canvas, int width)
 		{
 			// Follows the colour change: previous widths are kept in step with the stamps and
 			// stored as stamps then widths in UndoWidth.
@@ -401,7 +401,7 @@ namespace DrawControl
 				t1.Add(arrayStamps); t1.Add(arrayWidths);
 				canvas.UndoWidth = t1;
 				canvas.SetUndoStatus(true);
-				canvas.A(arrayStamps, width);
+				canvas.WidthChanged(arrayStamps, width);
 			}
 		} // SetWidth
 
@@ -411,7 +411,7 @@ namespace DrawControl
 		/// <param name="fFamily">
 		/// String with name of font family
 		/// </param>
-		internal void A(Canvas canvas, FontFamily fFamily)
+		internal void SetFontFamily(Canvas canvas, FontFamily fFamily)
 		{
 			// Only selected GraphText shapes are changed and recorded; other selected shapes keep
 			// their state and are left out of the undo data.
@@ -433,7 +433,7 @@ namespace DrawControl
 				t1.Add(arrayStamps); t1.Add(fontFamilies);
 				canvas.UndoFontFamily = t1;
 				canvas.SetUndoStatus(true);
-				canvas.A(arrayStamps, fFamily);
+				canvas.FontFamilyChanged(arrayStamps, fFamily);
 			}
 		} // SetFontFamily
 
@@ -443,7 +443,7 @@ namespace DrawControl
 		/// <param name="fSize">
 		/// Font size as float value.
 		/// </param>
-		internal void A(Canvas canvas, float fSize)
+		internal void SetFontSize(Canvas canvas, float fSize)
 		{
 			// As with the font family, only selected GraphText shapes change, and their previous
 			// sizes are stored in step with the stamps.
@@ -465,7 +465,7 @@ namespace DrawControl
 				t1.Add(arrayStamps); t1.Add(fontSizes);
 				canvas.UndoFontSize = t1;
 				canvas.SetUndoStatus(true);
-				canvas.A(arrayStamps, fSize);
+				canvas.FontSizeChanged(arrayStamps, fSize);
 			}
 		} // SetFontSize
 
@@ -475,7 +475,7 @@ namespace DrawControl
 		/// <param name="fStyle">
 		/// Value of type FontStyle.
 		/// </param>
-		internal void A(Canvas canvas, FontStyle fStyle)
+		internal void SetFontStyle(Canvas canvas, FontStyle fStyle)
 		{
 			// Only selected GraphText shapes are changed; their previous styles are recorded in
 			// stamp order for UndoFontStyle.
@@ -497,7 +497,7 @@ namespace DrawControl
 				t1.Add(arrayStamps); t1.Add(fontStyles);
 				canvas.UndoFontStyle = t1;
 				canvas.SetUndoStatus(true);
-				canvas.A(arrayStamps, fStyle);
+				canvas.FontStyleChanged(arrayStamps, fStyle);
 			}
 		} // SetFontStyle
 
@@ -507,7 +507,7 @@ namespace DrawControl
 		/// <param name="img">
 		/// Image to draw inside pointer.
 		/// </param>
-		internal void A(Canvas canvas, Image img)
+		internal void SetPointerImage(Canvas canvas, Image img)
 		{
 			// Only selected GraphPointer shapes get the new image; each previous image is kept in
 			// step with its stamp for UndoPointerImage.
@@ -529,7 +529,7 @@ namespace DrawControl
 				t1.Add(arrayStamps); t1.Add(images);
 				canvas.UndoPointerImage = t1;
 				canvas.SetUndoStatus(true);
-				canvas.A(arrayStamps, img);
+				canvas.ImageChanged(arrayStamps, img);
 			}
 		} // SetPointerImage
 
@@ -539,7 +539,7 @@ namespace DrawControl
 		/// <returns>
 		/// true, if depth was changed
 		/// </returns> 
-		internal bool di(Canvas canvas)
+		internal bool BringToFront(Canvas canvas)
 		{
 			// Each undo entry pairs a stamp with the shape's index before the move.
 			ArrayList arrayRemember = new ArrayList(), arrayStamps = new ArrayList(), arrayGraphs = new ArrayList();
@@ -570,7 +570,7 @@ namespace DrawControl
 				canvas.setUndoMembersNull();
 				canvas.UndoBringToFront = arrayRemember;
 				canvas.SetUndoStatus(true);
-				canvas.H(arrayStamps);
+				canvas.BringToFrontCommandSent(arrayStamps);
 			}
 			// The canvas is refreshed even when nothing was selected; the return value says
 			// whether any shape moved.
@@ -584,11 +584,11 @@ namespace DrawControl
 		/// <returns>
 		/// true, if depth was changed
 		/// </returns> 
-		internal bool dj(Canvas canvas)
+		internal bool SendToBack(Canvas canvas)
 		{
 			ArrayList arrayRemember = new ArrayList(), arrayStamps = new ArrayList(), arrayGraphs = new ArrayList();
 			int i = m_arrayGraphs.Count;
-			// As in di, the selected shapes are taken out from back to front and collected in
+			// As in BringToFront, the selected shapes are taken out from back to front and collected in
 			// reverse order.
 			for (i --; i >= 0; i --)
 			{
@@ -612,7 +612,7 @@ namespace DrawControl
 				canvas.setUndoMembersNull();
 				canvas.UndoSendToBack = arrayRemember;
 				canvas.SetUndoStatus(true);
-				canvas.h(arrayStamps);
+				canvas.SendToBackCommandSent(arrayStamps);
 			}
 			// Refresh runs whether or not any shape moved.
 			canvas.Refresh();
@@ -628,12 +628,12 @@ namespace DrawControl
 		/// <param name="context">
 		/// StreamingContext
 		/// </param>
-		internal void A(SerializationInfo info, StreamingContext context)
+		public void GetObjectData(SerializationInfo info, StreamingContext context)
 		{
 			// The deserialization constructor uses the type name stored under "Type0" to recreate
 			// the list.
 			info.AddValue(string.Format("{0}{1}", "Type", 0), this.GetType().FullName);
-			A(info, 0);
+			SaveToStream(info, 0);
 		} // GetObjectData
 
 		/// <summary>
@@ -645,7 +645,7 @@ namespace DrawControl
 		/// <param name="orderNumber">
 		/// serial number to separate the objects of 1 type
 		/// </param>
-		internal void A(SerializationInfo info, int orderNumber)
+		internal void SaveToStream(SerializationInfo info, int orderNumber)
 		{
 			// The whole ArrayList of shapes is stored under one key, "GArray" followed by the
 			// order number.
@@ -661,7 +661,7 @@ namespace DrawControl
 		/// <param name="orderNumber">
 		/// serial number to separate the objects of 1 type
 		/// </param>
-		internal void a(SerializationInfo info, int orderNumber)
+		internal void LoadFromStream(SerializationInfo info, int orderNumber)
 		{
 			// Reads the list back from that same key and replaces the current list object with it.
 			this.m_arrayGraphs = (ArrayList)info.GetValue(string.Format(CultureInfo.InvariantCulture, "{0}{1}", "GArray", orderNumber), typeof(ArrayList));

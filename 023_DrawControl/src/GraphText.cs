@@ -100,12 +100,12 @@ namespace DrawControl
             this.fontSize = latestFontSize;
             this.fontStyle = latestFontStyle;
             this.textBox = new System.Windows.Forms.TextBox();
-            this.textBox.Location = new Point(this.Rectangle().X, this.Rectangle().Y);
-            this.textBox.Size = new Size(this.Rectangle().Width, this.Rectangle().Height);
+            this.textBox.Location = new Point(this.MyBounds().X, this.MyBounds().Y);
+            this.textBox.Size = new Size(this.MyBounds().Width, this.MyBounds().Height);
             this.textBox.Multiline = true;
             this.textBox.LostFocus += new EventHandler(textBox_LostFocus);
-            rectangle = new Rectangle(this.Rectangle().X, this.Rectangle().Y,
-                this.Rectangle().Width, this.Rectangle().Height);
+            rectangle = new Rectangle(this.MyBounds().X, this.MyBounds().Y,
+                this.MyBounds().Width, this.MyBounds().Height);
 
             this.Initialize();
 		}
@@ -148,8 +148,8 @@ namespace DrawControl
             {
                 this.textBox = new System.Windows.Forms.TextBox();
             }
-            this.textBox.Location = new Point(this.Rectangle().X, this.Rectangle().Y);
-            this.textBox.Size = new Size(this.Rectangle().Width, this.Rectangle().Height);
+            this.textBox.Location = new Point(this.MyBounds().X, this.MyBounds().Y);
+            this.textBox.Size = new Size(this.MyBounds().Width, this.MyBounds().Height);
             this.textBox.Multiline = true;
             this.textBox.LostFocus += new EventHandler(textBox_LostFocus);
             this.textBox.Text = this.textString;
@@ -164,8 +164,8 @@ namespace DrawControl
             SolidBrush solidBrush1 = new SolidBrush(penColor);
             this.textBox.Font = font1;
             this.textBox.ForeColor = penColor;
-            this.textBox.Location = new Point(this.Rectangle().X, this.Rectangle().Y);
-            this.textBox.Size = new Size(this.Rectangle().Width, this.Rectangle().Height);
+            this.textBox.Location = new Point(this.MyBounds().X, this.MyBounds().Y);
+            this.textBox.Size = new Size(this.MyBounds().Width, this.MyBounds().Height);
 
 
             if (this.tbEditable)
@@ -205,8 +205,8 @@ namespace DrawControl
                     this.textCanvas.UndoAddedObject = this;
                     this.textCanvas.SetUndoStatus(true);
                 }
-                this.textCanvas.SetText(((DrawControl.GraphBase)this).Stamp, this.textBox.Text);
-                this.textCanvas.SetUndoText(((DrawControl.GraphBase)this).Stamp, this.textString);
+                this.textCanvas.ChangeText(((DrawControl.GraphBase)this).Stamp, this.textBox.Text);
+                this.textCanvas.TextChanged(((DrawControl.GraphBase)this).Stamp, this.textString);
             }
             this.tbEditable = false;
         }

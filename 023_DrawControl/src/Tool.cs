@@ -37,6 +37,10 @@ namespace DrawControl
         internal virtual void Lost_Focus(Canvas canvas, System.EventArgs e)
         { 
         }
+
+        internal virtual void Mouse_Double_Click(Canvas canvas, System.EventArgs e)
+        {
+        }
 		#endregion
 	}
 	#endregion
@@ -64,37 +68,37 @@ namespace DrawControl
                 endPoint = new Point(e.X, e.Y);
                 if (startPoint == endPoint)
                 {
-                    if (canvas.GraphList.GetItem(0).ToString().
+                    if (canvas.GraphList.GetSelectedGraph(0).ToString().
                         Equals("DrawControl.GraphFreeHand") ||
-                        canvas.GraphList.GetItem(0).ToString().
+                        canvas.GraphList.GetSelectedGraph(0).ToString().
                         Equals("DrawControl.GraphPointer"))
                     {
                         mouseMoved = false;
                         canvas.setUndoMembersNull();
-                        canvas.UndoAddedObject = canvas.GraphList.GetItem(0);
+                        canvas.UndoAddedObject = canvas.GraphList.GetSelectedGraph(0);
                         canvas.SetUndoStatus(true);
-                        canvas.AddedObject = canvas.GraphList.GetItem(0);
-                        canvas.GraphList.DeselectAll(canvas);
+                        canvas.AddedObject = canvas.GraphList.GetSelectedGraph(0);
+                        canvas.GraphList.UnSelect(canvas);
                     }
                     else
                     {
-                        canvas.GraphList.DeleteItem(canvas.GraphList.GetItem(0).Stamp);
+                        canvas.GraphList.DeleteGraph(canvas.GraphList.GetSelectedGraph(0).Stamp);
                     }
                 }
                 else
                 {
                     canvas.setUndoMembersNull();
-                    canvas.UndoAddedObject = canvas.GraphList.GetItem(0);
+                    canvas.UndoAddedObject = canvas.GraphList.GetSelectedGraph(0);
                     canvas.SetUndoStatus(true);
-                    canvas.AddedObject = canvas.GraphList.GetItem(0);
-                    if (!(canvas.GraphList.GetItem(0) is GraphText))
+                    canvas.AddedObject = canvas.GraphList.GetSelectedGraph(0);
+                    if (!(canvas.GraphList.GetSelectedGraph(0) is GraphText))
                     {
-                        canvas.GraphList.DeselectAll(canvas);
+                        canvas.GraphList.UnSelect(canvas);
                     }
                     canvas.GraphList[0].Normalize();
                 }
                 canvas.Capture = false;
-                canvas.Invalidate(canvas.GraphList[0].Rectangle(canvas));
+                canvas.Invalidate(canvas.GraphList[0].MyBounds(canvas));
             }
             catch (NullReferenceException)
             {
@@ -107,7 +111,7 @@ namespace DrawControl
 
         protected void AddGraph(Canvas canvas, GraphBase o)
         {
-            canvas.GraphList.DeselectAll(canvas);
+            canvas.GraphList.UnSelect(canvas);
             o.Selected = true;
             canvas.GraphList.Add(o);
            canvas.Capture = true;
@@ -176,9 +180,9 @@ namespace DrawControl
             if (e.Button == MouseButtons.Left)
             {
                 Point p1 = new Point(e.X, e.Y);
-                canvas.Invalidate(canvas.GraphList[0].Rectangle(canvas));
+                canvas.Invalidate(canvas.GraphList[0].MyBounds(canvas));
                 canvas.GraphList[0].ChangePoints(p1, 5);
-                canvas.Invalidate(canvas.GraphList[0].Rectangle(canvas));
+                canvas.Invalidate(canvas.GraphList[0].MyBounds(canvas));
             }
         }
 
@@ -341,7 +345,7 @@ namespace DrawControl
         {
             for (int i = 0; i < canvas.GraphList.Count; i++)
             {
-                if (canvas.GraphList[i].ChangePointer
+                if (canvas.GraphList[i].GripNumberGet
                     (new Point(e.X, e.Y)) == 0 &&
                     canvas.GraphList[i] is GraphPointer)
                 {
@@ -353,9 +357,9 @@ namespace DrawControl
             if (graphPointer != null)
             {
                 isMouseDown = true;
-                canvas.GraphList.DeselectAll(canvas);
+                canvas.GraphList.UnSelect(canvas);
                 graphPointer.Selected = true;
-                undoGraphPointer = graphPointer.Clone();
+                undoGraphPointer = graphPointer.GetCopyOfGraph();
 
                 canvas.Refresh();
 
@@ -382,7 +386,7 @@ namespace DrawControl
                 graphPointer = null;
                 for (int i = 0; i < canvas.GraphList.Count; i++)
                 {
-                    if (canvas.GraphList[i].ChangePointer(p1) == 0 &&
+                    if (canvas.GraphList[i].GripNumberGet(p1) == 0 &&
                         canvas.GraphList[i] is GraphPointer)
                     {
                         this.graphPointer = canvas.GraphList[i];
@@ -412,9 +416,9 @@ namespace DrawControl
                     mouseDownPoint.X = e.X;
                     mouseDownPoint.Y = e.Y;
 
-                    canvas.Invalidate(graphPointer.Rectangle(canvas));
-                    graphPointer.MovePoints(tempX, tempY);
-                    canvas.Invalidate(graphPointer.Rectangle(canvas));
+                    canvas.Invalidate(graphPointer.MyBounds(canvas));
+                    graphPointer.Move(tempX, tempY);
+                    canvas.Invalidate(graphPointer.MyBounds(canvas));
 
 
                 }

@@ -36,7 +36,7 @@ namespace DrawControl
         /// <summary>
         /// Process MouseDown for Select Tool.
         /// </summary>
-        internal override void MouseDownExecute(Canvas canvas, System.Windows.Forms.MouseEventArgs e)
+        internal override void Mouse_Down(Canvas canvas, System.Windows.Forms.MouseEventArgs e)
         {
             selectType = SelectType.None;
             
@@ -54,7 +54,7 @@ namespace DrawControl
 
                 GraphBase currentGraph = canvas.GraphList.GetSelectedGraph(graphNumber);
 
-                undoMovedObjects.Add(currentGraph.Clone());
+                undoMovedObjects.Add(currentGraph.GetCopyOfGraph());
 
                 int grip = currentGraph.GripNumberGet(mouseLocation);
 
@@ -67,11 +67,11 @@ namespace DrawControl
                         break;
                     }  
                     selectType     = SelectType.Size;
-                    undoResizedObject   = (GraphBase)canvas.GraphList.GetSelectedGraph(graphNumber).Clone();
+                    undoResizedObject   = (GraphBase)canvas.GraphList.GetSelectedGraph(graphNumber).GetCopyOfGraph();
                     resizedObject  = (GraphBase) currentGraph;
                     sizeCode       = grip;
 
-                    canvas.GraphList.SelectionOff(canvas);
+                    canvas.GraphList.UnSelect(canvas);
                     currentGraph.Selected = true;
                     break;
                 }  // if ( grip ... )
@@ -103,7 +103,7 @@ namespace DrawControl
                     if ((Control.ModifierKeys & Keys.Control) == 0 &&
                         selectedGraph.Selected == false             )
                     {
-                        canvas.GraphList.SelectionOff(canvas);
+                        canvas.GraphList.UnSelect(canvas);
                         selectedGraph.Selected = true;
                     }
 
@@ -128,7 +128,7 @@ namespace DrawControl
                 if ((Control.ModifierKeys & Keys.Control) == 0)
                 {
 
-                    canvas.GraphList.SelectionOff(canvas);
+                    canvas.GraphList.UnSelect(canvas);
                     canvas.Refresh();
                 }
                 selectType = SelectType.MultiSelection;
@@ -145,7 +145,7 @@ namespace DrawControl
         /// <summary>
         /// Process MouseMove for Select Tool.
         /// </summary>
-        internal override void MouseMoveExecute(Canvas canvas, System.Windows.Forms.MouseEventArgs e)
+        internal override void Mouse_Move(Canvas canvas, System.Windows.Forms.MouseEventArgs e)
         {
             Point mouseLocation = new Point(e.X, e.Y);
 
@@ -369,11 +369,11 @@ namespace DrawControl
 
             if ( selectType == SelectType.Size && resizedObject != null)
             {
-                canvas.Invalidate(resizedObject.OutsideRectangleGet (canvas));
+                canvas.Invalidate(resizedObject.MyBounds(canvas));
 
-                resizedObject.SizeObject(mouseLocation, sizeCode); 
+                resizedObject.ChangePoints(mouseLocation, sizeCode); 
 
-                canvas.Invalidate(resizedObject.OutsideRectangleGet (canvas));            
+                canvas.Invalidate(resizedObject.MyBounds(canvas));            
             }
 
             if ( selectType == SelectType.Move)
@@ -383,19 +383,19 @@ namespace DrawControl
                 for (int graphNumber = 0; graphNumber < selectionCount; graphNumber++) 
                 {  
                     GraphBase currGraph = canvas.GraphList.GetSelectedGraph(graphNumber);
-                    if (currGraph.DisplayRectangleGet().X + deltaX <= 0 ||
-                        currGraph.DisplayRectangleGet().Y + deltaY <= 0     )
+                    if (currGraph.MyBounds().X + deltaX <= 0 ||
+                        currGraph.MyBounds().Y + deltaY <= 0     )
                     {
                         mouseDirectionOK = false;
                         break;
                     } 
                     else if (canvas.Type == Canvas.OwnerType.MarkerTool)
                     {
-                        if(currGraph.DisplayRectangleGet().Right + deltaX >= canvas.Parent.Width )
+                        if(currGraph.MyBounds().Right + deltaX >= canvas.Parent.Width )
                         {
                             mouseDirectionOK = false;
                         }
-                        else if (currGraph.DisplayRectangleGet().Bottom + deltaY >= canvas.Parent.Height )
+                        else if (currGraph.MyBounds().Bottom + deltaY >= canvas.Parent.Height )
                         {
                             mouseDirectionOK = false;
                         }
@@ -407,7 +407,7 @@ namespace DrawControl
                 {
                     for (int graphNumber = 0; graphNumber < selectionCount; graphNumber++) 
                     {  
-                        canvas.GraphList.GetSelectedGraph (graphNumber).Relocate(deltaX, deltaY);
+                        canvas.GraphList.GetSelectedGraph (graphNumber).Move(deltaX, deltaY);
 
                         if (movedObjects == null)
                         {
@@ -437,7 +437,7 @@ namespace DrawControl
         /// <summary>
         /// Process MouseUp for Select Tool.
         /// </summary>
-        internal override void MouseUpExecute(Canvas canvas, System.Windows.Forms.MouseEventArgs e)
+        internal override void Mouse_Up(Canvas canvas, System.Windows.Forms.MouseEventArgs e)
         {
             if (selectType == SelectType.MultiSelection)
             {
@@ -475,7 +475,7 @@ namespace DrawControl
         /// <summary>
         /// Process DoubleClick for Select Tool.
         /// </summary>
-        internal override void DoubleClickExecute(Canvas canvas, EventArgs e)
+        internal override void Mouse_Double_Click(Canvas canvas, EventArgs e)
         {
             Point mouseLocation = StartPoint;
 
@@ -490,7 +490,7 @@ namespace DrawControl
             }
             if (selectedGraph != null && selectedGraph is GraphText)
             {
-                canvas.GraphList.SelectionOff(canvas);
+                canvas.GraphList.UnSelect(canvas);
                 selectedGraph.Selected = true;
                 ((GraphText)selectedGraph).Editable = true;
             }
@@ -518,7 +518,7 @@ namespace DrawControl
         /// <summary>
         /// Process MouseDown for Text Tool.
         /// </summary>
-        internal override void MouseDownExecute(Canvas canvas, System.Windows.Forms.MouseEventArgs e)
+        internal override void Mouse_Down(Canvas canvas, System.Windows.Forms.MouseEventArgs e)
         {
             inTextBox = false;
             canvas.Cursor  = Cursors.Cross;
@@ -539,9 +539,9 @@ namespace DrawControl
             {
                 GraphText GG  = (GraphText)selectedGraph;
                 GG.JustCreated = false;
-                canvas.GraphList.SelectionOff(canvas);
-                GG.TextBox.Location = new Point(GG.DisplayRectangleGet().X, GG.DisplayRectangleGet().Y);
-                GG.TextBox.Size     = new Size(GG.DisplayRectangleGet().Width, GG.DisplayRectangleGet().Height);
+                canvas.GraphList.UnSelect(canvas);
+                GG.TextBox.Location = new Point(GG.MyBounds().X, GG.MyBounds().Y);
+                GG.TextBox.Size     = new Size(GG.MyBounds().Width, GG.MyBounds().Height);
                 inTextBox = true;
 
                 ((GraphBase)GG).Selected = true;
@@ -561,7 +561,7 @@ namespace DrawControl
         /// <summary>
         /// Process MouseMove for Text Tool.
         /// </summary>
-        internal override void MouseMoveExecute(Canvas canvas, System.Windows.Forms.MouseEventArgs e)
+        internal override void Mouse_Move(Canvas canvas, System.Windows.Forms.MouseEventArgs e)
         {
             if (e.Button == 0)
             {
@@ -597,15 +597,15 @@ namespace DrawControl
             if (creatText == true)
             {
                 Point mouseLocation = new Point(e.X, e.Y);
-                canvas.GraphList[0].SizeObject(mouseLocation, 5); 
-                canvas.Invalidate(canvas.GraphList[0].OutsideRectangleGet(canvas));  
+                canvas.GraphList[0].ChangePoints(mouseLocation, 5); 
+                canvas.Invalidate(canvas.GraphList[0].MyBounds(canvas));  
             }
         }
 
         /// <summary>
         /// Process MouseUp for Text Tool.
         /// </summary>
-        internal override void MouseUpExecute(Canvas canvas, System.Windows.Forms.MouseEventArgs e)
+        internal override void Mouse_Up(Canvas canvas, System.Windows.Forms.MouseEventArgs e)
         {
             creatText = true;
             canvas.Cursor  = Cursors.Default;
@@ -613,7 +613,7 @@ namespace DrawControl
             endPoint = new Point(e.X, e.Y);
             if (startPoint == endPoint)
             {
-                canvas.GraphList.RemoveWithStamp(canvas.GraphList.GetSelectedGraph(0).Stamp);
+                canvas.GraphList.DeleteGraph(canvas.GraphList.GetSelectedGraph(0).Stamp);
             }
             else
             {
