@@ -13,6 +13,7 @@ using System.Diagnostics;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
 using DrawControl;
+using WhiteboardClientGUI;
 
 namespace Whiteboard
 {
@@ -112,6 +113,7 @@ namespace Whiteboard
 		private System.Windows.Forms.Label labelTitel;
 		private Thread titelGUIThread;
 		private IntPtr _ptrClipbrd;
+		private ClipboardWatcher clipboardWatcher;
 		private ToolTip toolTip;
 
 		private Panel panelControlBox;
@@ -410,7 +412,10 @@ namespace Whiteboard
 		{
 			Application.EnableVisualStyles();
 			Application.DoEvents();
-            Application.Run(new FrmMain());
+			// Run on its own, the program closes its window on Exit where the client would stop.
+			FrmMain frmMain = new FrmMain();
+			frmMain.ClientSendCloseEvent += new ClientSendClose(frmMain.Close);
+            Application.Run(frmMain);
 		}
 
 
@@ -1515,12 +1520,12 @@ namespace Whiteboard
 			GetBitColorMenus();
 			GetBitWidthMenus();
 			canvas.Initialize();
-			canvas.Type = Canvas.OwnerType.Net;
+			canvas.Type = Canvas.OwnerType.Whiteboard;
 			toolTip = new ToolTip();
 
-			ClientSendCurrentCulture();
-			ClientSendAutoPaste();
-			ClientSendFitToScreen();
+			ClientSendCurrentCulture?.Invoke();
+			ClientSendAutoPaste?.Invoke();
+			ClientSendFitToScreen?.Invoke();
 			ArrangeControls();
 
 			imageListToolBarIcons.Images[8] = imageListPointers16.Images[0];
@@ -1726,7 +1731,7 @@ namespace Whiteboard
 				canvas.SetPointerImage(imageListPointers.Images[tpMI.Index], true);
 				canvas.SetActiveUtil(Canvas.UtilType.Pointer);
 				toolBar1.Refresh();
-				tbSelect.Pushed = (canvas.ActiveUtil == Canvas.UtilType.Select);
+				tbSelect.Pushed = (canvas.ActiveUtil == Canvas.UtilType.Selection);
 				tbLine.Pushed = (canvas.ActiveUtil == Canvas.UtilType.Line);
 				tbArrow.Pushed = (canvas.ActiveUtil == Canvas.UtilType.Arrow);
 				tbRectangle.Pushed = (canvas.ActiveUtil == Canvas.UtilType.Rectangle);
@@ -3060,7 +3065,7 @@ namespace Whiteboard
 			else if (e.Button == tbPointer)
 			{ Pointer_Clicked(); } 
 
-			tbSelect.Pushed = (canvas.ActiveUtil == Canvas.UtilType.Select);
+			tbSelect.Pushed = (canvas.ActiveUtil == Canvas.UtilType.Selection);
 			tbLine.Pushed = (canvas.ActiveUtil == Canvas.UtilType.Line);
 			tbArrow.Pushed = (canvas.ActiveUtil == Canvas.UtilType.Arrow);
 			tbRectangle.Pushed = (canvas.ActiveUtil == Canvas.UtilType.Rectangle);
@@ -3074,7 +3079,7 @@ namespace Whiteboard
         /// <summary>
         /// Set active canvas to select
         /// </summary>
-        private void Select_Clicked() { canvas.SetActiveUtil(Canvas.UtilType.Select); }
+        private void Select_Clicked() { canvas.SetActiveUtil(Canvas.UtilType.Selection); }
 
         /// <summary>
         /// Set active canvas to line
@@ -3127,7 +3132,7 @@ namespace Whiteboard
 		public  void Client_Disconnected()
 		{
 			canvas.Connected = false;
-			ClientSendMsgEvent("WhiteboardClient Disconnected!"); 
+			ClientSendMsgEvent?.Invoke("WhiteboardClient Disconnected!"); 
 		}
 
 		/// <summary>
@@ -3164,7 +3169,7 @@ namespace Whiteboard
         /// </summary>
         private void Client_SendObject(GraphBase graph)
         {
-            ClientSendObjectEvent(graph);
+            ClientSendObjectEvent?.Invoke(graph);
         }
 
         /// <summary>
@@ -3172,7 +3177,7 @@ namespace Whiteboard
         /// </summary>
         private void Client_SendData(ArrayList message)
         {
-            ClientSendDataEvent(message);
+            ClientSendDataEvent?.Invoke(message);
         }
         #endregion
 
@@ -3275,7 +3280,7 @@ namespace Whiteboard
 				return;
 			}
 
-			_ptrClipbrd = SetClipboardViewer(this.Handle);
+			clipboardWatcher = new ClipboardWatcher(this, new MethodInvoker(e_ClipboardChanged));
 		}
 		
 		/// <summary>
@@ -3297,7 +3302,7 @@ namespace Whiteboard
 				return;
 			}
 
-			ChangeClipboardChain(this.Handle, _ptrClipbrd);
+			clipboardWatcher.Stop();
 		}
 		#endregion
 

@@ -183,7 +183,8 @@ namespace DrawControl
 						return i;
 			}
 			CreateObjects();
-			if (areaRegion.IsVisible(point))
+			// A curve's area is its stroke widened by areaPen; libgdiplus does not widen, so the stroke is tested too.
+			if (areaRegion.IsVisible(point) || (areaPen != null && areaPath.IsOutlineVisible(point, areaPen)))
 				return 0;
 			return -1;
 		}

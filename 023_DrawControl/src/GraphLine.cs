@@ -1,6 +1,6 @@
 /*
  * Line shapes from a start point (grip 1) to an end point (grip 2); the arrow carries its head
- * at the end point. The area for hit testing is the line widened to 7 pixels.
+ * at the end point. The area for hit testing is a band of 7 pixels around the line.
  */
 namespace DrawControl
 {
@@ -96,9 +96,12 @@ namespace DrawControl
 				areaPath.AddRectangle(new Rectangle(startPoint.X - 3, startPoint.Y - 3, 7, 7));
 			else
 			{
-				areaPath.AddLine(startPoint, endPoint);
-				areaPen = new Pen(Color.Black, 7);
-				areaPath.Widen(areaPen);
+				// The band is built point by point: libgdiplus does not widen paths.
+				double angle = Math.Atan2(endPoint.Y - startPoint.Y, endPoint.X - startPoint.X);
+				float xOffset = (float)(3.5 * Math.Sin(angle)), yOffset = (float)(3.5 * Math.Cos(angle));
+				areaPath.AddPolygon(new PointF[] {
+					new PointF(startPoint.X + xOffset, startPoint.Y - yOffset), new PointF(endPoint.X + xOffset, endPoint.Y - yOffset),
+					new PointF(endPoint.X - xOffset, endPoint.Y + yOffset), new PointF(startPoint.X - xOffset, startPoint.Y + yOffset) });
 			}
 			areaRegion = new Region(areaPath);
 		}

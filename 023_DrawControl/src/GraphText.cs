@@ -170,6 +170,8 @@ namespace DrawControl
 
             if (this.tbEditable)
             {
+                // A text loaded from a file or received with the whole board has no canvas until it is edited.
+                this.textCanvas = canvas;
                 canvas.Controls.Add(this.textBox);
                 this.textBox.Focus();
             }

@@ -119,6 +119,12 @@ namespace DrawControl
                             selectedGraph.Selected = false;
                  
                     }
+
+                    //  The undo copies are taken again, now that the selection may have changed.
+
+                    undoMovedObjects = new ArrayList();
+                    for (int graphNumber = 0; graphNumber < canvas.GraphList.SelectionCount; graphNumber++)
+                        undoMovedObjects.Add(canvas.GraphList.GetSelectedGraph(graphNumber).GetCopyOfGraph());
                 }               
             }
 
