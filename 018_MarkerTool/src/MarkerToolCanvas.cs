@@ -497,7 +497,7 @@ namespace MarkerTool
 			this.ApplyLanguage();
 
 			this.canvas.Initialize();
-			this.canvas.Type = DrawControl.Canvas.OwnerType.Marker;
+			this.canvas.Type = DrawControl.Canvas.OwnerType.MarkerTool;
 			this.canvas.SetPointerImage(this.imageListPointer32.Images[0], true);
 
 			// Default pen: red with a width of 5
@@ -799,7 +799,7 @@ namespace MarkerTool
 		// Show the button of the active drawing tool as pushed
 		private void UpdatePushedButtons()
 		{
-			this.toolSelect.Pushed = this.canvas.ActiveUtil == DrawControl.Canvas.UtilType.Select;
+			this.toolSelect.Pushed = this.canvas.ActiveUtil == DrawControl.Canvas.UtilType.Selection;
 			this.toolLine.Pushed = this.canvas.ActiveUtil == DrawControl.Canvas.UtilType.Line;
 			this.toolArrow.Pushed = this.canvas.ActiveUtil == DrawControl.Canvas.UtilType.Arrow;
 			this.toolRectangle.Pushed = this.canvas.ActiveUtil == DrawControl.Canvas.UtilType.Rectangle;
@@ -811,7 +811,7 @@ namespace MarkerTool
 
 		private void ActivateSelect()
 		{
-			this.canvas.SetActiveUtil(DrawControl.Canvas.UtilType.Select);
+			this.canvas.SetActiveUtil(DrawControl.Canvas.UtilType.Selection);
 		}
 
 		private void ActivateLine()
@@ -1036,7 +1036,13 @@ namespace MarkerTool
 
         private Image ScreenCapture()
         {
-            return WindowCapture(GetDesktopWindow());
+            // The desktop is read through the X server, where user32 and gdi32 do not exist.
+            Rectangle bounds = Screen.PrimaryScreen.Bounds;
+            Bitmap bmp = new Bitmap(bounds.Width, bounds.Height);
+            Graphics g = Graphics.FromImage(bmp);
+            g.CopyFromScreen(bounds.Location, Point.Empty, bounds.Size);
+            g.Dispose();
+            return bmp;
         }
 
         private Image WindowCapture(IntPtr handle)

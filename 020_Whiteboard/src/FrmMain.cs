@@ -3152,6 +3152,14 @@ namespace Whiteboard
 		}
 
         /// <summary>
+        /// Send the whole whiteboard to the other Clients
+        /// </summary>
+        public void SendAll()
+        {
+            canvas.SendAll();
+        }
+
+        /// <summary>
         /// Handle command from the server or other Client
         /// </summary>
         public void DataReceived(object data)

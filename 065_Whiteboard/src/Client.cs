@@ -11,7 +11,6 @@ using System.Resources;
 using System.Threading;
 using EvbeVel;
 using WhiteboardClientGUI;
-using WhiteboardCommon;
 using Microsoft.Win32;
 
 namespace Whiteboard
@@ -442,11 +441,12 @@ namespace Whiteboard
 		/// <returns></returns>
 		public long DataReceived(object a_pClassRoom, object a_pSession, object user, object a_pData)
 		{
-			if(this.m_FrmMain == null && this.m_bInInit)
+			// the GUI is there once its window is, so that calls can be invoked on it
+			if((this.m_FrmMain == null || !this.m_FrmMain.IsHandleCreated) && this.m_bInInit)
 			{
 				Trace.WriteLine("Whiteboard: Waiting for GUI");
 				for(int i = 0; 
-					i < 25 && m_FrmMain == null; 
+					i < 25 && (m_FrmMain == null || !m_FrmMain.IsHandleCreated); 
 					++i)
 				{
 					Thread.Sleep(200);
@@ -511,6 +511,11 @@ namespace Whiteboard
 					{
 						SetData(this.m_objUserDataMerger.GetUserDataArray(user));
 						this.m_objUserDataMerger.RemoveUserData(user);
+					}
+					else if(a_pData.ToString().Equals(Common.Constants.MSG_CLIENT_SENDALL))
+					{
+						// a late joiner asks for the whole whiteboard
+						m_FrmMain.BeginInvoke(new MethodInvoker(m_FrmMain.SendAll));
 					}
 				}
 				else if(a_pData is byte[])
@@ -846,7 +851,13 @@ namespace Whiteboard
 					
 					byte[] compressedData = LZOCompressor.Compress(observer);
 					ICommonOwner m_Owner = (ICommonOwner)this.m_Owner;
-					this.SendData(this.m_objClassRoom, this.m_objSession, compressedData);
+					// the whole whiteboard goes in parts that the receivers merge, other large data in the client's parts
+					if(data is ArrayList && ((ArrayList)data).Count > 1 && ((ArrayList)data)[1] != null && ((ArrayList)data)[1].GetType().Name.EndsWith(Common.Constants.TYPENAME_GL))
+						this.SendAllData(compressedData);
+					else if(compressedData.Length > 1024000)
+						this.SplitSentData(compressedData);
+					else
+						this.SendData(this.m_objClassRoom, this.m_objSession, compressedData);
 				}
 				catch(Exception)
 				{
@@ -1196,6 +1207,28 @@ namespace Whiteboard
 			return result;
 		}
 		
+		/// <summary>
+		/// Send the whole whiteboard in parts with the whiteboard data header, announced with its size
+		/// </summary>
+		/// <param name="compressedData"></param>
+		private void SendAllData(byte [] compressedData)
+		{
+			int size = 1024000;
+			int headerLength = Common.Utility.GetHeaderLength(Common.Constants.WBDAT);
+			this.SendData(this.m_objClassRoom, this.m_objSession, Common.Constants.MSG_OBJECTS_AVAILABLE + Common.Constants.CMD_CMDPARAMDELIM + compressedData.Length);
+			this.SendData(this.m_objClassRoom, this.m_objSession, Common.Constants.MSG_SENDALL_START + Common.Constants.CMD_CMDPARAMDELIM + compressedData.Length);
+			for(int position = 0; position < compressedData.Length; position += size)
+			{
+				int length = Math.Min(size, compressedData.Length - position);
+				byte[] part = new byte[headerLength + length];
+				Array.Copy(Common.Constants.WBDAT, 0, part, 0, Common.Constants.WBDAT.Length);
+				Array.Copy(Common.Constants.WBDELIM, 0, part, Common.Constants.WBDAT.Length, Common.Constants.WBDELIM.Length);
+				Array.Copy(compressedData, position, part, headerLength, length);
+				this.SendData(this.m_objClassRoom, this.m_objSession, part);
+			}
+			this.SendData(this.m_objClassRoom, this.m_objSession, Common.Constants.MSG_SENDALL_END);
+		}
+
 		/// <summary>
 		/// Send the compressed data in parts
 		/// </summary>

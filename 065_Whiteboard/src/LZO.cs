@@ -31,13 +31,13 @@ namespace Whiteboard {
     private static extern string lzo_version_date();
 
     [DllImport("lzo.dll", EntryPoint = "lzo1x_1_compress")]
-    private static extern int lzo1x_1_compress(byte[] src, int src_len, byte[] dst, ref int dst_len, byte[] wrkmem);
+    private static extern int lzo1x_1_compress(byte[] src, IntPtr src_len, byte[] dst, ref IntPtr dst_len, byte[] wrkmem);
 
     [DllImport("lzo.dll", EntryPoint = "lzo1x_decompress")]
-    private static extern int lzo1x_decompress(byte[] src, int src_len, byte[] dst, ref int dst_len, byte[] wrkmem);
+    private static extern int lzo1x_decompress(byte[] src, IntPtr src_len, byte[] dst, ref IntPtr dst_len, byte[] wrkmem);
 
     [DllImport("lzo.dll", EntryPoint = "lzo1x_decompress_safe")]
-    private static extern int lzo1x_decompress_safe(byte[] src, int src_len, byte[] dst, ref int dst_len, byte[] wrkmem);
+    private static extern int lzo1x_decompress_safe(byte[] src, IntPtr src_len, byte[] dst, ref IntPtr dst_len, byte[] wrkmem);
     private bool disposed;
 
     private byte[] wrkmem;
@@ -124,7 +124,10 @@ namespace Whiteboard {
       int csize = 0;
       // csize starts at 0 and comes back holding the number of compressed bytes actually written
       // to dst.
-      lzo1x_1_compress(src, src.Length, dst, ref csize, wrkmem);
+      // The lengths are lzo_uint, as wide as a pointer.
+      IntPtr compressedSize = IntPtr.Zero;
+      lzo1x_1_compress(src, (IntPtr)src.Length, dst, ref compressedSize, wrkmem);
+      csize = (int)compressedSize;
       byte[] dstx = new byte[csize + 4 + 4];
 
       // BitConverter uses the machine's byte order, so the header is only read back correctly on a
@@ -157,7 +160,8 @@ namespace Whiteboard {
 
       int length = srcLen;
       // length goes in as the capacity of dst, so the safe decoder cannot write past srcLen bytes.
-      lzo1x_decompress_safe(srcDat, srcDat.Length, dst, ref length, wrkmem);
+      IntPtr decompressedSize = (IntPtr)length;
+      lzo1x_decompress_safe(srcDat, (IntPtr)srcDat.Length, dst, ref decompressedSize, wrkmem);
       return dst;
     }
 
