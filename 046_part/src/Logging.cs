@@ -10,10 +10,10 @@ public class Logging
             if( value != null ) {
                 int iMaxChars = 2;
                 char[] tchCharsToTrim = new char[iMaxChars];
-                tchCharsToTrim[0] = '\\';
+                tchCharsToTrim[0] = System.IO.Path.DirectorySeparatorChar;
                 tchCharsToTrim[1] = ' ';
                 string strOutputPath = value.TrimEnd( tchCharsToTrim );
-                strOutputPath += "\\";
+                strOutputPath += System.IO.Path.DirectorySeparatorChar;
                 outputPath = strOutputPath;
 
                 // If the output directory cannot be created, fall back to the temp directory.

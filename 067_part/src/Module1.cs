@@ -300,6 +300,7 @@ internal partial class Module1 {
             return -300;
         }
     }
+#if NATIVE_GLUE // C++/CLI glue: pointer arithmetic into native types that were never decompiled; it can't be compiled.
     internal static unsafe short cvh (C.g* p, i.B* ar_rcstrDescription)
 
     {
@@ -859,4 +860,5 @@ internal partial class Module1 {
         def(r, (A.F*)(*(int*)((byte*)p + 4)), *(int*)((byte*)p + 8));
         return;
     }
+#endif
 }
