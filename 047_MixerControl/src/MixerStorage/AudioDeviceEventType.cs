@@ -1,0 +1,8 @@
+namespace MixerStorage
+{
+	public enum AudioDeviceEventType
+	{
+		DeviceAdded,
+		DeviceRemoved
+	}
+}
