@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 using StudentLocalization;
-using Logger.LoggerClient;
+using static Logger.LoggerClient;
 
 namespace SoundDeviceManager
 {
@@ -87,6 +87,7 @@ namespace SoundDeviceManager
 		/// </summary>
 		private void OnNextClick( object sender, EventArgs e ) {
 			Activate( 1 );			 
+			m_audioTester.Dispose();
 			m_audioTester = new AudioTester.Tester();
 		}
 
@@ -95,6 +96,7 @@ namespace SoundDeviceManager
 		/// </summary>
 		private void OnPrevClick( object sender, EventArgs e ) {
 			Activate( -1 );
+			m_audioTester.Dispose();
 			m_audioTester = new AudioTester.Tester();
 		}
 
