@@ -158,6 +158,8 @@ namespace WIN32API.CORE.WinMM
 
         private static void OnListChanged(object sender, FileSystemEventArgs e)
         {
+            // The event comes as the file is created or written: let the writer finish it first.
+            System.Threading.Thread.Sleep(200);
             var changes = new List<KeyValuePair<string, bool>>();
             lock (syncRoot)
             {
