@@ -222,6 +222,11 @@ namespace IXVIRO.Helper
 			return returnPacket;
 		}
 		
+		static public RawPacket Send( ConnectionType a_Type, RawPacket a_Packet )
+		{
+			return Send( a_Type, null, a_Packet );
+		}
+		
 		static private RawPacket Send( RawPacket a_Packet )
 		{
 			return Send( a_Packet, _LOCALHOST );
@@ -264,11 +269,23 @@ namespace IXVIRO.Helper
 			{
 				return false;
 			}
-			IPEndPoint endPoint = new IPEndPoint( IPAddress.Broadcast, _PORT );
+			IPEndPoint endPoint = new IPEndPoint( IPAddress.Parse( BroadcastAddress ), _PORT );
 			UdpClient udpcli = new UdpClient();
 			byte [] dataBytes = a_Packet.Data;
 			udpcli.Send( dataBytes, dataBytes.Length, endPoint );
 			return true;
+		}
+
+		/// <summary> Where broadcasts go: the BroadcastAddress value of the helper's registry key, else everyone. </summary>
+		static private string BroadcastAddress
+		{
+			get
+			{
+				using( Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey( "Software\\Pridelio\\Shared components\\IXVIRO Helper" ) )
+				{
+					return key == null ? IPAddress.Broadcast.ToString() : (string)key.GetValue( "BroadcastAddress", IPAddress.Broadcast.ToString() );
+				}
+			}
 		}
 
 		#endregion send

@@ -11,23 +11,21 @@ public class LoggingTests
     public void ALineSentByAClientLandsInTheServersDailyFile()
     {
         string source = "FoundationTest" + Guid.NewGuid().ToString("N");
-        using (LoggerServer server = new LoggerServer(IPAddress.Loopback, 26330))
+        ManualResetEvent written = new ManualResetEvent(false);
         using (LoggerClient client = new LoggerClient(IPAddress.Loopback, 26330))
         {
-            server.Start();
-            client.LogWarning(source, "disk almost full");
-            string file = Path.Combine(Common.GetLogFileFolder(),
-                Common.GetDayLogFileName(Environment.UserName, System.Diagnostics.Process.GetCurrentProcess().SessionId, source));
-            string text = "";
-            for (int i = 0; i < 100 && !text.Contains("disk almost full"); i++)
+            using (LoggerServer server = new LoggerServer(IPAddress.Loopback, 26330))
             {
-                Thread.Sleep(100);
-                if (File.Exists(file))
-                    using (StreamReader r = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
-                        text = r.ReadToEnd();
+                server.LogPacketReceived += (sender, e) => { if (e.Packet.Source == source) written.Set(); };
+                server.Start();
+                client.LogWarning(source, "disk almost full");
+                Assert.True(written.WaitOne(10000), "the server got no line");
+                server.Stop();
             }
-            server.Stop();
-            Assert.Contains("disk almost full", text);
         }
+        // The day log shares its open file for writing only: read it once the server has closed it.
+        string file = Path.Combine(Common.GetLogFileFolder(),
+            Common.GetDayLogFileName(Environment.UserName, System.Diagnostics.Process.GetCurrentProcess().SessionId, source));
+        Assert.Contains("disk almost full", File.ReadAllText(file));
     }
 }

@@ -27,6 +27,65 @@ namespace IXVIRO.Helper.Client
 		{
 			System.GC.SuppressFinalize( this );
 		}
+
+		public event OnProcessStarted eventProcessStarted;
+		public event OnProcessExited eventProcessExited;
+
+		public bool CreateNoWindow
+		{
+			get { return m_bCreateNoWindow; }
+			set { m_bCreateNoWindow = value; }
+		}
+
+		public bool UseShellExecute
+		{
+			get { return m_bUseShellExecute; }
+			set { m_bUseShellExecute = value; }
+		}
+
+		public bool WaitForExit
+		{
+			get { return m_bWaitForExit; }
+			set { m_bWaitForExit = value; }
+		}
+
+		/// <summary> Starts a program watched by the helper service; with WaitForExit, returns when it has ended. </summary>
+		public Process Start( String a_FileName, String a_Arguments )
+		{
+			ProcessStartInfo info = new ProcessStartInfo( a_FileName, a_Arguments );
+			info.CreateNoWindow = m_bCreateNoWindow;
+			info.UseShellExecute = m_bUseShellExecute;
+			Process process = new Process();
+			process.StartInfo = info;
+			process.EnableRaisingEvents = true;
+			process.Exited += delegate
+			{
+				lock( m_Monitor )
+				{
+					Watches.Remove( process );
+				}
+				OnProcessExited handler = eventProcessExited;
+				if( handler != null )
+				{
+					handler( new ProcessEventArgs( process ) );
+				}
+			};
+			lock( m_Monitor )
+			{
+				process.Start();
+				Watches.Add( process, a_Arguments );
+			}
+			OnProcessStarted started = eventProcessStarted;
+			if( started != null )
+			{
+				started( new ProcessEventArgs( process ) );
+			}
+			if( m_bWaitForExit )
+			{
+				process.WaitForExit();
+			}
+			return process;
+		}
 	}
 
 	public class Watches
