@@ -6,7 +6,7 @@ using NCommon;
 using ICSharpCode;
 
 using ICSharpCode.SharpZipLib.Zip;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 using Logger;
 
 namespace NZip
