@@ -370,7 +370,7 @@ namespace NXmlParser
                 }
                 if (Path.GetFileName(aFilename).Length > 0)
                 {
-                    return this.basePath + "\\" + aFilename;
+                    return Path.Combine(this.basePath, aFilename);
                 }
             }
             return "";
