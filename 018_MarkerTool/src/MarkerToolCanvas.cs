@@ -518,6 +518,10 @@ namespace MarkerTool
 			ownerBounds.Width -= 1;
 			ownerBounds.Height -= 1;
 			this.canvas.OwnerBounds = ownerBounds;
+
+			// The first picture of the desktop is taken before the window covers it; without a window
+			// manager the form is not activated.
+			this.MarkerToolCanvas_Activated(this, System.EventArgs.Empty);
 		}
 
 		private void MarkerToolCanvas_Activated(object sender, System.EventArgs e)
