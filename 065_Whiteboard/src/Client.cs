@@ -31,6 +31,7 @@ namespace Whiteboard
 		private bool m_bInInit;
 		private bool m_bBlockSend;
 		private bool m_bFitImage;
+		private bool m_bGUILoaded;
 		private bool m_bAutoPaste;
 		private ArrayList m_UpComingGraphs;
 		private int m_iUpcomingByteSize;
@@ -122,6 +123,7 @@ namespace Whiteboard
 		/// </summary>
 		private void InitClient()
 		{
+			this.m_bGUILoaded                    = false;
 			m_FrmMain                            = new FrmMain();
 			// deliver some data that exist before the start of the component
 			if(this.m_objClassRoom != null && this.m_objSession != null)
@@ -441,12 +443,12 @@ namespace Whiteboard
 		/// <returns></returns>
 		public long DataReceived(object a_pClassRoom, object a_pSession, object user, object a_pData)
 		{
-			// the GUI is there once its window is, so that calls can be invoked on it
-			if((this.m_FrmMain == null || !this.m_FrmMain.IsHandleCreated) && this.m_bInInit)
+			// the GUI is there once it has loaded: its canvas starts empty on load
+			if((this.m_FrmMain == null || !this.m_bGUILoaded) && this.m_bInInit)
 			{
 				Trace.WriteLine("Whiteboard: Waiting for GUI");
 				for(int i = 0; 
-					i < 25 && (m_FrmMain == null || !m_FrmMain.IsHandleCreated); 
+					i < 25 && (m_FrmMain == null || !m_bGUILoaded); 
 					++i)
 				{
 					Thread.Sleep(200);
@@ -661,6 +663,7 @@ namespace Whiteboard
 		/// <param name="e"></param>
 		private void OnLoadHandler(object sender, System.EventArgs e)
 		{
+			this.m_bGUILoaded = true;
 			if(m_FrmMain.InvokeRequired)
 			{
 				MethodInvoker winPlacementMethod = new MethodInvoker(this.UpdateGUIBoundsFromRegister);

@@ -28,7 +28,8 @@ public class MarkerTests
         Form desktop = new Form();   // something on the desktop to find in the marker's picture
         desktop.FormBorderStyle = FormBorderStyle.None;
         desktop.StartPosition = FormStartPosition.Manual;
-        desktop.Bounds = new Rectangle(100, 100, 200, 200);
+        Rectangle screen = Screen.PrimaryScreen.Bounds;   // a corner that other windows seldom take
+        desktop.Bounds = new Rectangle(screen.Right - 120, screen.Bottom - 120, 100, 100);
         desktop.BackColor = Color.Lime;
         desktop.Show();
         for (int i = 0; i < 20; i++) { Application.DoEvents(); Thread.Sleep(20); }
@@ -38,7 +39,7 @@ public class MarkerTests
         marker.Start();
         RoomOwner.WaitFor(() => OpenMarker() != null);
         MarkerToolCanvas form = OpenMarker();
-        Assert.Equal(Screen.PrimaryScreen.Bounds, form.Bounds);
+        Assert.Equal(screen, form.Bounds);
         Canvas canvas = null;
         foreach (Control control in form.Controls)
             if (control is Canvas)
@@ -46,7 +47,7 @@ public class MarkerTests
         form.Invoke(new MethodInvoker(delegate { canvas.DrawBitmap = true; canvas.Refresh(); }));
         RoomOwner.WaitFor(() => canvas.Drawing != null);
         int pixel = 0;
-        form.Invoke(new MethodInvoker(delegate { pixel = canvas.Drawing.GetPixel(200, 200).ToArgb(); }));
+        form.Invoke(new MethodInvoker(delegate { pixel = canvas.Drawing.GetPixel(screen.Right - 70, screen.Bottom - 70).ToArgb(); }));
         Assert.Equal(Color.Lime.ToArgb(), pixel);
         desktop.Dispose();
         Assert.Equal("en", marker.GetProperty(MarkerToolCanvas.Property.Language, null));
