@@ -115,10 +115,14 @@ namespace DrawControl
 			areaRegion = new Region(areaPath);
 		}
 
+		/// <summary>
+		/// Draws the outline of the area.
+		/// </summary>
 		internal override void Draw(Canvas canvas, Graphics g)
 		{
+			CreateObjects();
 			Pen pen = new Pen(penColor, penWidth);
-			g.DrawRectangle(pen, Convert(rectangle));
+			g.DrawPath(pen, areaPath);
 			pen.Dispose();
 		}
 
@@ -153,13 +157,6 @@ namespace DrawControl
 			areaPath = new GraphicsPath();
 			areaPath.AddEllipse(Convert(rectangle));
 			areaRegion = new Region(areaPath);
-		}
-
-		internal override void Draw(Canvas canvas, Graphics g)
-		{
-			Pen pen = new Pen(penColor, penWidth);
-			g.DrawEllipse(pen, Convert(rectangle));
-			pen.Dispose();
 		}
 	}
 }
