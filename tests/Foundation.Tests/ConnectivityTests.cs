@@ -73,7 +73,7 @@ public class ConnectivityTests
         {
             ManualResetEvent left = new ManualResetEvent(false), reconnected = new ManualResetEvent(false);
             a.ClientLeft += client => left.Set();
-            a.Connected += again => { if (again) reconnected.Set(); };
+            a.Connected += again => reconnected.Set();
             b.Dispose();
             Assert.True(left.WaitOne(10000), "no ClientLeft");
             a.Debug_ForceReconnect();
