@@ -110,6 +110,7 @@ namespace Pridelio.ActivationTool
         internal ActivationToolForm()
         {
             isRemoteContext = true;
+            LoggerHelper.Initialize(log4net.LogManager.GetLogger(typeof(ActivationToolForm)));
             configurationHelper = new ConfigurationHelper(System.Configuration.ConfigurationManager.AppSettings);
             // Registers the client channel and builds the proxy before anything else, because the
             // next line already calls the host to fetch the software IDs.
@@ -146,6 +147,7 @@ namespace Pridelio.ActivationTool
         /// </summary>
         public ActivationToolForm(IApplicationSharedAction owner, NameValueCollection settings)
         {
+            LoggerHelper.Initialize(log4net.LogManager.GetLogger(typeof(ActivationToolForm)));
             if (owner == null) { throw new ArgumentNullException("owner"); }
             if (settings == null) { throw new ArgumentNullException("settings"); }
 
@@ -232,7 +234,7 @@ namespace Pridelio.ActivationTool
                     tokenIsDown = true;
 					pictureBox.Image = Pridelio.ActivationTool.Properties.Resources.BackgroundSmall;
                     break;
-                case LicenseProcessType.Bind:
+                case LicenseProcessType.Binding:
                     btnActivate.Text = Pridelio.ActivationTool.Properties.Resources.BindBtnTitle;
                 	pictureBox.Image = Pridelio.ActivationTool.Properties.Resources.BackgroundLarge;
                     headingLabel.Text = Pridelio.ActivationTool.Properties.Resources.BindingHeaderText;
@@ -246,7 +248,7 @@ namespace Pridelio.ActivationTool
                     tokenIsDown = true;
 					pictureBox.Image = Pridelio.ActivationTool.Properties.Resources.BackgroundSmall;
                     break;
-                case LicenseProcessType.Reactivation:
+                case LicenseProcessType.ReActivation:
                     btnActivate.Text = Pridelio.ActivationTool.Properties.Resources.ReactivateBtnTitle;
                 	headingLabel.Text = Pridelio.ActivationTool.Properties.Resources.ReactivationHeaderText;
                     size = new Size(420, 222);
@@ -256,7 +258,7 @@ namespace Pridelio.ActivationTool
                     break;
                 // Uninstall keeps the tall size and the token field, and sets no button text or
                 // heading; it never shows the form on the online path anyway.
-                case LicenseProcessType.Uninstall:
+                case LicenseProcessType.Uninstallation:
                 	showLoginFields = false;
                     break;
             }
@@ -326,7 +328,7 @@ namespace Pridelio.ActivationTool
             	{
 					// Uninstall starts the online call at once, without ever showing the input
 					// fields.
-					if (processType == LicenseProcessType.Uninstall)
+					if (processType == LicenseProcessType.Uninstallation)
 					{
             	        OnlineProcessAction();
 					}
@@ -628,8 +630,8 @@ namespace Pridelio.ActivationTool
 
             // Bind uses credentials and Uninstall uses software IDs, so only the token-based types
             // need a valid token to proceed.
-            if (currentProcessType == LicenseProcessType.Uninstall ||
-                currentProcessType == LicenseProcessType.Bind ||
+            if (currentProcessType == LicenseProcessType.Uninstallation ||
+                currentProcessType == LicenseProcessType.Binding ||
                 validationHelper.ValidateToken(tokenKey))
             {
                 ValidationResult validationResult = new ValidationResult();
@@ -648,16 +650,16 @@ namespace Pridelio.ActivationTool
             	                                       			case LicenseProcessType.Activation:
             	                                       				validationResult = processesHelper.HandleActivation(tokenKey);
             	                                       				break;
-            	                                       			case LicenseProcessType.Reactivation:
+            	                                       			case LicenseProcessType.ReActivation:
             	                                       				validationResult = processesHelper.HandleReactivation(tokenKey);
             	                                       				break;
-            	                                       			case LicenseProcessType.Bind:
+            	                                       			case LicenseProcessType.Binding:
             	                                       				validationResult = processesHelper.HandleBinding(userEmail, password, swids);
             	                                       				break;
             	                                       			case LicenseProcessType.Cancellation:
             	                                       				validationResult = processesHelper.HandleCancellation(tokenKey);
             	                                       				break;
-            	                                       			case LicenseProcessType.Uninstall:
+            	                                       			case LicenseProcessType.Uninstallation:
             	                                       				validationResult = processesHelper.HandleUnistallation(swids);
         	                                       					break;
 											}
@@ -730,7 +732,7 @@ namespace Pridelio.ActivationTool
                                               )
                                         );
                     break;
-                case LicenseProcessType.Reactivation:
+                case LicenseProcessType.ReActivation:
                     offlineProcess = new ReactivationLicenseProcess
                                         (
                                           new AskTokenProcess
@@ -747,7 +749,7 @@ namespace Pridelio.ActivationTool
                                           new CancellationRequestProcess()
                                         );
                     break;
-                case LicenseProcessType.Uninstall:
+                case LicenseProcessType.Uninstallation:
                     offlineProcess = new UninstallRequestProcess();
                     break;
             }
@@ -927,16 +929,16 @@ namespace Pridelio.ActivationTool
 				case LicenseProcessType.Activation:
 					message = Pridelio.ActivationTool.Properties.Resources.ActivationOfflineModeMessageText;
 					break;
-				case LicenseProcessType.Reactivation:
+				case LicenseProcessType.ReActivation:
 					message = Pridelio.ActivationTool.Properties.Resources.ReactivationOfflineModeMessageText;
 					break;
 				case LicenseProcessType.Cancellation:
 					message = Pridelio.ActivationTool.Properties.Resources.CancellationOfflineModeMessageText;
 					break;
-				case LicenseProcessType.Uninstall:
+				case LicenseProcessType.Uninstallation:
 					message = Pridelio.ActivationTool.Properties.Resources.UninstallationOfflineModeMessageText;
 					break;
-				case LicenseProcessType.Bind:
+				case LicenseProcessType.Binding:
 					message = Pridelio.ActivationTool.Properties.Resources.BindingNoConnectionMessageText;
 					break;
 			}
@@ -949,7 +951,7 @@ namespace Pridelio.ActivationTool
 		/// </summary>
 		private bool IsOfflineModeExists(LicenseProcessType processType)
 		{
-			return processType == LicenseProcessType.Activation || processType == LicenseProcessType.Reactivation || processType == LicenseProcessType.Cancellation || processType == LicenseProcessType.Uninstall;
+			return processType == LicenseProcessType.Activation || processType == LicenseProcessType.ReActivation || processType == LicenseProcessType.Cancellation || processType == LicenseProcessType.Uninstallation;
 		}
     }
 }

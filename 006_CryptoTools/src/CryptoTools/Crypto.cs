@@ -79,7 +79,9 @@ namespace CryptoTools
         {
             WqlObjectQuery WMIqry = new WqlObjectQuery(@"SELECT * FROM Win32_ComputerSystem");            
             ManagementObjectSearcher WMIsearcher = new ManagementObjectSearcher(WMIqry);
-            ManagementObjectCollection WMIobjects = WMIsearcher.Get();
+            ManagementObjectCollection WMIobjects;
+            try { WMIobjects = WMIsearcher.Get(); }
+            catch (NotImplementedException) { return Environment.MachineName + ";"; } // Mono has no WMI: the machine name stands for maker and model
 
             string combinedID = "";
             foreach (ManagementObject WMIobject in WMIobjects)

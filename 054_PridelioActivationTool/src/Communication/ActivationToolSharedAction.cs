@@ -54,7 +54,7 @@ namespace Pridelio.ActivationTool.Communication
         {
             GetForm().SetSwids(swids);
             GetForm().SetLanguage(languageId);
-            GetForm().ShowInputForm(LicenseProcessType.Reactivation);
+            GetForm().ShowInputForm(LicenseProcessType.ReActivation);
         }
 
 

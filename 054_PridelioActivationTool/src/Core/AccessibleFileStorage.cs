@@ -106,6 +106,7 @@ namespace Pridelio.ActivationTool.Core
 
         private void AllowFullControlToEveryone(DirectoryInfo directory)
         {
+            if (Environment.OSVersion.Platform == PlatformID.Unix) return; // Mono has no access-control lists: the folder keeps the rights its folder gives
             var directorySecurity = directory.GetAccessControl();
             var sid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
             var accessRule = new FileSystemAccessRule(sid,
@@ -120,6 +121,7 @@ namespace Pridelio.ActivationTool.Core
 
         private void AllowFullControlToEveryone(FileInfo file)
         {
+            if (Environment.OSVersion.Platform == PlatformID.Unix) return; // Mono has no access-control lists: the file keeps the rights its folder gives
             var fileSecurity = file.GetAccessControl();
             var sid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
             var accessRule = new FileSystemAccessRule(sid, FileSystemRights.FullControl, AccessControlType.Allow);

@@ -47,6 +47,7 @@ namespace Pridelio.ActivationTool.Core
 
 		static string GetParametersString()
 		{
+			if (Environment.OSVersion.Platform == PlatformID.Unix) return System.IO.File.ReadAllText("/etc/machine-id").Trim(); // Mono has no WMI: the system's machine id stands for board, processors and UUID
 			return GetMotherboardId() + GetProcessorsIDs() + GetUUID();
 		}
 

@@ -27,7 +27,7 @@ namespace Pridelio.ActivationTool.Core
 
 		internal virtual ValidationResult HandleUpdateLicenses(string[] swids)
 		{
-			var validationResult = CreateValidationResult(LicenseProcessType.Update);
+			var validationResult = CreateValidationResult(LicenseProcessType.UpdateLicenses);
 			try
 			{
 				CreateDirectoriesAndCheckAccessRights();
@@ -56,12 +56,12 @@ namespace Pridelio.ActivationTool.Core
 
 		internal virtual ValidationResult HandleActivation(string tokenKey)
 		{
-			return this.HandleActivation(tokenKey, LicenseProcessType.Activate);
+			return this.HandleActivation(tokenKey, LicenseProcessType.Activation);
 		}
 
 		ValidationResult HandleActivation(string tokenKey, LicenseProcessType processType)
 		{
-			if (processType != LicenseProcessType.Activate && processType != LicenseProcessType.ReActivate)
+			if (processType != LicenseProcessType.Activation && processType != LicenseProcessType.ReActivation)
 			{
 				throw new ArgumentNullException("processType", "processType argument should be Activation or ReActivation.");
 			}
@@ -70,7 +70,7 @@ namespace Pridelio.ActivationTool.Core
 			{
 				CreateDirectoriesAndCheckAccessRights();
 				var cmid = clientMachineIdHelper.GetCMID();
-				var activationResult = processType == LicenseProcessType.Activate ? serviceHelper.ActivateLicense(tokenKey, cmid) : serviceHelper.ReactivateLicense(tokenKey, cmid);
+				var activationResult = processType == LicenseProcessType.Activation ? serviceHelper.ActivateLicense(tokenKey, cmid) : serviceHelper.ReactivateLicense(tokenKey, cmid);
 				validationResult.InstallationID = activationResult.InstallationId;
 				var license = licenseHelper.ParseToValidXmlLicense(activationResult.LicenseContent);
 				SaveOrUpdateLicenseAndRegisterInstallation(license, activationResult.InstallationId);
@@ -86,7 +86,7 @@ namespace Pridelio.ActivationTool.Core
 
 		internal virtual ValidationResult HandleOfflineActivation()
 		{
-			return this.HandleOfflineActivation(LicenseProcessType.Activate);
+			return this.HandleOfflineActivation(LicenseProcessType.Activation);
 		}
 
 		internal virtual void SaveOrUpdateLicenseAndRegisterInstallation(XmlDocument license, int installationId)
@@ -107,12 +107,12 @@ namespace Pridelio.ActivationTool.Core
 
 		internal virtual ValidationResult HandleReactivation(string tokenKey)
 		{
-			return this.HandleActivation(tokenKey, LicenseProcessType.ReActivate);
+			return this.HandleActivation(tokenKey, LicenseProcessType.ReActivation);
 		}
 
 		internal virtual ValidationResult HandleOfflineReactivation()
 		{
-			var validationResult = CreateValidationResult(LicenseProcessType.ReActivate);
+			var validationResult = CreateValidationResult(LicenseProcessType.ReActivation);
 			try
 			{
 				var validLicensePathes = licenseHelper.GetValidXmlLicensePathesAndRemoveInvalidInstallations();
@@ -129,7 +129,7 @@ namespace Pridelio.ActivationTool.Core
 
 		internal virtual ValidationResult HandleBinding(string userEmail, string userPassword, string[] swids)
 		{
-			var validationResult = CreateValidationResult(LicenseProcessType.Bind);
+			var validationResult = CreateValidationResult(LicenseProcessType.Binding);
 			try
 			{
 				CreateDirectoriesAndCheckAccessRights();
@@ -158,7 +158,7 @@ namespace Pridelio.ActivationTool.Core
 
 		internal virtual ValidationResult HandleCancellation(string tokenKey)
 		{
-			var validationResult = CreateValidationResult(LicenseProcessType.Cancel);
+			var validationResult = CreateValidationResult(LicenseProcessType.Cancellation);
 			try
 			{
 				CreateDirectoriesAndCheckAccessRights();
@@ -203,7 +203,7 @@ namespace Pridelio.ActivationTool.Core
 
 		internal virtual ValidationResult HandleOfflineCancellation(int installationId)
 		{
-			var validationResult = CreateValidationResult(LicenseProcessType.Cancel);
+			var validationResult = CreateValidationResult(LicenseProcessType.Cancellation);
 			try
 			{
 				CreateDirectoriesAndCheckAccessRights();
@@ -228,7 +228,7 @@ namespace Pridelio.ActivationTool.Core
 
 		internal virtual ValidationResult HandleUnistallation(string[] swids)
 		{
-			var validationResult = CreateValidationResult(LicenseProcessType.Unistallation);
+			var validationResult = CreateValidationResult(LicenseProcessType.Uninstallation);
 			try
 			{
 				CreateDirectoriesAndCheckAccessRights();
@@ -289,7 +289,7 @@ namespace Pridelio.ActivationTool.Core
 
 		internal virtual ValidationResult HandleOfflineUninstallation(string[] swids)
 		{
-			var validationResult = CreateValidationResult(LicenseProcessType.Unistallation);
+			var validationResult = CreateValidationResult(LicenseProcessType.Uninstallation);
 			try
 			{
 				CreateDirectoriesAndCheckAccessRights();
@@ -319,7 +319,7 @@ namespace Pridelio.ActivationTool.Core
 
 		internal virtual ValidationResult HandleGenericValidation()
 		{
-			var validationResult = CreateValidationResult(LicenseProcessType.Validate);
+			var validationResult = CreateValidationResult(LicenseProcessType.GenericValidation);
 			try
 			{
 				CreateDirectoriesAndCheckAccessRights();

@@ -48,7 +48,7 @@ namespace Pridelio.ActivationTool.Core.Offline.Base
 		{
 			ValidationResult result = new ValidationResult() {
 				Result = false,
-				ErrorCode = (int)EConnectionResponseType.ValidationResult,
+				ErrorCode = (int)EServerResponseType.ValidationResult,
 				ErrorSubCode = (int)EProcessesValidationResult.UserCancel,
 				ProcessType = context.ProcessType
 			};

@@ -63,7 +63,7 @@ namespace Pridelio.ActivationTool.Core.Offline.Processes
 
 		protected virtual ValidationResult ProcessLicence(OfflineFlowData context, string licensePath)
 		{
-			return ProcessLicence(context, licensePath, LicenseProcessType.New);
+			return ProcessLicence(context, licensePath, LicenseProcessType.Activation);
 		}
 
 		protected virtual ValidationResult ProcessLicence(OfflineFlowData context, string licensePath, LicenseProcessType processType)

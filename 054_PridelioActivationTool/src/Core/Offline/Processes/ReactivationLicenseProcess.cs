@@ -12,7 +12,7 @@ namespace Pridelio.ActivationTool.Core.Offline.Processes
 
 		protected override ValidationResult ProcessLicence(OfflineFlowData context, string licensePath)
 		{
-			return ProcessLicence(context, licensePath, LicenseProcessType.Reactivation);
+			return ProcessLicence(context, licensePath, LicenseProcessType.ReActivation);
 		}
 
 	}
