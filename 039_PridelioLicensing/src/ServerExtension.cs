@@ -63,7 +63,7 @@ namespace Pridelio.Licensing
 
                     LoggerClient.Log.LogInformation(GetType(), "  Update: Enumerating all licenses...");
 
-                    foreach (License license in availableLicenses)
+                    foreach (License license in availableLicenses ?? new List<License>()) // a failed validation hands on no list
                     {
                         if (validateProductId(license.ProductId))
                         {

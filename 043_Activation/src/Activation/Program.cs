@@ -61,11 +61,11 @@ if (args.Length == 0)
 private static void OnLicensesAvailable(Pridelio.Shared.ValidationResult result,System.Collections.Generic.List<Pridelio.Licensing.License> availableLicenses) {
 switch(result.ProcessType)
 {
- case Pridelio.Shared.LicenseProcessType.ACTIVATE_ONLINE:
- case Pridelio.Shared.LicenseProcessType.ACTIVATE_OFFLINE:
- case Pridelio.Shared.LicenseProcessType.BIND_ONLINE:
- case Pridelio.Shared.LicenseProcessType.QUERY_STATUS_ONLINE:
-  if(result.ProcessStatus==Pridelio.Shared.ProcessStatus.COMPLETE)
+ case Pridelio.Shared.LicenseProcessType.Activation:
+ case Pridelio.Shared.LicenseProcessType.ReActivation:
+ case Pridelio.Shared.LicenseProcessType.Binding:
+ case Pridelio.Shared.LicenseProcessType.Cancellation:
+  if(result.ProcessStatus==Pridelio.Shared.ProcessStatus.Finished)
    {
     if(result.Result==true)
     {
@@ -87,8 +87,8 @@ switch(result.ProcessType)
    }
   }
  break;
- case Pridelio.Shared.LicenseProcessType.UNINSTALL_ENTIRE_LICENSE:
-  if((result.ProcessStatus==Pridelio.Shared.ProcessStatus.COMPLETE) && activationForm==null)
+ case Pridelio.Shared.LicenseProcessType.Uninstallation:
+  if((result.ProcessStatus==Pridelio.Shared.ProcessStatus.Finished) && activationForm==null)
   {
    {
     try
@@ -129,8 +129,8 @@ switch(result.ProcessType)
    }
   }
  break;
- case Pridelio.Shared.LicenseProcessType.RETRIEVE_INSTALLATION_DETAILS:
-  if(result.ProcessStatus==Pridelio.Shared.ProcessStatus.COMPLETE && activationForm!=null)
+ case Pridelio.Shared.LicenseProcessType.UpdateLicenses:
+  if(result.ProcessStatus==Pridelio.Shared.ProcessStatus.Finished && activationForm!=null)
    if(result.Result==true)
     {{
      if (activationForm != null)
@@ -145,8 +145,8 @@ switch(result.ProcessType)
       licenseHelper.StartGenericValidationProcess();
      }
  break;
- case Pridelio.Shared.LicenseProcessType.GET_ONLINE_STATUS:
-  if(result.ProcessStatus==Pridelio.Shared.ProcessStatus.COMPLETE && activationForm != null)
+ case Pridelio.Shared.LicenseProcessType.GenericValidation:
+  if(result.ProcessStatus==Pridelio.Shared.ProcessStatus.Finished && activationForm != null)
   {
    activationForm.ShowLicenses(availableLicenses);
    activationForm.Enabled=true;
@@ -163,18 +163,18 @@ if(result.Result==true)
 message+=" Complete";
 switch(result.ProcessType)
 {
- case Pridelio.Shared.LicenseProcessType.ACTIVATE_ONLINE:
- case Pridelio.Shared.LicenseProcessType.BIND_ONLINE:
+ case Pridelio.Shared.LicenseProcessType.Activation:
+ case Pridelio.Shared.LicenseProcessType.Binding:
   title+=" was successful.\nYour InstallationID is "+result.InstallationID+". Please store this ID. You may need it later.";
  break;
- case Pridelio.Shared.LicenseProcessType.ACTIVATE_OFFLINE:
+ case Pridelio.Shared.LicenseProcessType.ReActivation:
   title+=" was successful.\nYour InstallationID was "+result.InstallationID+".";
  break;
- case Pridelio.Shared.LicenseProcessType.UNINSTALL_ENTIRE_LICENSE:
- case Pridelio.Shared.LicenseProcessType.QUERY_STATUS_ONLINE:
+ case Pridelio.Shared.LicenseProcessType.Uninstallation:
+ case Pridelio.Shared.LicenseProcessType.Cancellation:
   title+=" was successful.";
  break;
- case Pridelio.Shared.LicenseProcessType.RETRIEVE_INSTALLATION_DETAILS:
+ case Pridelio.Shared.LicenseProcessType.UpdateLicenses:
   title="Retrieve token details completed succesfully.";
   if(result.Licenses != null){title+=" "+result.Licenses.Count+" license(s) retrieved.";};
  break;
