@@ -54,7 +54,7 @@ namespace DRM
             ZipFile file = new ZipFile(mff);
             ZipEntry entry = Zip.FindZipEntry(file, ".mfx");
             string name = entry.Name;
-            string tempFolder = System.IO.Path.GetTempPath() + name + ".temp\\";
+            string tempFolder = System.IO.Path.GetTempPath() + name + ".temp" + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(tempFolder);
 
             foreach (ZipEntry e in file)
