@@ -18,9 +18,9 @@ namespace DRM
                 get
                 {
                     char[] source = MfxIntegrated.ToLowerInvariant().ToCharArray();
-                    return new string(new char[] {
+                    return System.Xml.XmlConvert.EncodeLocalName(new string(new char[] {
                         source[15], source[16], source[24], source[18], source[9],
-                        source[12], source[15], source[0], source[22] });
+                        source[12], source[15], source[0], source[22] })); // kept a valid XML element name
                 }
             }
         }

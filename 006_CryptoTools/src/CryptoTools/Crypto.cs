@@ -77,6 +77,7 @@ namespace CryptoTools
 
         private static string GetHardwareID()
         {
+            if (Environment.OSVersion.Platform == PlatformID.Unix) return Environment.MachineName + ";"; // Mono has no WMI: the machine name stands for maker and model
             WqlObjectQuery WMIqry = new WqlObjectQuery(@"SELECT * FROM Win32_ComputerSystem");            
             ManagementObjectSearcher WMIsearcher = new ManagementObjectSearcher(WMIqry);
             ManagementObjectCollection WMIobjects;
