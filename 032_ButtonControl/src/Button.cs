@@ -28,7 +28,11 @@ namespace ButtonControl
 		/// Status treats Locked like Enabled when picking the image; actual locking goes through
 		/// the Button.Locked property instead.
 		/// </summary>
-		Locked						//!< Locked button
+		Locked,						//!< Locked button
+		Up			= Enabled,		//!< Names the callers use for the same states
+		Disable		= Disabled,
+		Active		= Enabled,
+		Inactive	= Disabled
 	}
 
 	// ***********************************************************
@@ -58,6 +62,12 @@ namespace ButtonControl
 		/// InactiveCaption.
 		/// </summary>
 		ColorChange,				//!< Letter color is changed in click
+		/// <summary>
+		/// Takes a bool; true shows the button, false hides it (the opposite of Invisible).
+		/// </summary>
+		Visible,
+		IncrementalLoads	= Transparent,	//!< The toggle button asks for this to be transparent
+		UseSpecific			= ColorChange,	//!< Specific letter colors on click
 	}
 
 	// ***********************************************************
@@ -606,6 +616,9 @@ namespace ButtonControl
 				case ButtonProperty.ColorChange:
 					// Change letter color when button pressed and depresed
 					b_colorChange	= (bool) objParameter;
+					break;
+				case ButtonProperty.Visible:
+					Invisible		= ! (bool) objParameter;
 					break;
 			}
 		}

@@ -18,7 +18,20 @@ namespace SliderControl
             SliderPositionY,
             SliderCurrentPositionX,
             SliderCurrentPositionY,
-            MouseDownPositionX
+            MouseDownPositionX,
+
+            // Names the player displays use for the same values
+            LeftLimit = LowLimit,
+            RightLimit = HighLimit,
+            LeftBoundary = EdgeLeft,
+            RightBoundary = EdgeRight,
+            Position = EdgeRight,
+            DefaultPosition = SliderLocationX,
+            PROGRESS_DATA = SliderLocationX,
+            PROGRESS_MAX_DATA = HighLimit,
+            Range = SliderPositionX,
+            DELTA_VALUE = SliderPositionX,
+            Result = MouseDownPositionX
 
         }
 }

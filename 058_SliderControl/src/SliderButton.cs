@@ -332,6 +332,18 @@ namespace SliderControl
 				case PropertySetSlider.SlaveModeOff:
 					enableSliderMove = false;
 					break;
+				case PropertySetSlider.SliderReset:
+					previousPositionX = 0;
+					SetProperty (PropertySetSlider.SliderLocation, low, yLow);
+					goto case PropertySetSlider.RepositionToBackground;
+				case PropertySetSlider.SliderReposition:
+					SetProperty (PropertySetSlider.SliderLocation, (int)previousPositionX, GetProperty (PropertyGetSlider.SliderLocationY));
+					goto case PropertySetSlider.RepositionToBackground;
+				case PropertySetSlider.RepositionToBackground:
+					deltaValue = 0;
+					deltaValueY = 0;
+					this.Invalidate();
+					break;
 			}
 		}
 		
@@ -397,6 +409,12 @@ namespace SliderControl
 					SetPictureBox1Location (p1, p2);
 					prevLocation.X = this.pictureBox1.Location.X;
 					prevLocation.Y = this.pictureBox1.Location.Y;
+					break;
+				case PropertySetSlider.PROGRESS_DATA:
+					// Pixel p1 of a travel of p2 becomes the same share of this slider's travel.
+					SetProperty (PropertySetSlider.SliderLocation,
+						(p2 == 0)? low : low + (high - low)*p1/p2,
+						GetProperty (PropertyGetSlider.SliderLocationY));
 					break;
 				// Style-only properties may also be set through this overload; p1 and p2 are
 				// ignored.
@@ -546,6 +564,7 @@ namespace SliderControl
 						(Type == TypeSlider.Horizontal)? 
 						GetPropertyLong(PropertyGetSlider.SliderCurrentPositionX):
 						GetPropertyLong(PropertyGetSlider.SliderCurrentPositionY)));
+					OnMyEvent(new MyEventArgs(EventTypeSlider.AdjustBackground));
 					this.Invalidate();
 				}
 			}

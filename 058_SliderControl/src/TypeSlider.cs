@@ -1,4 +1,4 @@
 namespace SliderControl
 {
-    public enum TypeSlider { None, Horizontal, Vertical }
+    public enum TypeSlider { None, Horizontal, Vertical, HorizontalInherited = Horizontal }
 }
