@@ -90,6 +90,16 @@ namespace CmdButton
 
 		#endregion Global Variables
 
+		public CmdButton()
+		{
+			// The handlers' VB Handles clauses on MyBase, wired before InitializeComponent as VB does
+			this.Resize += CmdButton_OnResize;
+			this.EnabledChanged += CmdButton_OnEnabledChanged;
+			this.Load += CmdButton_OnCreateControl;
+			this.Paint += CmdButton_OnPaint;
+			InitializeComponent();
+		}
+
 		#region Dispose Code
 
 		/// <summary>
@@ -543,8 +553,8 @@ namespace CmdButton
 				picIcon.Parent = picCanvas;
 				picIcon.Location = ButtonIconLocation;
 				picIcon.BringToFront();
-				ButtonIconIndex = iButtonIconIndex;
 				ImgIconList = value;
+				ButtonIconIndex = iButtonIconIndex;
 			}
 		}
 
