@@ -209,7 +209,7 @@ namespace Brand
                 case BrandPropertyType.AppMinimizeDisabled:
                 case BrandPropertyType.BGSpeed:
                 case BrandPropertyType.Ivona:
-                    obj = _bbc.GetObject(index);
+                    obj = _bbc.GetObject((BitmapsStudy.BrandPropertyType)index);
                     break;
             }
 

@@ -27,3 +27,21 @@ namespace Controls.Tests
 		}
 	}
 }
+
+namespace Controls.Tests
+{
+	public class BrandTests
+	{
+		[Fact]
+		public void EveryBrandImageComesFromTheBitmapCollection()
+		{
+			foreach (var type in new[] { Brand.Brand.AppType.Default, Brand.Brand.AppType.Primary })
+			{
+				var brand = new Brand.Brand(type);
+				foreach (Brand.BrandPropertyType index in Enum.GetValues(typeof(Brand.BrandPropertyType)))
+					Assert.True(brand.GetObject(index) is Image, type + " " + index);
+			}
+			Assert.Equal(new Size(19, 16), ((Image)new Brand.Brand(Brand.Brand.AppType.Default).GetObject(Brand.BrandPropertyType.AppClose)).Size);
+		}
+	}
+}
