@@ -19,6 +19,8 @@ namespace Tools.ScreenTool
             int i = 0;
             int j = 0;
             DISPLAY_DEVICE DD = new DISPLAY_DEVICE();
+            try
+            {
             while (EnumDisplayDevices(null, i++, DD.Data, 0))
             {
                 j = DD.DeviceKey.IndexOf("System\\");
@@ -35,6 +37,12 @@ namespace Tools.ScreenTool
                     }
 
                 }
+            }
+            }
+            catch (TypeLoadException)
+            {
+                // No user32 display calls on this system (DllNotFound or EntryPointNotFound):
+                // no display key is found, so both methods return false.
             }
             if (DD != null)
             {

@@ -15,13 +15,13 @@ namespace AppServices
     [GeneratedCode("MyTemplate", "8.0.0.0"), HideModuleName, StandardModule]
     internal static class MyModule
     {
-        private static readonly InstanceHolder<global::A.a> computerProvider = new InstanceHolder<global::A.a>();
-        private static readonly InstanceHolder<global::A.A> applicationProvider = new InstanceHolder<global::A.A>();
+        private static readonly InstanceHolder<Microsoft.VisualBasic.Devices.Computer> computerProvider = new InstanceHolder<Microsoft.VisualBasic.Devices.Computer>();
+        private static readonly InstanceHolder<Microsoft.VisualBasic.ApplicationServices.ApplicationBase> applicationProvider = new InstanceHolder<Microsoft.VisualBasic.ApplicationServices.ApplicationBase>();
         private static readonly InstanceHolder<Microsoft.VisualBasic.ApplicationServices.User> userProvider = new InstanceHolder<Microsoft.VisualBasic.ApplicationServices.User>();
         private static readonly InstanceHolder<WebServicesHelper> webServicesProvider = new InstanceHolder<WebServicesHelper>();
 
         [HelpKeyword("My.Computer")]
-        internal static global::A.a Computer
+        internal static Microsoft.VisualBasic.Devices.Computer Computer
         {
             [DebuggerHidden]
             get
@@ -31,7 +31,7 @@ namespace AppServices
         }
 
         [HelpKeyword("My.Application")]
-        internal static global::A.A Application
+        internal static Microsoft.VisualBasic.ApplicationServices.ApplicationBase Application
         {
             [DebuggerHidden]
             get
