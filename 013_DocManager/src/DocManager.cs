@@ -84,8 +84,11 @@ namespace DocManager
 				}
 				else if (docState.Equals (EvbeVelDefs.RROBJ_DOCSTATE_NAME_OPENED)) 
 				{
-					// open document
-					Process = Process.Start (Name);
+					// open document; a viewer named in the settings opens it instead of the default
+					// application (on Linux that is a launcher which exits at once)
+					string viewer = DocumentOpener.Viewer;
+					Process = (viewer == null) ? Process.Start (Name) :
+						Process.Start (new ProcessStartInfo (viewer, "\"" + Name + "\"") { UseShellExecute = false });
 					Process.EnableRaisingEvents = true;
 				}
 				else if (docState.Equals (EvbeVelDefs.RROBJ_DOCSTATE_NAME_NOT_OPENED)) 
@@ -106,6 +109,21 @@ namespace DocManager
 		public delegate void eventDocumentClosed(string a_Name);
 		public event eventDocumentClosed    DocumentClosed;
 		Collection<DocItem>                 docItems;
+
+		/// <summary>
+		/// The viewer command: value Viewer of HKCU\Software\Pridelio\Shared components\DocManager,
+		/// null when not set.
+		/// </summary>
+		internal static string Viewer
+		{
+			get
+			{
+				using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey (@"Software\Pridelio\Shared components\DocManager"))
+				{
+					return (key == null) ? null : key.GetValue ("Viewer") as string;
+				}
+			}
+		}
 
 		public DocumentOpener()
 		{

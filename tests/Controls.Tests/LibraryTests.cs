@@ -1,0 +1,73 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Resources;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
+using Xunit;
+
+namespace Controls.Tests
+{
+	public class LibraryTests
+	{
+		[Fact]
+		public void LocalizationReadsTheResourceFilesAndFallsBackToTheDefaults()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "controls-localization-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			CultureInfo uiCulture = Thread.CurrentThread.CurrentUICulture;
+			try
+			{
+				var localization = new StudentLocalization.Localization();
+				Assert.Equal("Send", localization.GetString("STU_BTN_SEND", "Send"));
+				Assert.True(localization.Init("Texts", folder));
+				Assert.Equal("Send", localization.GetString("STU_BTN_SEND", "Send"));
+
+				using (var writer = new ResourceWriter(Path.Combine(folder, "Texts.resources")))
+					writer.AddResource("STU_BTN_SEND", "Send now");
+				using (var writer = new ResourceWriter(Path.Combine(folder, "Texts.de.resources")))
+					writer.AddResource("STU_BTN_SEND", "Senden");
+				Assert.True(localization.Init("Texts", folder));
+				Assert.Equal("Send now", localization.GetString("STU_BTN_SEND", "Send"));
+				Assert.Equal("Close", localization.GetString("STU_BTN_CLOSE", "Close"));
+				localization.Culture = "de";
+				Assert.Equal("Senden", localization.GetString("STU_BTN_SEND", "Send"));
+				Assert.Equal("de", Assert.Single(localization.GetAvailableCultures()).Name);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentUICulture = uiCulture;
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void ParserReplacesEnvironmentVariables()
+		{
+			Environment.SetEnvironmentVariable("CONTROLS_TESTS_DIR", "/tmp/lab");
+			var parser = new EnvironmentVariableParser.Parser();
+			Assert.Equal("/tmp/lab/lesson.mff", parser.SubstituteEnvironmentVariables("%CONTROLS_TESTS_DIR%/lesson.mff"));
+			Assert.Equal("/lesson.mff", parser.SubstituteEnvironmentVariables("%CONTROLS_TESTS_UNSET%/lesson.mff"));
+			Assert.Equal("100% sure", parser.SubstituteEnvironmentVariables("100% sure"));
+		}
+
+		[Fact]
+		public void ClassroomMessagesTravelSerialized()
+		{
+			var message = new GUIMessages.ChatMessage { Type = GUIMessages.ChatMessage.ChatMessageType.Message, SenderUniqueID = 7, SenderName = "Ann", Message = "hello" };
+			var stream = new MemoryStream();
+			new BinaryFormatter().Serialize(stream, new object[] { message, new GUIMessages.UserMessage(), new GUIMessages.Message(), new GUIMessages.ClassroomInfo() });
+			stream.Position = 0;
+			var copy = (GUIMessages.ChatMessage)((object[])new BinaryFormatter().Deserialize(stream))[0];
+			Assert.Equal("Ann: hello", copy.SenderName + ": " + copy.Message);
+		}
+
+		[Fact]
+		public void HardwareAcceleratorWithoutDisplayKeyChangesNothing()
+		{
+			var accelerator = new Tools.ScreenTool.HardwareAccelerator();
+			Assert.False(accelerator.SetHardwareAccelerationLevel(2));
+			Assert.False(accelerator.ResetHardwareAcceleration());
+		}
+	}
+}
