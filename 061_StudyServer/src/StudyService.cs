@@ -20,6 +20,7 @@ namespace StudyServer
         ServerExtension server;
         UpdateServer updateServer;
         ManagementEventWatcher m_DeviceRemovalEventWatcher;
+        LoggerServer loggerServer;
         private IContainer components;
 
         public StudyService()
@@ -32,6 +33,9 @@ namespace StudyServer
         /// </summary>
         private void StartServer()
         {
+            loggerServer = new LoggerServer(); // write this machine's logs into the daily files
+            loggerServer.Start();
+
             LoggerClient.Log.LogInformation("StudyServer", "Starting Study Server functions");
 
             SYNEVELUtilityInfoBag topology = new SYNEVELUtilityInfoBag();
@@ -100,6 +104,13 @@ namespace StudyServer
             }
 
             LoggerClient.Log.LogInformation("StudyServer", "Study Server functions stopped");
+
+            // stop the log server
+            if (loggerServer != null)
+            {
+                loggerServer.Dispose();
+                loggerServer = null;
+            }
         }
 
         protected override void OnStart(string[] args)

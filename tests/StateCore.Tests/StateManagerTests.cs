@@ -16,7 +16,7 @@ namespace StateCore.Tests
 	/// </summary>
 	public class Classroom : IDisposable
 	{
-		private static int s_iNextPort = 26310;
+		private static int s_iNextPort = 28600;
 		public readonly ConnectivityServer Server;
 		public readonly StateManager Administrator, Tutor, Student;
 		public IUser TutorUser, StudentUser;
