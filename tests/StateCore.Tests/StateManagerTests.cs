@@ -158,6 +158,25 @@ namespace StateCore.Tests
 		}
 
 		[Fact]
+		public void TheAdministratorReconnectsWhenDisconnectedAndKeepsTheState()
+		{
+			using (Classroom c = new Classroom(false))
+			{
+				// As the StudyServer does: connect again whenever IXVIRO goes disconnected.
+				c.Administrator.Interface.Events.eventDisconnected += () => c.Administrator.Interface.Connect(UserType.Administrator, c.Host, true);
+				c.Tutor.Interface.Events.eventDisconnected += () => c.Tutor.Interface.Connect(UserType.Tutor, c.Host, true);
+				IClassRoom room0 = Classroom.Room(c.Tutor);
+				c.Tutor.CommonOperations.SetState(room0, c.TutorUser, Bag("Kept", 1, true));
+				Classroom.WaitFor(() => 1.Equals(room0.UserListInterface.GetUserInterface(c.TutorUser).StateListInterface.GetProperty("Kept")));
+
+				c.Server.Stop();
+				c.Server.Start();
+				c.JoinStudent();
+				Assert.Equal(1, Classroom.Room(c.Student).UserListInterface.GetUserInterface(c.TutorUser).StateListInterface.GetProperty("Kept"));
+			}
+		}
+
+		[Fact]
 		public void InheritedStateReachesEachUserButIsRaisedOnlyOnItsOwnMachineUnlessVisibleToAll()
 		{
 			using (Classroom c = new Classroom())
