@@ -87,9 +87,8 @@ namespace SYNEVEL
 
 			if ( a_Utilities.SYNEVELIsUtil( 7 ) && m_PlayerMgr == null )
 			{
-				m_PlayerMgr = new NPlayerApi.CPlayerApi();
+				m_PlayerMgr = new NPlayerApi.CPlayerApi( this, null );
 				m_PlayerMgr.SynevelInstance = this;
-				m_PlayerMgr.iReceiver = this;
 				m_PlayerMgr.EventCallback += new NCommon.eventcallbackdelegate( EventCallbackFunction );
 				m_PlayerMgr.AnnotationCallback += new NCommon.annotationcallbackdelegate( EventCallbackFunction );
 				m_PlayerMgr.EventTimelineInfo += new NCommon.timelineinfoeventdelegate( TimelineCallback );
