@@ -6,6 +6,9 @@ using System.Windows.Forms;
 using System.Threading;
 using NDxNet;
 using NDxNet.Device;
+// DirectShow is the stand-in of stubs/DirectShow here: its objects come from DsActivator and are let go by DsMarshal.
+using Activator = NDxNet.DsActivator;
+using Marshal = NDxNet.DsMarshal;
 
 namespace NDxsPlay
 {
@@ -53,8 +56,8 @@ namespace NDxsPlay
 		private long m_DciDspCounter = 0;
 		private byte[] m_dDciDspBuf = null;
 
-		[DllImport("ole32.dll")]
-		public static extern int CreateBindCtx(int reserved, out System.Runtime.InteropServices.UCOMIBindCtx ppbc);
+		// ole32's bind context is COM, which the DirectShow stand-in does without: it hands out none.
+		public static int CreateBindCtx(int reserved, out System.Runtime.InteropServices.UCOMIBindCtx ppbc) { ppbc = null; return 0; }
 
 		private int GetBaseFilter(Guid clsid, string filtername, out NDxNet.IBaseFilter afilter) 
 		{
@@ -74,7 +77,7 @@ namespace NDxsPlay
 				throw new NotImplementedException(@"System Device Enumerator");
 			}
 
-			comobj = System.Activator.CreateInstance(sysdevenum);
+			comobj = Activator.CreateInstance(sysdevenum);
 			NDxNet.Device.ICreateDevEnum enumDev = (NDxNet.Device.ICreateDevEnum) comobj;
 
 			Result = enumDev.CreateClassEnumerator(ref clsid, out classenum, 0);
@@ -417,7 +420,7 @@ namespace NDxsPlay
 			m_UseDciDsp = false;
 
 			comtype = System.Type.GetTypeFromCLSID(NDxNet.Clsid.FilterGraph);
-			mGraphO = System.Activator.CreateInstance(comtype);
+			mGraphO = Activator.CreateInstance(comtype);
 
 			mGraph = (NDxNet.IGraphBuilder)mGraphO;
 

@@ -6,6 +6,9 @@ namespace NDxsPlay
 	using System.Windows.Forms;
 	using System.Security.Permissions;
 	using NDxNet;
+	// DirectShow is the stand-in of stubs/DirectShow here: its objects come from DsActivator and are let go by DsMarshal.
+	using Activator = NDxNet.DsActivator;
+	using Marshal = NDxNet.DsMarshal;
 
 	[PermissionSet(SecurityAction.Demand,Name="FullTrust")]
 	public class AudioStreamer : IDisposable

@@ -20,6 +20,10 @@ using NCommon;
 using NCSharpFilters;
 using System.Diagnostics;
 using WMEncoderLib;
+using NDxsPlay;
+// DirectShow is the stand-in of stubs/DirectShow here: its objects come from DsActivator and are let go by DsMarshal.
+using Activator = NDxNet.DsActivator;
+using Marshal = NDxNet.DsMarshal;
 
 
 namespace NDxShHelper
@@ -259,7 +263,7 @@ namespace NDxShHelper
                 // The video source is added next to the audio source. The same object is cast to a
                 // property bag so screen capture settings can be written by name.
                 WMEncoderLib.IWMEncVideoSource2 iVideoSource = (WMEncoderLib.IWMEncVideoSource2)iWmEncSourceGroup.AddSource(WMEncoderLib.WMENC_SOURCE_TYPE.WMENC_VIDEO);//ticket 6324  needs video source for avq to show in preview
-                NDxNet.IPropertyBag ipropbag = (NDxNet.IPropertyBag)iVideoSource;
+                NDxNet.Device.IPropertyBag ipropbag = (NDxNet.Device.IPropertyBag)iVideoSource;
                 iVideoSource.SetInput("ScreenCap://ScreenCapture1", "", "");
 
                 
@@ -342,7 +346,7 @@ namespace NDxShHelper
 		/// <summary>
 		/// Converts infile to WMA at outfile with the given profile, replacing any existing
 		/// outfile. A missing infile returns EWmaFormatNotSupported without touching either file;
-		/// otherwise infile is deleted afterward whether the codec succeeded or not.
+		/// otherwise infile is deleted afterward unless the codec threw.
 		/// </summary>
 		public TError wmaconv(int profile,string infile,string outfile)
 		{
@@ -364,13 +368,13 @@ namespace NDxShHelper
 			}
 			catch(Exception e)
 			{
-				// An exception is reported as two messages and leaves result at 0, so the method
-				// then deletes infile and returns ENoError. Reporting needs the two-delegate
-				// constructor.
+				// An exception is reported as two messages and keeps infile. Reporting needs the
+				// two-delegate constructor.
 				iStCallback(TProperty.EMessage, "WmaConv failed: ");
 				iECallback(TEventCallback.EMessage);
 				iStCallback(TProperty.EMessage, e.Message);
 				iECallback(TEventCallback.EMessage);
+				return TError.EWmaFormatNotSupported;
 			}
 			// A nonzero codec result still deletes the input before the error is returned.
 			if(result != 0)
@@ -440,7 +444,7 @@ namespace NDxShHelper
 		/// </summary>
 		public string SilenceWavFile(double aSilence)
 		{
-			string outfile = this.iTempPath+"\\"+aSilence+System.Convert.ToString(System.Diagnostics.Process.GetCurrentProcess().Id)+".wav";
+			string outfile = Path.Combine(this.iTempPath,aSilence+System.Convert.ToString(System.Diagnostics.Process.GetCurrentProcess().Id)+".wav");
 			this.SetOutFile(outfile);
 
 			//fill the wav file with silence
@@ -1716,7 +1720,7 @@ namespace NDxShHelper
 		public TError PrepareVoip(ref string aOutFileName,int aVoipCount)
 		{
 			ulBytesWritten=0;
-			string tmp= System.Environment.GetEnvironmentVariable("temp");
+			string tmp= System.Environment.GetEnvironmentVariable("temp") ?? Path.GetTempPath();
 			if(tmp.Length<=0)
 			{
 				tmp = System.Environment.GetEnvironmentVariable("TMP");
@@ -1726,7 +1730,7 @@ namespace NDxShHelper
 					return TError.ETempDirNotFound;
 			}
 			
-			string outfile=tmp+"\\"+"Voip";
+			string outfile=Path.Combine(tmp,"Voip");
 			outfile=outfile+System.Convert.ToString(System.Diagnostics.Process.GetCurrentProcess().Id);
 			outfile=outfile+aVoipCount;
 			outfile=outfile+".wav";
@@ -1817,7 +1821,7 @@ namespace NDxShHelper
             try
             {
                 this.iCreatedPath = true;
-                this.iTempPath = System.Environment.GetEnvironmentVariable("TEMP");
+                this.iTempPath = System.Environment.GetEnvironmentVariable("TEMP") ?? Path.GetTempPath();
                 if (iTempPath.Length <= 0)
                 {
                     this.iTempPath = System.Environment.GetEnvironmentVariable("TMP");
@@ -1831,7 +1835,7 @@ namespace NDxShHelper
                     }
                     else
                     {
-                        this.iTempPath = this.iTempPath + @"\" + @"PridelioTmp" + System.Convert.ToString(System.Diagnostics.Process.GetCurrentProcess().Id);
+                        this.iTempPath = Path.Combine(this.iTempPath, @"PridelioTmp" + System.Convert.ToString(System.Diagnostics.Process.GetCurrentProcess().Id));
                     }
                 }
                 else
@@ -1842,7 +1846,7 @@ namespace NDxShHelper
                     }
                     else
                     {
-                        this.iTempPath = this.iTempPath + @"\" + @"PridelioTmp" + System.Convert.ToString(System.Diagnostics.Process.GetCurrentProcess().Id);
+                        this.iTempPath = Path.Combine(this.iTempPath, @"PridelioTmp" + System.Convert.ToString(System.Diagnostics.Process.GetCurrentProcess().Id));
                     }
 
                 }
@@ -1866,7 +1870,7 @@ namespace NDxShHelper
 		/// <summary>
 		/// Stores the text between the last backslash and the last dot. In "C:\media\lesson1.wmv"
 		/// the slash is at 8 and the dot at 16, so Substring(9, 7) gives "lesson1". Forward slashes
-		/// are not treated as separators.
+		/// separate folders too.
 		/// </summary>
 		private void SetFilterName(string aFilename)
 		{
@@ -1874,7 +1878,7 @@ namespace NDxShHelper
 			int lastdotpos=0;
 			for(int i=0;i<aFilename.Length;i++)
 			{
-				if(aFilename.Substring(i,1)=="\\")
+				if(aFilename.Substring(i,1)=="\\" || aFilename.Substring(i,1)=="/")
 				{lastslashpos=i;}
 				else if(aFilename.Substring(i,1)==".")
 				{lastdotpos=i;}			
@@ -2016,7 +2020,7 @@ namespace NDxShHelper
 
         /// <summary>
         /// Renders infile, sends video to a Null Renderer, and detaches the audio renderer plus a
-        /// DC-DSP Filter if one is present. It then attaches WM ASF Writer to the decoded audio,
+        /// DC-DSP Filter if one is present. It then attaches WM ASF Writer, writing outfile, to the decoded audio,
         /// runs to completion and deletes infile. Early error returns keep infile and leave the
         /// graph for Dispose.
         /// </summary>
@@ -2111,6 +2115,7 @@ namespace NDxShHelper
 
 							return TError.ECouldNotCreateWmaFilter;
 						}
+						((IFileSinkFilter)iDataGraph).SetFileName(outfile,null);
 						iGraphBuilder.AddFilter(iDataGraph,null);
 
 						this.iGraphDataObject=null;
@@ -2196,7 +2201,7 @@ namespace NDxShHelper
             origpath = Path.GetDirectoryName(infile);
             origFileName = Path.GetFileName(outfile);
             origFileName = origFileName + "t";
-            tmpfilename = origpath + "\\" + origFileName;
+            tmpfilename = Path.Combine(origpath, origFileName);
             try
             {
                 // The three paths are first reported as messages, which requires the two-delegate
@@ -2864,7 +2869,7 @@ namespace NDxShHelper
 			// folder C:\T\w, lesson1, process 42 and counter 0 give C:\T\w\lesson1420.wav. It uses
 			// the same chain as OutPutWavb but seeks before detaching the renderer.
 			this.SetFilterName(aAnnotation.iFilename);
-			string outfile=this.iTempPath+"\\"+this.iVFilterName+System.Convert.ToString(System.Diagnostics.Process.GetCurrentProcess().Id)+iCounter+".wav";
+			string outfile=Path.Combine(this.iTempPath,this.iVFilterName+System.Convert.ToString(System.Diagnostics.Process.GetCurrentProcess().Id)+iCounter+".wav");
 			iCounter++;
 			// A .wav input whose header matches iFormat in channels, rate and bits is copied
 			// whole, and the window is ignored. Offsets 22, 24 and 34 assume the fmt chunk starts
@@ -3203,7 +3208,7 @@ namespace NDxShHelper
 				this.SetFilterName(aStudent.iPath);
 				// The name is built as in OutPutWav, from iTempPath, the base name, the process id
 				// and iCounter.
-				string outfile=this.iTempPath+"\\"+this.iVFilterName+System.Convert.ToString(System.Diagnostics.Process.GetCurrentProcess().Id)+iCounter+".wav";
+				string outfile=Path.Combine(this.iTempPath,this.iVFilterName+System.Convert.ToString(System.Diagnostics.Process.GetCurrentProcess().Id)+iCounter+".wav");
 
 				iCounter++;
 

@@ -17,5 +17,4 @@ namespace NDxShHelper
 
 	}
 
-	public delegate void dataIn(byte[] aData, int pipeId);
 }
