@@ -53,6 +53,32 @@ namespace NDirectX
              dvdplayer.dvd_key(e);
         }
 		
+		/// <summary>
+		/// Records the screen (the capture video track's window, else the whole screen) and the default audio
+		/// device into a temporary file through the encoder; StopGrabStream puts the file into the timeline.
+		/// </summary>
+		public void GrabStream() {
+			int iVideoTrack = 0; //dummy
+			int i;
+			TAnnotation aAnnotationData;
+			int stcnt = (int)this.GetPropertyInt(TProperty.eTimeLineMaxStates);
+			for (i=0; i<stcnt; i++) {
+				this.SetPropertyInt(TProperty.eTimeLineActualState, i);
+				aAnnotationData = (TAnnotation)this.GetPropertyAnnotation(TProperty.eTimeLineState, TAnnotationPropertyType.eAnnotationGetAll);
+				if (aAnnotationData.iId == i && aAnnotationData.iAVQTrackType == TAVQTrackType.eCaptureVideo) {
+					iVideoTrack = i;
+					break;
+				}
+			}
+			this.SetPropertyInt(TProperty.eTimeLineActualState, iVideoTrack);
+			TAnnotation data = (TAnnotation)this.GetPropertyAnnotation(TProperty.eTimeLineState, TAnnotationPropertyType.eAnnotationGetAll);
+			Rectangle screen = Screen.PrimaryScreen.Bounds;
+			Rectangle area = (data.iForm != null && data.iAVQTrackType == TAVQTrackType.eCaptureVideo) ? data.iForm.Bounds : screen;
+			grapper = new NDxShHelper.CDxShHelper();
+			iCFilename = Path.Combine(grapper.CreatePaths(false), "grab" + DateTime.Now.Ticks + ".wmv");
+			grapper.encode(area.Top, area.Left, area.Bottom, area.Right, screen.Bottom, screen.Right, iCFilename);
+		}
+
 		public void StopGrabStream() {
 			int iVideoTrack = 0; //dummy
 			int i;
@@ -62,7 +88,7 @@ namespace NDirectX
 			
 			for (i=0; i<stcnt; i++) {
 				this.SetPropertyInt(TProperty.eTimeLineActualState, i);
-				while (true) {
+				for (int wait = 0; wait < 10; wait++) { // bounded: an index whose slot is empty never answers
 					TAnnotation data = (TAnnotation)this.GetPropertyAnnotation(TProperty.eTimeLineState, TAnnotationPropertyType.eAnnotationGetAll);
 					if (i == data.iId) {
 						break;
@@ -105,7 +131,7 @@ namespace NDirectX
 			
 			for (i=0; i<stcnt; i++) {
 				this.SetPropertyInt(TProperty.eTimeLineActualState, i);
-				while (true) {
+				for (int wait = 0; wait < 10; wait++) { // bounded: an index whose slot is empty never answers
 					TAnnotation data = (TAnnotation)this.GetPropertyAnnotation(TProperty.eTimeLineState, TAnnotationPropertyType.eAnnotationGetAll);
 					if (i == data.iId) {
 						break;
@@ -121,7 +147,7 @@ namespace NDirectX
 			}
 			this.SetPropertyInt(TProperty.eTimeLineActualState, iVideoTrack);
 			TAnnotation Annotation;
-			while (true) {
+			for (int wait = 0; wait < 10; wait++) { // bounded: an index whose slot is empty never answers
 				Annotation = (TAnnotation)this.GetPropertyAnnotation(TProperty.eTimeLineState, TAnnotationPropertyType.eAnnotationGetAll);
 				if (iVideoTrack == Annotation.iId) {
 						break;
@@ -155,7 +181,7 @@ namespace NDirectX
 		
 			for (i=0; i<stcnt; i++) {
 				this.SetPropertyInt(TProperty.eTimeLineActualState, i);
-				while (true) {
+				for (int wait = 0; wait < 10; wait++) { // bounded: an index whose slot is empty never answers
 					TAnnotation data = (TAnnotation)this.GetPropertyAnnotation(TProperty.eTimeLineState, TAnnotationPropertyType.eAnnotationGetAll);
 					if (i == data.iId) {
 						break;
@@ -171,7 +197,7 @@ namespace NDirectX
 			}
 			this.SetPropertyInt(TProperty.eTimeLineActualState, iVideoTrack);
 			TAnnotation dataX;
-			while (true) {
+			for (int wait = 0; wait < 10; wait++) { // bounded: an index whose slot is empty never answers
 				dataX = (TAnnotation)this.GetPropertyAnnotation(TProperty.eTimeLineState, TAnnotationPropertyType.eAnnotationGetAll);
 				if (iVideoTrack == dataX.iId) {
 						break;
@@ -200,7 +226,7 @@ namespace NDirectX
 		public void ExitFullScreen() 
 			{
 			this.SetPropertyInt(TProperty.eTimeLineActualState, 0);
-			while (true) {
+			for (int wait = 0; wait < 10; wait++) { // bounded: an index whose slot is empty never answers
 				TAnnotation data = (TAnnotation)this.GetPropertyAnnotation(TProperty.eTimeLineState, TAnnotationPropertyType.eAnnotationGetAll);
 				if (0 == data.iId) {
 						break;
@@ -217,7 +243,7 @@ namespace NDirectX
 		public void SetFullScreen() 
 			{
 			this.SetPropertyInt(TProperty.eTimeLineActualState, 0);
-			while (true) {
+			for (int wait = 0; wait < 10; wait++) { // bounded: an index whose slot is empty never answers
 				TAnnotation data = (TAnnotation)this.GetPropertyAnnotation(TProperty.eTimeLineState, TAnnotationPropertyType.eAnnotationGetAll);
 				if (0 == data.iId) {
 						break;
