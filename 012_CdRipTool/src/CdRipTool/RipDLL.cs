@@ -30,6 +30,8 @@ namespace CdRipTool
   }
   #endregion
 
+  // CDRip.dll is not on this machine: stubs/CdDrive stands in for it under the same name (CDRIP_DLL binds the DLL).
+#if CDRIP_DLL
   public static class  CdRipNative
   {
     #region DLL Interface
@@ -119,4 +121,5 @@ namespace CdRipTool
     #endregion
 
   }
+#endif
 }

@@ -16,7 +16,7 @@ namespace CdRipTool
     {
       InitializeComponent();
 
-      labelTargetFile.Text = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\MyRip.MFF";
+      labelTargetFile.Text = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "MyRip.MFF");
       toolTip.SetToolTip(labelTargetFile, labelTargetFile.Text);
     }
     #endregion
@@ -28,9 +28,9 @@ namespace CdRipTool
       {
         labelTargetFile.Text = value;
 
-        if (!labelTargetFile.Text.EndsWith("\\"))
+        if (!labelTargetFile.Text.EndsWith(Path.DirectorySeparatorChar.ToString()))
         {
-          labelTargetFile.Text += "\\";
+          labelTargetFile.Text += Path.DirectorySeparatorChar;
         }
         labelTargetFile.Text += "MyRip.MFF";
         toolTip.SetToolTip(labelTargetFile, labelTargetFile.Text);
@@ -139,7 +139,7 @@ namespace CdRipTool
 
       FileInfo fileInfo = new FileInfo(labelTargetFile.Text);
 
-      labelTargetFile.Text = fileInfo.DirectoryName + "\\" + fileInfo.Name.Substring(0, fileInfo.Name.Length - 4) + ".MFF";
+      labelTargetFile.Text = Path.Combine(fileInfo.DirectoryName, fileInfo.Name.Substring(0, fileInfo.Name.Length - 4) + ".MFF");
       toolTip.SetToolTip(labelTargetFile, labelTargetFile.Text);
     }
 
@@ -152,7 +152,7 @@ namespace CdRipTool
 
       FileInfo fileInfo = new FileInfo(labelTargetFile.Text);
 
-      labelTargetFile.Text = fileInfo.DirectoryName + "\\" + fileInfo.Name.Substring(0, fileInfo.Name.Length - 4) + ".WAV";
+      labelTargetFile.Text = Path.Combine(fileInfo.DirectoryName, fileInfo.Name.Substring(0, fileInfo.Name.Length - 4) + ".WAV");
       toolTip.SetToolTip(labelTargetFile, labelTargetFile.Text);
     }
 
@@ -165,7 +165,7 @@ namespace CdRipTool
 
       FileInfo fileInfo = new FileInfo(labelTargetFile.Text);
 
-      labelTargetFile.Text = fileInfo.DirectoryName + "\\" + fileInfo.Name.Substring(0, fileInfo.Name.Length - 4) + ".WMA";
+      labelTargetFile.Text = Path.Combine(fileInfo.DirectoryName, fileInfo.Name.Substring(0, fileInfo.Name.Length - 4) + ".WMA");
       toolTip.SetToolTip(labelTargetFile, labelTargetFile.Text);
     }
 
@@ -178,7 +178,7 @@ namespace CdRipTool
 
       FileInfo fileInfo = new FileInfo(labelTargetFile.Text);
 
-      labelTargetFile.Text = fileInfo.DirectoryName + "\\" + fileInfo.Name.Substring(0, fileInfo.Name.Length - 4) + ".MP3";
+      labelTargetFile.Text = Path.Combine(fileInfo.DirectoryName, fileInfo.Name.Substring(0, fileInfo.Name.Length - 4) + ".MP3");
       toolTip.SetToolTip(labelTargetFile, labelTargetFile.Text);
     }
     #endregion

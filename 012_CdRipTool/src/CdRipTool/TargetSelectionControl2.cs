@@ -4,6 +4,7 @@ using System.Text;
 using System.Windows.Forms;
 using StudentLocalization;
 using System.Drawing;
+using System.IO;
 using NDxCdController;
 
 namespace CdRipTool {
@@ -52,7 +53,7 @@ namespace CdRipTool {
         public bool RipToSingleFile { get { return checkBoxRipToSingleFile.Checked; } }
         public bool AutomaticBookmarks { get { return checkBoxCreateBookmarks.Checked; } }
         //Return path ending always in \
-        public string RipFolder { get { if (labelRipTargetFolder.Text.EndsWith("\\")) return labelRipTargetFolder.Text; else return labelRipTargetFolder.Text + "\\"; } }
+        public string RipFolder { get { if (labelRipTargetFolder.Text.EndsWith(Path.DirectorySeparatorChar.ToString())) return labelRipTargetFolder.Text; else return labelRipTargetFolder.Text + Path.DirectorySeparatorChar; } }
         public string RipFilePrefix { get { return textBoxPrefix.Text; } }
 
         //Return all tracks to rip as list.
@@ -234,8 +235,8 @@ namespace CdRipTool {
             if (res != DialogResult.OK)
                 return;
 
-            if (!dlg.SelectedPath.EndsWith("\\"))
-                dlg.SelectedPath = dlg.SelectedPath + "\\";
+            if (!dlg.SelectedPath.EndsWith(Path.DirectorySeparatorChar.ToString()))
+                dlg.SelectedPath = dlg.SelectedPath + Path.DirectorySeparatorChar;
 
             labelRipTargetFolder.Text = dlg.SelectedPath;
             toolTip.SetToolTip(labelRipTargetFolder, labelRipTargetFolder.Text);
