@@ -143,8 +143,9 @@ namespace CdRipTool {
             char drive = sourceSelection.SelectedDrive;
 
             // One file a track, or one file for all of them; an MFF holds the tracks' audio one a track.
+            bool single = targetSelectionForAudioCD.RipToSingleFile && format != RipFormat.MFF;
             List<int[]> jobs = new List<int[]>();
-            if (targetSelectionForAudioCD.RipToSingleFile && format != RipFormat.MFF)
+            if (single)
                 jobs.Add(tracks.ToArray());
             else
                 foreach (int track in tracks)
@@ -152,12 +153,12 @@ namespace CdRipTool {
             ripJobs = jobs.ToArray();
 
             SetWorking(true);
-            worker = new Thread(delegate() { Rip(drive, format, name, bookmarks); });
+            worker = new Thread(delegate() { Rip(drive, format, name, !single, bookmarks); });
             worker.IsBackground = true;
             worker.Start();
         }
 
-        private void Rip(char drive, RipFormat format, string name, bool bookmarks) {
+        private void Rip(char drive, RipFormat format, string name, bool perTrack, bool bookmarks) {
             List<string> files = new List<string>();
             int error = 0;
             CdRipNative.SetProgressCallBack(progressHandler);
@@ -168,7 +169,7 @@ namespace CdRipTool {
             }
             try {
                 for (ripJob = 0; ripJob < ripJobs.Length && error == 0; ripJob++) {
-                    string file = name + (ripJobs.Length > 1 || format == RipFormat.MFF ? (ripJobs[ripJob][0] + 1).ToString("00") : "") + ".WAV";
+                    string file = name + (perTrack ? (ripJobs[ripJob][0] + 1).ToString("00") : "") + ".WAV";
                     if (format != RipFormat.WAV)
                         file = Path.Combine(Path.GetTempPath(), Path.GetFileName(file));
                     files.Add(file);

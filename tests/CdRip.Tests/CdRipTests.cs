@@ -1,0 +1,205 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Runtime.InteropServices.ComTypes;
+using System.Windows.Forms;
+using CdRipTool;
+using Shell32;
+using WIN32API.CORE.WinMM;
+using Xunit;
+
+namespace CdRip.Tests
+{
+    // One collection: the stand-in drive and sound devices are folders named once per process.
+    [Collection("CD drive")]
+    public class CdRipTests
+    {
+        private static readonly string Root = Path.Combine(Path.GetTempPath(), "CdRipTests-" + Guid.NewGuid().ToString("N"));
+        private static readonly byte[] Track1 = Samples(2400, 7);
+        private static readonly byte[] Track2 = Samples(3200, 11);
+
+        static CdRipTests()
+        {
+            Directory.CreateDirectory(Path.Combine(Root, "disc"));
+            Directory.CreateDirectory(Path.Combine(Root, "sound"));
+            Environment.SetEnvironmentVariable("CDDRIVE_DIR", Path.Combine(Root, "disc"));
+            Environment.SetEnvironmentVariable("SOUNDDEVICES_DIR", Path.Combine(Root, "sound"));
+            WriteWave(Path.Combine(Root, "disc", "01.wav"), Track1);
+            WriteWave(Path.Combine(Root, "disc", "02.wav"), Track2);
+        }
+
+        private readonly string output = Path.Combine(Root, Guid.NewGuid().ToString("N"));
+
+        private static byte[] Samples(int count, int seed)
+        {
+            var data = new byte[count * 2];
+            for (int i = 0; i < count; i++)
+            {
+                BitConverter.GetBytes((short)((i * seed) % 20000 - 10000)).CopyTo(data, i * 2);
+            }
+            return data;
+        }
+
+        private static void WriteWave(string path, byte[] data)
+        {
+            using (var wave = new WaveWriter(path, 8000, 1, 16, false))
+            {
+                wave.Write(data, 0, data.Length);
+            }
+        }
+
+        private static byte[] ReadWave(string path)
+        {
+            using (var wave = new WaveReader(path, false))
+            {
+                var data = new byte[wave.Length];
+                wave.Read(data, 0, data.Length);
+                return data;
+            }
+        }
+
+        private static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true)[0];
+        }
+
+        private static void WaitFor(Func<bool> done)
+        {
+            DateTime end = DateTime.Now.AddSeconds(10);
+            while (!done() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+            Assert.True(done());
+        }
+
+        // Starts the wizard at the CD step, ripping to the output folder as WAV.
+        private RipWizard OpenCd()
+        {
+            Directory.CreateDirectory(this.output);
+            var wizard = new RipWizard();
+            wizard.Show();
+            Find<Button>(wizard, "buttonNext").PerformClick();
+            var cd = wizard.Controls.OfType<TargetSelectionControl2>().Single();
+            cd.TargetPath = this.output;
+            Find<RadioButton>(cd, "radioButtonWAV").Checked = true;
+            return wizard;
+        }
+
+        private static void Rip(RipWizard wizard)
+        {
+            Find<Button>(wizard, "buttonNext").PerformClick();
+            WaitFor(() => Find<Label>(wizard, "labelStatus").Text.StartsWith("Tracks ripped"));
+        }
+
+        [Fact]
+        public void RipsBothTracksIntoOneWaveFile()
+        {
+            RipWizard wizard = this.OpenCd();
+            Rip(wizard);
+            Assert.Equal(Track1.Concat(Track2).ToArray(), ReadWave(Path.Combine(this.output, "Track.WAV")));
+            wizard.Close();
+        }
+
+        [Fact]
+        public void RipsTheCheckedTracksOneFileEachNamedAfterTheirTrack()
+        {
+            RipWizard wizard = this.OpenCd();
+            var cd = wizard.Controls.OfType<TargetSelectionControl2>().Single();
+            Find<CheckBox>(cd, "checkBoxRipToSingleFile").Checked = false;
+            cd.Controls.Find("panelTracks", true)[0].Controls.OfType<CheckBox>().First().Checked = false;
+            Find<TextBox>(cd, "textBoxPrefix").Text = "Lesson";
+            Rip(wizard);
+            Assert.Equal(new[] { "Lesson02.WAV" }, Directory.GetFiles(this.output).Select(Path.GetFileName));
+            Assert.Equal(Track2, ReadWave(Path.Combine(this.output, "Lesson02.WAV")));
+            wizard.Close();
+        }
+
+        [Fact]
+        public void PlayLinkPlaysItsTrackUntilTheTrackEnds()
+        {
+            RipWizard wizard = this.OpenCd();
+            var cd = wizard.Controls.OfType<TargetSelectionControl2>().Single();
+            LinkLabel play = cd.Controls.Find("panelTracks", true)[0].Controls.OfType<LinkLabel>().Last();
+            // The dialog is modal: it returns once the track's time is over.
+            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(play, new object[] { EventArgs.Empty });
+            Assert.Equal(Track2, ReadWave(Path.Combine(Root, "sound", "Speakers.wav")));
+            wizard.Close();
+        }
+
+        [Fact]
+        public void RecordsTheLoopbackIntoAWaveFile()
+        {
+            byte[] played = Samples(2000, 5);
+            WriteWave(Path.Combine(Root, "sound", "Speakers.wav"), played);
+            Directory.CreateDirectory(this.output);
+            var wizard = new RipWizard();
+            wizard.Show();
+            Find<RadioButton>(wizard, "radioButtonInternetAudio").Checked = true;
+            Find<Button>(wizard, "buttonNext").PerformClick();
+            var target = wizard.Controls.OfType<TargetSelectionControl>().Single();
+            target.TargetPath = this.output;
+            Find<RadioButton>(target, "radioButtonWAV").Checked = true;
+            Find<Button>(wizard, "buttonNext").PerformClick();
+            WaitFor(() => Find<Label>(wizard, "labelStatus").Text.StartsWith("Recorded:"));
+            Assert.Equal(played, ReadWave(Path.Combine(this.output, "MyRip.WAV")));
+            wizard.Close();
+        }
+
+        // The shell: one connection point that hands the advised sinks back to the test.
+        private class Shell : IConnectionPointContainer, IConnectionPoint
+        {
+            public Guid Interface;
+            public readonly Dictionary<int, object> Sinks = new Dictionary<int, object>();
+            private int cookie;
+
+            public void FindConnectionPoint(ref Guid riid, out IConnectionPoint ppCP) { this.Interface = riid; ppCP = this; }
+            public void EnumConnectionPoints(out IEnumConnectionPoints ppEnum) { throw new NotSupportedException(); }
+            public void GetConnectionInterface(out Guid pIID) { pIID = this.Interface; }
+            public void GetConnectionPointContainer(out IConnectionPointContainer ppCPC) { ppCPC = this; }
+            public void Advise(object pUnkSink, out int pdwCookie) { pdwCookie = ++this.cookie; this.Sinks[pdwCookie] = pUnkSink; }
+            public void Unadvise(int dwCookie) { this.Sinks.Remove(dwCookie); }
+            public void EnumConnections(out IEnumConnections ppEnum) { throw new NotSupportedException(); }
+        }
+
+        private static T Events<T>(Shell shell)
+        {
+            var bridge = (ComEventInterfaceAttribute)typeof(T).GetCustomAttributes(typeof(ComEventInterfaceAttribute), false)[0];
+            return (T)Activator.CreateInstance(bridge.EventProvider, shell);
+        }
+
+        [Fact]
+        public void ShellEventsReachOnlyTheirHandlerUntilItIsRemoved()
+        {
+            var view = new Shell();
+            var viewEvents = Events<DShellFolderViewEvents_Event>(view);
+            int selections = 0;
+            DShellFolderViewEvents_SelectionChangedEventHandler selected = () => selections++;
+            viewEvents.SelectionChanged += selected;
+            viewEvents.VerbInvoked += () => true;
+            Assert.Equal(typeof(DShellFolderViewEvents).GUID, view.Interface);
+            var sinks = view.Sinks.Values.Cast<DShellFolderViewEvents_SinkHelper>().ToList();
+            sinks.ForEach(s => s.SelectionChanged());
+            Assert.Equal(1, selections);
+            Assert.Equal(new[] { false, true }, sinks.Select(s => s.VerbInvoked()));
+            viewEvents.SelectionChanged -= selected;
+            Assert.Equal(new[] { sinks[1] }, view.Sinks.Values);
+
+            var search = new Shell();
+            var searchEvents = Events<DSearchCommandEvents_Event>(search);
+            int completed = 0;
+            searchEvents.SearchStart += () => { };
+            searchEvents.SearchComplete += () => completed++;
+            Assert.Equal(typeof(DSearchCommandEvents).GUID, search.Interface);
+            foreach (DSearchCommandEvents_SinkHelper sink in search.Sinks.Values)
+            {
+                sink.SearchComplete();
+            }
+            Assert.Equal(1, completed);
+        }
+    }
+}
