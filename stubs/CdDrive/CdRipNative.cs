@@ -2,8 +2,10 @@
 // its callers use, over the stand-in drive of CdDrive.cs. Tracks are numbered from 0. ExtractTracks copies the
 // samples of the given tracks, one after another, into one WAV file; while it runs the progress callback gets
 // (sectors read, sectors to read) and the track callback (tracks done, tracks to rip) at the start of each track.
-// It returns 0, or an error code that GetError gives too.
+// It returns 0, or an error code that GetError gives too (1 no disc, 2 no such track, 3 stopped, 4 tracks of
+// different formats, 5 the file can't be written).
 using System;
+using System.IO;
 using WIN32API.CORE.WinMM;
 
 namespace CdRipTool
@@ -17,6 +19,7 @@ namespace CdRipTool
         private const int ErrorNoTrack = 2;
         private const int ErrorStopped = 3;
         private const int ErrorFormat = 4;
+        private const int ErrorWrite = 5;
 
         private static string[] tracks;
         private static TrackProgressHandler progress;
@@ -133,6 +136,14 @@ namespace CdRipTool
                     }
                 }
                 return 0;
+            }
+            catch (IOException)
+            {
+                return error = ErrorWrite;
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return error = ErrorWrite;
             }
             finally
             {

@@ -120,6 +120,20 @@ namespace CdRip.Tests
         }
 
         [Fact]
+        public void RipIntoAMissingFolderReportsTheFailureAndCanBeRepeated()
+        {
+            RipWizard wizard = this.OpenCd();
+            var cd = wizard.Controls.OfType<TargetSelectionControl2>().Single();
+            cd.TargetPath = Path.Combine(this.output, "missing");
+            Find<Button>(wizard, "buttonNext").PerformClick();
+            WaitFor(() => Find<Label>(wizard, "labelStatus").Text.StartsWith("Ripping failed"));
+            Assert.True(Find<Button>(wizard, "buttonNext").Enabled);
+            cd.TargetPath = this.output;
+            Rip(wizard);
+            wizard.Close();
+        }
+
+        [Fact]
         public void PlayLinkPlaysItsTrackUntilTheTrackEnds()
         {
             RipWizard wizard = this.OpenCd();

@@ -151,6 +151,8 @@ namespace CdRipTool {
                 foreach (int track in tracks)
                     jobs.Add(new int[] { track });
             ripJobs = jobs.ToArray();
+            ripPercent = 0;
+            progressBar.Value = 0;
 
             SetWorking(true);
             worker = new Thread(delegate() { Rip(drive, format, name, !single, bookmarks); });
