@@ -484,6 +484,46 @@ public void SortStudenFiles()
 			}
 		}
 		
+		/// <summary>
+		/// Joins the student's takes, in timeline order with silence between them, into one WAV at aFilename in the
+		/// player's format; the takes' files go. Reports EventCall_SaveRecording through the callback.
+		/// </summary>
+		public void SaveRecording(String aFilename)
+		{
+			TError iError = TError.ENoError;
+			NDxShHelper.CDxShHelper helper = new NDxShHelper.CDxShHelper();
+			helper.SetFormat((int)this.GetPropertyInt(TProperty.PropertyInt_SamplesPerSec), (short)this.GetPropertyInt(TProperty.PropertyInt_Channels), (short)this.GetPropertyInt(TProperty.PropertyInt_BitsPerSample));
+			helper.CreatePaths(false);
+			long written = 0;
+			long samples = 0;
+			SortStudenFiles();
+			if (iStudentFiles.Count == 0)
+				iError = TError.EFileErrorTempDir;
+			if (File.Exists(aFilename))
+				File.Delete(aFilename);
+			for (int i = 0; i < iStudentFiles.Count && iError == TError.ENoError; i++)
+			{
+				NCommon.Studentfiles take = iStudentFiles[i] as NCommon.Studentfiles;
+				string gap = null;
+				if (take.timelinepos > written)
+				{
+					gap = helper.SilenceWavFile(take.timelinepos - written);
+					iError = helper.JoinFiles(gap, aFilename, false, ref samples);
+				}
+				string part = helper.OutPutWavStud(ref take, ref iError);
+				if (iError == TError.ENoError)
+					iError = helper.JoinFiles(part, aFilename, i == iStudentFiles.Count - 1, ref samples);
+				error(part, take.iPath);
+				if (gap != null)
+					File.Delete(gap);
+				written = Math.Max(written, take.timelinepos) + take.period;
+			}
+			iStudentFiles.Clear();
+			helper.Dispose();
+			if (iCallback != null)
+				iCallback(iError, TEventCall.EventCall_SaveRecording);
+		}
+
 		private void error(String aProg, String aStud)
 		{
 			IOException iIOe = null;

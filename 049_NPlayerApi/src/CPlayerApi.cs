@@ -774,7 +774,7 @@ namespace NPlayerApi
 		}
 		public virtual void OnEndAudioCaptureStream()
 		{
-
+			this.CloseVoipWriter();
 		}
 		public virtual void OnBeginAudioPlaybackStream(int a_lSamplingRate)
 		{
@@ -800,9 +800,30 @@ namespace NPlayerApi
 			{
 				this.iTimeline.OnAudioCaptureStreamData(a_pData, ulBytes, (int)this.captureSampleRate);
 			}
+			this.OpenVoipWriter(Bytes(a_pData, ulBytes), ulBytes, this.CaptureFormat());
 		}
+		/// <summary>
+		/// Writes the student's stream data to the take's WAV, opening one (in the temp folder, its start on the
+		/// timeline noted) for the first data of a take.
+		/// </summary>
 		private void OpenVoipWriter(byte[] aData, uint datalen, WaveFormat wf)
 		{
+			voipmutex.WaitOne();
+			try
+			{
+				if(this.iVoipWriter == null)
+				{
+					this.iVoipWriter = new CDxShHelper();
+					this.iVoipWriter.SetFormat(wf.SamplesPerSecond, wf.Channels, wf.BitsPerSample);
+					this.iVoipWriter.PrepareVoip(ref this.iRecordedVoip, this.iVoipFileCount++);
+					this.iVoipStartTime = (int)GetPropertyInt(TProperty.PropertyInt_CurrentPosition);
+				}
+				this.iVoipWriter.WriteVoip(aData, datalen);
+			}
+			finally
+			{
+				voipmutex.ReleaseMutex();
+			}
 		}
 
 

@@ -221,6 +221,17 @@ namespace NPlayerApi
 		}
 		#endregion
 
+		/// <summary>
+		/// Hands the queue's next entry to iOpenDelegate, except while the player resets.
+		/// </summary>
+		private void OnTimer(object sender, System.EventArgs e)
+		{
+			if(!resetting && iOpenDelegate != null)
+			{
+				FireNext();
+			}
+		}
+
 		private void DummyForm_Load(object sender, System.EventArgs e)
 		{
 			// deze form wil je niet zien.

@@ -56,7 +56,23 @@ namespace NCommon
 		call_smccplugin_generatefiles,
 		call_smccplugin_abortprocess,
 		call_smccplugin_finished,
-		TReqRestart = call_smccplugin_finished
+		TReqRestart = call_smccplugin_finished,
+		// The host's player commands (049's EventCall): no part names them otherwise.
+		EventCall_Play,
+		EventCall_Pause,
+		EventCall_Stop,
+		EventCall_Record,
+		EventCall_Speak,
+		EventCall_Repeat,
+		EventCall_Recap,
+		eDvdStop,
+		eDvdPause,
+		eDvdForward,
+		eDvdNextChapter,
+		eDvdPrevChapter,
+		eDvdRootMenu,
+		eDvdTitleMenu,
+		eDvdFullScreen
 	}
 
 	public enum TEventCallback
