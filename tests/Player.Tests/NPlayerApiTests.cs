@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using NCommon;
+using NPlayerApi;
+using WIN32API.CORE.WinMM;
+using Xunit;
+
+namespace Player.Tests
+{
+	[Collection("Media")]
+	public class NPlayerApiTests : IDisposable
+	{
+		readonly MediaFolder media;
+		readonly CPlayerApi player = new CPlayerApi();
+		readonly List<string> calls = new List<string>();
+		readonly List<TEventCallback> events = new List<TEventCallback>();
+
+		public NPlayerApiTests(MediaFolder aMedia)
+		{
+			media = aMedia;
+			player.AnnotationCallback += delegate(TAnnotationCallType type, ref TAnnotation a)
+			{
+				lock (calls) calls.Add(type + " " + a.iId + (type == TAnnotationCallType.EStart && a.iType == TAnnotationType.TSubtitle ? " " + a.iData : ""));
+			};
+			player.EventCallback += delegate(TEventCallback e) { lock (events) events.Add(e); };
+		}
+
+		public void Dispose()
+		{
+			player.EventCall(TEventCall.EventCall_Close);
+			player.Dispose();
+		}
+
+		/// <summary>Pumps the window messages (the player's queue runs on them) until aDone, or fails.</summary>
+		static void Until(Func<bool> aDone)
+		{
+			DateTime end = DateTime.Now.AddSeconds(15);
+			while (!aDone())
+			{
+				Assert.True(DateTime.Now < end, "timed out");
+				Application.DoEvents();
+				Thread.Sleep(10);
+			}
+		}
+
+		bool Called(string aCall)
+		{
+			lock (calls) return calls.Contains(aCall);
+		}
+
+		TError Open(string aFile)
+		{
+			player.SetPropertyString(TProperty.PropertyString_Filepath, aFile);
+			TError error = player.EventCall(TEventCall.EventCall_Load);
+			Until(() => player.iOpened || error != TError.ENoError);
+			return error;
+		}
+
+		[Fact]
+		public void ALessonIsSavedOpenedAndPlayedWithItsAnnotationsAndSound()
+		{
+			string speakers = Path.Combine(SoundDevices.Folder, "Speakers.wav");
+			Assert.Equal(TError.ENoError, Open(media.Tones("program.wav", 22050, 1, 1000, 9000)));
+			TAnnotation subtitle = CCommon.AnnotationConstruct();
+			subtitle.iId = 1;
+			subtitle.iType = TAnnotationType.TSubtitle;
+			subtitle.iSubtitles.Add(300, 700, "Hello");
+			player.SetPropertyAnnotation(TProperty.PropertyString_CurrentAnnotationString, subtitle, TAnnotationPropertyType.PropertyAnnotation_String);
+			string lesson = Path.Combine(media.Folder, "lesson.mff");
+			player.SetPropertyString(TProperty.PropertyString_Filepath, lesson);
+			player.EventCall(TEventCall.EventCall_Save);
+			Until(() => File.Exists(lesson) && !player.saving);
+
+			player.EventCall(TEventCall.EventCall_Close);
+			lock (calls) calls.Clear();
+			Assert.Equal(TError.ENoError, Open(lesson));
+			Until(() => Called("ECreated 0") && Called("ECreated 1"));
+			Until(() => player.GraphData().iData != null);
+			Assert.Equal(100, player.GraphData().iData.Length);
+
+			player.EventCall(TEventCall.EventCall_Play);
+			Until(() => player.GetPropertyInt(TProperty.PropertyInt_CurrentPosition) >= 1000 && Called("EEnd 0"));
+			Assert.True(Called("EStart 0") && Called("EStart 1 Hello") && Called("EEnd 1"));
+			// The program track plays, as 16-bit stereo, from where the timeline started it (it looks every 350 ms).
+			using (WaveReader played = new WaveReader(speakers, false))
+			{
+				Assert.Equal(22050, played.SampleRate);
+				Assert.Equal(2, played.Channels);
+				Assert.InRange(played.Length, 22050 * 4 / 2, 22050 * 4);
+			}
+		}
+	}
+}
