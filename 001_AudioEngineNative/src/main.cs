@@ -212,7 +212,7 @@ namespace MixerNative
 	[MiscellaneousBits(64)]
 	[NativeCppClass]
 	[DebugInfoInPDB]
-	internal struct MixerHandle
+	public partial struct MixerHandle
 	{
 		[SpecialName]
 		public unsafe static void Join(MixerHandle* p, MixerHandle* t)

@@ -10,6 +10,21 @@ using Xunit;
 
 namespace Player.Tests
 {
+	/// <summary>The host's audio source as 003 makes it of its audio engine (001): capture goes to the receiver.</summary>
+	class EngineSource : EvbeVel.IExternalAudioSource
+	{
+		readonly CAudioInterface audio = new CAudioInterface(null);
+		EvbeVel.IExternalAudioReceiver receiver;
+
+		public void setExternalAudioReceiver(EvbeVel.IExternalAudioReceiver aReceiver) { receiver = aReceiver; }
+		public void removeExternalAudioReceiver(EvbeVel.IExternalAudioReceiver aReceiver) { }
+		public void StartExternalCaptureStream() { audio.StartRecord(2, "", true, receiver); }
+		public void StopExternalCaptureStream() { audio.StopRecord(2); }
+		public void StartExternalPlaybackStream() { audio.StartRecord(1, "Speakers", false, receiver); }
+		public void StopExternalPlaybackStream() { audio.StopRecord(1); }
+		public string GetActivePlaybackDevice() { return "Speakers"; }
+	}
+
 	[Collection("Media")]
 	public class NPlayerApiTests : IDisposable
 	{
@@ -90,6 +105,33 @@ namespace Player.Tests
 				Assert.Equal(22050, played.SampleRate);
 				Assert.Equal(2, played.Channels);
 				Assert.InRange(played.Length, 22050 * 4 / 2, 22050 * 4);
+			}
+		}
+	
+		[Fact]
+		public void TheStudentIsRecordedBesideTheProgramAndTheRecordingIsSaved()
+		{
+			Directory.CreateDirectory(SoundDevices.Folder);
+			File.Copy(media.Tones("voice.wav", 22050, 1, 3000, 6000), Path.Combine(SoundDevices.Folder, "Microphone.wav"), true);
+			player.iReceiver = new EngineSource();
+			string program = media.Tones("recorded.wav", 22050, 1, 1500, 9000);
+			Assert.Equal(TError.ENoError, Open(program));
+
+			player.EventCall(TEventCall.EventCall_Record);
+			Until(() => player.GetPropertyInt(TProperty.PropertyInt_CurrentPosition) >= 800);
+			player.EventCall(TEventCall.EventCall_Stop);
+			TGraphData levels = player.STGraphData();
+			Assert.True(levels.iData.Length > 5 && levels.iData[2] > 5000);
+			Assert.InRange(levels.iPeriod, 600, 1200);
+
+			player.EventCall(TEventCall.EventCall_SaveRecording);
+			Until(() => !player.saving);
+			Assert.Equal(Path.Combine(media.Folder, "recorded_student.wav"), player.iRecordedVoip);
+			using (WaveReader saved = new WaveReader(player.iRecordedVoip, false))
+			{
+				Assert.Equal(44100, saved.SampleRate);
+				Assert.Equal(2, saved.Channels);
+				Assert.InRange(saved.Length * 1000 / saved.BytesPerSecond, 600, 1300);
 			}
 		}
 	}
