@@ -43,6 +43,18 @@ namespace Player.Tests
 			return path;
 		}
 
+		/// <summary>Pumps the window messages (the player's queue runs on them) until aDone, or fails.</summary>
+		public static void Until(Func<bool> aDone)
+		{
+			DateTime end = DateTime.Now.AddSeconds(15);
+			while (!aDone())
+			{
+				Assert.True(DateTime.Now < end, "timed out");
+				System.Windows.Forms.Application.DoEvents();
+				System.Threading.Thread.Sleep(10);
+			}
+		}
+
 		public static long Milliseconds(string aPath)
 		{
 			using (WaveReader reader = new WaveReader(aPath, false))

@@ -49,18 +49,6 @@ namespace Player.Tests
 			player.Dispose();
 		}
 
-		/// <summary>Pumps the window messages (the player's queue runs on them) until aDone, or fails.</summary>
-		static void Until(Func<bool> aDone)
-		{
-			DateTime end = DateTime.Now.AddSeconds(15);
-			while (!aDone())
-			{
-				Assert.True(DateTime.Now < end, "timed out");
-				Application.DoEvents();
-				Thread.Sleep(10);
-			}
-		}
-
 		bool Called(string aCall)
 		{
 			lock (calls) return calls.Contains(aCall);
@@ -70,7 +58,7 @@ namespace Player.Tests
 		{
 			player.SetPropertyString(TProperty.PropertyString_Filepath, aFile);
 			TError error = player.EventCall(TEventCall.EventCall_Load);
-			Until(() => player.iOpened || error != TError.ENoError);
+			MediaFolder.Until(() => player.iOpened || error != TError.ENoError);
 			return error;
 		}
 
@@ -87,17 +75,17 @@ namespace Player.Tests
 			string lesson = Path.Combine(media.Folder, "lesson.mff");
 			player.SetPropertyString(TProperty.PropertyString_Filepath, lesson);
 			player.EventCall(TEventCall.EventCall_Save);
-			Until(() => File.Exists(lesson) && !player.saving);
+			MediaFolder.Until(() => File.Exists(lesson) && !player.saving);
 
 			player.EventCall(TEventCall.EventCall_Close);
 			lock (calls) calls.Clear();
 			Assert.Equal(TError.ENoError, Open(lesson));
-			Until(() => Called("ECreated 0") && Called("ECreated 1"));
-			Until(() => player.GraphData().iData != null);
+			MediaFolder.Until(() => Called("ECreated 0") && Called("ECreated 1"));
+			MediaFolder.Until(() => player.GraphData().iData != null);
 			Assert.Equal(100, player.GraphData().iData.Length);
 
 			player.EventCall(TEventCall.EventCall_Play);
-			Until(() => player.GetPropertyInt(TProperty.PropertyInt_CurrentPosition) >= 1000 && Called("EEnd 0"));
+			MediaFolder.Until(() => player.GetPropertyInt(TProperty.PropertyInt_CurrentPosition) >= 1000 && Called("EEnd 0"));
 			Assert.True(Called("EStart 0") && Called("EStart 1 Hello") && Called("EEnd 1"));
 			// The program track plays, as 16-bit stereo, from where the timeline started it (it looks every 350 ms).
 			using (WaveReader played = new WaveReader(speakers, false))
@@ -118,14 +106,14 @@ namespace Player.Tests
 			Assert.Equal(TError.ENoError, Open(program));
 
 			player.EventCall(TEventCall.EventCall_Record);
-			Until(() => player.GetPropertyInt(TProperty.PropertyInt_CurrentPosition) >= 800);
+			MediaFolder.Until(() => player.GetPropertyInt(TProperty.PropertyInt_CurrentPosition) >= 800);
 			player.EventCall(TEventCall.EventCall_Stop);
 			TGraphData levels = player.STGraphData();
 			Assert.True(levels.iData.Length > 5 && levels.iData[2] > 5000);
 			Assert.InRange(levels.iPeriod, 600, 1200);
 
 			player.EventCall(TEventCall.EventCall_SaveRecording);
-			Until(() => !player.saving);
+			MediaFolder.Until(() => !player.saving);
 			Assert.Equal(Path.Combine(media.Folder, "recorded_student.wav"), player.iRecordedVoip);
 			using (WaveReader saved = new WaveReader(player.iRecordedVoip, false))
 			{
