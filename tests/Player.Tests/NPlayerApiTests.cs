@@ -122,5 +122,33 @@ namespace Player.Tests
 				Assert.InRange(saved.Length * 1000 / saved.BytesPerSecond, 600, 1300);
 			}
 		}
+	
+		[Fact]
+		public void FilesThePlayerCantOpenOrTheUserMayNotOpenAreRefused()
+		{
+			string text = Path.Combine(media.Folder, "notes.txt");
+			File.WriteAllText(text, "no media");
+			Assert.Equal(TError.EUnsupportedFileFormat, Open(text));
+			Assert.False(player.iOpened);
+			Assert.Equal((long)TError.EUnsupportedFileFormat, player.GetPropertyInt(TProperty.PropertyInt_LastError));
+			Assert.Contains(TEventCallback.EventCallback_DirectXError, events);
+
+			// A lesson for the users "anna" and "ben" opens for ben, not for carl.
+			Assert.Equal(TError.ENoError, Open(media.Tones("private.wav", 22050, 1, 300, 9000)));
+			player.SetPropertyString(TProperty.PropertyString_FileUserIds, "anna||ben");
+			string lesson = Path.Combine(media.Folder, "private.mff");
+			player.SetPropertyString(TProperty.PropertyString_Filepath, lesson);
+			player.EventCall(TEventCall.EventCall_Save);
+			MediaFolder.Until(() => File.Exists(lesson) && !player.saving);
+			player.SetPropertyString(TProperty.PropertyString_userid, "ben");
+			Assert.Equal(TError.ENoError, Open(lesson));
+			player.SetPropertyString(TProperty.PropertyString_userid, "carl");
+			lock (events) events.Clear();
+			player.SetPropertyString(TProperty.PropertyString_Filepath, lesson);
+			player.EventCall(TEventCall.EventCall_Load);
+			MediaFolder.Until(() => events.Contains(TEventCallback.EventCallback_FileClosed));
+			Assert.False(player.iOpened);
+			Assert.Equal(0, player.GetPropertyInt(TProperty.TPropIntCountOfAnnotation));
+		}
 	}
 }
