@@ -6,11 +6,11 @@ namespace BitmapOps
 	class PacketScheduler
 	{
 		private static long nextBatchId;
-		private SortedList<long, Queue<F>> pendingBatches;
+		private SortedList<long, Queue<FecPacket>> pendingBatches;
 
 		public PacketScheduler() {
 			nextBatchId = 0;
-			pendingBatches = new SortedList<long, Queue<F>>();
+			pendingBatches = new SortedList<long, Queue<FecPacket>>();
 		}
 
 		private static long CurrentMilliseconds() {
@@ -23,10 +23,10 @@ namespace BitmapOps
 
 		public void SendPackets(byte[][] packetsToSend) {
 			var curTime = CurrentMilliseconds();
-			var queuingPacket = new Queue<F>(packetsToSend.Length);
+			var queuingPacket = new Queue<FecPacket>(packetsToSend.Length);
 			
 			for (int i = 0; i < packetsToSend.Length; i++) {
-				F newPacket = new F(nextBatchId, curTime, i, packetsToSend.Length);
+				FecPacket newPacket = new FecPacket(nextBatchId, curTime, i, packetsToSend.Length);
 				queuingPacket.Enqueue(newPacket);
 			}
 

@@ -10,6 +10,7 @@ using System.Runtime.InteropServices;
 
 using ScreenTransfer;
 using Logger;
+using Common = ScreenTransfer.Common;
 
 namespace BitmapOps {
 	// Low level capture client

@@ -559,7 +559,7 @@ namespace ScreenTransfer
                 try
                 {
                     Rectangle screenRect = System.Windows.Forms.Screen.PrimaryScreen.Bounds;
-                    receiver = new IPEndPoint(IPAddress.Parse(info.Label), 15535);
+                    receiver = new IPEndPoint(IPAddress.Parse(info.Label), Common.ControlPort);
                     DataBlock notice = new DataBlock(mCommandSeq++);
                     byte[] connectInfo = ConnectNotice.Encode(info.Notice, info.Address, (Int16)screenRect.Width, (Int16)screenRect.Height);
                     notice.AddData(connectInfo);
@@ -1190,10 +1190,10 @@ namespace ScreenTransfer
         #region INPUT STREAM
         private void SendMouseCommands(IPEndPoint aIp, byte[] aData)
         {
-            aIp.Port = 15535;
+            aIp.Port = Common.ControlPort;
             if (mControlConnection != null)
             {
-                mControlConnection.Client.Send(aData, aData.Length, aIp.Address.ToString(), 15535);
+                mControlConnection.Client.Send(aData, aData.Length, aIp.Address.ToString(), Common.ControlPort);
             }
         }
 

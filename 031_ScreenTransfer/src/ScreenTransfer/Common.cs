@@ -26,8 +26,8 @@ namespace ScreenTransfer
         public const int SocketReceiveBufferSize = 65536;
         public const int SocketSendBufferSize = 16384;
 
-        public const int Port = 15525;
-        public const int ControlPort = 15535;
+        public static int Port = 15525;
+        public static int ControlPort = 15535;
         public const int TTL = 2;
 
         public static double ServerMaxFPS = 30;
@@ -108,7 +108,10 @@ namespace ScreenTransfer
             TimeToVideoMode,
             TimeToFallFromVideoMode,
             CaptureDevice,
-            MulticastLoopback
+            MulticastLoopback,
+            PROP_FPS = MaxFPS,
+            PROP_AUTORESIZE = AutoResize,
+            PROP_UPDATEISMANDATORY = FullUpdateOnError
         }
 
         public class Connection : IDisposable

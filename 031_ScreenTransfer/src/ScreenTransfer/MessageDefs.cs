@@ -24,6 +24,28 @@ namespace ScreenTransfer
             FullUpdate,
             HelloMulticast
         }
+
+        // One set of type bytes (Messaging.PacketType) under the names the packets use
+        public enum PacketTypes : byte
+        {
+            D_DATA = Messaging.PacketType.ImgData,
+            D_UPDATE_END = Messaging.PacketType.EndUpdate,
+            D_INPUTS = Messaging.PacketType.Inputs,
+            D_GENERALCMD = Messaging.PacketType.GeneralCmd,
+            D_CURSOR = Messaging.PacketType.CursorPos
+        }
+        public enum PacketSource : byte
+        {
+            ConnectNotice = Messaging.PacketType.ConnectNotice,
+            PacketLossNotice = Messaging.PacketType.PLossInfo
+        }
+        public enum PacketType : byte
+        {
+            SCREENINFO = Messaging.PacketType.ScreenInfo,
+            IMAGEDATA = Messaging.PacketType.ImgData,
+            CURSORINFO = Messaging.PacketType.CursorPos,
+            ENDUPDATE = Messaging.PacketType.EndUpdate
+        }
     }
 
     public enum CaptureMode

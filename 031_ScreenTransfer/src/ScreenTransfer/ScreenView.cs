@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.Threading;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
-using Common;
 
 namespace ScreenTransfer
 {

@@ -19,14 +19,21 @@ namespace ScreenTransfer {
 
 		public static uint SetMinimumPeriod() {
 			TimeCaps timeCaps = new TimeCaps();
-			timeGetDevCaps(ref timeCaps, (uint)Marshal.SizeOf(timeCaps));
-			m_currentPeriod = timeCaps.PeriodMin;
-			timeBeginPeriod(m_currentPeriod);
+			try {
+				timeGetDevCaps(ref timeCaps, (uint)Marshal.SizeOf(timeCaps));
+				m_currentPeriod = timeCaps.PeriodMin;
+				timeBeginPeriod(m_currentPeriod);
+			} catch (System.DllNotFoundException) {
+				// no winmm here: the system's timer period stands
+			}
 			return m_currentPeriod;
 		}
 
 		public static void EndMinimumPeriod() {
-			timeEndPeriod(m_currentPeriod);
+			try {
+				timeEndPeriod(m_currentPeriod);
+			} catch (System.DllNotFoundException) {
+			}
 		}
 	}
 }

@@ -602,7 +602,7 @@ namespace ScreenTransfer
                                 }
 
                                 RSEncoding.Packet p = new RSEncoding.Packet();
-                                int i = _EncodingHandler.ReadPacket(dd, 0, dd.Length, out p);
+                                int i = _EncodingHandler.ReadPacket(dd, 0, dd.Length, ref p);
                                 if (i == -1)
                                 {
                                     continue;
@@ -752,7 +752,7 @@ namespace ScreenTransfer
                     int packetTime = 0;
                     int bytesused = 0;
                     ret = new byte[inLen];
-                    RecordBlock.Decode(tmpBuffer, 0, inLen + RecordBlock.HeaderLen, out packetTime, ref ret, out bytesused);
+                    RecordBlock.Decode(tmpBuffer, 0, inLen + RecordBlock.HeaderLen, ref packetTime, ref ret, ref bytesused);
 
                     int delay = packetTime - (int)(DateTime.Now - this._RecordStart).TotalMilliseconds;
                     if (delay > 0)

@@ -10,7 +10,7 @@ namespace ScreenTransfer.Packets
         {
             byte[] dat = new byte[CMD_LEN];
             int i = 0;
-            dat[i++] = (byte)PacketTypes.D_INPUTS; 
+            dat[i++] = (byte)PacketTypes.D_GENERALCMD; 
             dat[i++] = (byte)aCommand;
             return dat;
         }
@@ -21,7 +21,7 @@ namespace ScreenTransfer.Packets
             if (aCount < 1)
                 throw new InvalidDataException("Not enough data for GeneralCmd packet type!");
 
-            if (aData[aOffset] != (byte)PacketTypes.D_INPUTS)
+            if (aData[aOffset] != (byte)PacketTypes.D_GENERALCMD)
                 throw new InvalidDataException("This is not a GeneralCmd packet!");
 
             if (aCount < CMD_LEN)
