@@ -97,6 +97,15 @@ namespace Microsoft.DirectX.Direct3D
 		{
 			mWindow = aRenderWindow;
 			Reset(aParams);
+			mWindow.Resize += delegate
+			{
+				CancelEventArgs e = new CancelEventArgs();
+				if (DeviceResizing != null) DeviceResizing(this, e);
+				if (e.Cancel) return;
+				mParams.BackBufferWidth = mWindow.ClientSize.Width;
+				mParams.BackBufferHeight = mWindow.ClientSize.Height;
+				Reset(mParams);
+			};
 		}
 
 		public void Reset(params PresentParameters[] aParams)

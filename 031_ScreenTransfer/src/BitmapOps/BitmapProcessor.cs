@@ -62,8 +62,9 @@ internal class BitmapProcessor
         ClipRectangleToBitmap(dstBitmap, ref dstRect);
         ClampRectangle(ref srcRect, dstRect);
         var result = dstBitmap;
-        var bitmapData = result.LockBits(dstRect, ImageLockMode.WriteOnly, srcBitmap.PixelFormat);
-        var bitmapData2 = srcBitmap.LockBits(srcRect, ImageLockMode.ReadOnly, srcBitmap.PixelFormat);
+        // whole bitmaps are locked: libgdiplus also writes a locked part back at the bitmap's origin
+        var bitmapData = result.LockBits(new Rectangle(Point.Empty, result.Size), ImageLockMode.ReadWrite, srcBitmap.PixelFormat);
+        var bitmapData2 = srcBitmap.LockBits(new Rectangle(Point.Empty, srcBitmap.Size), ImageLockMode.ReadOnly, srcBitmap.PixelFormat);
         var scan = bitmapData.Scan0;
         var scan2 = bitmapData2.Scan0;
         void* pointer;
@@ -74,8 +75,8 @@ internal class BitmapProcessor
         {
             pointer = scan.ToPointer();
             pointer2 = scan2.ToPointer();
-            ptr = (byte*)pointer;
-            ptr2 = (byte*)pointer2;
+            ptr = (byte*)pointer + (dstRect.Y * bitmapData.Stride) + (dstRect.X * GetBytesPerPixel(srcBitmap.PixelFormat));
+            ptr2 = (byte*)pointer2 + (srcRect.Y * bitmapData2.Stride) + (srcRect.X * GetBytesPerPixel(srcBitmap.PixelFormat));
             var num = srcRect.Width * GetBytesPerPixel(srcBitmap.PixelFormat);
             if (num == 0)
             {
@@ -154,16 +155,16 @@ internal class BitmapProcessor
         if (srcBitmap.PixelFormat == PixelFormat.Format32bppArgb &&
             dstBitmap.PixelFormat == PixelFormat.Format32bppArgb)
         {
-            var bitmapData = result.LockBits(dstRect, ImageLockMode.ReadWrite, srcBitmap.PixelFormat);
+            var bitmapData = result.LockBits(new Rectangle(Point.Empty, result.Size), ImageLockMode.ReadWrite, srcBitmap.PixelFormat);
             var scan = bitmapData.Scan0;
-            var bitmapData2 = srcBitmap.LockBits(srcRect, ImageLockMode.ReadOnly, srcBitmap.PixelFormat);
+            var bitmapData2 = srcBitmap.LockBits(new Rectangle(Point.Empty, srcBitmap.Size), ImageLockMode.ReadOnly, srcBitmap.PixelFormat);
             var scan2 = bitmapData2.Scan0;
             try
             {
                 var pointer = scan.ToPointer();
                 var pointer2 = scan2.ToPointer();
-                var ptr = (byte*)pointer;
-                var ptr2 = (byte*)pointer2;
+                var ptr = (byte*)pointer + (dstRect.Y * bitmapData.Stride) + (dstRect.X * 4);
+                var ptr2 = (byte*)pointer2 + (srcRect.Y * bitmapData2.Stride) + (srcRect.X * 4);
                 for (var i = 0; i < srcRect.Height; i++)
                 {
                     var ptr3 = ptr2 + (i * bitmapData2.Stride);

@@ -23,7 +23,7 @@ namespace ScreenTransfer {
 				timeGetDevCaps(ref timeCaps, (uint)Marshal.SizeOf(timeCaps));
 				m_currentPeriod = timeCaps.PeriodMin;
 				timeBeginPeriod(m_currentPeriod);
-			} catch (System.DllNotFoundException) {
+			} catch (System.TypeLoadException) {
 				// no winmm here: the system's timer period stands
 			}
 			return m_currentPeriod;
@@ -32,7 +32,7 @@ namespace ScreenTransfer {
 		public static void EndMinimumPeriod() {
 			try {
 				timeEndPeriod(m_currentPeriod);
-			} catch (System.DllNotFoundException) {
+			} catch (System.TypeLoadException) {
 			}
 		}
 	}
