@@ -45,7 +45,7 @@ namespace ThumbCapture
 			Stop();
 			mClassroom = aClassroom;
 			mUser = aUser;
-			mTimer = new Timer(SendThumbnail, null, 0, Interval);
+			mTimer = new Timer(SendThumbnail, null, 0, Timeout.Infinite);
 		}
 
 		public void Stop()
@@ -107,6 +107,12 @@ namespace ThumbCapture
 			catch (Exception ex)
 			{
 				Logger.LoggerClient.Log.LogWarning("ThumbCapture", "Thumbnail capture failed: " + ex.Message);
+			}
+			// the next one an interval after this one was sent
+			Timer timer = mTimer;
+			if (timer != null)
+			{
+				try { timer.Change(Interval, Timeout.Infinite); } catch (ObjectDisposedException) { }
 			}
 		}
 

@@ -13,15 +13,20 @@ namespace BitmapOps
     /// </summary>
     internal class ScreenUpdate
     {
+        private static int PerRow(int aSections)
+        {
+            return Math.Max(1, (int)Math.Ceiling(Math.Sqrt(aSections)));
+        }
+
         /// <summary>
         /// Decodes a change set.
         /// </summary>
-        /// <param name="aImage">Strip of the changed sections, side by side</param>
+        /// <param name="aImage">The changed sections, row by row in a square grid</param>
         /// <param name="aBlockSize">Edge of a section on the screen picture</param>
         /// <param name="aSections">Number of changed sections</param>
-        /// <param name="aRects">Screen position (x, y) of each section in the strip</param>
-        /// <param name="aStripBlock">Edge of a section in the strip</param>
-        public static void DecompressChangeSet(byte[] aData, int aOffset, int aCount, out Bitmap aImage, out int aBlockSize, out int aSections, out int[] aRects, out int aStripBlock)
+        /// <param name="aRects">Screen position (x, y) of each section in the grid</param>
+        /// <param name="aStripBlock">Edge of a section in the grid</param>
+        public static unsafe void DecompressChangeSet(byte[] aData, int aOffset, int aCount, out Bitmap aImage, out int aBlockSize, out int aSections, out int[] aRects, out int aStripBlock)
         {
             int i = aOffset + 4;
             aBlockSize = DataBlock.ReadInt16(aData, ref i);
@@ -44,10 +49,13 @@ namespace BitmapOps
             aRects = rects.ToArray();
             aSections = aRects.Length / 2;
 
-            aImage = new Bitmap(Math.Max(aSections * aStripBlock, 1), Math.Max(aStripBlock, 1), PixelFormat.Format32bppArgb);
-            using (Graphics g = Graphics.FromImage(aImage))
+            // the sections stand in a square grid: a strip wider than 32767 pixels can't be drawn here
+            int perRow = PerRow(aSections);
+            aImage = new Bitmap(Math.Max(perRow * aStripBlock, 1), Math.Max(((aSections + perRow - 1) / perRow) * aStripBlock, 1), PixelFormat.Format32bppArgb);
+            BitmapData grid = aImage.LockBits(new Rectangle(Point.Empty, aImage.Size), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
+            try
             {
-                int x = 0;
+                int k = 0;
                 for (int c = 0; c < cols; c++)
                 {
                     int len = DataBlock.ReadInt32(aData, ref i);
@@ -56,11 +64,24 @@ namespace BitmapOps
                     using (MemoryStream ms = new MemoryStream(aData, i, len))
                     using (Bitmap part = new Bitmap(ms))
                     {
-                        g.DrawImageUnscaled(part, x, 0);
-                        x += part.Width;
+                        BitmapData from = part.LockBits(new Rectangle(Point.Empty, part.Size), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+                        for (int x = 0; x + aStripBlock <= part.Width && k < aSections; x += aStripBlock, k++)
+                        {
+                            for (int y = 0; y < aStripBlock && y < part.Height; y++)
+                            {
+                                byte* src = (byte*)from.Scan0 + y * from.Stride + x * 4;
+                                byte* dst = (byte*)grid.Scan0 + ((k / perRow) * aStripBlock + y) * grid.Stride + (k % perRow) * aStripBlock * 4;
+                                ScreenTransfer.Common.MemCpy(dst, src, aStripBlock * 4);
+                            }
+                        }
+                        part.UnlockBits(from);
                     }
                     i += len;
                 }
+            }
+            finally
+            {
+                aImage.UnlockBits(grid);
             }
         }
 
@@ -69,7 +90,8 @@ namespace BitmapOps
         /// </summary>
         public static void DrawChanges(Bitmap aImage, Bitmap aScreen, int[] aRects, int aSections, int aBlockSize)
         {
-            int strip = aImage.Height;
+            int perRow = PerRow(aSections);
+            int strip = aImage.Width / perRow;
             using (Graphics g = Graphics.FromImage(aScreen))
             {
                 g.CompositingMode = CompositingMode.SourceCopy;
@@ -78,7 +100,7 @@ namespace BitmapOps
                 for (int k = 0; k < aSections; k++)
                 {
                     g.DrawImage(aImage, new Rectangle(aRects[2 * k], aRects[2 * k + 1], aBlockSize, aBlockSize),
-                        new Rectangle(k * strip, 0, strip, strip), GraphicsUnit.Pixel);
+                        new Rectangle((k % perRow) * strip, (k / perRow) * strip, strip, strip), GraphicsUnit.Pixel);
                 }
             }
         }

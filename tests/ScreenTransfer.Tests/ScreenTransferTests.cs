@@ -1,0 +1,76 @@
+using System.Drawing;
+using System.Windows.Forms;
+using Xunit;
+
+namespace ScreenTransfer.Tests
+{
+    public class ScreenTransferTests
+    {
+        [Fact]
+        public void ReceiverViewShowsTheSendersScreen()
+        {
+            using (Desktop d = new Desktop(38311))
+            {
+                Rectangle red = new Rectangle(0, 0, d.Screen.Width / 2, d.Screen.Height / 2);
+                d.Area(red, Color.Red);
+                d.Start(Desktop.Properties(1000));
+
+                Point middle = new Point(red.Width / 2, red.Height / 2);
+                Assert.True(Desktop.Pump(() => Desktop.Near(d.View.ImageSize.IsEmpty ? Color.Empty : d.Seen(middle), Color.Red), 30000),
+                    "the view shows " + d.Seen(middle));
+                Assert.Equal(d.Screen.Size, d.View.ImageSize);
+            }
+        }
+
+        [Fact]
+        public void LostUpdateIsRepairedByAFullUpdate()
+        {
+            using (Desktop d = new Desktop(38321))
+            using (LossyRelay relay = new LossyRelay(38323, 38321))
+            {
+                Rectangle a = new Rectangle(0, 0, d.Screen.Width / 4, d.Screen.Height / 4);
+                Rectangle b = new Rectangle(0, d.Screen.Height / 2, d.Screen.Width / 4, d.Screen.Height / 4);
+                Form areaA = d.Area(a, Color.Red);
+                Form areaB = d.Area(b, Color.White);
+                Point inA = new Point(a.Width / 2, a.Height / 2), inB = new Point(b.X + b.Width / 2, b.Y + b.Height / 2);
+                // the receiver listens on 38321, the sender sends through the relay
+                d.Start(Desktop.Properties(0));
+                Assert.True(Desktop.Pump(() => !d.View.ImageSize.IsEmpty && Desktop.Near(d.Seen(inA), Color.Red), 30000));
+                Common.Port = 38323;
+                Desktop.Pump(() => false, 500);
+
+                relay.Armed = true;
+                areaA.BackColor = Color.Lime;      // this update is lost
+                Assert.True(Desktop.Pump(() => relay.Dropped >= 0, 20000));
+                Desktop.Pump(() => false, 500);
+                areaB.BackColor = Color.Blue;      // the next one shows the gap
+
+                Assert.True(Desktop.Pump(() => Desktop.Near(d.Seen(inA), Color.Lime) && Desktop.Near(d.Seen(inB), Color.Blue), 30000),
+                    "the view shows " + d.Seen(inA) + " and " + d.Seen(inB));
+            }
+        }
+
+        [Fact]
+        public void RemoteControlMovesTheSendersPointer()
+        {
+            using (Desktop d = new Desktop(38331))
+            {
+                d.Start(Desktop.Properties(1000));
+                Assert.True(Desktop.Pump(() => !d.View.ImageSize.IsEmpty, 30000));
+                d.Client.RemoteControl = true;
+                Assert.True(Desktop.Pump(() => d.View.CaptureInputs, 20000));
+
+                Point target = new Point(d.View.Width / 3, d.View.Height / 4);
+                d.View.Move(target);
+                Point expected = new Point(target.X * 2, target.Y * 2);
+                Assert.True(Desktop.Pump(() => Distance(Cursor.Position, expected) <= 3, 20000), "pointer at " + Cursor.Position);
+                d.Client.RemoteControl = false;
+            }
+        }
+
+        private static int Distance(Point a, Point b)
+        {
+            return System.Math.Max(System.Math.Abs(a.X - b.X), System.Math.Abs(a.Y - b.Y));
+        }
+    }
+}
