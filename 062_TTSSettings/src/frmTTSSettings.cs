@@ -879,7 +879,7 @@ namespace TTSSettings
 
             if (dr == DialogResult.OK)
             {
-                var sr = new StreamReader(ofd.FileName, Encoding.UTF7, true);
+                var sr = new StreamReader(ofd.FileName, Encoding.Default, true);
                 tbText.Text = sr.ReadToEnd();
                 sr.Close();
                 sr.Dispose();
@@ -984,6 +984,8 @@ namespace TTSSettings
             localization = new StudentLocalization.Localization();
 
             InitializeComponent();
+
+            mySettings = new TTSSetting();
         }
 
         /// <summary>

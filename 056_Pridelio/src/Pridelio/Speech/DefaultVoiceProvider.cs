@@ -68,7 +68,7 @@ namespace Pridelio.Speech
         {
             try
             {
-                string path = System.IO.Path.GetDirectoryName(Application.ExecutablePath) + "\\TTS";
+                string path = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Application.ExecutablePath), "TTS");
                 DirectoryInfo d = new DirectoryInfo(path);
                 FileInfo[] files = d.GetFiles();
                 foreach (FileInfo file in files)

@@ -336,8 +336,9 @@ namespace Pridelio.Speech
         string[] _GetSentences( string text )
         {
             // "Split the provided text string with the regular expression.";
+            // The sentences are the captured groups; the blanks between them are no sentences.
             Regex r = new Regex( this.Voice.SentenceSplitReqexp );
-            return r.Split( text );
+            return Array.FindAll( r.Split( text ), s => s.Trim().Length > 0 );
         }
     }
 }
