@@ -107,9 +107,9 @@ namespace Speech.Tests
 		public void LessonIsBuiltFromTwoSentences()
 		{
 			Sentence[] sentences = English().GetAsSeparateSentences("Good morning. How are you today?");
+			byte[] second = File.ReadAllBytes(sentences[1].FileName);
 			string lesson = Path.Combine(folder, "lesson.mff");
 			MffBuilder builder = new MffBuilder(lesson, sentences);
-			builder.EncodeAsWma = false;
 			MffBuilder.MffCompletedEventArgs result = null;
 			ManualResetEvent completed = new ManualResetEvent(false);
 			builder.Completed += delegate(MffBuilder sender, MffBuilder.MffCompletedEventArgs args) { result = args; completed.Set(); };
@@ -135,7 +135,7 @@ namespace Speech.Tests
 			Assert.Equal(0, error);
 			TAnnotation[] audio = timeline.iAnnotations.Where(a => a.iType == TAnnotationType.TAudioAnnotation).ToArray();
 			Assert.Equal(sentences.Select(s => (long)s.StartTime.TotalMilliseconds), audio.Select(a => a.iStartPos));
-			Assert.Equal(File.ReadAllBytes(sentences[1].FileName), File.ReadAllBytes(audio[1].iFilename));
+			Assert.Equal(second, File.ReadAllBytes(audio[1].iFilename));
 			Assert.Equal(2, timeline.iAnnotations.Count(a => a.iType == TAnnotationType.TGuiAnnotation));
 			Assert.Equal(2, timeline.iAnnotations.Single(a => a.iType == TAnnotationType.TSubtitle).iSubtitles.Count);
 		}
