@@ -57,6 +57,17 @@ public unsafe partial class CAudioInterface
 		}
 	}
 
+	/// <summary>Starts the audio stream to the address (003's StartAudio); StopAudio ends it.</summary>
+	public int StartAudio(string a_strDestAddress)
+	{
+		return this.Set(a_strDestAddress, "Started", true);
+	}
+
+	public int StopAudio(string a_strDestAddress)
+	{
+		return this.Set(a_strDestAddress, "Started", null);
+	}
+
 	public void SetInputDevice(string a_strDestAddress, string a_strDevice, bool a_bIsOutput)
 	{
 		this.Set(a_strDestAddress, "InputDevice/" + a_strDevice, a_bIsOutput);

@@ -61,7 +61,6 @@ namespace SYNEVEL
 			if ( a_Utilities.SYNEVELIsUtil( 1 ) && m_Audio == null )
 			{
 				m_Audio = new CAudioInterface( this );
-				m_Audio.LoadEngine();
 			}
 
 			if ( a_Utilities.SYNEVELIsUtil( (int)etUtilType.cam_files ) && m_Transfer == null )
