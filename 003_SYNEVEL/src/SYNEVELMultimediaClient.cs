@@ -856,7 +856,7 @@ namespace SYNEVEL
         private void InitUpdateClient()
         {
             AssemblyName assname = new AssemblyName(Assembly.GetEntryAssembly().FullName);
-            m_UpdateClient = new Update.UpdateClient(m_Client.GetExtensionInterface("Update"), assname.Version.ToString(), Environment.GetEnvironmentVariable("TMP"));
+            m_UpdateClient = new Update.UpdateClient(m_Client.GetExtensionInterface("Update"), assname.Version.ToString(), Path.GetTempPath());
             m_UpdateClient.eUpdateReceiveError += new Update.UpdateClient.UpdateReceiveError(this.OnUpdateReceiveError);
             m_UpdateClient.eUpdateReceiveStarted += new Update.UpdateClient.UpdateReceiveStart(this.OnUpdateReceiveStarted);
             m_UpdateClient.eUpdateReceiveFinished += new Update.UpdateClient.UpdateReceiveFinished(this.OnUpdateReceiveFinished);

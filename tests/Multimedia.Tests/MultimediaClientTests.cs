@@ -81,5 +81,53 @@ namespace Multimedia.Tests
 			Assert.EndsWith(":8080", (string)stream[Streamer.Properties.MmsURLIP]);
 			client.ReleaseUtility(new SYNEVELUtilityInfoBag { m_ListOfUtilInfos = { new SYNEVELUtilityInfo(9) } });
 		}
+	
+
+		[Fact]
+		public void ClientsConnectByTheServersNameOrAddressAndReachEachOther()
+		{
+			const string key = "Software\\Pridelio\\Shared components\\Study Server";
+			using (var settings = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(key))
+			{
+				settings.SetValue("BroadcastAddress", "127.0.0.1");
+				settings.SetValue("BroadcastPort", 26711);
+			}
+			var server = new Roundabout.ConnectivityServer { ClientListenPort = 26710, BroadcastListenPort = 26711, Name = "Lab 3" };
+			server.Start();
+			var tutor = new SYNEVELMultimediaClient();
+			var student = new SYNEVELMultimediaClient();
+			var connected = new CountdownEvent(2);
+			tutor.m_eConnected += again => { connected.Signal(); return 0; };
+			student.m_eConnected += again => { connected.Signal(); return 0; };
+			var received = new BlockingCollection<object[]>();
+			student.m_eDataReceived += (from, data) => { received.Add(new object[] { from, data }); return 0; };
+			try
+			{
+				// By name the server finder looks the server up; the port comes from its reply.
+				tutor.Connect("Lab 3", "tutor", AddressType.Server_Name);
+				student.Connect("127.0.0.1:26710", "student", AddressType.DNS_or_IP);
+				Assert.True(connected.Wait(15000));
+
+				SYNEVELClientAddress me = null, them = null;
+				tutor.WhoAmI(ref me);
+				student.WhoAmI(ref them);
+				var to = new SYNEVELAddressBag();
+				to.CCMAdd(them);
+				tutor.SendDataTo(to, new byte[] { 7, 8, 9 }, 3);
+
+				object[] got;
+				Assert.True(received.TryTake(out got, 10000));
+				Assert.Equal(me.m_lWsId, ((SYNEVELClientAddress)got[0]).m_lWsId);
+				Assert.Equal(new byte[] { 7, 8, 9 }, got[1]);
+			}
+			finally
+			{
+				tutor.DisConnect();
+				student.DisConnect();
+				server.Dispose();
+				using (var settings = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(key))
+					settings.DeleteValue("BroadcastPort", false);
+			}
+		}
 	}
 }
