@@ -157,6 +157,10 @@ namespace VisualPlayer.Class
                 RemoveMenu(hmenu, menucount - 2, MF_BYPOSITION | MF_REMOVE);
                 DrawMenuBar(form.Handle);
             }
+            catch (TypeLoadException)
+            {
+                // No user32 menu calls on this system (DllNotFound or EntryPointNotFound): the menu stays whole.
+            }
             catch
             {
                 throw;

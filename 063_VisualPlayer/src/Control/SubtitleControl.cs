@@ -174,7 +174,7 @@ namespace VisualPlayer.Control
 					}
 					else
 					{
-						this.textRichTextBox.Rtf = (string)item;
+						this.textRichTextBox.Rtf = (string)item ?? ""; // Mono's Rtf refuses null, which clears the box on .NET
 					}
 					break;
 
@@ -196,7 +196,7 @@ namespace VisualPlayer.Control
 					}
 					else
 					{
-						this.textRichTextBox.Rtf = m_text;
+						this.textRichTextBox.Rtf = m_text ?? "";
 					}
 					break;
 

@@ -90,11 +90,18 @@ namespace VisualPlayer.Forms
         /// </summary>
         private void ImageControl_Load(object sender, System.EventArgs e)
         {
+            try
+            {
             IntPtr hmenu    = GetSystemMenu  ( this.Handle, 0 );
 		    int    menucount = GetMenuItemCount ( hmenu );
 		    RemoveMenu ( hmenu, menucount - 1, MF_BYPOSITION | MF_REMOVE );
 		    RemoveMenu ( hmenu, menucount - 2, MF_BYPOSITION | MF_REMOVE );
 		    DrawMenuBar( this.Handle );
+            }
+            catch (TypeLoadException)
+            {
+                // No user32 menu calls on this system (DllNotFound or EntryPointNotFound): the menu stays whole.
+            }
             pictureBox1.Location = new Point(0, 0);
             pictureBox1.Size = new Size(ClientSize.Width, ClientSize.Height);
         }

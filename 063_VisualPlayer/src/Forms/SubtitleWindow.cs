@@ -139,11 +139,18 @@ namespace VisualPlayer.Forms
         /// </summary>
         private void SubtitleWindow_Load(object sender, System.EventArgs e)
         {
+            try
+            {
             IntPtr hmenu    = GetSystemMenu  ( this.Handle, 0 );
 		    int    menucount = GetMenuItemCount ( hmenu );
 		    RemoveMenu ( hmenu, menucount - 1, MF_BYPOSITION | MF_REMOVE );
 		    RemoveMenu ( hmenu, menucount - 2, MF_BYPOSITION | MF_REMOVE );
 		    DrawMenuBar( this.Handle );
+            }
+            catch (TypeLoadException)
+            {
+                // No user32 menu calls on this system (DllNotFound or EntryPointNotFound): the menu stays whole.
+            }
         }
 
         private void SubtitleWindow_Resize(object obj, System.EventArgs args)
