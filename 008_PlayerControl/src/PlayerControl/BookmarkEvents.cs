@@ -47,4 +47,22 @@ namespace PlayerControl
 	///    Delegate used for the Bookmark event handler of the player.
 	/// </summary>
 	public delegate void MyBookmarkEventHandler (object sender, MyBookmarkEventArgs e);
+
+	/// <summary>
+	///    Used for any Event of the bookmarks: what is to be done.
+	/// </summary>
+	public class MyBookmarkEventArgs : EventArgs
+	{
+		public EventTypeBookmark Event {
+			get { return _eventType; }
+			set { _eventType = value; }
+		}
+
+		public MyBookmarkEventArgs (EventTypeBookmark type)
+		{
+			_eventType = type;
+		}
+
+		private EventTypeBookmark _eventType;
+	}
 }

@@ -764,7 +764,7 @@ namespace PlayerControl
 			string to;
 			foreach (DragDropFile file in fileListBox.SelectedItems)
 			{
-				to										= folderBrowserDialog.SelectedPath + "\\" + file.Filename;
+				to										= Path.Combine(folderBrowserDialog.SelectedPath, file.Filename);
 
 				dialogResult							= DialogResult.No;
 				if(File.Exists(to))
