@@ -106,8 +106,8 @@ namespace ContentWindow2
             {
                 DirectoryInfo di = new DirectoryInfo(sFilePath);
                 string baseDir = di.Parent.FullName;
-                string target = Path.GetFullPath(baseDir + "\\" + filename);
-                string root = baseDir.EndsWith("\\") ? baseDir : baseDir + "\\";
+                string target = Path.GetFullPath(Path.Combine(baseDir, filename));
+                string root = baseDir.EndsWith(Path.DirectorySeparatorChar.ToString()) ? baseDir : baseDir + Path.DirectorySeparatorChar;
                 if (!target.StartsWith(root, StringComparison.OrdinalIgnoreCase))
                     return;
                 System.IO.File.Delete(target);

@@ -261,7 +261,7 @@ namespace ContentWindow
             xmlReader.XmlResolver = null;
             while (xmlReader.Read())
             {
-                if (xmlReader.NodeType == XmlNodeType.Element && xmlReader.Name.ToLowerInvariant().Equals("sanakocontent"))
+                if (xmlReader.NodeType == XmlNodeType.Element && xmlReader.Name.ToLowerInvariant().Equals("prideliocontent"))
                 {
                     xmlReader.Close();
                     Logger.LoggerClient.Log.LogInformation("Exerciseform", "IsValidPridelioContent() File read completed file: " + file);
@@ -520,6 +520,15 @@ namespace ContentWindow
                 rectContentSize = htmlEditor.Document.Body.ScrollRectangle;
             SwitchBase64EmbeddedImagesToLocalImages();
             OnDocumentCompleted(e);
+        }
+
+        /// <summary>
+        /// This function takes the browser's document and opens it for editing in design mode
+        /// </summary>
+        private void PrepareEditorDocument()
+        {
+            htmlDocument = (IHTMLDocument2)htmlEditor.Document.DomDocument;
+            htmlDocument.designMode = designMode ? "On" : "Off";
         }
 
         /// <summary>
