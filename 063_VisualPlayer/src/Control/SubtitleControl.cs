@@ -165,7 +165,7 @@ namespace VisualPlayer.Control
 						}
                         textRichTextBox.SelectionStart = 0;
                         textRichTextBox.SelectionLength = 1;
-                        Font fnt = textRichTextBox.SelectionFont;
+                        Font fnt = textRichTextBox.TextLength > 0 ? textRichTextBox.SelectionFont : textRichTextBox.Font; // Mono's SelectionFont fails past the end of an empty box
                         textRichTextBox.SelectAll();
                         textRichTextBox.SelectionBackColor = System.Drawing.Color.Black;
                         textRichTextBox.SelectionFont = new System.Drawing.Font(fnt.FontFamily.Name, m_fontSize, fnt.Style,System.Drawing.GraphicsUnit.Pixel);
@@ -187,7 +187,7 @@ namespace VisualPlayer.Control
 						this.textRichTextBox.BorderStyle = BorderStyle.None;
                         textRichTextBox.SelectionStart = 0;
                         textRichTextBox.SelectionLength = 1;
-                        Font fnt = textRichTextBox.SelectionFont;
+                        Font fnt = textRichTextBox.TextLength > 0 ? textRichTextBox.SelectionFont : textRichTextBox.Font; // Mono's SelectionFont fails past the end of an empty box
                         textRichTextBox.SelectAll();
                         textRichTextBox.SelectionBackColor = System.Drawing.Color.Black;
                         textRichTextBox.SelectionFont = new System.Drawing.Font(fnt.FontFamily.Name, m_fontSize, fnt.Style,System.Drawing.GraphicsUnit.Pixel);
