@@ -287,10 +287,10 @@ namespace SubtitleEditor
 				StartTimeBox.TextAlign   = System.Windows.Forms.HorizontalAlignment.Center;
 				StartTimeBox.GotFocus	+= new System.EventHandler(this.textBox_GotFocus);
 				StartTimeBox.Mask = "00:00:00,000";
-				StartTimeBox.Text = FormatTime(anno.StartPos);
 				StartTimeBox.PromptChar = System.Convert.ToChar("0");
 				StartTimeBox.AllowPromptAsInput = true;
 				StartTimeBox.InsertKeyMode = System.Windows.Forms.InsertKeyMode.Overwrite;
+				StartTimeBox.Text = FormatTime(anno.StartPos); // after the prompt: Mono's PromptChar drops the text already in the box
 				StartTimeBox.KeyUp += new System.Windows.Forms.KeyEventHandler(Time_KeyUp);
                 
 				DurationBox = new System.Windows.Forms.MaskedTextBox();
