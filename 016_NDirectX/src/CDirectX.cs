@@ -53,6 +53,32 @@ namespace NDirectX
              dvdplayer.dvd_key(e);
         }
 		
+		/// <summary>
+		/// Records the screen (the capture video track's window, else the whole screen) and the default audio
+		/// device into a temporary file through the encoder; StopGrabStream puts the file into the timeline.
+		/// </summary>
+		public void GrabStream() {
+			int iVideoTrack = 0; //dummy
+			int i;
+			TAnnotation aAnnotationData;
+			int stcnt = (int)this.GetPropertyInt(TProperty.eTimeLineMaxStates);
+			for (i=0; i<stcnt; i++) {
+				this.SetPropertyInt(TProperty.eTimeLineActualState, i);
+				aAnnotationData = (TAnnotation)this.GetPropertyAnnotation(TProperty.eTimeLineState, TAnnotationPropertyType.eAnnotationGetAll);
+				if (aAnnotationData.iId == i && aAnnotationData.iAVQTrackType == TAVQTrackType.eCaptureVideo) {
+					iVideoTrack = i;
+					break;
+				}
+			}
+			this.SetPropertyInt(TProperty.eTimeLineActualState, iVideoTrack);
+			TAnnotation data = (TAnnotation)this.GetPropertyAnnotation(TProperty.eTimeLineState, TAnnotationPropertyType.eAnnotationGetAll);
+			Rectangle screen = Screen.PrimaryScreen.Bounds;
+			Rectangle area = (data.iForm != null && data.iAVQTrackType == TAVQTrackType.eCaptureVideo) ? data.iForm.Bounds : screen;
+			grapper = new NDxShHelper.CDxShHelper();
+			iCFilename = Path.Combine(grapper.CreatePaths(false), "grab" + DateTime.Now.Ticks + ".wmv");
+			grapper.encode(area.Top, area.Left, area.Bottom, area.Right, screen.Bottom, screen.Right, iCFilename);
+		}
+
 		public void StopGrabStream() {
 			int iVideoTrack = 0; //dummy
 			int i;
@@ -62,7 +88,7 @@ namespace NDirectX
 			
 			for (i=0; i<stcnt; i++) {
 				this.SetPropertyInt(TProperty.eTimeLineActualState, i);
-				while (true) {
+				for (int wait = 0; wait < 10; wait++) { // bounded: an index whose slot is empty never answers
 					TAnnotation data = (TAnnotation)this.GetPropertyAnnotation(TProperty.eTimeLineState, TAnnotationPropertyType.eAnnotationGetAll);
 					if (i == data.iId) {
 						break;
@@ -105,7 +131,7 @@ namespace NDirectX
 			
 			for (i=0; i<stcnt; i++) {
 				this.SetPropertyInt(TProperty.eTimeLineActualState, i);
-				while (true) {
+				for (int wait = 0; wait < 10; wait++) { // bounded: an index whose slot is empty never answers
 					TAnnotation data = (TAnnotation)this.GetPropertyAnnotation(TProperty.eTimeLineState, TAnnotationPropertyType.eAnnotationGetAll);
 					if (i == data.iId) {
 						break;
@@ -121,7 +147,7 @@ namespace NDirectX
 			}
 			this.SetPropertyInt(TProperty.eTimeLineActualState, iVideoTrack);
 			TAnnotation Annotation;
-			while (true) {
+			for (int wait = 0; wait < 10; wait++) { // bounded: an index whose slot is empty never answers
 				Annotation = (TAnnotation)this.GetPropertyAnnotation(TProperty.eTimeLineState, TAnnotationPropertyType.eAnnotationGetAll);
 				if (iVideoTrack == Annotation.iId) {
 						break;
@@ -155,7 +181,7 @@ namespace NDirectX
 		
 			for (i=0; i<stcnt; i++) {
 				this.SetPropertyInt(TProperty.eTimeLineActualState, i);
-				while (true) {
+				for (int wait = 0; wait < 10; wait++) { // bounded: an index whose slot is empty never answers
 					TAnnotation data = (TAnnotation)this.GetPropertyAnnotation(TProperty.eTimeLineState, TAnnotationPropertyType.eAnnotationGetAll);
 					if (i == data.iId) {
 						break;
@@ -171,7 +197,7 @@ namespace NDirectX
 			}
 			this.SetPropertyInt(TProperty.eTimeLineActualState, iVideoTrack);
 			TAnnotation dataX;
-			while (true) {
+			for (int wait = 0; wait < 10; wait++) { // bounded: an index whose slot is empty never answers
 				dataX = (TAnnotation)this.GetPropertyAnnotation(TProperty.eTimeLineState, TAnnotationPropertyType.eAnnotationGetAll);
 				if (iVideoTrack == dataX.iId) {
 						break;
@@ -200,7 +226,7 @@ namespace NDirectX
 		public void ExitFullScreen() 
 			{
 			this.SetPropertyInt(TProperty.eTimeLineActualState, 0);
-			while (true) {
+			for (int wait = 0; wait < 10; wait++) { // bounded: an index whose slot is empty never answers
 				TAnnotation data = (TAnnotation)this.GetPropertyAnnotation(TProperty.eTimeLineState, TAnnotationPropertyType.eAnnotationGetAll);
 				if (0 == data.iId) {
 						break;
@@ -217,7 +243,7 @@ namespace NDirectX
 		public void SetFullScreen() 
 			{
 			this.SetPropertyInt(TProperty.eTimeLineActualState, 0);
-			while (true) {
+			for (int wait = 0; wait < 10; wait++) { // bounded: an index whose slot is empty never answers
 				TAnnotation data = (TAnnotation)this.GetPropertyAnnotation(TProperty.eTimeLineState, TAnnotationPropertyType.eAnnotationGetAll);
 				if (0 == data.iId) {
 						break;
@@ -458,6 +484,46 @@ public void SortStudenFiles()
 			}
 		}
 		
+		/// <summary>
+		/// Joins the student's takes, in timeline order with silence between them, into one WAV at aFilename in the
+		/// player's format; the takes' files go. Reports EventCall_SaveRecording through the callback.
+		/// </summary>
+		public void SaveRecording(String aFilename)
+		{
+			TError iError = TError.ENoError;
+			NDxShHelper.CDxShHelper helper = new NDxShHelper.CDxShHelper();
+			helper.SetFormat((int)this.GetPropertyInt(TProperty.PropertyInt_SamplesPerSec), (short)this.GetPropertyInt(TProperty.PropertyInt_Channels), (short)this.GetPropertyInt(TProperty.PropertyInt_BitsPerSample));
+			helper.CreatePaths(false);
+			long written = 0;
+			long samples = 0;
+			SortStudenFiles();
+			if (iStudentFiles.Count == 0)
+				iError = TError.EFileErrorTempDir;
+			if (File.Exists(aFilename))
+				File.Delete(aFilename);
+			for (int i = 0; i < iStudentFiles.Count && iError == TError.ENoError; i++)
+			{
+				NCommon.Studentfiles take = iStudentFiles[i] as NCommon.Studentfiles;
+				string gap = null;
+				if (take.timelinepos > written)
+				{
+					gap = helper.SilenceWavFile(take.timelinepos - written);
+					iError = helper.JoinFiles(gap, aFilename, false, ref samples);
+				}
+				string part = helper.OutPutWavStud(ref take, ref iError);
+				if (iError == TError.ENoError)
+					iError = helper.JoinFiles(part, aFilename, i == iStudentFiles.Count - 1, ref samples);
+				error(part, take.iPath);
+				if (gap != null)
+					File.Delete(gap);
+				written = Math.Max(written, take.timelinepos) + take.period;
+			}
+			iStudentFiles.Clear();
+			helper.Dispose();
+			if (iCallback != null)
+				iCallback(iError, TEventCall.EventCall_SaveRecording);
+		}
+
 		private void error(String aProg, String aStud)
 		{
 			IOException iIOe = null;
