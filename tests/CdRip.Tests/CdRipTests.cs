@@ -7,6 +7,9 @@ using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Windows.Forms;
 using CdRipTool;
+using NCommon;
+using NTimeline;
+using NXmlParser;
 using Shell32;
 using WIN32API.CORE.WinMM;
 using Xunit;
@@ -106,16 +109,50 @@ namespace CdRip.Tests
         }
 
         [Fact]
-        public void RipsTheCheckedTracksOneFileEachNamedAfterTheirTrack()
+        public void RipsBothTracksIntoAnMffLessonWithABookmarkATrack()
+        {
+            RipWizard wizard = this.OpenCd();
+            Find<RadioButton>(wizard.Controls.OfType<TargetSelectionControl2>().Single(), "radioButtonMFF").Checked = true;
+            Rip(wizard);
+            wizard.Close();
+            Assert.Equal(new[] { "Track.MFF" }, Directory.GetFiles(this.output).Select(Path.GetFileName));
+
+            // Read back as the player reads a lesson.
+            string lesson = Path.Combine(this.output, "Track.MFF");
+            var timeline = new CTimeline(null);
+            var parser = new CXmlParser(delegate(TError e, TEventCall c) { }, timeline);
+            var loaded = new System.Threading.ManualResetEvent(false);
+            long error = 0;
+            parser.GetPropertyString += delegate(TProperty p) { return lesson; };
+            parser.GetPropertyInt += delegate(TProperty p) { return 0; };
+            parser.SetPropertyString += delegate(TProperty p, string v) { };
+            parser.EventCallback += delegate(TEventCallback c) { };
+            parser.SetPropertyInt += delegate(TProperty p, long v) { if (p == TProperty.TPropIntErrorCode) { error = v; loaded.Set(); } };
+            parser.ReEventCall += delegate(TEventCall c) { loaded.Set(); return TError.TNone; };
+            parser.SetEventCall(TEventCall.EventCall_Load);
+            parser.EventCall();
+            Assert.True(loaded.WaitOne(20000));
+            Assert.Equal(0, error);
+            TAnnotation[] audio = timeline.iAnnotations.Where(a => a.iType == TAnnotationType.TAudioAnnotation).ToArray();
+            Assert.Equal(new long[] { 0, Track1.Length * 1000 / 16000 }, audio.Select(a => a.iStartPos));
+            Assert.Equal(Track1, ReadWave(audio[0].iFilename));
+            Assert.Equal(Track2, ReadWave(audio[1].iFilename));
+            Assert.Equal(2, timeline.iAnnotations.Count(a => a.iType == TAnnotationType.TGuiAnnotation));
+        }
+
+        [Fact]
+        public void RipsTheCheckedTracksToAWmaFileEachNamedAfterTheirTrack()
         {
             RipWizard wizard = this.OpenCd();
             var cd = wizard.Controls.OfType<TargetSelectionControl2>().Single();
+            Find<RadioButton>(cd, "radioButtonWMA").Checked = true;
             Find<CheckBox>(cd, "checkBoxRipToSingleFile").Checked = false;
             cd.Controls.Find("panelTracks", true)[0].Controls.OfType<CheckBox>().First().Checked = false;
             Find<TextBox>(cd, "textBoxPrefix").Text = "Lesson";
             Rip(wizard);
-            Assert.Equal(new[] { "Lesson02.WAV" }, Directory.GetFiles(this.output).Select(Path.GetFileName));
-            Assert.Equal(Track2, ReadWave(Path.Combine(this.output, "Lesson02.WAV")));
+            Assert.Equal(new[] { "Lesson02.WMA" }, Directory.GetFiles(this.output).Select(Path.GetFileName));
+            // The Windows Media encoder's stand-in keeps the samples in a WAV layout.
+            Assert.Equal(Track2, ReadWave(Path.Combine(this.output, "Lesson02.WMA")));
             wizard.Close();
         }
 

@@ -4,6 +4,9 @@ using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using MixerControl;
+using NCommon;
+using NDxShHelper;
+using Pridelio.Speech;
 using StudentLocalization;
 using WIN32API.CORE.WinMM;
 
@@ -52,8 +55,11 @@ namespace CdRipTool {
             mixer.LoadConfiguration();
             sourceSelection.LineInSupport = mixer.GetAssociatedDevice(StudyAudioDevice.LineIn) != null;
             sourceSelection.LoopbackSupport = mixer.GetAssociatedDevice(StudyAudioDevice.Loopback) != null;
-            targetSelectionForAudioCD.MP3Support = false;
-            targetSelectionForRecording.MP3Support = false;
+            CDxShHelper encoder = new CDxShHelper();
+            bool mp3 = encoder.CheckMp3() == TError.ENoError;
+            encoder.Dispose();
+            targetSelectionForAudioCD.MP3Support = mp3;
+            targetSelectionForRecording.MP3Support = mp3;
 
             progressHandler = new CdRipNative.TrackProgressHandler(OnProgress);
             trackProgressHandler = new CdRipNative.TrackProgressHandler(OnTrackProgress);
@@ -184,12 +190,10 @@ namespace CdRipTool {
                 Finish(localization.GetString("CDRIP_WIZARD_RIP_FAILED", "Ripping failed, error") + " " + error);
                 return;
             }
-            if (format != RipFormat.WAV) {
-                string status = Encode(format, files, name, bookmarks);
-                if (status != null) {
-                    Finish(status);
-                    return;
-                }
+            string status = format == RipFormat.WAV ? null : Encode(format, files, name, bookmarks);
+            if (status != null) {
+                Finish(status);
+                return;
             }
             int count = 0;
             foreach (int[] job in ripJobs)
@@ -226,6 +230,7 @@ namespace CdRipTool {
         private void Record(string device, RipFormat format, string target) {
             string file = format == RipFormat.WAV ? target : Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(target) + ".WAV");
             string recorded = localization.GetString("CDRIP_WIZARD_RECORDED", "Recorded");
+            string status = null;
             try {
                 using (WaveReader input = SoundDevices.OpenCapture(device))
                 using (WaveWriter output = new WaveWriter(file, input.SampleRate, input.Channels, input.BitsPerSample, false)) {
@@ -239,21 +244,58 @@ namespace CdRipTool {
                         BeginInvoke(new MethodInvoker(delegate { labelStatus.Text = recorded + " " + (seconds / 60) + ":" + (seconds % 60).ToString("00"); }));
                     }
                 }
-            } catch (Exception ex) {
                 recording = false;
-                Finish(localization.GetString("CDRIP_WIZARD_RECORD_FAILED", "Recording failed:") + " " + ex.Message);
-                return;
+                if (format != RipFormat.WAV)
+                    status = Encode(format, new List<string>(new string[] { file }), Path.ChangeExtension(target, null), false);
+            } catch (Exception ex) {
+                status = localization.GetString("CDRIP_WIZARD_RECORD_FAILED", "Recording failed:") + " " + ex.Message;
             }
             recording = false;
-            string status = format == RipFormat.WAV ? null : Encode(format, new List<string>(new string[] { file }), Path.ChangeExtension(target, null), false);
             Finish(status ?? recorded + ": " + target);
         }
 
-        // Encodes the ripped or recorded WAV files into files of the format named after name; gives the error, if any.
+        // Encodes the ripped or recorded WAV files: into one MFF lesson named after name, one audio track (and
+        // bookmark) a file, or into a WMA or MP3 file each. The WAV files go. Gives the error, if any.
         private string Encode(RipFormat format, List<string> files, string name, bool bookmarks) {
-            foreach (string file in files)
-                File.Delete(file);
-            return localization.GetString("CDRIP_WIZARD_NO_ENCODER", "No encoder for") + " " + format;
+            string failed = localization.GetString("CDRIP_WIZARD_ENCODE_FAILED", "Encoding failed:") + " ";
+            try {
+                if (format == RipFormat.MFF) {
+                    Sentence[] sentences = new Sentence[files.Count];
+                    TimeSpan start = TimeSpan.Zero;
+                    for (int i = 0; i < files.Count; i++) {
+                        sentences[i] = new Sentence();
+                        sentences[i].Text = "";
+                        sentences[i].FileName = files[i];
+                        sentences[i].StartTime = start;
+                        using (WaveReader wave = new WaveReader(files[i], false))
+                            sentences[i].Duration = TimeSpan.FromMilliseconds(wave.Length * 1000.0 / wave.BytesPerSecond);
+                        start += sentences[i].Duration;
+                    }
+                    MffBuilder builder = new MffBuilder(name + ".MFF", sentences);
+                    builder.Bookmarks = bookmarks;
+                    builder.Subtitles = false;
+                    bool aborted = true;
+                    builder.Completed += delegate(MffBuilder sender, MffBuilder.MffCompletedEventArgs args) { aborted = args.Aborted; };
+                    try {
+                        builder.Build();
+                    } finally {
+                        foreach (string file in files)
+                            File.Delete(file);
+                    }
+                    return aborted ? failed + name + ".MFF" : null;
+                }
+                foreach (string file in files) {
+                    string target = Path.Combine(Path.GetDirectoryName(name), Path.GetFileNameWithoutExtension(file) + "." + format);
+                    CDxShHelper encoder = new CDxShHelper();
+                    TError error = format == RipFormat.WMA ? encoder.GenerateWma(file, target) : encoder.GenerateMp3(file, target);
+                    encoder.Dispose();
+                    if (error != TError.ENoError)
+                        return failed + target + " (" + error + ")";
+                }
+                return null;
+            } catch (Exception ex) {
+                return failed + ex.Message;
+            }
         }
 
         protected override void OnFormClosing(FormClosingEventArgs e) {
