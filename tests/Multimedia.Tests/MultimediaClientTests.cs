@@ -66,6 +66,8 @@ namespace Multimedia.Tests
 			{
 				tutor.CloseFileTransfer();
 				student.CloseFileTransfer();
+				Directory.Delete(tutorFolder, true);
+				Directory.Delete(studentFolder, true);
 			}
 		}
 
