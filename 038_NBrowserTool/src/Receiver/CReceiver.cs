@@ -1,13 +1,14 @@
 using System;
 using System.Collections;
 using EvbeVel;
-using UMCStructures;
 using System.Runtime.InteropServices;
 using  NFrameList;
 using NBrowserTool;
 using Pridelio.ExternalApplicationUtil;
 using System.Threading;
-using IECheck;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using NCommandList;
 
 namespace Receiver
 {
@@ -117,6 +118,46 @@ namespace Receiver
 
 		private Thread		chkConnectionThread;
 
+		/// <summary> Connects the browser helper to the client through the external-application bridge. </summary>
+		public CReceiver()
+		{
+			m_BrowserTool = new CBrowserTool();
+			m_FrameList = new CFrameList();
+			m_extConn = (AppSideExtAppUtilConnection)ExternalAppUtilConnection.GetExtAppConnection(ExtUtilConnectionCommons.ConnectionType.ExtAppConnection, this);
+			m_extConn.Start((int)etUtilType.SYNEVEL_UTIL_BROWSER, null, null);
+			IsLoaded = true;
+		}
+
+		public void Close()
+		{
+			m_extConn.Stop((int)etUtilType.SYNEVEL_UTIL_BROWSER, null, null);
+			IsLoaded = false;
+		}
+
+		// Carries out one browser command from the client.
+		private void ExecuteCommand(string aCommand, string aValue)
+		{
+			if(aCommand == EvbeVelDefs.SYNEVEL_BROWSER_PROP_GOTO_URL)
+			{
+				m_FrameList.AddFrame("", aValue, "", "");
+				raise_GoToFrameEventHandler(aValue, "", "", "", true);
+			}
+			else if(aCommand == EvbeVelDefs.SYNEVEL_BROWSER_PROP_CLOSE && aValue == EvbeVelDefs.SYNEVEL_BROWSER_VALUE_CLOSE)
+			{
+				raise_IEQuitEventHandler();
+			}
+			else if(aCommand == EvbeVelDefs.SYNEVEL_BROWSER_PROP_SET_MODE)
+			{
+				bool bStrict = aValue == EvbeVelDefs.SYNEVEL_BROWSER_VALUE_MODE_STRICT;
+				m_sBrowsingMode = (Int16)(bStrict ? EvbeVelDefs.SYNEVEL_BROWSER_MODE.STRICT : EvbeVelDefs.SYNEVEL_BROWSER_MODE.OPEN);
+				raise_BrowsingModeChanged(bStrict);
+			}
+			else if(aCommand == EvbeVelDefs.SYNEVEL_BROWSER_PROP_SHOW_TOOLBAR)
+			{
+				raise_SetToolBarEventHandler(aValue == EvbeVelDefs.SYNEVEL_BROWSER_VALUE_SHOW_TBAR ? 1 : 0);
+			}
+		}
+
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool IsSYNEVELConnection(ref string strDomain, ref string strWorkstationId)
 		{
@@ -212,6 +253,30 @@ namespace Receiver
 
 		public virtual void ReceiveMessage(byte[] bData,int length, int msgid,object classroom,object session )
 		{
+			if(bData == null || length == 0)
+			{
+				return;
+			}
+			object oData = new BinaryFormatter().Deserialize(new MemoryStream(bData, 0, length));
+			if(msgid == (int)ExtUtilConnectionCommons.MessageId.Properties)
+			{
+				// Properties: the browser settings that the client sets (name to value).
+				foreach(DictionaryEntry entry in (Hashtable)oData)
+				{
+					ExecuteCommand(entry.Key as string, entry.Value as string);
+				}
+				m_bSettingsRefreshed = true;
+			}
+			else if(oData is ArrayList)
+			{
+				// Data: a command list, "command=value" with the Scandic letters escaped.
+				CCommandList commands = new CCommandList();
+				commands.AddCommandList((ArrayList)oData);
+				foreach(string strCommand in commands.GetCommandList())
+				{
+					ExecuteCommand(ParseSYNEVELCommand(strCommand), m_BrowserTool.AddScandicLetters(ParseSYNEVELValue(strCommand)));
+				}
+			}
 		}
 
 		public int SYNEVELOnRemoteResponse(SYNEVELClientAddress a_synevelFromAddress, int a_lErrorCode, string a_strErrorText){
