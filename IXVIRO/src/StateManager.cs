@@ -28,7 +28,7 @@ namespace IXVIRO
 	/// get its copy, and send it their changes, which it applies and hands on to all. Every
 	/// machine raises the hooked events for the changes it applies.
 	/// </summary>
-	public class StateManager : IStateManager
+	public partial class StateManager : IStateManager
 	{
 		private const string ExtensionName = "IXVIRO";
 		private static int s_iInstances;
@@ -43,6 +43,7 @@ namespace IXVIRO
 		private object m_Lock = new object();
 		private User m_Me;
 		private int m_iAdministrator;
+		private string m_strHost;
 		private bool m_bConnecting;
 		private bool m_bConnected;
 		private bool m_bSynchronized;
@@ -61,6 +62,8 @@ namespace IXVIRO
 		public void Initialize(SYNEVELUtilityInfoBag a_Topology, bool a_bFlag)
 		{
 			m_Topology = a_Topology;
+			if (a_Topology != null)
+				CreateMultimediaClient(a_Topology);
 		}
 
 		public IStateManager Interface
@@ -125,6 +128,7 @@ namespace IXVIRO
 				if (m_bConnecting)
 					return;
 				m_bConnecting = true;
+				m_strHost = a_strHost;
 				m_Client.Connect(a_strHost);
 				m_Me = new User(m_Client.Me.UniqueId, a_Type);
 			}
@@ -452,7 +456,8 @@ namespace IXVIRO
 			IClassRoom classRoom = room != null ? room : new ClassRoom(a_Packet.ClassRoom);
 			IUser from = (room != null ? room.Users.GetUserInterface(a_Packet.From) : null) ?? a_Packet.From;
 			ISession session = (room != null ? room.FindSession(a_Packet.Session) : null) ?? a_Packet.Session;
-			a_Events.Add(delegate { m_CommonOperations.CommonEvents.RaiseObjectReceived(from, classRoom, session, a_Packet.Object); });
+			IItem target = session != null ? session : (IItem)classRoom;
+			a_Events.Add(delegate { if (!UtilityObjectReceived(classRoom, target, from, a_Packet.Object)) m_CommonOperations.CommonEvents.RaiseObjectReceived(from, classRoom, session, a_Packet.Object); });
 		}
 
 		/// <summary>

@@ -25,6 +25,8 @@ namespace StudyClient
 
 			SYNEVELUtilityInfoBag topology = new SYNEVELUtilityInfoBag();
 			topology.CMMAdd(new SYNEVELUtilityInfo((int)Utility.Study));
+			foreach (etUtilType utility in Multimedia.Utilities)
+				topology.CMMAdd(new SYNEVELUtilityInfo((int)utility));
 			StateManager ixviro = new StateManager();
 			ixviro.Initialize(topology, false);
 			ixviro.Interface.Events.eventDisconnected += delegate { Console.WriteLine("Disconnected from " + args[1]); };
@@ -35,7 +37,14 @@ namespace StudyClient
 			user.VisibleToAll = true;
 			ixviro.CommonOperations.JoinClassRoom(args[3], user);
 
-			StartActivity(args.Length > 4 ? args[4] : null, ixviro, tutor);
+			IClassRoom room;
+			while ((room = ixviro.Interface.GetClassRoomInterface(args[3])) == null)
+				System.Threading.Thread.Sleep(100);
+			Multimedia.Start(ixviro, room, args[2]);
+			string[] rest = args.Length > 5 ? new string[args.Length - 5] : new string[0];
+			Array.Copy(args, Math.Min(5, args.Length), rest, 0, rest.Length);
+			if (args.Length < 5 || !Multimedia.StartActivity(args[4], rest, ixviro, room))
+				StartActivity(args.Length > 4 ? args[4] : null, ixviro, tutor);
 
 			Application.Run();
 			return 0;
