@@ -73,7 +73,9 @@ namespace StudyClient
 					return true;
 				case "document":
 					Others(a_IXVIRO, a_Room);
-					a_IXVIRO.WorkstationOperations.OpenDocument(a_Room, a_Room, Path.GetFullPath(a_Args[0]), null);
+					PropertyBag opened = new PropertyBag();
+					opened.SetProperty(EvbeVelDefs.RROBJ_DOCCTRL_PROP_DOCSTATE, EvbeVelDefs.RROBJ_DOCSTATE_NAME_OPENED);
+					a_IXVIRO.WorkstationOperations.OpenDocument(a_Room, a_Room, Path.GetFullPath(a_Args[0]), opened);
 					return true;
 			}
 			return false;
