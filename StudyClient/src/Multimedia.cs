@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
@@ -76,6 +77,14 @@ namespace StudyClient
 					PropertyBag opened = new PropertyBag();
 					opened.SetProperty(EvbeVelDefs.RROBJ_DOCCTRL_PROP_DOCSTATE, EvbeVelDefs.RROBJ_DOCSTATE_NAME_OPENED);
 					a_IXVIRO.WorkstationOperations.OpenDocument(a_Room, a_Room, Path.GetFullPath(a_Args[0]), opened);
+					return true;
+				case "streamer":
+					SYNEVELMultimediaClient client = a_IXVIRO.MultimediaClient;
+					ArrayList servers = null;
+					Hashtable stream = null;
+					client.SetLocalStreamerConfigFilePath(Path.GetTempPath());
+					client.GetServers(ref servers);
+					Console.WriteLine(client.StartStream((Hashtable)servers[0], new Hashtable(), ref stream) == 0 ? "Streaming at " + stream[Streamer.Properties.MmsURLIP] : "The streamer did not start");
 					return true;
 			}
 			return false;
