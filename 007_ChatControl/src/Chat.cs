@@ -163,10 +163,10 @@ namespace ChatControl
         //Drawing the microphone icons
 		switch( user.AudioMode )
 		{
-			case RoundTableLogic.AudioModes.RequestingFloor:
+			case RoundTableLogic.AudioModes.AskingForFloor:
                     e.Graphics.DrawIcon ( p_RequestMicIcon , e.Bounds.X , e.Bounds.Y );
                 break;
-            case RoundTableLogic.AudioModes.Speak:
+            case RoundTableLogic.AudioModes.Speaking:
                     e.Graphics.DrawIcon ( p_MicIcon , e.Bounds.X , e.Bounds.Y );
                 break;
 		}
@@ -205,13 +205,13 @@ namespace ChatControl
 		//Drawing the microphone icons
 		switch( user.AudioMode )
 		{
-			case RoundTableLogic.AudioModes.RequestingFloor:
+			case RoundTableLogic.AudioModes.AskingForFloor:
 				e.Graphics.DrawIcon ( p_RequestMicIcon , e.Bounds.X , e.Bounds.Y );
 				break;
-			case RoundTableLogic.AudioModes.Speak:
+			case RoundTableLogic.AudioModes.Speaking:
 				e.Graphics.DrawIcon ( p_MicIcon , e.Bounds.X , e.Bounds.Y );
 				break;
-			case RoundTableLogic.AudioModes.Listen:
+			case RoundTableLogic.AudioModes.Silent:
 				e.Graphics.DrawIcon ( p_MuteMicIcon , e.Bounds.X , e.Bounds.Y );
 				break;
 		}
@@ -593,7 +593,7 @@ namespace ChatControl
 					chairmanListBox.Items.Add( participant );
 				break;
 							 // add student if needed
-			 case RoundTableLogic.Roles.Student:
+			 case RoundTableLogic.Roles.Participant:
 				chairmanListBox.Items.Remove( participant );
 					participantsListBox.Items.Add( participant );
 				break;
@@ -607,7 +607,7 @@ namespace ChatControl
 				RequestMicButton.Visible = false;
 				RequestMicButton.Invisible = true;
 			}
-			else if ( myParticipant.Role == RoundTableLogic.Roles.Student )
+			else if ( myParticipant.Role == RoundTableLogic.Roles.Participant )
 			{
 				RequestMicButton.Visible = true;
 				RequestMicButton.Invisible = false;
@@ -622,13 +622,13 @@ namespace ChatControl
 		    
 			switch ( myParticipant.AudioMode )
 			{
-				case RoundTableLogic.AudioModes.Listen:
-				case RoundTableLogic.AudioModes.RequestingFloor:
+				case RoundTableLogic.AudioModes.Silent:
+				case RoundTableLogic.AudioModes.AskingForFloor:
 					IsOnAir = false;
 					labelOnAir.Visible = false;
 					RequestMicButton.Status = ButtonControl.ButtonStateType.Enabled;
 					break;
-				case RoundTableLogic.AudioModes.Speak:
+				case RoundTableLogic.AudioModes.Speaking:
 					IsOnAir = true;
 					labelOnAir.Visible = true;
 					RequestMicButton.Status = ButtonControl.ButtonStateType.Disabled;
@@ -651,7 +651,7 @@ namespace ChatControl
 				chairmanListBox.Items.Clear();
 				chairmanListBox.Items.Add( participant );
 			}
-			else if ( participant.Role == RoundTableLogic.Roles.Student )
+			else if ( participant.Role == RoundTableLogic.Roles.Participant )
 			{
 				participantsListBox.Items.Add( participant );
 			}
@@ -807,15 +807,15 @@ namespace ChatControl
 		//student requests or cancels the request for the right to speak
 		private void RequestMic_EventButton(object sender, ButtonControl.MyEventArgs e)
 		{
-			if ( myParticipant == null || myParticipant.Role != RoundTableLogic.Roles.Student )
+			if ( myParticipant == null || myParticipant.Role != RoundTableLogic.Roles.Participant )
 				return;
 
 					switch ( myParticipant.AudioMode )
 					{
-						case RoundTableLogic.AudioModes.Listen:
+						case RoundTableLogic.AudioModes.Silent:
 							OnMyEvent(new MyEventArgs(EventTypeChat.AskForFloorRequested));
 							break;
-						case RoundTableLogic.AudioModes.RequestingFloor:
+						case RoundTableLogic.AudioModes.AskingForFloor:
 							OnMyEvent(new MyEventArgs(EventTypeChat.AskForFloorRequestCancelled));
 							break;
 					}
@@ -853,10 +853,10 @@ namespace ChatControl
 				return;
 			switch ( participant.AudioMode )
 			{
-				case RoundTableLogic.AudioModes.RequestingFloor:
+				case RoundTableLogic.AudioModes.AskingForFloor:
 					curConference.SetActiveSpeaker( participant , true );
 					break;
-				case RoundTableLogic.AudioModes.Listen:
+				case RoundTableLogic.AudioModes.Silent:
 					DialogResult res = MessageBox.Show(this,
 					textParticipantGiveMicText.Replace("#1",GetName( participant )) , textParticipantGiveMicTitle,
 					MessageBoxButtons.YesNo,
@@ -866,7 +866,7 @@ namespace ChatControl
 						curConference.SetActiveSpeaker( participant , true );
 					}
     				break;
-				case RoundTableLogic.AudioModes.Speak:
+				case RoundTableLogic.AudioModes.Speaking:
 					res = MessageBox.Show(this,
 					textParticipantRemoveMicText.Replace("#1",GetName( participant )) , textParticipantGiveMicTitle,
 					MessageBoxButtons.YesNo,
@@ -886,22 +886,22 @@ namespace ChatControl
 							return;
 						switch( myParticipant.AudioMode )
 						{
-							case RoundTableLogic.AudioModes.Speak:
+							case RoundTableLogic.AudioModes.Speaking:
 								DialogResult res = MessageBox.Show(this,
 								textMuteMicText, textMuteMicTitle,
 								MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 								if (res == DialogResult.Yes)
 								{
-									myParticipant.AudioMode = RoundTableLogic.AudioModes.Listen;
+									myParticipant.AudioMode = RoundTableLogic.AudioModes.Silent;
 								}
 								break;
-							case RoundTableLogic.AudioModes.Listen:
+							case RoundTableLogic.AudioModes.Silent:
 								res = MessageBox.Show(this,
 								textUnMuteMicText, textMuteMicTitle,
 								MessageBoxButtons.YesNo, MessageBoxIcon.Question );
 								if (res == DialogResult.Yes)
 								{
-									myParticipant.AudioMode = RoundTableLogic.AudioModes.Speak;
+									myParticipant.AudioMode = RoundTableLogic.AudioModes.Speaking;
 								}
 								break;
 						}		
@@ -978,30 +978,5 @@ namespace ChatControl
 			private bool autoScrollDown = true;      //default is to automagically scroll to end
 			private object syncObject = new Object();//used for thread locking
 		}
-	}
-	public enum ControlType
-	{
-		LabelRooms,
-		LabelParticipants,
-		LabelChairman,
-		LabelInput,
-		LabelOutput,
-		ListBoxParticipants,
-		ListBoxOutput,
-		ComboBoxRooms,
-		TextBoxInput,
-		ButtonSend,
-		ButtonRequestMic,
-		ButtonShareScreen,
-		ImageMic,
-		ImageRequestMic,
-		DefaultUserName,
-		TextMuteMicText,
-		TextUnMuteMicText,
-		TextMuteMicTitle,
-		TextParticipantGiveMicText,
-		TextParticipantGiveMicTitle,
-		TextParticipantRemoveMicText,
-		TextMe
 	}
 }

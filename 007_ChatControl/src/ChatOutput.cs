@@ -3,7 +3,6 @@ using System.Windows.Forms;
 
 namespace ChatControl
 {
-	public delegate void MyChatEventHandler(object sender, MyEventArgs e);
 	//-------------------------
 
 	public class MyEventArgs : EventArgs
@@ -18,32 +17,5 @@ namespace ChatControl
 			get {return event_;}
 			set {event_ = value;}
 		}
-	}
-	public enum ChatProperty
-	{
-		Text,
-		LinkClicked
-	}
-	public enum ChatCommandType
-	{
-		Show,
-		Hide,
-		Enable,
-		Disable,
-		FocusToInput,
-		ChatMode,
-		SetLED_ON_Icon,
-		SetLED_OFF_Icon,
-		SetPhoneIcon,
-		SetMicIcon,
-		SetMuteMicIcon,
-		SetRequestMicIcon,
-		SetConference,
-		SetMyUser
-	}
-	public enum ChatMode
-	{
-		NormalChat,
-		RoundTable
 	}
 }

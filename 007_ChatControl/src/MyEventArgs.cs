@@ -1,7 +1,5 @@
 using System;
 
-using STMcommon_Lib.InternalData;
-
 namespace ChatControl
 {
     /// <summary>

@@ -5,18 +5,6 @@ namespace RoundTableLogic
   using IXVIRO.Objects;
   using IXVIRO;
 
-  public delegate void ParticipantChanged( object sender, ParticipantChangedEventArgs e );
-  
-  public delegate void ParticipantRoleChanged( object sender, ParticipantRoleChangedEventArgs e );
-  
-  public delegate void ParticipantAudioModeChanged( object sender, ParticipantAudioModeChangedEventArgs e );
-  
-  public delegate void ChatMessageReceived( object sender, ChatMessageEventArgs e );
-
-  public delegate void ChatCleared( object sender );
-
-  public delegate void ChatEnabledChanged( object sender, ChatEnabledChangedEventArgs e );
-
   public class States
   {
     /// <summary>

@@ -3,8 +3,6 @@ namespace RoundTableLogic
   using System;
   using System.Collections.Generic;
   
-  public delegate void ConferenceChanged( object sender, ConferenceChangedEventArgs e );
-  
   public class ConferenceList
   {
     public event ConferenceChanged OnConferenceChanged;

@@ -3,8 +3,8 @@
  * the form loads, and raises PollAnswerAccepted with the chosen choice's tag when Send is clicked.
  * The caller passes a sorted list whose "Q" entry is the question and whose other entries are the
  * choices, along with a culture and a start location. After the load, a one-shot timer raises
- * ViewCreated. ApplyCulture and MoveTo can be called from other threads because they marshal onto
- * the UI thread. LockAnswers disables every choice and highlights the one whose tag matches.
+ * ViewCreated. SetCulture and SetLocation can be called from other threads because they marshal onto
+ * the UI thread. SetCorrectAnswer disables every choice and highlights the one whose tag matches.
  */
 using System;
 using System.Collections;
@@ -14,10 +14,13 @@ using System.Windows.Forms;
 using System.Drawing;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
+using App.Localization;
 
-namespace App.Localization
+namespace App.Host
 {
-    internal class StudentViewForm : Form
+    partial class ApplicationHost
+    {
+    internal class StudentView : Form
     {
 
         private System.ComponentModel.IContainer components;
@@ -30,8 +33,8 @@ namespace App.Localization
         [AccessedThroughProperty("lblQuestionIcon")] private Label _lblQuestionIcon;
 
         [AccessedThroughProperty("tmrUpdate")] private Timer _tmrUpdate;
-        internal delegate void AnswerAcceptedHandler(string sAnswer);
-        internal delegate void ViewCreatedHandler();
+        internal delegate void PollAnswerAcceptedHandler(string sAnswer);
+        internal delegate void StudentViewCreatedHandler();
 
         [AccessedThroughProperty("ilstButton75_20")] private ImageList _ilstButton75_20;
 
@@ -61,7 +64,7 @@ namespace App.Localization
 
         private RadioButton rbOption;
         private LocalizationManager oLang;
-        public StudentViewForm()
+        public StudentView()
         {
             Load += frmStudentView_Load;
             msPollOptions = new SortedList();
@@ -179,7 +182,7 @@ namespace App.Localization
         private void InitializeComponent()
         {
             components = new System.ComponentModel.Container();
-            var resources = new System.ComponentModel.ComponentResourceManager(typeof(StudentViewForm));
+            var resources = new System.ComponentModel.ComponentResourceManager(typeof(StudentView));
             lblQuestion = new Label();
             lblTopLine = new Label();
             lblBottomLine = new Label();
@@ -277,15 +280,15 @@ namespace App.Localization
             }
         }
 
-        internal event AnswerAcceptedHandler PollAnswerAccepted;
+        internal event PollAnswerAcceptedHandler PollAnswerAccepted;
 
-        internal event ViewCreatedHandler ViewCreated;
+        internal event StudentViewCreatedHandler ViewCreated;
 
         /// <summary>
         /// Runs the parameterless constructor first so the controls exist, then replaces its
         /// defaults; a null culture falls back to "en".
         /// </summary>
-        public StudentViewForm(SortedList oPollData, string Culture, Point pLocation) : this()
+        public StudentView(SortedList oPollData, string Culture, Point pLocation) : this()
         {
             msCulture = Culture;
             if (ReferenceEquals(msCulture, null))
@@ -392,7 +395,7 @@ namespace App.Localization
             set
             {
                 msUserName = value;
-                ApplyCulture(msCulture);
+                SetCulture(msCulture);
             }
         }
 
@@ -400,11 +403,11 @@ namespace App.Localization
         /// When called from another thread, the call is queued with BeginInvoke and returns before
         /// the change happens; it then runs again on the UI thread.
         /// </summary>
-        public void ApplyCulture(string sNewCulture)
+        public void SetCulture(string sNewCulture)
         {
             if (InvokeRequired)
             {
-                BeginInvoke(new CultureChangeHandler(ApplyCulture), new object[] { sNewCulture });
+                BeginInvoke(new CultureChangeHandler(SetCulture), new object[] { sNewCulture });
                 return;
             }
 
@@ -434,7 +437,7 @@ namespace App.Localization
         /// types by reference. Each is disabled, and the one whose tag equals sCorrectAnswer turns
         /// light green. Every control is refreshed so that the change shows immediately.
         /// </summary>
-        public void LockAnswers(string sCorrectAnswer)
+        public void SetCorrectAnswer(string sCorrectAnswer)
         {
             btnSend.Enabled = false;
             Control oControl;
@@ -458,13 +461,13 @@ namespace App.Localization
         }
 
         /// <summary>
-        /// Marshals onto the UI thread the same way ApplyCulture does.
+        /// Marshals onto the UI thread the same way SetCulture does.
         /// </summary>
-        public void MoveTo(Point pLocation)
+        public void SetLocation(Point pLocation)
         {
             if (InvokeRequired)
             {
-                BeginInvoke(new LocationChangeHandler(MoveTo), new object[] { pLocation });
+                BeginInvoke(new LocationChangeHandler(SetLocation), new object[] { pLocation });
                 return;
             }
 
@@ -488,25 +491,26 @@ namespace App.Localization
         /// </summary>
         private void btnSend_ButtonMouseClick(object sender)
         {
-            AnswerAcceptedHandler PollAnswerAcceptedEvent = PollAnswerAccepted;
+            PollAnswerAcceptedHandler PollAnswerAcceptedEvent = PollAnswerAccepted;
             if (PollAnswerAcceptedEvent != null)
             {
                 PollAnswerAcceptedEvent.Invoke(msAnswer);
             }
 
             // Passing "NA" locks everything, and only a choice tagged "NA" would be highlighted.
-            LockAnswers("NA");
+            SetCorrectAnswer("NA");
         }
 
         private void tmrUpdate_Tick(object sender, EventArgs e)
         {
             // The timer is disabled first, so ViewCreated is raised only once per load.
             tmrUpdate.Enabled = false;
-            ViewCreatedHandler ViewCreatedEvent = ViewCreated;
+            StudentViewCreatedHandler ViewCreatedEvent = ViewCreated;
             if (ViewCreatedEvent != null)
             {
                 ViewCreatedEvent.Invoke();
             }
         }
     }
+}
 }
