@@ -94,19 +94,6 @@ namespace VocabActivity
 			answers.ClassRoom	= pClassRoom;
 			answers.Item		= teacher;
 			answers.Results = new Dictionary<IUser,TestResult>();
-			answers.Form = new ResultsForm( info, false );
-
-			IUserListOwner listOwner = teacher as IUserListOwner;
-
-			if (listOwner != null)
-			{
-				answers.Form.StudentCount = listOwner.UserListInterface.Count - 1;
-			}
-			else
-			{
-				answers.Form.StudentCount = -1;
-			}
-
 			if (answers.Info.Random != 0)
 			{
 				answers.Info = new TestInfo(answers.Info);
@@ -121,6 +108,19 @@ namespace VocabActivity
 				info = answers.Info;
 			}
 			
+			answers.Form = new ResultsForm( info, false );
+
+			IUserListOwner listOwner = teacher as IUserListOwner;
+
+			if (listOwner != null)
+			{
+				answers.Form.StudentCount = listOwner.UserListInterface.Count - 1;
+			}
+			else
+			{
+				answers.Form.StudentCount = -1;
+			}
+
 			answers.Form.ShowToStudents += new ResultsForm.ShowToStudentsHandler(pResultsForm_ShowToStudents);
 			answers.Form.EndTest += new ResultsForm.EndTestHandler(pResultsForm_EndTest);
 			answers.Form.EndActivity += new ResultsForm.EndActivityHandler(pResultsForm_EndActivity);
