@@ -62,7 +62,7 @@ namespace CmdButton
 		private int iButtonIconIndex;
 		private int iButtonWidth;
 		private int iButtonTops;
-		private string sButtonText;
+		private string sButtonText = "";
 
 		private string sButtonToolTip;
 		private System.Windows.Forms.ImageList ImgButtonList;

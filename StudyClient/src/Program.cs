@@ -35,18 +35,27 @@ namespace StudyClient
 			user.VisibleToAll = true;
 			ixviro.CommonOperations.JoinClassRoom(args[3], user);
 
-			StartActivity(args.Length > 4 ? args[4] : null, ixviro, tutor);
+			StartActivity(args.Length > 4 ? args[4] : null, ixviro, tutor, args[3]);
 
 			Application.Run();
 			return 0;
 		}
 
 		/// <summary>Starts an activity by its command-line word; each activity joins its word here.</summary>
-		static void StartActivity(string a_strActivity, StateManager a_IXVIRO, bool a_bTutor)
+		static void StartActivity(string a_strActivity, StateManager a_IXVIRO, bool a_bTutor, string a_strClassRoom)
 		{
 			switch (a_strActivity)
 			{
 				case null:
+					break;
+				case "poll":
+					Activities.Poll(a_IXVIRO, a_bTutor, a_strClassRoom);
+					break;
+				case "roundtable":
+					Activities.RoundTable(a_IXVIRO, a_bTutor, a_strClassRoom);
+					break;
+				case "vocab":
+					Activities.Vocab(a_IXVIRO, a_bTutor, a_strClassRoom);
 					break;
 				default:
 					Console.Error.WriteLine("Unknown activity: " + a_strActivity);
