@@ -104,5 +104,4 @@ namespace VocabActivity
 			base.OnFormClosed(e);
 		}
 	}
-
 }
