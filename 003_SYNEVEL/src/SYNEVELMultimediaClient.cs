@@ -1748,6 +1748,23 @@ namespace SYNEVEL
 		//
 		///
 		/// <summary>
+		///		Starts a screen transfer asked for from another machine: a receiver shows it in the view
+		///		the application gives for the sender (m_eScreenTransferStart).
+		/// </summary>
+		///
+		//
+		public virtual int StartScreenTransfer( SYNEVELPropertyBag a_pBag )
+		{
+			ScreenView view = null;
+			SYNEVELProperty aProp = new SYNEVELProperty();
+			if ( m_eScreenTransferStart != null && a_pBag.CCMGetProperty(EvbeVelDefs.SYNEVEL_SCREEN_SENDER_IP, ref aProp) == Defs.err_success )
+				m_eScreenTransferStart( new SYNEVELClientAddress(aProp.m_Value.m_strValue, 0), ref view );
+			return StartScreenTransfer( a_pBag, view );
+		}
+
+		//
+		///
+		/// <summary>
 		///		Stops a running screen transfer.
 		/// </summary>
 		///

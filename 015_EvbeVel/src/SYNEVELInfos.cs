@@ -33,6 +33,7 @@ namespace EvbeVel
 		}
 	}
 
+	[Serializable]
 	public class SYNEVELPropertyValue
 	{
 		public etPropValueType m_etPropValueType;
@@ -72,6 +73,7 @@ namespace EvbeVel
 		}
 	}
 
+	[Serializable]
 	public class SYNEVELProperty
 	{
 		public string m_Name;
@@ -88,6 +90,7 @@ namespace EvbeVel
 		}
 	}
 
+	[Serializable]
 	public class SYNEVELPropertyBag : ArrayList
 	{
 		public SYNEVELPropertyBag() : base()
