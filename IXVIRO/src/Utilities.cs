@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using EvbeVel;
 using IXVIRO.Objects;
 using IXVIRO.OperationInterfaces;
@@ -107,7 +108,15 @@ namespace IXVIRO
 
 		private bool Invoke(string a_strMethod, object[] a_Args)
 		{
-			object result = typeof(SYNEVELMultimediaClient).GetMethod(a_strMethod, Array.ConvertAll(a_Args, a => a.GetType())).Invoke(m_SYNEVEL, a_Args);
+			Type[] types = Array.ConvertAll(a_Args, a => a.GetType());
+			// 003's player calls hand their result back through their last argument (a ref).
+			MethodInfo method = typeof(SYNEVELMultimediaClient).GetMethod(a_strMethod, types);
+			if (method == null)
+			{
+				types[types.Length - 1] = types[types.Length - 1].MakeByRefType();
+				method = typeof(SYNEVELMultimediaClient).GetMethod(a_strMethod, types);
+			}
+			object result = method.Invoke(m_SYNEVEL, a_Args);
 			return !(result is int) || (int)result == Defs.err_success;
 		}
 

@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using EvbeVel;
+using IXVIRO;
+using IXVIRO.Enums;
+using IXVIRO.Objects;
+using IXVIRO.OperationInterfaces;
+using NCommon;
+using NPlayerApi;
+using Roundabout;
+using WIN32API.CORE.WinMM;
+using Xunit;
+
+namespace Player.Tests
+{
+	/// <summary>The player as the client start joins it: IXVIRO's player operations on 003's player utility.</summary>
+	[Collection("Media")]
+	public class PlayerOperationsTests
+	{
+		readonly MediaFolder media;
+		readonly List<string> calls = new List<string>();
+		readonly List<TEventCallback> events = new List<TEventCallback>();
+
+		public PlayerOperationsTests(MediaFolder aMedia)
+		{
+			media = aMedia;
+		}
+
+		bool Called(string aCall)
+		{
+			lock (calls) return calls.Contains(aCall);
+		}
+
+		/// <summary>A lesson package: a program track with a subtitle, saved by a player of its own.</summary>
+		string Lesson(string aName)
+		{
+			string lesson = Path.Combine(media.Folder, aName + ".mff");
+			CPlayerApi maker = new CPlayerApi();
+			maker.SetPropertyString(TProperty.PropertyString_Filepath, media.Tones(aName + ".wav", 22050, 1, 1500, 9000));
+			maker.EventCall(TEventCall.EventCall_Load);
+			MediaFolder.Until(() => maker.iOpened);
+			TAnnotation subtitle = CCommon.AnnotationConstruct();
+			subtitle.iId = 1;
+			subtitle.iType = TAnnotationType.TSubtitle;
+			subtitle.iSubtitles.Add(300, 700, "Hello");
+			maker.SetPropertyAnnotation(TProperty.PropertyString_CurrentAnnotationString, subtitle, TAnnotationPropertyType.PropertyAnnotation_String);
+			maker.SetPropertyString(TProperty.PropertyString_Filepath, lesson);
+			maker.EventCall(TEventCall.EventCall_Save);
+			MediaFolder.Until(() => File.Exists(lesson) && !maker.saving);
+			maker.EventCall(TEventCall.EventCall_Close);
+			maker.Dispose();
+			return lesson;
+		}
+
+		StateManager Manager()
+		{
+			SYNEVELUtilityInfoBag topology = new SYNEVELUtilityInfoBag();
+			topology.CMMAdd(new SYNEVELUtilityInfo((int)Utility.Study));
+			topology.CMMAdd(new SYNEVELUtilityInfo((int)etUtilType.SYNEVEL_UTIL_AUDIO));
+			topology.CMMAdd(new SYNEVELUtilityInfo((int)etUtilType.SYNEVEL_UTIL_PLAYER));
+			StateManager manager = new StateManager();
+			manager.Initialize(topology, false);
+			manager.MultimediaClient.m_ePlayerAnnotationCallback += delegate(TAnnotationCallType type, ref TAnnotation a)
+			{
+				lock (calls) calls.Add(type + " " + a.iId);
+				return 0;
+			};
+			manager.MultimediaClient.m_ePlayerEventCallback += delegate(TEventCallback e)
+			{
+				lock (events) events.Add(e);
+				return 0;
+			};
+			return manager;
+		}
+
+		[Fact]
+		public void ALessonOpensPlaysItsAnnotationsAndTheStudentsRecordingIsSaved()
+		{
+			Directory.CreateDirectory(SoundDevices.Folder);
+			File.Copy(media.Tones("voice.wav", 22050, 1, 3000, 6000), Path.Combine(SoundDevices.Folder, "Microphone.wav"), true);
+			string lesson = Lesson("played");
+			IPlayerOperations player = Manager().PlayerOperations;
+			TError error = TError.ENoError;
+			long position = 0;
+			TGraphData levels = new TGraphData();
+
+			player.SetPropertyString(TProperty.PropertyString_Filepath, lesson);
+			player.EventCall(TEventCall.EventCall_Load, ref error);
+			MediaFolder.Until(() => { player.GetGraphData(ref levels); return Called("ECreated 1") && levels.iData != null; });
+			player.EventCall(TEventCall.EventCall_Record, ref error);
+			MediaFolder.Until(() => { player.GetPropertyInt(TProperty.PropertyInt_CurrentPosition, ref position); return position >= 1000 && Called("EEnd 1"); });
+			Assert.True(Called("EStart 1"));
+			player.EventCall(TEventCall.EventCall_Stop, ref error);
+			player.GetStudentTrackGraphData(ref levels);
+			Assert.True(levels.iData.Length > 5 && levels.iData[2] > 5000);
+
+			lock (events) events.Clear();
+			player.EventCall(TEventCall.EventCall_SaveRecording, ref error);
+			MediaFolder.Until(() => { lock (events) return events.Contains(TEventCallback.EventCallback_DataUpdate); });
+			string recording = null;
+			player.GetPropertyString(TProperty.PropertyString_Filepath, ref recording);
+			recording = Path.Combine(Path.GetDirectoryName(recording), "played_student.wav");
+			Assert.InRange(MediaFolder.Milliseconds(recording), 800, 1700);
+			player.EventCall(TEventCall.EventCall_Close, ref error);
+		}
+
+		[Fact]
+		public void TheTutorOpensAndPlaysALessonOnTheStudentsPlayer()
+		{
+			string lesson = Lesson("remote");
+			ConnectivityServer server = new ConnectivityServer();
+			server.ClientListenPort = 29300;
+			server.BroadcastListenPort = 29301;
+			server.Start();
+			StateManager administrator = new StateManager();
+			administrator.Initialize(null, false);
+			administrator.Interface.Connect(UserType.Administrator, "127.0.0.1:29300", true);
+			StateManager tutor = Manager(), student = Manager();
+			try
+			{
+				IUser studentUser = null;
+				foreach (StateManager manager in new[] { tutor, student })
+				{
+					manager.Interface.Connect(manager == tutor ? UserType.Tutor : UserType.Student, "127.0.0.1:29300", true);
+					PropertyBag name = new PropertyBag();
+					name.SetProperty("name", manager == tutor ? "tut12" : "stu12");
+					name.VisibleToAll = true;
+					manager.CommonOperations.JoinClassRoom("playerroom", name);
+				}
+				student.Interface.WhoAmI(ref studentUser);
+				MediaFolder.Until(() => tutor.Interface.GetClassRoomInterface("playerroom") != null && tutor.Interface.GetClassRoomInterface("playerroom").UserListInterface.Count == 2);
+				IClassRoom room = tutor.Interface.GetClassRoomInterface("playerroom");
+
+				PropertyBag properties = new PropertyBag();
+				properties.SetProperty(TProperty.PropertyString_Filepath.ToString(), lesson);
+				Assert.True(tutor.PlayerOperations.SetProperties(room, studentUser, properties));
+				Assert.True(tutor.PlayerOperations.EventCall(room, studentUser, TEventCall.EventCall_Load));
+				TGraphData levels = new TGraphData();
+				MediaFolder.Until(() => { student.PlayerOperations.GetGraphData(ref levels); return Called("ECreated 1") && levels.iData != null; });
+				tutor.PlayerOperations.EventCall(room, studentUser, TEventCall.EventCall_Play);
+				MediaFolder.Until(() => Called("EStart 1"));
+				long position = 0;
+				student.PlayerOperations.GetPropertyInt(TProperty.PropertyInt_CurrentPosition, ref position);
+				Assert.True(position > 0);
+				student.PlayerOperations.EventCall(room, studentUser, TEventCall.EventCall_Close);
+			}
+			finally
+			{
+				student.Interface.Shutdown();
+				tutor.Interface.Shutdown();
+				administrator.Interface.Shutdown();
+				server.Dispose();
+			}
+		}
+	}
+}
