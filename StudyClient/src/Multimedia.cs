@@ -18,7 +18,7 @@ namespace StudyClient
 	static class Multimedia
 	{
 		/// <summary>The utilities of the client's topology.</summary>
-		public static readonly etUtilType[] Utilities = { etUtilType.SYNEVEL_UTIL_FILE, etUtilType.SYNEVEL_UTIL_SCREEN_SERVER,
+		public static readonly etUtilType[] Utilities = { etUtilType.SYNEVEL_UTIL_AUDIO, etUtilType.SYNEVEL_UTIL_FILE, etUtilType.SYNEVEL_UTIL_SCREEN_SERVER,
 			etUtilType.SYNEVEL_UTIL_SCREEN_CLIENT, etUtilType.SYNEVEL_UTIL_MARKER, etUtilType.SYNEVEL_UTIL_WORKSTATION,
 			etUtilType.SYNEVEL_UTIL_PLAYER, etUtilType.SYNEVEL_UTIL_STREAMER, etUtilType.SYNEVEL_UTIL_WHITEBOARD };
 

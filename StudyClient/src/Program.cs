@@ -43,7 +43,7 @@ namespace StudyClient
 			Multimedia.Start(ixviro, room, args[2]);
 			string[] rest = args.Length > 5 ? new string[args.Length - 5] : new string[0];
 			Array.Copy(args, Math.Min(5, args.Length), rest, 0, rest.Length);
-			if (args.Length < 5 || !Multimedia.StartActivity(args[4], rest, ixviro, room))
+			if (args.Length < 5 || !Multimedia.StartActivity(args[4], rest, ixviro, room) && !Player.StartActivity(args[4], rest, ixviro, room))
 				StartActivity(args.Length > 4 ? args[4] : null, ixviro, tutor);
 
 			Application.Run();
