@@ -80,7 +80,7 @@ namespace StudyClient
 		}
 
 		/// <summary>The other users of the classroom, once there is one.</summary>
-		static List<IUser> Others(StateManager a_IXVIRO, IClassRoom a_Room)
+		internal static List<IUser> Others(StateManager a_IXVIRO, IClassRoom a_Room)
 		{
 			IUser me = null;
 			a_IXVIRO.Interface.WhoAmI(ref me);

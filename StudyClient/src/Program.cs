@@ -41,9 +41,10 @@ namespace StudyClient
 			while ((room = ixviro.Interface.GetClassRoomInterface(args[3])) == null)
 				System.Threading.Thread.Sleep(100);
 			Multimedia.Start(ixviro, room, args[2]);
+			Drawing.Start(ixviro, room);
 			string[] rest = args.Length > 5 ? new string[args.Length - 5] : new string[0];
 			Array.Copy(args, Math.Min(5, args.Length), rest, 0, rest.Length);
-			if (args.Length < 5 || !Multimedia.StartActivity(args[4], rest, ixviro, room))
+			if (args.Length < 5 || !Multimedia.StartActivity(args[4], rest, ixviro, room) && !Drawing.StartActivity(args[4], rest, ixviro, room))
 				StartActivity(args.Length > 4 ? args[4] : null, ixviro, tutor);
 
 			Application.Run();
