@@ -14,7 +14,7 @@ public class MarkerTests
         public int OnMarkerClosed() { Closed++; return 0; }
     }
 
-    static MarkerToolCanvas OpenMarker()
+    internal static MarkerToolCanvas OpenMarker()
     {
         foreach (Form form in Application.OpenForms)
             if (form is MarkerToolCanvas && form.Visible)

@@ -65,7 +65,7 @@ public class RoomOwner : IWhiteboardOwner, ICommonOwner
         throw new TimeoutException("the whiteboard window did not open");
     }
 
-    static List<Form> OpenWhiteboards()
+    internal static List<Form> OpenWhiteboards()
     {
         List<Form> forms = new List<Form>();
         foreach (Form form in Application.OpenForms)
@@ -74,7 +74,7 @@ public class RoomOwner : IWhiteboardOwner, ICommonOwner
         return forms;
     }
 
-    static Canvas FindCanvas(Control control)
+    internal static Canvas FindCanvas(Control control)
     {
         if (control is Canvas)
             return (Canvas)control;
