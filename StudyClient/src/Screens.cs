@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Net;
-using System.Threading;
 using System.Windows.Forms;
 using EvbeVel;
 using IXVIRO;
@@ -57,7 +56,7 @@ namespace StudyClient
 					properties.SetProperty(EvbeVelDefs.SYNEVEL_SCREEN_CONNECTION_TYPE, first >= 224 && first <= 239
 						? EvbeVelDefs.SYNEVEL_SCREEN_CONNECTION_TYPE_MULTICAST : EvbeVelDefs.SYNEVEL_SCREEN_CONNECTION_TYPE_UNICAST);
 					a_IXVIRO.Interface.WhoAmI(ref me);
-					WaitForOthers(a_Room);
+					Multimedia.Others(a_IXVIRO, a_Room);
 					Console.WriteLine("Screen transfer to " + address + ": " + a_IXVIRO.ScreenOperations.StartScreenTransfer(a_Room, me, a_Room, properties, properties));
 					return true;
 				case "thumbnails":
@@ -67,17 +66,11 @@ namespace StudyClient
 						return 0;
 					};
 					a_IXVIRO.Interface.WhoAmI(ref me);
-					WaitForOthers(a_Room);
+					Multimedia.Others(a_IXVIRO, a_Room);
 					a_IXVIRO.ScreenOperations.StartThumbnailTransfer(a_Room, a_Room, me);
 					return true;
 			}
 			return false;
-		}
-
-		static void WaitForOthers(IClassRoom a_Room)
-		{
-			while (a_Room.UserListInterface.Count < 2)
-				Thread.Sleep(500);
 		}
 	}
 }
