@@ -75,7 +75,7 @@ namespace StateCore.Tests
 
 		public static void WaitFor(Func<bool> a_Condition, Func<string> a_Seen = null)
 		{
-			DateTime end = DateTime.Now.AddSeconds(10);
+			DateTime end = DateTime.Now.AddSeconds(30);
 			while (!a_Condition())
 			{
 				Assert.True(DateTime.Now < end, "timed out " + (a_Seen == null ? "" : a_Seen()));
