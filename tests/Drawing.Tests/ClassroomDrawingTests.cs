@@ -4,65 +4,9 @@ using System.Drawing;
 using System.Windows.Forms;
 using DrawControl;
 using EvbeVel;
-using IXVIRO;
-using IXVIRO.Enums;
-using IXVIRO.Objects;
 using MarkerTool;
-using Roundabout;
 using Whiteboard;
 using Xunit;
-
-/// <summary>
-/// A Roundabout server with its administrator, and a tutor's and a student's state manager with the whiteboard
-/// and marker utilities, joined to one classroom on 127.0.0.1 (as the StudyServer and StudyClient run them).
-/// </summary>
-public class DrawingRoom : IDisposable
-{
-    readonly ConnectivityServer m_Server = new ConnectivityServer();
-    public readonly StateManager Administrator, Tutor, Student;
-    public IClassRoom TutorRoom, StudentRoom;
-    public IUser TutorUser, StudentUser;
-
-    public DrawingRoom(int port)
-    {
-        m_Server.ClientListenPort = port;
-        m_Server.BroadcastListenPort = port + 1;
-        m_Server.Start();
-        Administrator = Connect(UserType.Administrator, port, null);
-        Tutor = Connect(UserType.Tutor, port, "tut9");
-        Student = Connect(UserType.Student, port, "stu9");
-        RoomOwner.WaitFor(() => (TutorRoom = Tutor.Interface.GetClassRoomInterface("drawroom")) != null && TutorRoom.UserListInterface.Count == 2
-            && (StudentRoom = Student.Interface.GetClassRoomInterface("drawroom")) != null && StudentRoom.UserListInterface.Count == 2);
-        Tutor.Interface.WhoAmI(ref TutorUser);
-        Student.Interface.WhoAmI(ref StudentUser);
-    }
-
-    static StateManager Connect(UserType type, int port, string name)
-    {
-        SYNEVELUtilityInfoBag topology = new SYNEVELUtilityInfoBag();
-        topology.CMMAdd(new SYNEVELUtilityInfo((int)etUtilType.SYNEVEL_UTIL_MARKER));
-        topology.CMMAdd(new SYNEVELUtilityInfo((int)etUtilType.SYNEVEL_UTIL_WHITEBOARD));
-        StateManager manager = new StateManager();
-        manager.Initialize(name == null ? null : topology, false);
-        manager.Interface.Connect(type, "127.0.0.1:" + port, true);
-        if (name != null)
-        {
-            PropertyBag user = new PropertyBag();
-            user.SetProperty("name", name);
-            user.VisibleToAll = true;
-            manager.CommonOperations.JoinClassRoom("drawroom", user);
-        }
-        return manager;
-    }
-
-    public void Dispose()
-    {
-        Student.Interface.Shutdown();
-        Tutor.Interface.Shutdown();
-        Administrator.Interface.Shutdown();
-        m_Server.Dispose();
-    }
-}
 
 public class ClassroomDrawingTests
 {
@@ -84,7 +28,7 @@ public class ClassroomDrawingTests
     [Fact]
     public void TheTutorsWhiteboardOpensForTheClassAndDrawingsReachEachOther()
     {
-        using (DrawingRoom c = new DrawingRoom(29200))
+        using (TestClassroom c = new TestClassroom(29200, etUtilType.SYNEVEL_UTIL_MARKER, etUtilType.SYNEVEL_UTIL_WHITEBOARD))
         {
             Canvas atTutor = NextWhiteboard(() => c.Tutor.WhiteboardOperations.Join(c.TutorRoom, c.TutorRoom));
             RoomOwner.Draw(atTutor, new Bitmap(16, 16));
@@ -110,7 +54,7 @@ public class ClassroomDrawingTests
     [Fact]
     public void TheTutorsMarkerOpensOverTheStudentsDesktopAndItsClosingIsReported()
     {
-        using (DrawingRoom c = new DrawingRoom(29210))
+        using (TestClassroom c = new TestClassroom(29200, etUtilType.SYNEVEL_UTIL_MARKER, etUtilType.SYNEVEL_UTIL_WHITEBOARD))
         {
             int closed = 0;
             c.Student.MultimediaClient.m_eMarkerClosed += delegate { closed++; return 0; };
