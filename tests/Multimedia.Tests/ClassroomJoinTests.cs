@@ -25,6 +25,8 @@ namespace Multimedia.Tests
 		{
 			string inbox = Directory.CreateDirectory(Path.Combine(folder, "inbox")).FullName;
 			c.Student.FileOperations.Share(c.StudentRoom, c.StudentRoom, inbox, "inbox", 0);
+			// The file utility registers a share on the thread pool.
+			TestClassroom.WaitFor(() => c.Student.MultimediaClient.GetLocalShare(c.StudentRoom, c.StudentRoom, "inbox"));
 			c.Student.MultimediaClient.m_eFileUtilStartTransfer += t => { t.Continue(); return 0; };
 			string lesson = Path.Combine(folder, "lesson.txt");
 			File.WriteAllText(lesson, "hello student");
