@@ -61,17 +61,23 @@ namespace Player.Tests
 			topology.CMMAdd(new SYNEVELUtilityInfo((int)etUtilType.SYNEVEL_UTIL_PLAYER));
 			StateManager manager = new StateManager();
 			manager.Initialize(topology, false);
-			manager.MultimediaClient.m_ePlayerAnnotationCallback += delegate(TAnnotationCallType type, ref TAnnotation a)
+			return Heard(manager);
+		}
+
+		/// <summary>Notes the annotation calls and events of a_Manager's player.</summary>
+		StateManager Heard(StateManager a_Manager)
+		{
+			a_Manager.MultimediaClient.m_ePlayerAnnotationCallback += delegate(TAnnotationCallType type, ref TAnnotation a)
 			{
 				lock (calls) calls.Add(type + " " + a.iId);
 				return 0;
 			};
-			manager.MultimediaClient.m_ePlayerEventCallback += delegate(TEventCallback e)
+			a_Manager.MultimediaClient.m_ePlayerEventCallback += delegate(TEventCallback e)
 			{
 				lock (events) events.Add(e);
 				return 0;
 			};
-			return manager;
+			return a_Manager;
 		}
 
 		[Fact]
@@ -109,28 +115,11 @@ namespace Player.Tests
 		public void TheTutorOpensAndPlaysALessonOnTheStudentsPlayer()
 		{
 			string lesson = Lesson("remote");
-			ConnectivityServer server = new ConnectivityServer();
-			server.ClientListenPort = 29300;
-			server.BroadcastListenPort = 29301;
-			server.Start();
-			StateManager administrator = new StateManager();
-			administrator.Initialize(null, false);
-			administrator.Interface.Connect(UserType.Administrator, "127.0.0.1:29300", true);
-			StateManager tutor = Manager(), student = Manager();
-			try
+			using (TestClassroom c = new TestClassroom(29300, etUtilType.SYNEVEL_UTIL_AUDIO, etUtilType.SYNEVEL_UTIL_PLAYER))
 			{
-				IUser studentUser = null;
-				foreach (StateManager manager in new[] { tutor, student })
-				{
-					manager.Interface.Connect(manager == tutor ? UserType.Tutor : UserType.Student, "127.0.0.1:29300", true);
-					PropertyBag name = new PropertyBag();
-					name.SetProperty("name", manager == tutor ? "tut12" : "stu12");
-					name.VisibleToAll = true;
-					manager.CommonOperations.JoinClassRoom("playerroom", name);
-				}
-				student.Interface.WhoAmI(ref studentUser);
-				MediaFolder.Until(() => tutor.Interface.GetClassRoomInterface("playerroom") != null && tutor.Interface.GetClassRoomInterface("playerroom").UserListInterface.Count == 2);
-				IClassRoom room = tutor.Interface.GetClassRoomInterface("playerroom");
+				StateManager tutor = c.Tutor, student = Heard(c.Student);
+				IUser studentUser = c.StudentUser;
+				IClassRoom room = c.TutorRoom;
 
 				PropertyBag properties = new PropertyBag();
 				properties.SetProperty(TProperty.PropertyString_Filepath.ToString(), lesson);
@@ -144,13 +133,6 @@ namespace Player.Tests
 				student.PlayerOperations.GetPropertyInt(TProperty.PropertyInt_CurrentPosition, ref position);
 				Assert.True(position > 0);
 				student.PlayerOperations.EventCall(room, studentUser, TEventCall.EventCall_Close);
-			}
-			finally
-			{
-				student.Interface.Shutdown();
-				tutor.Interface.Shutdown();
-				administrator.Interface.Shutdown();
-				server.Dispose();
 			}
 		}
 	}
