@@ -8,7 +8,6 @@ using IXVIRO.Objects;
 using IXVIRO.OperationInterfaces;
 using NCommon;
 using NPlayerApi;
-using Roundabout;
 using WIN32API.CORE.WinMM;
 using Xunit;
 
