@@ -9,7 +9,6 @@ using System.Windows.Forms;
 using CdRipTool;
 using NCommon;
 using NTimeline;
-using NXmlParser;
 using Shell32;
 using WIN32API.CORE.WinMM;
 using Xunit;
@@ -21,8 +20,8 @@ namespace CdRip.Tests
     public class CdRipTests
     {
         private static readonly string Root = Path.Combine(Path.GetTempPath(), "CdRipTests-" + Guid.NewGuid().ToString("N"));
-        private static readonly byte[] Track1 = Samples(2400, 7);
-        private static readonly byte[] Track2 = Samples(3200, 11);
+        private static readonly byte[] Track1 = TestWaves.Samples(2400, 7);
+        private static readonly byte[] Track2 = TestWaves.Samples(3200, 11);
 
         static CdRipTests()
         {
@@ -30,39 +29,11 @@ namespace CdRip.Tests
             Directory.CreateDirectory(Path.Combine(Root, "sound"));
             Environment.SetEnvironmentVariable("CDDRIVE_DIR", Path.Combine(Root, "disc"));
             Environment.SetEnvironmentVariable("SOUNDDEVICES_DIR", Path.Combine(Root, "sound"));
-            WriteWave(Path.Combine(Root, "disc", "01.wav"), Track1);
-            WriteWave(Path.Combine(Root, "disc", "02.wav"), Track2);
+            TestWaves.WriteWave(Path.Combine(Root, "disc", "01.wav"), Track1);
+            TestWaves.WriteWave(Path.Combine(Root, "disc", "02.wav"), Track2);
         }
 
         private readonly string output = Path.Combine(Root, Guid.NewGuid().ToString("N"));
-
-        private static byte[] Samples(int count, int seed)
-        {
-            var data = new byte[count * 2];
-            for (int i = 0; i < count; i++)
-            {
-                BitConverter.GetBytes((short)((i * seed) % 20000 - 10000)).CopyTo(data, i * 2);
-            }
-            return data;
-        }
-
-        private static void WriteWave(string path, byte[] data)
-        {
-            using (var wave = new WaveWriter(path, 8000, 1, 16, false))
-            {
-                wave.Write(data, 0, data.Length);
-            }
-        }
-
-        private static byte[] ReadWave(string path)
-        {
-            using (var wave = new WaveReader(path, false))
-            {
-                var data = new byte[wave.Length];
-                wave.Read(data, 0, data.Length);
-                return data;
-            }
-        }
 
         private static T Find<T>(Control parent, string name) where T : Control
         {
@@ -104,7 +75,7 @@ namespace CdRip.Tests
         {
             RipWizard wizard = this.OpenCd();
             Rip(wizard);
-            Assert.Equal(Track1.Concat(Track2).ToArray(), ReadWave(Path.Combine(this.output, "Track.WAV")));
+            Assert.Equal(Track1.Concat(Track2).ToArray(), TestWaves.ReadWave(Path.Combine(this.output, "Track.WAV")));
             wizard.Close();
         }
 
@@ -118,25 +89,11 @@ namespace CdRip.Tests
             Assert.Equal(new[] { "Track.MFF" }, Directory.GetFiles(this.output).Select(Path.GetFileName));
 
             // Read back as the player reads a lesson.
-            string lesson = Path.Combine(this.output, "Track.MFF");
-            var timeline = new CTimeline(null);
-            var parser = new CXmlParser(delegate(TError e, TEventCall c) { }, timeline);
-            var loaded = new System.Threading.ManualResetEvent(false);
-            long error = 0;
-            parser.GetPropertyString += delegate(TProperty p) { return lesson; };
-            parser.GetPropertyInt += delegate(TProperty p) { return 0; };
-            parser.SetPropertyString += delegate(TProperty p, string v) { };
-            parser.EventCallback += delegate(TEventCallback c) { };
-            parser.SetPropertyInt += delegate(TProperty p, long v) { if (p == TProperty.TPropIntErrorCode) { error = v; loaded.Set(); } };
-            parser.ReEventCall += delegate(TEventCall c) { loaded.Set(); return TError.TNone; };
-            parser.SetEventCall(TEventCall.EventCall_Load);
-            parser.EventCall();
-            Assert.True(loaded.WaitOne(20000));
-            Assert.Equal(0, error);
+            CTimeline timeline = TestLessons.ReadLesson(Path.Combine(this.output, "Track.MFF"));
             TAnnotation[] audio = timeline.iAnnotations.Where(a => a.iType == TAnnotationType.TAudioAnnotation).ToArray();
             Assert.Equal(new long[] { 0, Track1.Length * 1000 / 16000 }, audio.Select(a => a.iStartPos));
-            Assert.Equal(Track1, ReadWave(audio[0].iFilename));
-            Assert.Equal(Track2, ReadWave(audio[1].iFilename));
+            Assert.Equal(Track1, TestWaves.ReadWave(audio[0].iFilename));
+            Assert.Equal(Track2, TestWaves.ReadWave(audio[1].iFilename));
             Assert.Equal(2, timeline.iAnnotations.Count(a => a.iType == TAnnotationType.TGuiAnnotation));
         }
 
@@ -152,7 +109,7 @@ namespace CdRip.Tests
             Rip(wizard);
             Assert.Equal(new[] { "Lesson02.WMA" }, Directory.GetFiles(this.output).Select(Path.GetFileName));
             // The Windows Media encoder's stand-in keeps the samples in a WAV layout.
-            Assert.Equal(Track2, ReadWave(Path.Combine(this.output, "Lesson02.WMA")));
+            Assert.Equal(Track2, TestWaves.ReadWave(Path.Combine(this.output, "Lesson02.WMA")));
             wizard.Close();
         }
 
@@ -178,15 +135,15 @@ namespace CdRip.Tests
             LinkLabel play = cd.Controls.Find("panelTracks", true)[0].Controls.OfType<LinkLabel>().Last();
             // The dialog is modal: it returns once the track's time is over.
             typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(play, new object[] { EventArgs.Empty });
-            Assert.Equal(Track2, ReadWave(Path.Combine(Root, "sound", "Speakers.wav")));
+            Assert.Equal(Track2, TestWaves.ReadWave(Path.Combine(Root, "sound", "Speakers.wav")));
             wizard.Close();
         }
 
         [Fact]
         public void RecordsTheLoopbackIntoAWaveFile()
         {
-            byte[] played = Samples(2000, 5);
-            WriteWave(Path.Combine(Root, "sound", "Speakers.wav"), played);
+            byte[] played = TestWaves.Samples(2000, 5);
+            TestWaves.WriteWave(Path.Combine(Root, "sound", "Speakers.wav"), played);
             Directory.CreateDirectory(this.output);
             var wizard = new RipWizard();
             wizard.Show();
@@ -197,7 +154,7 @@ namespace CdRip.Tests
             Find<RadioButton>(target, "radioButtonWAV").Checked = true;
             Find<Button>(wizard, "buttonNext").PerformClick();
             WaitFor(() => Find<Label>(wizard, "labelStatus").Text.StartsWith("Recorded:"));
-            Assert.Equal(played, ReadWave(Path.Combine(this.output, "MyRip.WAV")));
+            Assert.Equal(played, TestWaves.ReadWave(Path.Combine(this.output, "MyRip.WAV")));
             wizard.Close();
         }
 

@@ -30,34 +30,6 @@ namespace Sound.Tests
             File.Delete(Path.Combine(dir, this.user));
         }
 
-        private static byte[] Samples(int count, int seed)
-        {
-            var data = new byte[count * 2];
-            for (int i = 0; i < count; i++)
-            {
-                BitConverter.GetBytes((short)((i * seed) % 20000 - 10000)).CopyTo(data, i * 2);
-            }
-            return data;
-        }
-
-        private static void WriteWave(string path, byte[] data)
-        {
-            using (var wave = new WaveWriter(path, 8000, 1, 16, false))
-            {
-                wave.Write(data, 0, data.Length);
-            }
-        }
-
-        private static byte[] ReadWave(string path)
-        {
-            using (var wave = new WaveReader(path, false))
-            {
-                var data = new byte[wave.Length];
-                wave.Read(data, 0, data.Length);
-                return data;
-            }
-        }
-
         [Fact]
         public void MixerSavesRolesVolumesAndSidetoneAndLoadsThemBack()
         {
@@ -140,8 +112,8 @@ namespace Sound.Tests
         [Fact]
         public void TesterRecordsFromADeviceAndPlaysTheRecordingToAnother()
         {
-            byte[] voice = Samples(800, 7);
-            WriteWave(Path.Combine(SoundDevices.Folder, "Line In.wav"), voice);
+            byte[] voice = TestWaves.Samples(800, 7);
+            TestWaves.WriteWave(Path.Combine(SoundDevices.Folder, "Line In.wav"), voice);
             var tester = new Tester();
             tester.StartRecord("Line In");
             Thread.Sleep(300);
@@ -149,22 +121,22 @@ namespace Sound.Tests
             tester.StartPlayback("Speakers");
             Thread.Sleep(300);
             tester.Dispose();
-            Assert.Equal(voice, ReadWave(Path.Combine(SoundDevices.Folder, "Speakers.wav")));
+            Assert.Equal(voice, TestWaves.ReadWave(Path.Combine(SoundDevices.Folder, "Speakers.wav")));
         }
 
         [Fact]
         public void TesterPlaysAWaveFile()
         {
-            byte[] sample = Samples(400, 13);
+            byte[] sample = TestWaves.Samples(400, 13);
             string file = Path.Combine(SoundDevices.Folder, "sample.wav");
-            WriteWave(file, sample);
+            TestWaves.WriteWave(file, sample);
             var tester = new Tester();
             var stopped = new ManualResetEvent(false);
             tester.OnPlaybackStop += () => stopped.Set();
             tester.ReadWave(file);
             tester.StartPlayback("USB Headset");
             Assert.True(stopped.WaitOne(5000));
-            Assert.Equal(sample, ReadWave(Path.Combine(SoundDevices.Folder, "USB Headset.wav")));
+            Assert.Equal(sample, TestWaves.ReadWave(Path.Combine(SoundDevices.Folder, "USB Headset.wav")));
         }
 
         [Fact]

@@ -5,7 +5,6 @@ using System.Threading;
 using System.Windows.Forms;
 using NCommon;
 using NTimeline;
-using NXmlParser;
 using Pridelio.Speech;
 using TTSSettings;
 using WIN32API.CORE.WinMM;
@@ -119,20 +118,7 @@ namespace Speech.Tests
 			Assert.Equal(lesson, result.Filename);
 
 			// Read back as the player reads a lesson.
-			CTimeline timeline = new CTimeline(null);
-			ManualResetEvent loaded = new ManualResetEvent(false);
-			CXmlParser parser = new CXmlParser(delegate(TError e, TEventCall c) { }, timeline);
-			long error = 0;
-			parser.GetPropertyString += delegate(TProperty p) { return lesson; };
-			parser.GetPropertyInt += delegate(TProperty p) { return 0; };
-			parser.SetPropertyString += delegate(TProperty p, string v) { };
-			parser.EventCallback += delegate(TEventCallback c) { };
-			parser.SetPropertyInt += delegate(TProperty p, long v) { if (p == TProperty.TPropIntErrorCode) { error = v; loaded.Set(); } };
-			parser.ReEventCall += delegate(TEventCall c) { loaded.Set(); return TError.TNone; };
-			parser.SetEventCall(TEventCall.EventCall_Load);
-			parser.EventCall();
-			Assert.True(loaded.WaitOne(20000));
-			Assert.Equal(0, error);
+			CTimeline timeline = TestLessons.ReadLesson(lesson);
 			TAnnotation[] audio = timeline.iAnnotations.Where(a => a.iType == TAnnotationType.TAudioAnnotation).ToArray();
 			Assert.Equal(sentences.Select(s => (long)s.StartTime.TotalMilliseconds), audio.Select(a => a.iStartPos));
 			Assert.Equal(second, File.ReadAllBytes(audio[1].iFilename));
