@@ -81,13 +81,14 @@ namespace Sound.Tests
         public void SavedDevicesThatAreGoneFallBackToTheDefaultOrNone()
         {
             string dir = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Pridelio"), "Study");
-            File.WriteAllText(Path.Combine(dir, this.user),
-                "<Mixer><Metadata><FileVersion>1.0</FileVersion></Metadata><Devices>" +
-                "<Microphone><DeviceName>Old Mic</DeviceName><FullName>Old Mic</FullName><LineName></LineName><Type>0</Type><HardWareID></HardWareID><Volume>0.2</Volume></Microphone>" +
-                "<LineIn><DeviceName>Old Line</DeviceName><FullName>Old Line</FullName><LineName></LineName><Type>0</Type><HardWareID></HardWareID><Volume>0.2</Volume></LineIn>" +
-                "</Devices></Mixer>");
             using (var mixer = new Mixer())
             {
+                // The mixer makes the folder, as in the program.
+                File.WriteAllText(Path.Combine(dir, this.user),
+                    "<Mixer><Metadata><FileVersion>1.0</FileVersion></Metadata><Devices>" +
+                    "<Microphone><DeviceName>Old Mic</DeviceName><FullName>Old Mic</FullName><LineName></LineName><Type>0</Type><HardWareID></HardWareID><Volume>0.2</Volume></Microphone>" +
+                    "<LineIn><DeviceName>Old Line</DeviceName><FullName>Old Line</FullName><LineName></LineName><Type>0</Type><HardWareID></HardWareID><Volume>0.2</Volume></LineIn>" +
+                    "</Devices></Mixer>");
                 mixer.LoadConfiguration(this.user);
                 Assert.Equal("Microphone", mixer.GetAssociatedDevice(StudyAudioDevice.Microphone).DeviceName);
                 Assert.Null(mixer.GetAssociatedDevice(StudyAudioDevice.LineIn));
