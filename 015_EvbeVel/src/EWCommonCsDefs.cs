@@ -49,7 +49,7 @@ namespace EvbeVel
 		public static string SYNEVEL_AUDIO_MIC_MUTE = "AudioMicMute";
 		public static string SYNEVEL_AUDIO_SPEAKER_MUTE = "AudioSpeakerMute";
 		public static string SYNEVEL_AUDIO_SPEAKER_ENERGY = "AudioSpeakerEnergy";
-		public static string SYNEVEL_AUDIO_BLOCK_SENDING = "BlockSend";
+		public static string SYNEVEL_AUDIO_BLOCK_SENDING = "Block_Sending";
 		public static string SYNEVEL_AUDIO_CODEC = "AudioCodec";
 		public static string SYNEVEL_AUDIO_VU_INTERVAL = "AudioVUInterval";
 		public static string SYNEVEL_AUDIO_OUTPUT_GAIN = "AudioOutputGain";

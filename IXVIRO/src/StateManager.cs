@@ -36,7 +36,7 @@ namespace IXVIRO
 		private SYNEVELUtilityInfoBag m_Topology;
 		private StateManagerEvents m_Events = new StateManagerEvents();
 		private CommonOperations m_CommonOperations;
-		private AudioOperations m_AudioOperations = new AudioOperations();
+		private AudioOperations m_AudioOperations;
 
 		private ConnectivityClient m_Client;
 		private ExtensionInterface m_Extension;
@@ -54,6 +54,7 @@ namespace IXVIRO
 		public StateManager()
 		{
 			m_CommonOperations = new CommonOperations(this);
+			m_AudioOperations = new AudioOperations(this);
 		}
 
 		/// <summary>

@@ -37,13 +37,19 @@ namespace StudyClient
 					return true;
 				case "marker":
 					// the marker opens over the others' desktops; closed after the seconds given, if any
+					int seconds = 0;
+					if (a_Args.Length > 0 && !int.TryParse(a_Args[0], out seconds))
+					{
+						Console.Error.WriteLine("usage: marker [seconds]");
+						return true;
+					}
 					Multimedia.Others(a_IXVIRO, a_Room);
 					a_IXVIRO.MarkerOperations.StartMarker(a_Room, me, a_Room);
 					if (a_Args.Length > 0)
 					{
 						Thread end = new Thread(delegate()
 						{
-							Thread.Sleep(Convert.ToInt32(a_Args[0]) * 1000);
+							Thread.Sleep(seconds * 1000);
 							a_IXVIRO.MarkerOperations.EndMarker(a_Room, me, a_Room);
 						});
 						end.IsBackground = true;

@@ -50,7 +50,13 @@ namespace StudyClient
 				case "screen":
 					// to a multicast group, or to one address (a student on this machine by default)
 					string address = a_Args.Length > 0 ? a_Args[0] : "127.0.0.1";
-					byte first = IPAddress.Parse(address).GetAddressBytes()[0];
+					IPAddress ip;
+					if (!IPAddress.TryParse(address, out ip))
+					{
+						Console.Error.WriteLine("usage: screen [group|address]");
+						return true;
+					}
+					byte first = ip.GetAddressBytes()[0];
 					PropertyBag properties = new PropertyBag();
 					properties.SetProperty(EvbeVelDefs.SYNEVEL_SCREEN_CONNECTION_IP, address);
 					properties.SetProperty(EvbeVelDefs.SYNEVEL_SCREEN_CONNECTION_TYPE, first >= 224 && first <= 239

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using EvbeVel;
 using IXVIRO;
 using IXVIRO.Objects;
 using RoundTableLogic;
@@ -18,6 +19,19 @@ namespace Activities.Tests
 		private static object Field(object a_Object, string a_strName)
 		{
 			return a_Object.GetType().GetField(a_strName, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(a_Object);
+		}
+
+		/// <summary>A setting of the session's audio kept by the audio engine (stand-in) of the manager's machine.</summary>
+		private static unsafe object AudioSetting(StateManager a_Manager, string a_strAddress, string a_strName)
+		{
+			// Mono's reflection misreads a pointer field: the engine's pointer is loaded by IL.
+			System.Reflection.Emit.DynamicMethod load = new System.Reflection.Emit.DynamicMethod("engine", typeof(IntPtr), new[] { typeof(CAudioInterface) }, typeof(CAudioInterface));
+			System.Reflection.Emit.ILGenerator il = load.GetILGenerator();
+			il.Emit(System.Reflection.Emit.OpCodes.Ldarg_0);
+			il.Emit(System.Reflection.Emit.OpCodes.Ldfld, typeof(CAudioInterface).GetField("engine", BindingFlags.Instance | BindingFlags.NonPublic));
+			il.Emit(System.Reflection.Emit.OpCodes.Ret);
+			IntPtr engine = (IntPtr)load.Invoke(null, new[] { Field(a_Manager.MultimediaClient, "m_Audio") });
+			return NativeMethods.GetStreamSetting((EngineCore.AudioEngine*)engine, a_strAddress, a_strName);
 		}
 
 		[Fact]
@@ -38,7 +52,7 @@ namespace Activities.Tests
 					TextBox[] boxes = tutorView.Controls.OfType<TextBox>().ToArray();
 					boxes[0].Text = "Largest planet?";
 					boxes[1].Text = "Mars";
-					boxes[2].Text = "Jupiter";
+					boxes[3].Text = "Jupiter";
 					tutorView.Controls.OfType<Button>().First(b => b.Text == "Send").PerformClick();
 				});
 
@@ -47,13 +61,13 @@ namespace Activities.Tests
 				studentView.Invoke((MethodInvoker)delegate
 				{
 					RadioButton[] choices = studentView.Controls.OfType<RadioButton>().ToArray();
-					Assert.Equal(new[] { "A        Mars", "B        Jupiter" }, choices.Select(r => r.Text));
+					Assert.Equal(new[] { "A        Mars", "C        Jupiter" }, choices.Select(r => r.Text));
 					choices[1].Checked = true;
 					studentView.GetType().GetMethod("btnSend_ButtonMouseClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(studentView, new object[] { null });
 				});
 
-				// The tutor's view counts one answer for B (its count labels stand after each choice's box).
-				TestClassroom.WaitFor(() => (bool)tutorView.Invoke((Func<bool>)(() => tutorView.Controls.OfType<Label>().Any(l => l.Text == "1" && l.Top == tutorView.Controls.OfType<TextBox>().ElementAt(2).Top + 2))));
+				// Choice B is left blank: the tutor's view counts the answer for C (its count labels stand after each choice's box).
+				TestClassroom.WaitFor(() => (bool)tutorView.Invoke((Func<bool>)(() => tutorView.Controls.OfType<Label>().Any(l => l.Text == "1" && l.Top == tutorView.Controls.OfType<TextBox>().ElementAt(3).Top + 2))));
 				studentView.Invoke((MethodInvoker)studentView.Close);
 				tutorView.Invoke((MethodInvoker)tutorView.Close);
 			}
@@ -62,7 +76,7 @@ namespace Activities.Tests
 		[Fact]
 		public void RoundTableParticipantAsksForTheFloorIsGivenItAndChats()
 		{
-			using (TestClassroom c = new TestClassroom(28700))
+			using (TestClassroom c = new TestClassroom(28700, etUtilType.SYNEVEL_UTIL_AUDIO))
 			{
 				RoundTable tutor = new RoundTable(c.Tutor, true);
 				RoundTable student = new RoundTable(c.Student, false);
@@ -77,9 +91,12 @@ namespace Activities.Tests
 				student.AskForFloor();
 				Participant asking = conference.Participants.Get(c.StudentUser);
 				TestClassroom.WaitFor(() => asking.AudioMode == AudioModes.AskingForFloor);
+				TestClassroom.WaitFor(() => true.Equals(AudioSetting(c.Student, conference.Session.SessionId, "MicMute")));
 
+				// The floor unblocks the speaker's sending in the audio engine of its machine.
 				conference.SetActiveSpeaker(asking, true);
 				TestClassroom.WaitFor(() => studentConference.Participants.Get(c.StudentUser).AudioMode == AudioModes.Speaking);
+				TestClassroom.WaitFor(() => false.Equals(AudioSetting(c.Student, conference.Session.SessionId, "MicMute")));
 				studentConference.SendMessage("hello");
 				TestClassroom.WaitFor(() => conference.ChatItems.Any(i => i.Message == "hello"));
 				Assert.Equal(c.StudentUser, conference.ChatItems.Single().Participant.User);
@@ -93,7 +110,7 @@ namespace Activities.Tests
 			{
 				VocabTeacherSide teacher = new VocabTeacherSide(c.Tutor.Interface);
 				VocabStudentSide student = new VocabStudentSide(c.Student.Interface);
-				TestInfo info = Storing.LoadFromString("@title=Animals\n@time=0\n@random=2\ndog=Hund\ncat=Katze\nbird=Vogel\n");
+				TestInfo info = Storing.LoadFromString("@title=Animals\n@random=2\ndog=Hund\ncat=Katze\nbird=Vogel\n");
 				teacher.Start(TestClassroom.Room(c.Tutor), TestClassroom.Room(c.Tutor), info);
 
 				TesterForm test = TestClassroom.WaitFor(() => (TesterForm)Field(student, "form_test"));

@@ -48,7 +48,7 @@ namespace App.Host
         /// </summary>
         private SortedList msPollOptions;
         /// <summary>
-        /// Tag of the selected radio button, taken from PollQuery.Constants.AnswerChoices; it stays
+        /// Tag of the selected radio button, the choice's key; it stays
         /// empty until a choice is changed.
         /// </summary>
         private string msAnswer;
@@ -349,9 +349,8 @@ namespace App.Host
                 // followed by the choice text.
                 WithBlock2.Text = Conversions.ToString(msPollOptions.GetKey(i)) + "        " + Conversions.ToString(msPollOptions.GetByIndex(i));
                 WithBlock2.Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
-                // The tag comes from AnswerChoices by position and not from the list key, so
-                // AnswerChoices needs at least as many entries as there are choices.
-                WithBlock2.Tag = PollQuery.Constants.AnswerChoices[i];
+                // The tag is the choice's own key, so a choice left blank moves no answer to another letter.
+                WithBlock2.Tag = msPollOptions.GetKey(i);
                 WithBlock2 = null;
                 // Each button is placed 3 pixels below the previous one.
                 J = J + (rbOption.Height + 3);

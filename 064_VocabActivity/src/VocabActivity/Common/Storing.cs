@@ -54,7 +54,7 @@ namespace VocabActivity.Common
             TestInfo info = new TestInfo(-1);
             info.Name = null;
             info.Instructions = null;
-            info.Time = TimeSpan.MinValue;
+            info.Time = TimeSpan.Zero;
             System.IO.StringReader ms = new System.IO.StringReader(str);
             string line;
             int temp_id = 1;
