@@ -1,6 +1,6 @@
 // Stand-in for the Windows Media encoder behind the local video streamer (capture device -> ASF stream served over
 // MMS/HTTP). No capture card or encoder exists here: there is one stand-in capture device, and a streamer only keeps
-// its settings file, its port and whether it runs; its address is the mms URL of this machine and that port.
+// its settings file and its port; its address is the mms URL of this machine and that port.
 using System;
 using System.Collections;
 using System.Net;
@@ -20,20 +20,17 @@ namespace AsfStream
 	public class Streamer
 	{
 		public readonly string ConfigFile;
-		public readonly int VideoDevice;
 		public readonly int Port;
-		public bool Running;
 
 		public Streamer(string a_ConfigFile, int a_VideoDevice, int a_Port)
 		{
 			ConfigFile = a_ConfigFile;
-			VideoDevice = a_VideoDevice;
 			Port = a_Port;
 		}
 
-		public void Start() { Running = true; }
+		public void Start() { }
 
-		public void Stop() { Running = false; }
+		public void Stop() { }
 
 		public string GetMmsURLIP()
 		{

@@ -37,7 +37,6 @@ namespace Microsoft.DirectX.DirectSound
 	{
 		public Guid DriverGuid;
 		public string Description;
-		public string ModuleName;
 	}
 
 	/// <summary>The playback devices of the sound device stand-in, the default one first.</summary>
@@ -54,7 +53,6 @@ namespace Microsoft.DirectX.DirectSound
 					DeviceInformation information = new DeviceInformation();
 					information.DriverGuid = DriverGuid(device.Name);
 					information.Description = device.Name;
-					information.ModuleName = device.Name;
 					devices.Add(information);
 				}
 			}

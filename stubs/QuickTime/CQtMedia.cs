@@ -4,16 +4,8 @@ namespace QuickTime
 {
 	public class CQtMedia
 	{
-		public bool FullScreen;
+		public void QtSetFullScreen() { }
 
-		public void QtSetFullScreen()
-		{
-			FullScreen = true;
-		}
-
-		public void QtExitFullScreen()
-		{
-			FullScreen = false;
-		}
+		public void QtExitFullScreen() { }
 	}
 }
