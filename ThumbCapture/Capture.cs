@@ -28,10 +28,10 @@ namespace ThumbCapture
 		public event ThumbnailReceivedCallback OnThumbnail;
 		public event SnapshotReceivedCallback OnSnapshot;
 
-		public int ThumbnailWidth = 160;
-		public int ThumbnailHeight = 120;
+		public long ThumbnailWidth = 160;
+		public long ThumbnailHeight = 120;
 		/// <summary>Milliseconds between two thumbnails.</summary>
-		public int Interval = 5000;
+		public long Interval = 5000;
 
 		private Timer mTimer;
 		private object mClassroom;
@@ -102,7 +102,7 @@ namespace ThumbCapture
 		{
 			try
 			{
-				Send(mClassroom, mUser, Encode(Thumbnail, ThumbnailWidth, ThumbnailHeight, CaptureScreen(ThumbnailWidth, ThumbnailHeight)));
+				Send(mClassroom, mUser, Encode(Thumbnail, (int)ThumbnailWidth, (int)ThumbnailHeight, CaptureScreen((int)ThumbnailWidth, (int)ThumbnailHeight)));
 			}
 			catch (Exception ex)
 			{

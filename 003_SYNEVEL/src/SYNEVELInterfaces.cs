@@ -156,7 +156,7 @@ namespace SYNEVEL
 		bool SYNEVELIsSidetoneSupported { get; }
 		void SYNEVELSelectMixerDevice(int a_Device);
 		void SYNEVELGetSelectedMixerDevice(ref int a_Device);
-		void SYNEVELGetMixerDeviceVolume(int a_Device, ref float a_Volume);
+		unsafe void SYNEVELGetMixerDeviceVolume(int a_Device, float* a_Volume);
 		void SYNEVELSetMixerDeviceVolume(int a_Device, float a_Volume);
 		void SYNEVELSetApplicationType(string appType);
 		void SYNEVELSetSidetoneMute(bool mute);

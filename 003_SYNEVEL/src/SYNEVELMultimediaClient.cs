@@ -197,6 +197,13 @@ namespace SYNEVEL
         private const short ATTR_CAPTUE_CARD_IN_USE = 19;
         private const short ATTR_MULTICAST_LOOPBACK = 20;
 
+        // Thread execution state flags.
+        private const uint ES_CONTINUOUS = 0x80000000;
+        private const uint ES_SYSTEM_REQUIRED = 0x00000001;
+
+        [DllImport("kernel32.dll")]
+        private static extern uint SetThreadExecutionState(uint esFlags);
+
         #endregion  // Private Variable Declarations.
 
         #region IDisposable
@@ -1567,15 +1574,15 @@ namespace SYNEVEL
 			}
 			else if (a_Property.m_Name.Equals(EvbeVelDefs.SYNEVEL_SCREEN_THUMB_WIDTH))
 			{
-				m_ThumbCapture.ThumbnailWidth = (int)a_Property.m_Value.op_long();
+				m_ThumbCapture.ThumbnailWidth = a_Property.m_Value.op_long();
 			}
 			else if (a_Property.m_Name.Equals(EvbeVelDefs.SYNEVEL_SCREEN_THUMB_HEIGHT))
 			{
-				m_ThumbCapture.ThumbnailHeight = (int)a_Property.m_Value.op_long();
+				m_ThumbCapture.ThumbnailHeight = a_Property.m_Value.op_long();
 			}
 			else if (a_Property.m_Name.Equals(EvbeVelDefs.SYNEVEL_SCREEN_THUMB_INTV))
 			{
-				m_ThumbCapture.Interval = (int)a_Property.m_Value.op_long();
+				m_ThumbCapture.Interval = a_Property.m_Value.op_long();
 			}
 
 
@@ -1725,6 +1732,12 @@ namespace SYNEVEL
 						m_Server.Start( strSource, useMulticast, aProperties );
 					}
 				} else {
+					try {
+						SetThreadExecutionState( ES_CONTINUOUS | ES_SYSTEM_REQUIRED );
+					} catch ( TypeLoadException ) {
+						// no kernel32 here: the machine sleeps as it is set to
+					}
+
 					if ( a_ScreenView != null && strSource != null )
 					{
 						if ( m_ScreenClient == null )
@@ -1797,6 +1810,11 @@ namespace SYNEVEL
 				} 
 				else 
 				{
+					try {
+						SetThreadExecutionState( ES_CONTINUOUS );
+					} catch ( TypeLoadException ) {
+					}
+
 					ScreenTransfer.Client client = m_ScreenClient;
 					if ( client != null )
 					{
@@ -2303,10 +2321,10 @@ namespace SYNEVEL
 		///	<param name="a_Volume">the volume range from 0 to 100</param>    
 		/// </summary>
  		//
-        public virtual void SYNEVELGetMixerDeviceVolume(int a_Device, ref float a_Volume)
+        public virtual unsafe void SYNEVELGetMixerDeviceVolume(int a_Device, float* a_Volume)
         {
             if (m_Mixer != null)
-                a_Volume = m_Mixer.GetVolume((MixerControl.StudyAudioDevice)a_Device);
+                *a_Volume = m_Mixer.GetVolume((MixerControl.StudyAudioDevice)a_Device);
         }
 
 		//

@@ -122,9 +122,8 @@ namespace Whiteboard {
       byte[] dst = new byte[src.Length + (src.Length >> 6) + 16 + 3 + 4];
 
       int csize = 0;
-      // csize starts at 0 and comes back holding the number of compressed bytes actually written
-      // to dst.
-      // The lengths are lzo_uint, as wide as a pointer.
+      // compressedSize starts at 0 and comes back holding the number of compressed bytes actually
+      // written to dst. The lengths are lzo_uint, as wide as a pointer.
       IntPtr compressedSize = IntPtr.Zero;
       lzo1x_1_compress(src, (IntPtr)src.Length, dst, ref compressedSize, wrkmem);
       csize = (int)compressedSize;
@@ -159,7 +158,8 @@ namespace Whiteboard {
       Array.Copy(src, 8, srcDat, 0, dstLen);
 
       int length = srcLen;
-      // length goes in as the capacity of dst, so the safe decoder cannot write past srcLen bytes.
+      // decompressedSize goes in as the capacity of dst, so the safe decoder cannot write past
+      // srcLen bytes.
       IntPtr decompressedSize = (IntPtr)length;
       lzo1x_decompress_safe(srcDat, (IntPtr)srcDat.Length, dst, ref decompressedSize, wrkmem);
       return dst;

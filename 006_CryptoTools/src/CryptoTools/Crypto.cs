@@ -80,9 +80,7 @@ namespace CryptoTools
             if (Environment.OSVersion.Platform == PlatformID.Unix) return Environment.MachineName + ";"; // Mono has no WMI: the machine name stands for maker and model
             WqlObjectQuery WMIqry = new WqlObjectQuery(@"SELECT * FROM Win32_ComputerSystem");            
             ManagementObjectSearcher WMIsearcher = new ManagementObjectSearcher(WMIqry);
-            ManagementObjectCollection WMIobjects;
-            try { WMIobjects = WMIsearcher.Get(); }
-            catch (NotImplementedException) { return Environment.MachineName + ";"; } // Mono has no WMI: the machine name stands for maker and model
+            ManagementObjectCollection WMIobjects = WMIsearcher.Get();
 
             string combinedID = "";
             foreach (ManagementObject WMIobject in WMIobjects)

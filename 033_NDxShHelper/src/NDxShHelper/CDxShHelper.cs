@@ -1868,9 +1868,8 @@ namespace NDxShHelper
             }
 		}
 		/// <summary>
-		/// Stores the text between the last backslash and the last dot. In "C:\media\lesson1.wmv"
-		/// the slash is at 8 and the dot at 16, so Substring(9, 7) gives "lesson1". Forward slashes
-		/// separate folders too.
+		/// Stores the text between the last backslash or slash and the last dot. In
+		/// "C:\media\lesson1.wmv" the slash is at 8 and the dot at 16, so Substring(9, 7) gives "lesson1".
 		/// </summary>
 		private void SetFilterName(string aFilename)
 		{
