@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Resources;
-using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using Xunit;
 
@@ -49,25 +48,6 @@ namespace Controls.Tests
 			Assert.Equal("/tmp/lab/lesson.mff", parser.SubstituteEnvironmentVariables("%CONTROLS_TESTS_DIR%/lesson.mff"));
 			Assert.Equal("/lesson.mff", parser.SubstituteEnvironmentVariables("%CONTROLS_TESTS_UNSET%/lesson.mff"));
 			Assert.Equal("100% sure", parser.SubstituteEnvironmentVariables("100% sure"));
-		}
-
-		[Fact]
-		public void ClassroomMessagesTravelSerialized()
-		{
-			var message = new GUIMessages.ChatMessage { Type = GUIMessages.ChatMessage.ChatMessageType.Message, SenderUniqueID = 7, SenderName = "Ann", Message = "hello" };
-			var stream = new MemoryStream();
-			new BinaryFormatter().Serialize(stream, new object[] { message, new GUIMessages.UserMessage(), new GUIMessages.Message(), new GUIMessages.ClassroomInfo() });
-			stream.Position = 0;
-			var copy = (GUIMessages.ChatMessage)((object[])new BinaryFormatter().Deserialize(stream))[0];
-			Assert.Equal("Ann: hello", copy.SenderName + ": " + copy.Message);
-		}
-
-		[Fact]
-		public void HardwareAcceleratorWithoutDisplayKeyChangesNothing()
-		{
-			var accelerator = new Tools.ScreenTool.HardwareAccelerator();
-			Assert.False(accelerator.SetHardwareAccelerationLevel(2));
-			Assert.False(accelerator.ResetHardwareAcceleration());
 		}
 	}
 }

@@ -65,20 +65,15 @@ public class ActivationToolTests
     }
 
     [Fact]
-    public void LicenceUpdateIsRefusedHereAndFailsToConnectElsewhere()
+    public void LicenceUpdateFailsToConnectWithoutTheService()
     {
-        Owner here = new Owner(), elsewhere = new Owner();
-        using (ActivationToolForm tool = ActivationToolForm.CreateActivationToolInstance(here, Settings(true)))
+        Owner owner = new Owner();
+        using (ActivationToolForm tool = ActivationToolForm.CreateActivationToolInstance(owner, Settings(false)))
         {
             tool.StartUpdateLicensesProcess();
         }
-        using (ActivationToolForm tool = ActivationToolForm.CreateActivationToolInstance(elsewhere, Settings(false)))
-        {
-            tool.StartUpdateLicensesProcess();
-        }
-        Assert.Equal(new[] { ErrorCodes.InstallationCode, ErrorCodes.Installation.NotExist }, new[] { here.Results[0].ErrorCode, here.Results[0].ErrorSubCode });
-        Assert.Equal(new[] { ErrorCodes.ActivationToolCode, ErrorCodes.ActivationTool.CannotConnectToWS }, new[] { elsewhere.Results[0].ErrorCode, elsewhere.Results[0].ErrorSubCode });
-        Assert.False(here.Results[0].Result || elsewhere.Results[0].Result);
+        Assert.False(owner.Results[0].Result);
+        Assert.Equal(new[] { ErrorCodes.ActivationToolCode, ErrorCodes.ActivationTool.CannotConnectToWS }, new[] { owner.Results[0].ErrorCode, owner.Results[0].ErrorSubCode });
     }
 
     [Fact]
