@@ -1735,7 +1735,7 @@ namespace SYNEVEL
 					try {
 						SetThreadExecutionState( ES_CONTINUOUS | ES_SYSTEM_REQUIRED );
 					} catch ( TypeLoadException ) {
-						// no kernel32 here: the machine sleeps as it is set to
+						// not Windows: the machine sleeps as it is set to
 					}
 
 					if ( a_ScreenView != null && strSource != null )
