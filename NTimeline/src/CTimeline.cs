@@ -39,6 +39,8 @@ namespace NTimeline
 		private bool iMoving;
 		// Per annotation: -2 not showing, -1 showing, >= 0 the subtitle line showing.
 		private int[] iShowing;
+		// Per annotation: stored at its id (the slots between stored ones are empty).
+		private bool[] iStored;
 		private ArrayList iPauseBookmarks;
 		private ArrayList iTakes;
 		private bool iMicRecording;
@@ -276,7 +278,7 @@ namespace NTimeline
 				bool enabled = Property(TProperty.PropertyInt_AnnotationsEnabled) != 0;
 				for (int index = 0; index < iAnnotations.Length; index++)
 				{
-					int line = enabled ? Showing(iAnnotations[index], aPosition) : -2;
+					int line = enabled && iStored[index] ? Showing(iAnnotations[index], aPosition) : -2;
 					if (line != iShowing[index])
 					{
 						if (iShowing[index] != -2)
@@ -393,8 +395,10 @@ namespace NTimeline
 				}
 				iAnnotations = annotations;
 				iShowing = showing;
+				Array.Resize(ref iStored, aIndex + 1);
 			}
 			iAnnotations[aIndex] = aAnnotation;
+			iStored[aIndex] = true;
 			if (SetPropertyInt != null)
 			{
 				SetPropertyInt(TProperty.TPropIntCountOfAnnotation, iAnnotations.Length);
@@ -405,6 +409,7 @@ namespace NTimeline
 		{
 			iAnnotations = new TAnnotation[0];
 			iShowing = new int[0];
+			iStored = new bool[0];
 			if (SetPropertyInt != null)
 			{
 				SetPropertyInt(TProperty.TPropIntCountOfAnnotation, 0);

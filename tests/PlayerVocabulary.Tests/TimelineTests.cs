@@ -44,13 +44,13 @@ namespace PlayerVocabulary.Tests
 		{
 			CTimeline timeline = Timeline();
 			TAnnotation image = CCommon.AnnotationConstruct();
-			image.iId = 0;
+			image.iId = 1;
 			image.iType = TAnnotationType.EAnnotationTypeImage;
 			image.iStartPos = 1000;
 			image.iPeriod = 500;
 			image.iData = "picture";
 			TAnnotation subtitle = CCommon.AnnotationConstruct();
-			subtitle.iId = 1;
+			subtitle.iId = 2;
 			subtitle.iType = TAnnotationType.EAnnotationTypeSubtitle;
 			subtitle.iSubtitles.Add(1200, 1300, "Hi");
 			subtitle.iSubtitles.Add(1300, 2000, "there");
@@ -61,9 +61,9 @@ namespace PlayerVocabulary.Tests
 			MoveTo(1600);
 			MoveTo(2500);
 			timeline.Dispose();
-			Assert.Equal(new[] { "ECreated 0 picture", "ECreated 1 ", "EStart 0 picture", "EStart 1 Hi", "EEnd 0 picture", "EEnd 1 Hi", "EStart 1 there", "EEnd 1 there" }, calls);
-			Assert.Equal(subtitle.iId, timeline.GetAnnotation(1).iId);
-			Assert.Equal(-1, timeline.GetAnnotation(2).iId);
+			Assert.Equal(new[] { "ECreated 1 picture", "ECreated 2 ", "EStart 1 picture", "EStart 2 Hi", "EEnd 1 picture", "EEnd 2 Hi", "EStart 2 there", "EEnd 2 there" }, calls);
+			Assert.Equal(subtitle.iId, timeline.GetAnnotation(2).iId);
+			Assert.Equal(-1, timeline.GetAnnotation(3).iId);
 		}
 
 		[Fact]
