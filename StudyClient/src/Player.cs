@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using BasicDisplayControl;
 using BitmapBmpLibraryControl;
@@ -11,6 +12,9 @@ using IXVIRO.OperationInterfaces;
 using NCommon;
 using SYNEVEL;
 using VisualPlayer;
+
+// The player tests open the player form as the word does.
+[assembly: InternalsVisibleTo("Player.Tests")]
 
 namespace StudyClient
 {
@@ -78,8 +82,6 @@ namespace StudyClient
 				Console.WriteLine("Annotation " + a_Type + " " + annotation.iId + " " + annotation.iType + " " + annotation.iData);
 				if (a_Type == TAnnotationCallType.ECreated)
 					m_bCreated = true;
-				if (a_Type == TAnnotationCallType.EEnd && annotation.iAVQTrackType == TAVQTrackType.EAudio)
-					m_bProgramEnded = true;
 				BeginInvoke((MethodInvoker)delegate { m_Visual.HandleAnnotations(new PlayerAnnotationEventArgs(a_Type, annotation)); });
 				return 0;
 			};
@@ -89,6 +91,11 @@ namespace StudyClient
 				if (a_Event == TEventCallback.EventCallback_DataUpdate)
 					m_bSaved = true;
 				return 0;
+			};
+			a_Client.m_ePlayerTimelineInfo += delegate(TimelineInfo a_Info)
+			{
+				if (a_Info.iLength > 0 && a_Info.iPosition >= a_Info.iLength)
+					m_bProgramEnded = true;
 			};
 			m_Timer.Interval = 200;
 			m_Timer.Tick += delegate { Tick(); };

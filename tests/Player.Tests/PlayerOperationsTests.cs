@@ -31,7 +31,7 @@ namespace Player.Tests
 			lock (calls) return calls.Contains(aCall);
 		}
 
-		/// <summary>A lesson package: a program track with a subtitle, saved by a player of its own.</summary>
+		/// <summary>A lesson package: a program track in two parts with a subtitle, saved by a player of its own.</summary>
 		string Lesson(string aName)
 		{
 			string lesson = Path.Combine(media.Folder, aName + ".mff");
@@ -44,6 +44,14 @@ namespace Player.Tests
 			subtitle.iType = TAnnotationType.TSubtitle;
 			subtitle.iSubtitles.Add(300, 700, "Hello");
 			maker.SetPropertyAnnotation(TProperty.PropertyString_CurrentAnnotationString, subtitle, TAnnotationPropertyType.PropertyAnnotation_String);
+			TAnnotation second = CCommon.AnnotationConstruct();
+			second.iId = 2;
+			second.iType = TAnnotationType.TAudioAnnotation;
+			second.iAVQTrackType = TAVQTrackType.TAudioTrack;
+			second.iFilename = media.Tones(aName + "2.wav", 22050, 1, 1000, 9000);
+			second.iStartPos = 1500;
+			second.iPeriod = 1000;
+			maker.SetPropertyAnnotation(TProperty.PropertyString_CurrentAnnotationString, second, TAnnotationPropertyType.PropertyAnnotation_String);
 			maker.SetPropertyString(TProperty.PropertyString_Filepath, lesson);
 			maker.EventCall(TEventCall.EventCall_Save);
 			MediaFolder.Until(() => File.Exists(lesson) && !maker.saving);
@@ -85,28 +93,25 @@ namespace Player.Tests
 			Directory.CreateDirectory(SoundDevices.Folder);
 			File.Copy(media.Tones("voice.wav", 22050, 1, 3000, 6000), Path.Combine(SoundDevices.Folder, "Microphone.wav"), true);
 			string lesson = Lesson("played");
-			IPlayerOperations player = Manager().PlayerOperations;
+			StateManager manager = Manager();
+			IPlayerOperations player = manager.PlayerOperations;
 			TError error = TError.ENoError;
-			long position = 0;
 			TGraphData levels = new TGraphData();
 
-			player.SetPropertyString(TProperty.PropertyString_Filepath, lesson);
-			player.EventCall(TEventCall.EventCall_Load, ref error);
-			MediaFolder.Until(() => { player.GetGraphData(ref levels); return Called("ECreated 1") && levels.iData != null; });
-			player.EventCall(TEventCall.EventCall_Record, ref error);
-			MediaFolder.Until(() => { player.GetPropertyInt(TProperty.PropertyInt_CurrentPosition, ref position); return position >= 1000 && Called("EEnd 1"); });
-			Assert.True(Called("EStart 1"));
-			player.EventCall(TEventCall.EventCall_Stop, ref error);
+			// The client's word "player <lesson>": its form opens the lesson, plays it with the student recorded and saves the recording.
+			using (StudyClient.PlayerForm form = new StudyClient.PlayerForm(player, manager.MultimediaClient, lesson))
+			{
+				form.Show();
+				// The player's data updates: the lesson opened, its level graph, the end of its play, the recording saved.
+				MediaFolder.Until(() => { lock (events) return events.FindAll(e => e == TEventCallback.EventCallback_DataUpdate).Count >= 4; });
+			}
+			Assert.True(Called("EStart 1") && Called("EEnd 1") && Called("EEnd 2"));
 			player.GetStudentTrackGraphData(ref levels);
 			Assert.True(levels.iData.Length > 5 && levels.iData[2] > 5000);
-
-			lock (events) events.Clear();
-			player.EventCall(TEventCall.EventCall_SaveRecording, ref error);
-			MediaFolder.Until(() => { lock (events) return events.Contains(TEventCallback.EventCallback_DataUpdate); });
 			string recording = null;
 			player.GetPropertyString(TProperty.PropertyString_Filepath, ref recording);
 			recording = Path.Combine(Path.GetDirectoryName(recording), "played_student.wav");
-			Assert.InRange(MediaFolder.Milliseconds(recording), 800, 1700);
+			Assert.InRange(MediaFolder.Milliseconds(recording), 2300, 2900);
 			player.EventCall(TEventCall.EventCall_Close, ref error);
 		}
 
