@@ -30,10 +30,16 @@ namespace IXVIRO
 			get { return null; }
 		}
 
-		/// <summary>Sends a_File into the share a_RemotePath of the destination's users, from this machine's address.</summary>
+		// The multicast group a file sent to a classroom or a session reaches all its users on (037's multicast path).
+		private const string FileGroup = "239.255.61.31";
+
+		/// <summary>
+		/// Sends a_File into the share a_RemotePath of the destination's users: a user's machine connects to this
+		/// machine's address, a classroom's or a session's users receive it on the file group.
+		/// </summary>
 		public void Send(IClassRoom a_Classroom, IItem a_Dest, string a_File, string a_RemotePath, object a_Tag)
 		{
-			Client.SendFile(a_Classroom, a_Dest, a_RemotePath, a_File, m_Manager.Address, a_Tag);
+			Client.SendFile(a_Classroom, a_Dest, a_RemotePath, a_File, a_Dest is IUser ? m_Manager.Address : FileGroup, a_Tag);
 		}
 
 		public void Get(IClassRoom a_Classroom, IItem a_Dest, string a_File, string a_RemotePath, object a_Tag)

@@ -9,7 +9,9 @@ using Xunit;
 
 namespace Multimedia.Tests
 {
-	// The tutor and the student of a TestClassroom, whose multimedia clients run the file and workstation utilities.
+	// The tutor and the students of a TestClassroom, whose multimedia clients run the file and workstation utilities.
+	// Multicast transfers all receive on port 6131 and tell theirs apart by ids that each sender counts from 0: one at a time.
+	[Collection("File transfers")]
 	public class ClassroomJoinTests : IDisposable
 	{
 		readonly TestClassroom c = new TestClassroom(28900, etUtilType.SYNEVEL_UTIL_FILE, etUtilType.SYNEVEL_UTIL_WORKSTATION);
@@ -21,21 +23,29 @@ namespace Multimedia.Tests
 		}
 
 		[Fact]
-		public void AFileSentToTheClassroomArrivesInTheStudentsShareAndTheShareListsReachTheAsker()
+		public void AFileSentToTheClassroomArrivesInEachStudentsShareAndTheShareListsReachTheAsker()
 		{
+			c.JoinSecondStudent();
+			IClassRoom room2 = TestClassroom.Room(c.SecondStudent);
 			string inbox = Directory.CreateDirectory(Path.Combine(folder, "inbox")).FullName;
+			string inbox2 = Directory.CreateDirectory(Path.Combine(folder, "inbox2")).FullName;
 			c.Student.FileOperations.Share(c.StudentRoom, c.StudentRoom, inbox, "inbox", 0);
+			c.SecondStudent.FileOperations.Share(room2, room2, inbox2, "inbox", 0);
 			// The file utility registers a share on the thread pool.
 			TestClassroom.WaitFor(() => c.Student.MultimediaClient.GetLocalShare(c.StudentRoom, c.StudentRoom, "inbox"));
+			TestClassroom.WaitFor(() => c.SecondStudent.MultimediaClient.GetLocalShare(room2, room2, "inbox"));
 			c.Student.MultimediaClient.m_eFileUtilStartTransfer += t => { t.Continue(); return 0; };
+			c.SecondStudent.MultimediaClient.m_eFileUtilStartTransfer += t => { t.Continue(); return 0; };
 			string lesson = Path.Combine(folder, "lesson.txt");
 			File.WriteAllText(lesson, "hello student");
 
 			c.Tutor.FileOperations.Send(c.TutorRoom, c.TutorRoom, lesson, "inbox", null);
-			string arrived = Path.Combine(inbox, "lesson.txt");
-			TestClassroom.WaitFor(() => File.Exists(arrived) && new FileInfo(arrived).Length == 13);
-			Thread.Sleep(200);
-			Assert.Equal("hello student", File.ReadAllText(arrived));
+			foreach (string arrived in new[] { Path.Combine(inbox, "lesson.txt"), Path.Combine(inbox2, "lesson.txt") })
+			{
+				TestClassroom.WaitFor(() => File.Exists(arrived) && new FileInfo(arrived).Length == 13);
+				Thread.Sleep(200);
+				Assert.Equal("hello student", File.ReadAllText(arrived));
+			}
 
 			// The tutor asks the student's machine for its shares and gets them from the student.
 			IShareItem[] shares = null;

@@ -5,6 +5,8 @@ using Xunit;
 
 namespace Multimedia.Tests
 {
+	// Multicast transfers all receive on port 6131 and tell theirs apart by ids that each sender counts from 0: one at a time.
+	[Collection("File transfers")]
 	public class FileTransferTests
 	{
 		static string Text(int kb) => string.Concat(Enumerable.Range(0, kb * 64).Select(i => i.ToString("D15") + "\n"));

@@ -9,14 +9,15 @@ using Xunit;
 
 /// <summary>
 /// A Roundabout server with its administrator's state manager (as the StudyServer starts them), and a tutor's and a
-/// student's state manager, whose multimedia clients run the given utilities, joined to one classroom, all on 127.0.0.1.
+/// student's state manager (and a second student's on request), whose multimedia clients run the given utilities, joined to
+/// one classroom, all on 127.0.0.1.
 /// Each test project keeps its own ports: a classroom takes the next two above the number the project gives.
 /// </summary>
 public class TestClassroom : IDisposable
 {
 	private static int s_iPorts;
 	public readonly ConnectivityServer Server = new ConnectivityServer();
-	public readonly StateManager Administrator, Tutor, Student = new StateManager();
+	public readonly StateManager Administrator, Tutor, Student = new StateManager(), SecondStudent = new StateManager();
 	public IClassRoom TutorRoom, StudentRoom;
 	public IUser TutorUser, StudentUser;
 	public readonly string Host;
@@ -50,6 +51,14 @@ public class TestClassroom : IDisposable
 		Student.Interface.WhoAmI(ref StudentUser);
 		WaitFor(() => (TutorRoom = Room(Tutor)) != null && TutorRoom.UserListInterface.Count == 2
 			&& (StudentRoom = Room(Student)) != null && StudentRoom.UserListInterface.Count == 2, null, m_Idle);
+	}
+
+	/// <summary>Joins a second student, once every user's classroom holds the three.</summary>
+	public void JoinSecondStudent()
+	{
+		Connect(SecondStudent, UserType.Student, "student2");
+		WaitFor(() => Room(Tutor).UserListInterface.Count == 3 && Room(Student).UserListInterface.Count == 3
+			&& Room(SecondStudent).UserListInterface.Count == 3, null, m_Idle);
 	}
 
 	private StateManager Connect(StateManager a_Manager, UserType a_Type, string a_strName)
@@ -96,6 +105,7 @@ public class TestClassroom : IDisposable
 
 	public void Dispose()
 	{
+		SecondStudent.Interface.Shutdown();
 		Student.Interface.Shutdown();
 		Tutor.Interface.Shutdown();
 		Administrator.Interface.Shutdown();
