@@ -62,6 +62,11 @@ namespace StudyClient
 			switch (a_strActivity)
 			{
 				case "sendfile":
+					if (!File.Exists(a_Args[0]))
+					{
+						Console.Error.WriteLine("No such file: " + a_Args[0]);
+						return true;
+					}
 					Others(a_IXVIRO, a_Room);
 					a_IXVIRO.FileOperations.Send(a_Room, a_Room, Path.GetFullPath(a_Args[0]), Inbox, null);
 					return true;
