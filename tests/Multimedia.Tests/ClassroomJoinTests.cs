@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using EvbeVel;
+using IXVIRO;
 using IXVIRO.Objects;
 using SYNEVEL.FileUtility;
 using Xunit;
@@ -26,21 +28,22 @@ namespace Multimedia.Tests
 		public void AFileSentToTheClassroomArrivesInEachStudentsShareAndTheShareListsReachTheAsker()
 		{
 			c.JoinSecondStudent();
-			IClassRoom room2 = TestClassroom.Room(c.SecondStudent);
-			string inbox = Directory.CreateDirectory(Path.Combine(folder, "inbox")).FullName;
-			string inbox2 = Directory.CreateDirectory(Path.Combine(folder, "inbox2")).FullName;
-			c.Student.FileOperations.Share(c.StudentRoom, c.StudentRoom, inbox, "inbox", 0);
-			c.SecondStudent.FileOperations.Share(room2, room2, inbox2, "inbox", 0);
-			// The file utility registers a share on the thread pool.
-			TestClassroom.WaitFor(() => c.Student.MultimediaClient.GetLocalShare(c.StudentRoom, c.StudentRoom, "inbox"));
-			TestClassroom.WaitFor(() => c.SecondStudent.MultimediaClient.GetLocalShare(room2, room2, "inbox"));
-			c.Student.MultimediaClient.m_eFileUtilStartTransfer += t => { t.Continue(); return 0; };
-			c.SecondStudent.MultimediaClient.m_eFileUtilStartTransfer += t => { t.Continue(); return 0; };
+			List<string> arrivals = new List<string>();
+			foreach (StateManager student in new[] { c.Student, c.SecondStudent })
+			{
+				IClassRoom room = TestClassroom.Room(student);
+				string inbox = Directory.CreateDirectory(Path.Combine(folder, "inbox" + arrivals.Count)).FullName;
+				student.FileOperations.Share(room, room, inbox, "inbox", 0);
+				// The file utility registers a share on the thread pool.
+				TestClassroom.WaitFor(() => student.MultimediaClient.GetLocalShare(room, room, "inbox"));
+				student.MultimediaClient.m_eFileUtilStartTransfer += t => { t.Continue(); return 0; };
+				arrivals.Add(Path.Combine(inbox, "lesson.txt"));
+			}
 			string lesson = Path.Combine(folder, "lesson.txt");
 			File.WriteAllText(lesson, "hello student");
 
 			c.Tutor.FileOperations.Send(c.TutorRoom, c.TutorRoom, lesson, "inbox", null);
-			foreach (string arrived in new[] { Path.Combine(inbox, "lesson.txt"), Path.Combine(inbox2, "lesson.txt") })
+			foreach (string arrived in arrivals)
 			{
 				TestClassroom.WaitFor(() => File.Exists(arrived) && new FileInfo(arrived).Length == 13);
 				Thread.Sleep(200);
