@@ -141,7 +141,8 @@ namespace SYNEVEL
 
             public override bool Equals(object o)
             {
-                return GetHashCode() == o.GetHashCode();
+                ClassroomSession other = o as ClassroomSession;
+                return other != null && object.Equals(Classroom, other.Classroom) && object.Equals(Session, other.Session);
             }
         }
 
@@ -215,6 +216,18 @@ namespace SYNEVEL
 
             if (m_PlayerMgr != null)
                 m_PlayerMgr.Dispose();
+
+            if (m_Streamer != null)
+                m_Streamer.Dispose();
+
+            if (m_WksUtil != null)
+                m_WksUtil.Dispose();
+
+            if (m_Transfer != null)
+                m_Transfer.Close();
+
+            if (m_ThumbCapture != null)
+                m_ThumbCapture.Stop();
 
             GC.SuppressFinalize(this);
         }
@@ -506,6 +519,7 @@ namespace SYNEVEL
 			{
                 if (m_PlayerMgr != null)
                 {
+                    m_PlayerMgr.Dispose();
                     m_PlayerMgr = null;
                 }			
             }
@@ -623,7 +637,7 @@ namespace SYNEVEL
 
             if (name.Equals(EvbeVelDefs.SYNEVEL_AUDIO_OUTPUT_GAIN))
             {
-                m_Audio.SetOutputGain(Convert.ToDouble(a_pValue.ToString()));
+                m_Audio.SetOutputGain(Convert.ToDouble(a_pValue, localizedNumberFormat));
             } 
             else if (name.Equals(EvbeVelDefs.SYNEVEL_AUDIO_MIC_MUTE))
             {
@@ -642,7 +656,7 @@ namespace SYNEVEL
                 MixerControl.StudyAudioDevice newCaptureDevice = (MixerControl.StudyAudioDevice)Convert.ToInt32(a_pValue);
                 AddMixerDevice(a_strDestAddress, newCaptureDevice);
                 UpdateAudioEngineInputDevices(true);
-                MixerControl.AudioDevice device = m_Mixer.GetAssociatedDevice(newCaptureDevice);
+                MixerControl.AudioDevice device = m_Mixer != null ? m_Mixer.GetAssociatedDevice(newCaptureDevice) : null;
                 if (device != null)
                 {
                     byte isOutput = (byte)(device.Type == DeviceType.Capture ? 1 : 0);
@@ -2455,6 +2469,10 @@ namespace SYNEVEL
 
 		public virtual int OnClosed(object a_pClassRoom, object a_pSession)
 		{
+			// A whiteboard closed by its user is started anew by the next WhiteboardStart.
+			if ( m_Whiteboards != null )
+				m_Whiteboards.Remove( new ClassroomSession( a_pClassRoom, a_pSession ) );
+
             if (m_eWhiteboardClosed != null)
             {
                 SYNEVELOnWhiteboardClosed deleReq;
@@ -2479,8 +2497,10 @@ namespace SYNEVEL
 
 			cs = new ClassroomSession( a_pClassRoom, a_pSession );
 
-			if ( !m_Whiteboards.ContainsKey( cs ) )
-				m_Whiteboards.Add( cs, client );
+			if ( m_Whiteboards.ContainsKey( cs ) )
+				return Defs.err_success;
+
+			m_Whiteboards.Add( cs, client );
 
 			client.Start( a_pClassRoom, a_pSession );
 			
