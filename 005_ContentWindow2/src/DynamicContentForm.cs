@@ -146,7 +146,7 @@ namespace ContentWindow2
             }
 
             DirectoryInfo fileDir = new DirectoryInfo(file);
-            string fileInfo = new Uri(fileDir.Parent.FullName + "\\").ToString();
+            string fileInfo = Uri.EscapeDataString(new Uri(fileDir.Parent.FullName + "\\").ToString());
             Uri ExecutablePath = new Uri(Path.GetDirectoryName(Application.ExecutablePath) + @"\ExerciseEngine\index.html");
 
             if (mReadOnly)
