@@ -117,8 +117,9 @@ namespace ContentWindow2
                 sw.Close();
                 sw.Dispose();
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                MessageBox.Show(ex.Message, productName, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
