@@ -147,7 +147,7 @@ namespace ChatControl
         RoundTableLogic.Participant user = (RoundTableLogic.Participant)(tempListbox.Items[e.Index]);
         
         string UserName = GetName( user );
-        e.Graphics.FillRectangle(new SolidBrush(Color.White), tempRect);
+        e.Graphics.FillRectangle(Brushes.White, tempRect);
         FontStyle fontStyle = FontStyle.Regular;
         if ( user.Role == RoundTableLogic.Roles.Chairman )
        		fontStyle = FontStyle.Bold;
@@ -156,10 +156,12 @@ namespace ChatControl
         e.Graphics.DrawString( 
                 UserName,
                 font,
-                new SolidBrush(Color.Black),
+                Brushes.Black,
                 tempRect,
                 format
                 );
+        font.Dispose();
+        format.Dispose();
         //Drawing the microphone icons
 		switch( user.AudioMode )
 		{
@@ -190,7 +192,7 @@ namespace ChatControl
 		}
 		else
 		UserName = GetName( user );
-		e.Graphics.FillRectangle(new SolidBrush(Color.White), tempRect);
+		e.Graphics.FillRectangle(Brushes.White, tempRect);
 		FontStyle fontStyle = FontStyle.Regular;
 		if ( user.Role == RoundTableLogic.Roles.Chairman ) //make chairman name bold
 			fontStyle = FontStyle.Bold;
@@ -198,10 +200,12 @@ namespace ChatControl
 		e.Graphics.DrawString( 
 			UserName,
 			font,
-			new SolidBrush(Color.Black),
+			Brushes.Black,
 			tempRect,
 			format
 			);
+		font.Dispose();
+		format.Dispose();
 		//Drawing the microphone icons
 		switch( user.AudioMode )
 		{
@@ -662,6 +666,7 @@ namespace ChatControl
 			if ( participant == null )
 				return;
 			participantsListBox.Items.Remove( participant );
+			chairmanListBox.Items.Remove( participant );
 		}
 		public void SetCommand(ChatCommandType command, object obj)
 		{
