@@ -438,7 +438,7 @@ namespace BasicDisplayControl
 
                     HideSlave(ref this.sliderUpperIndicator);
 
-                    this.OnMyEvent(new MyEventArgs(DBControlType.CurPosUpper, EventTypeDisplayBasic.SeekStart, NoParameter));
+                    this.OnMyEvent(new MyEventArgs(DBControlType.CurPosLower, EventTypeDisplayBasic.SeekStart, NoParameter));
                     break;
 
                 case EventTypeSlider.SeekStart:
