@@ -612,7 +612,10 @@ namespace GraphDisplayControl
 			int volumeMax							= 0;
 
 			if( data.iData == null )
+			{
+				g.Dispose();
 				return;
+			}
 
 			l										= data.iData.Length;
 			numPix									= (double)widthNow/l;
@@ -620,6 +623,7 @@ namespace GraphDisplayControl
 
 			Pen p1= new Pen(titleColor);
 			g.DrawLine(p1, startX, halfHeight, (float)(l*numPix + startX), halfHeight );
+			p1.Dispose();
 			p1										= new Pen(this.ForeColor);
 			
 			/* Find maximum volume indicator */
@@ -645,6 +649,8 @@ namespace GraphDisplayControl
 				g.DrawLine(p1, 	graphWidth  + startX, halfHeight  + j, 	
 								graphWidth  + startX, halfHeight  );
 			}
+			p1.Dispose();
+			g.Dispose();
 		}
 
 		#endregion
