@@ -501,7 +501,7 @@ namespace PlayerControl
 					break;
 
 				case LFCommandType.DisableHandoutFiles:
-					handoutButton.Status		= ButtonStateType.Up;
+					handoutButton.Status		= ButtonStateType.Disable;
 					handoutLabel.Enabled		= false;
 					break;
 
@@ -602,9 +602,9 @@ namespace PlayerControl
 			{
 				for (int i = 5; i > 0; i--)
 				{
-					handoutLabel.BackColor	= Color.Transparent;
+					DrawDirString(Color.Transparent);
 					Thread.Sleep(500);
-					handoutLabel.BackColor	= Color.Pink;
+					DrawDirString(Color.Pink);
 					Thread.Sleep(500);
 				}
 			}
@@ -772,7 +772,7 @@ namespace PlayerControl
 					dialogResult = MessageBox.Show(this, to + " " + ReplaceStrFile, 
 						m_TextSaveAs, MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk);
 					if(dialogResult == DialogResult.No)
-						return;
+						continue;
 					else
 					{
 						CopyDelegateControl copy			= new CopyDelegateControl(Copy);
@@ -826,6 +826,7 @@ namespace PlayerControl
 			{return false;}
 		}
 
+		private delegate void ShowErrorHandler(string filename);
 		private void CopyCompleted(IAsyncResult result)
 		{
 			string obj							=	(string)result.AsyncState;
@@ -834,7 +835,7 @@ namespace PlayerControl
 			
 			bool returnValue					= delegate1.EndInvoke(result);
 			if(returnValue == false)
-				ShowError(obj);
+				this.BeginInvoke(new ShowErrorHandler(ShowError), new object[] {obj});
 		}
 
 		/// <summary>
