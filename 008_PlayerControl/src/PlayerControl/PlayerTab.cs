@@ -44,7 +44,8 @@ namespace PlayerControl
 
 			// draw text centered...
 			SizeF size = grfx.MeasureString(Text, Font);
-			grfx.DrawString(Text, Font, new SolidBrush(ForeColor), (Width - size.Width)/2, (Height - size.Height)/2 - 1.5f);
+			using (SolidBrush brush = new SolidBrush(ForeColor))
+				grfx.DrawString(Text, Font, brush, (Width - size.Width)/2, (Height - size.Height)/2 - 1.5f);
 		}
 
 		protected override void Dispose (bool disposing)
