@@ -62,6 +62,7 @@ namespace DRM
                     {
                         File.Delete(f.FullName);
                     }
+                    DeleteDirectories(new List<DirectoryInfo>(dir.GetDirectories()));
                     Directory.Delete(dir.FullName);
                 }
             }
