@@ -31,22 +31,30 @@ namespace DRM
         private static string StringFromMff(string mff)
         {
             ZipFile file = new ZipFile(mff);
-            ZipEntry entry = Zip.FindZipEntry(file, ".mfx");
-            byte[] buffer1 = new byte[4096];
-            Stream fileStream = file.GetInputStream(entry);
+            Stream fileStream = null;
+            try
+            {
+                ZipEntry entry = Zip.FindZipEntry(file, ".mfx");
+                byte[] buffer1 = new byte[4096];
+                fileStream = file.GetInputStream(entry);
 
-            string cont = "";
-            MemoryStream ms = new MemoryStream();
-            StreamUtils.Copy(fileStream, ms, buffer1);
-            ms.Position = 0;
-            StreamReader sr = new StreamReader(ms, Encoding.UTF8);
-            cont = sr.ReadToEnd();
-            sr.Close();
-            ms.Close();
-            fileStream.Close();
-            file.Close();
+                string cont = "";
+                MemoryStream ms = new MemoryStream();
+                StreamUtils.Copy(fileStream, ms, buffer1);
+                ms.Position = 0;
+                StreamReader sr = new StreamReader(ms, Encoding.UTF8);
+                cont = sr.ReadToEnd();
+                sr.Close();
+                ms.Close();
 
-            return cont;
+                return cont;
+            }
+            finally
+            {
+                if (fileStream != null)
+                    fileStream.Close();
+                file.Close();
+            }
         }
 
         private static void MffFromString(string mff, string xml)
