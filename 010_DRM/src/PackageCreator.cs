@@ -82,10 +82,12 @@ namespace DRM
 			evArgs.Package = package;
 			if (!Directory.Exists(destDir))
 				Directory.CreateDirectory(destDir);
+			FileStream fs = null;
+			ZipFile zf = null;
 			try
 			{
-				FileStream fs = File.OpenRead(package);
-				ZipFile zf = new ZipFile(fs);
+				fs = File.OpenRead(package);
+				zf = new ZipFile(fs);
 				evArgs.TotalJobs = (int)zf.Count * 2;
 				string currentZipDirName = "";
 				foreach (ZipEntry zipEntry in zf)
@@ -121,6 +123,13 @@ namespace DRM
 				evArgs.IsAborted = true;
 				evArgs.Exception = e;
 				OnExtractProgressed(evArgs);
+			}
+			finally
+			{
+				if (zf != null)
+					zf.Close();
+				if (fs != null)
+					fs.Close();
 			}
 			// and finally
 			evArgs.IsCompleted = true;
@@ -172,11 +181,12 @@ namespace DRM
 			count++;
 
 			evArgs.TotalJobs = count;
-			OnCreateProgressed(evArgs); //init
 
-			evArgs.TitleKeywordCollection = new Dictionary<string, string>();
 			try
 			{
+				OnCreateProgressed(evArgs); //init
+
+				evArgs.TitleKeywordCollection = new Dictionary<string, string>();
 				foreach (DirectoryInfo dir in dirs)
 				{
 					if (dir.Exists)
