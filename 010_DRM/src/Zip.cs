@@ -11,23 +11,25 @@ namespace DRM
 		{
 			byte[] buffer = new byte[4096];
 			Stream zipStream = zip.GetInputStream(entry);
-
-			string fullZipToPath = entry.Name;
-			string fullPath = Path.Combine(destinationDir, fullZipToPath);
-			if (!IsInsideDirectory(destinationDir, fullPath))
-				throw new InvalidDataException("Zip entry '" + entry.Name + "' is outside the destination directory.");
-			string directoryName = Path.GetDirectoryName(fullPath);
-
-			if (directoryName.Length > 0)
+			using (zipStream)
 			{
-				Directory.CreateDirectory(directoryName);
-			}
+				string fullZipToPath = entry.Name;
+				string fullPath = Path.Combine(destinationDir, fullZipToPath);
+				if (!IsInsideDirectory(destinationDir, fullPath))
+					throw new InvalidDataException("Zip entry '" + entry.Name + "' is outside the destination directory.");
+				string directoryName = Path.GetDirectoryName(fullPath);
 
-			using (FileStream streamWriter = File.Create(fullPath))
-			{
-				StreamUtils.Copy(zipStream, streamWriter, buffer);
+				if (directoryName.Length > 0)
+				{
+					Directory.CreateDirectory(directoryName);
+				}
+
+				using (FileStream streamWriter = File.Create(fullPath))
+				{
+					StreamUtils.Copy(zipStream, streamWriter, buffer);
+				}
+				return fullPath;
 			}
-			return fullPath;
 		}
 
 		private static bool IsInsideDirectory(string baseDir, string path)
