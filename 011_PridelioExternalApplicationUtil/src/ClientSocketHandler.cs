@@ -137,6 +137,10 @@ namespace Pridelio.ExternalApplicationUtil
             {
                 ExternalApplicationUtilLogger.WriteLog(this.uniqueId + " ClientSocketHandler.OnSend: ObjectDisposedException occured: " + e.ToString());
             }
+            catch (System.Net.Sockets.SocketException e)
+            {
+                ExternalApplicationUtilLogger.WriteLog(this.uniqueId + " ClientSocketHandler.OnSend: SocketException occured: " + e.ToString());
+            }
             catch (Exception e)
             {
                 ExternalApplicationUtilLogger.WriteLog(this.uniqueId + " ClientSocketHandler.OnSend: Unknown exception occured: " + e.ToString());
@@ -249,8 +253,11 @@ namespace Pridelio.ExternalApplicationUtil
             catch (System.Net.Sockets.SocketException e)
             {
                 ExternalApplicationUtilLogger.WriteLog(this.uniqueId + " ClientSocketHandler.OnReceive: SocketException occured: " + e.ToString());
-                ExternalApplicationUtilLogger.WriteLog(this.uniqueId + " ClientSocketHandler.OnReceive: Reconnecting...");
-                this.Reconnect();
+                if (this.isStarted)
+                {
+                    ExternalApplicationUtilLogger.WriteLog(this.uniqueId + " ClientSocketHandler.OnReceive: Reconnecting...");
+                    this.Reconnect();
+                }
             }
             catch (System.ObjectDisposedException e)
             {
@@ -259,6 +266,10 @@ namespace Pridelio.ExternalApplicationUtil
             catch (Exception e)
             {
                 ExternalApplicationUtilLogger.WriteLog(this.uniqueId + " ClientSocketHandler.OnReceive: Unknown exception occured: " + e.ToString());
+                if (this.isStarted)
+                {
+                    this.Reconnect();
+                }
             }
 
         }
