@@ -63,7 +63,11 @@ namespace Pridelio.ExternalApplicationUtil
 			{
 				ExtUtilConnectionCommons.port = value;
 				Microsoft.Win32.RegistryKey CUKey = Microsoft.Win32.Registry.CurrentUser;
-				CUKey.CreateSubKey(@"Software\Pridelio\Shared Components\SYNEVEL\ExternalApp", Microsoft.Win32.RegistryKeyPermissionCheck.ReadWriteSubTree);
+				Microsoft.Win32.RegistryKey createdKey = CUKey.CreateSubKey(@"Software\Pridelio\Shared Components\SYNEVEL\ExternalApp", Microsoft.Win32.RegistryKeyPermissionCheck.ReadWriteSubTree);
+				if(createdKey != null)
+				{
+					createdKey.Close();
+				}
 				Microsoft.Win32.RegistryKey extUtilKey = CUKey.OpenSubKey(@"Software\Pridelio\Shared Components\SYNEVEL\ExternalApp", true);
 								
 				if(extUtilKey != null)
