@@ -305,16 +305,24 @@ namespace Pridelio.ExternalApplicationUtil
                                 {
                                     // flush stored messages
                                     MessageQueueItem queuedItem;
+                                    DynamicMessageQueue remaining = null;
                                     try
                                     {
                                         while ((queuedItem = so.PendingMessages.DequeueMessage()) != null)
                                         {
-                                            this.socketHandler.Send(queuedItem.Data, queuedItem.DataLen, message.UtilId);
+                                            if (remaining == null && !this.socketHandler.Send(queuedItem.Data, queuedItem.DataLen, message.UtilId))
+                                            {
+                                                remaining = new DynamicMessageQueue();
+                                            }
+                                            if (remaining != null)
+                                            {
+                                                remaining.QueueMessage(queuedItem.Data, queuedItem.DataLen, message.UtilId);
+                                            }
                                         }
                                     }
                                     finally
                                     {
-                                        so.PendingMessages = null;
+                                        so.PendingMessages = remaining;
                                     }
                                 }
                             }
