@@ -85,14 +85,18 @@ namespace CdRipTool {
         }
 
         private void LoadDriveCombo() {
+            CdDriveEntry previous = comboBoxCDDrives.SelectedItem as CdDriveEntry;
+            int selectIndex = 0;
             comboBoxCDDrives.Items.Clear();
             for (int i = 0; i < CdRipNative.GetCDDriveCount(); i++) {
                 CdDriveEntry d = new CdDriveEntry(i, CdRipNative.GetCDDriveLetter(i));
+                if (previous != null && d.Letter == previous.Letter)
+                    selectIndex = i;
                 comboBoxCDDrives.Items.Add(d);
             }
 
             if (comboBoxCDDrives.Items.Count > 0)
-                comboBoxCDDrives.SelectedIndex = 0;
+                comboBoxCDDrives.SelectedIndex = selectIndex;
         }
 
         protected override void Dispose(bool disposing) {
