@@ -36,7 +36,7 @@ namespace CdRipTool
   {
     #region DLL Interface
     public delegate void TrackProgressHandler(int track, int count);
-    public delegate void ReadSectorHandler(int track, int sector, byte[] pBuffer, int count);
+    public delegate void ReadSectorHandler(int track, int sector, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 3)] byte[] pBuffer, int count);
 
     [DllImport("CDRip.dll", EntryPoint = "RIP_Open", CharSet = CharSet.Auto)]
     public static extern bool Open(Char drive);
