@@ -32,7 +32,7 @@ namespace CdRipTool
         {
           labelTargetFile.Text += Path.DirectorySeparatorChar;
         }
-        labelTargetFile.Text += "MyRip.MFF";
+        labelTargetFile.Text += radioButtonWAV.Checked ? "MyRip.WAV" : radioButtonWMA.Checked ? "MyRip.WMA" : radioButtonMP3.Checked ? "MyRip.MP3" : "MyRip.MFF";
         toolTip.SetToolTip(labelTargetFile, labelTargetFile.Text);
       }
     }
