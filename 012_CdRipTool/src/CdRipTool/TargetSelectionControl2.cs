@@ -101,6 +101,8 @@ namespace CdRipTool {
             cdDriveId = driveId;
 
             CdRipNative.Open(driveLetter);
+            for (int c = panelTracks.Controls.Count - 1; c >= 0; c--)
+                panelTracks.Controls[c].Dispose();
             panelTracks.Controls.Clear();
 
             for (int i = 0; i < CdRipNative.GetNumAudioTracks(); i++) {
@@ -232,14 +234,17 @@ namespace CdRipTool {
             dlg.ShowNewFolderButton = true;
             dlg.SelectedPath = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             DialogResult res = dlg.ShowDialog(this);
-            if (res != DialogResult.OK)
+            if (res != DialogResult.OK) {
+                dlg.Dispose();
                 return;
+            }
 
             if (!dlg.SelectedPath.EndsWith(Path.DirectorySeparatorChar.ToString()))
                 dlg.SelectedPath = dlg.SelectedPath + Path.DirectorySeparatorChar;
 
             labelRipTargetFolder.Text = dlg.SelectedPath;
             toolTip.SetToolTip(labelRipTargetFolder, labelRipTargetFolder.Text);
+            dlg.Dispose();
         }
 
         protected override void Dispose(bool disposing) {
