@@ -29,7 +29,7 @@ namespace Ripper.Resources
       {
         if ((resourceMan == null))
         {
-          global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Ripper.Properties.Resources", typeof(LocalizedStrings).Assembly);
+          global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Ripper.Resources.LocalizedStrings", typeof(LocalizedStrings).Assembly);
           resourceMan = temp;
         }
         return resourceMan;
