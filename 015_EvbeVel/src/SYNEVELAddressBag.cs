@@ -13,6 +13,11 @@ namespace EvbeVel
 		}
 		public SYNEVELAddressBag(SYNEVELAddressBag a_rrcSrcAddress)
 		{
+			m_Count = 0;
+			CCMInit();
+			CCMAdd(a_rrcSrcAddress);
+			if (a_rrcSrcAddress != null)
+				m_GroupList.AddRange(a_rrcSrcAddress.m_GroupList);
 		}
 
 		/// <summary>
@@ -137,8 +142,7 @@ namespace EvbeVel
 		public virtual int CCMRemove(string a_lpcstrDomain, int a_lWsId)
 		{
 			SYNEVELClientAddress rcScAddress = new SYNEVELClientAddress (a_lpcstrDomain, a_lWsId);
-			CCMRemove(rcScAddress);
-			return 0;
+			return CCMRemove(rcScAddress);
 		}
 		/// <summary>
 		///This function removes a client from the address bag.
