@@ -134,8 +134,7 @@ namespace EvbeVel
 
 		public int CCMRemove(SYNEVELProperty a_rrcProperty)
 		{
-			CCMRemove(a_rrcProperty.m_Name);
-			return 0;
+			return CCMRemove(a_rrcProperty.m_Name);
 		}
 
 		public int CCMGetProperty(string a_PropertyName, ref SYNEVELProperty a_rrcProperty)
