@@ -26,7 +26,7 @@ namespace EvbeVel
 		{
 			for (int i = 0; i < a_Tables.Length; i++)
 			{
-				if (a_Tables[i][a_Type].Equals(a_Value)) 
+				if (a_Tables[i][a_Type] != null && a_Tables[i][a_Type].Equals(a_Value)) 
 				{				
 					return a_Tables[i];
 				}
