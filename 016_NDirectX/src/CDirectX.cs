@@ -164,6 +164,15 @@ namespace NDirectX
 		}
 		
 		public void Dispose(bool disposing) {
+			if (disposing) {
+				if (mut != null) {
+					mut.Close();
+				}
+				if (dvdplayer != null && !dvdplayer.IsDisposed) {
+					dvdplayer.Dispose();
+				}
+				dvdplayer = null;
+			}
 			if (iStudentFiles != null) {
 				iStudentFiles.Clear();
 			}
