@@ -163,14 +163,26 @@ namespace MarkerTool
 
 		public long Stop()
 		{
+			long retValue = 0;
+
 			try
 			{
-				Close();
+				if (this.InvokeRequired)
+				{
+					this.Invoke(new System.Windows.Forms.MethodInvoker(this.Close));
+				}
+				else
+				{
+					Close();
+				}
 				this.markerThread.Interrupt();
 			}
-			catch(System.Exception) { }
+			catch(System.Exception)
+			{
+				retValue = -1;
+			}
 			
-			return 0;
+			return retValue;
 		}
 
 		public long SetProperty(Property property, object propertyValue)
