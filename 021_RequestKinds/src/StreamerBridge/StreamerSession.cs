@@ -111,6 +111,7 @@ namespace StreamerBridge
 				Form parent = Form.ActiveForm;
 				ShowDialogSafely(parent, settingsForm);
 				settingsForm.BringToFront();
+				settingsForm.Dispose();
 				settingsForm = null;
 			}
 		}
