@@ -146,6 +146,7 @@ namespace Subtitle
             {
                 l_Key = Registry.CurrentUser.OpenSubKey(g_RegistryPath, false);
                 String l_FontName = (String)l_Key.GetValue(g_FontFamily_Key);
+                l_Key.Close();
 
                 l_Key = Registry.CurrentUser.OpenSubKey(g_RegistryPath, false);
                 float l_FontSize = float.Parse(l_Key.GetValue(g_FontSize_Key).ToString());
