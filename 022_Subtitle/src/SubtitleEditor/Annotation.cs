@@ -155,6 +155,7 @@ namespace SubtitleEditor
 		public System.Windows.Forms.PictureBox		PlayPictureBox;
 		private System.Drawing.Bitmap				m_BmpPlayOriginal;
 		private System.Drawing.Bitmap				m_BmpPlayDisabled;
+		private System.Drawing.Font					m_TextFont;
 		private System.Windows.Forms.MenuItem		m_MenuChangeImage		= new MenuItem();
 		private System.Windows.Forms.MenuItem		m_MenuRemoveImage		= new MenuItem();
 		private System.Windows.Forms.MenuItem		m_MenuPreviewImage		= new MenuItem();
@@ -173,6 +174,8 @@ namespace SubtitleEditor
 					System.Drawing.Bitmap newBitmap = new System.Drawing.Bitmap(original.Width, original.Height);
 					
 					System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(newBitmap);
+					try
+					{
 					//set the color matrix attributes
 					System.Drawing.Imaging.ColorMatrix colorMatrix = new System.Drawing.Imaging.ColorMatrix(
 						new float[][] 
@@ -186,13 +189,23 @@ namespace SubtitleEditor
 
 					//create some image attributes
 					System.Drawing.Imaging.ImageAttributes attributes = new System.Drawing.Imaging.ImageAttributes();
-
+					try
+					{
 					//set the color matrix to the one we just defined
 					attributes.SetColorMatrix(colorMatrix);
 
 					g.DrawImage(original, new System.Drawing.Rectangle(0, 0, original.Width, original.Height),
 							0, 0, original.Width, original.Height, System.Drawing.GraphicsUnit.Pixel, attributes);
+					}
+					finally
+					{
+						attributes.Dispose();
+					}
+					}
+					finally
+					{
 					g.Dispose();
+					}
 
 					return newBitmap;
 				}
@@ -231,7 +244,7 @@ namespace SubtitleEditor
 				RowPanel.Controls.Add(AnnotationTextBox);
 				AnnotationTextBox.Parent			= RowPanel;
 				AnnotationTextBox.Text			= anno.Text;
-				AnnotationTextBox.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.0F, System.Drawing.FontStyle.Regular);
+				AnnotationTextBox.Font = m_TextFont = new System.Drawing.Font("Microsoft Sans Serif", 8.0F, System.Drawing.FontStyle.Regular);
 				OriginalFont = anno.Font;
 
 				AnnotationTextBox.Location	= new System.Drawing.Point(m_Chk.Left + m_Chk.Width, m_Chk.Top + 2);
@@ -347,7 +360,7 @@ namespace SubtitleEditor
 			{
 				string text = "";
 				int len = AnnotationTextBox.TextLength;
-				text = AnnotationTextBox.Text.Substring(0, len - 1);
+				text = len > 0 ? AnnotationTextBox.Text.Substring(0, len - 1) : "";
 				AnnotationTextBox.Text = text;
 				
 				e.Handled = true;
@@ -556,7 +569,7 @@ namespace SubtitleEditor
 			{
 				System.Windows.Forms.MaskedTextBox txt = (System.Windows.Forms.MaskedTextBox)sender;
 
-				char keyChar = System.Convert.ToChar((int)e.KeyData);
+				char keyChar = System.Convert.ToChar((int)e.KeyCode);
 				if(Char.IsNumber(keyChar))
 				{
 				
@@ -759,11 +772,27 @@ namespace SubtitleEditor
 					DurationBox.TypeValidationCompleted -= new System.Windows.Forms.TypeValidationEventHandler(this.Time_Validation);
 					StartTimeBox.TypeValidationCompleted -= new System.Windows.Forms.TypeValidationEventHandler(this.Time_Validation);
 					AnnotationTextBox.Dispose();
+					if(m_TextFont != null)
+					{
+						m_TextFont.Dispose();
+					}
 					StartTimeBox.Dispose();
 					DurationBox.Dispose();
 					m_Chk.Dispose();
+					if(m_PbIcon.Image != null)
+					{
+						m_PbIcon.Image.Dispose();
+					}
 					m_PbIcon.Dispose();
 					PlayPictureBox.Dispose();
+					if(m_BmpPlayOriginal != null)
+					{
+						m_BmpPlayOriginal.Dispose();
+					}
+					if(m_BmpPlayDisabled != null)
+					{
+						m_BmpPlayDisabled.Dispose();
+					}
 
 					m_objToolTip.Dispose();
 
