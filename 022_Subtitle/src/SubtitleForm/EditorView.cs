@@ -1160,9 +1160,12 @@ namespace SubtitleForm
 
             try
             {
+                System.Drawing.Image oldImage = anno.Image;
                 anno.Image = System.Drawing.Image.FromFile( fi.FullName);
                 anno.ImageFile = fi;
                 anno.View.UpdateIconBackground();
+                if (oldImage != null)
+                    oldImage.Dispose();
 
                 SetStatusLabel( m_Localization.GetString( "statusImageAdded", "Image added"), false, true);
             }
@@ -1419,6 +1422,10 @@ namespace SubtitleForm
                 {
                     bOK = false;
                 }
+                else
+                {
+                    return;
+                }
             }
 
             if (bOK)
@@ -1658,11 +1665,12 @@ namespace SubtitleForm
             lblStart.Text = m_Localization.GetString( "lblStartText", "Start");
 
             gbFont.Text = m_Localization.GetString( "gbFontText", "Current font");
-            lblFont.Text = "";
+            lblFont.Text = ( m_CurrentFont == null) ? "" : m_CurrentFont.Name + " " + m_CurrentFont.Size;
             btnFont.Text = m_Localization.GetString( "btnSelectFontText", "Select font");
             gbSeparator.Text = m_Localization.GetString( "gbSeparatorText", "Text file import");
             lblSeparator.Text = m_Localization.GetString( "lblSeparatorText", "Characters that separate subtitles within text files");
-            txtSeparator.Text = "";
+            if (m_CurrentFont == null)
+                txtSeparator.Text = "";
         }
 
         private void OrganizeViews()
@@ -1724,6 +1732,8 @@ namespace SubtitleForm
             {
                 item.View.Dispose();
                 item.View = null;
+                if (item.Image != null)
+                    item.Image.Dispose();
             }
 
             m_Annotations.Clear();
@@ -1739,6 +1749,8 @@ namespace SubtitleForm
                 {
                     item.View.Dispose();
                     item.View = null;
+                    if (item.Image != null)
+                        item.Image.Dispose();
                 }
                 else
                 {
@@ -1784,9 +1796,12 @@ namespace SubtitleForm
                 if (item.View.CheckBoxSelect.Checked)
                 {
                     item.View.AnnotationTextBox.Text = "";
+                    System.Drawing.Image oldImage = item.Image;
                     item.Image = null;
                     item.ImageFile = null;
                     item.View.UpdateIconBackground();
+                    if (oldImage != null)
+                        oldImage.Dispose();
 
                     // Start time and duration will be cleared as well
                     item.View.StartTimeBox.Text = item.View.FormatTime( 0);
