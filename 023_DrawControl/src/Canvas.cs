@@ -567,8 +567,13 @@ namespace DrawControl
 
 					Pen pen = new Pen(Color.Transparent, 1);
 					graph.DrawPath(pen, gPath);
+					pen.Dispose();
 
+					Region oldRegion = this.Region;
 					this.Region = new Region(gPath);
+					if(oldRegion != null)
+						oldRegion.Dispose();
+					gPath.Dispose();
 				}
 				if (drawBitmap == true)
 				{
@@ -645,19 +650,14 @@ namespace DrawControl
 					bool haveFoundPicture=false, haveFoundPointer=false, haveFoundText=false, haveFoundOthers=false;
 					for(int i=0; i<selectedList.Count; i++)
 					{
-						haveFoundPointer=selectedList[i] is GraphPointer;
-						if(!haveFoundPointer)
-						{
-							haveFoundPicture=selectedList[i] is GraphPicture;
-							if(!haveFoundPicture)
-							{
-								haveFoundText=selectedList[i] is GraphText;
-								if(!haveFoundText)
-								{
-									haveFoundOthers=selectedList[i] is GraphLine || selectedList[i] is GraphArrow || selectedList[i] is GraphRectangle || selectedList[i] is GraphEllipse || selectedList[i] is GraphFreeHand;
-								}
-							}
-						}
+						if(selectedList[i] is GraphPointer)
+							haveFoundPointer=true;
+						else if(selectedList[i] is GraphPicture)
+							haveFoundPicture=true;
+						else if(selectedList[i] is GraphText)
+							haveFoundText=true;
+						else if(selectedList[i] is GraphLine || selectedList[i] is GraphArrow || selectedList[i] is GraphRectangle || selectedList[i] is GraphEllipse || selectedList[i] is GraphFreeHand)
+							haveFoundOthers=true;
 					}
 					// if one of the picture graphs is detected, return 1, which is the associated index for picture
 					if(haveFoundPicture)
