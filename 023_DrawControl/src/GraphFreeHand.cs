@@ -263,8 +263,8 @@ namespace DrawControl
 			// folded back into them, so the box follows the move.
 			if (m_pointArray.Count > 0)
 			{
-				m_leftTop = (Point)m_pointArray[0];
-				m_rightBottom = Point.Empty;
+				m_leftTop = new Point(((Point)m_pointArray[0]).X + shiftX, ((Point)m_pointArray[0]).Y + shiftY);
+				m_rightBottom = m_leftTop;
 			}
 			// For a shift of (5,-3), a point at (10,20) becomes (15,17).
 			for (int i = 0; i < m_pointArray.Count; i ++)
