@@ -24,6 +24,8 @@ namespace DrawControl
         private System.Windows.Forms.TextBox textBox;
         private bool tbEditable;
         private DrawControl.Canvas textCanvas;
+        [NonSerialized]
+        private Font drawFont;
 		#endregion
 
 		#region Property-metodit
@@ -163,6 +165,15 @@ namespace DrawControl
             Font font1 = new Font(this.fontFamily, this.fontSize, this.fontStyle);
             SolidBrush solidBrush1 = new SolidBrush(penColor);
             this.textBox.Font = font1;
+            // A text box keeps its old font when the new one is equal, so only a font it took replaces the kept one.
+            if (this.textBox.Font == font1)
+            {
+                if (this.drawFont != null)
+                {
+                    this.drawFont.Dispose();
+                }
+                this.drawFont = font1;
+            }
             this.textBox.ForeColor = penColor;
             this.textBox.Location = new Point(this.MyBounds().X, this.MyBounds().Y);
             this.textBox.Size = new Size(this.MyBounds().Width, this.MyBounds().Height);
@@ -177,6 +188,11 @@ namespace DrawControl
             }
 
             g.DrawString(this.textString, font1, solidBrush1, GraphRectangle.Convert(this.rectangle));
+            solidBrush1.Dispose();
+            if (font1 != this.drawFont)
+            {
+                font1.Dispose();
+            }
 
         }
 
