@@ -140,6 +140,12 @@ namespace DrawControl
                 selectType = SelectType.MultiSelection;
                 canvas.DrawSelectionRectangle = true;   
             }
+            if (selectType == SelectType.Move)
+            {
+                undoMovedObjects = new ArrayList();
+                for (int i = 0; i < canvas.GraphList.SelectionCount; i++)
+                    undoMovedObjects.Add(canvas.GraphList.GetSelectedGraph(i).GetCopyOfGraph());
+            }
             PreviousPoint.X = e.X;
             PreviousPoint.Y = e.Y;
             CurrentPoint.X = e.X;
@@ -626,7 +632,7 @@ namespace DrawControl
                 GraphText tmp = (GraphText)canvas.GraphList.GetSelectedGraph(0);
 
                 tmp.Editable = true;
-                (canvas.GraphList[0]).SelectionOff();
+                tmp.SelectionOff();
 
                 if (!inTextBox)
                 {
