@@ -66,6 +66,7 @@ namespace NZip
 
         static bool ZipFileMain(string pathPrefix, string fileToZip, ZipOutputStream outputStream)
         {
+            FileStream fileReader = null;
             try
             {
 
@@ -73,7 +74,7 @@ namespace NZip
 
                 ZipEntry entry = new ZipEntry((pathPrefix.Length > 0 ? pathPrefix + "/" : "") + info.Name);
 
-                FileStream fileReader = new FileStream(fileToZip, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                fileReader = new FileStream(fileToZip, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 
                 if (!fileReader.CanRead)
                 {
@@ -99,6 +100,10 @@ namespace NZip
                 LoggerClient.Log.LogError("NZip", "NZip: Exception: " + ex.ToString());
                 return false;
             }
+            finally
+            {
+                if (fileReader != null) fileReader.Close();
+            }
             return true;
         }
 
@@ -109,7 +114,8 @@ namespace NZip
                 string[] fileNames = Directory.GetFiles(folderToZip);
 
                 foreach (string file in fileNames)
-                    ZipFileMain(pathPrefix, file, outputStream);
+                    if (!ZipFileMain(pathPrefix, file, outputStream))
+                        return false;
 
                 fileNames = Directory.GetDirectories(folderToZip);
 
@@ -124,7 +130,8 @@ namespace NZip
                     outputStream.PutNextEntry(entry);
                     outputStream.Flush();
 
-                    ZipDirectory(pathPrefixNew, folder, outputStream);
+                    if (!ZipDirectory(pathPrefixNew, folder, outputStream))
+                        return false;
                 }
             }
             catch (Exception ex)
@@ -156,11 +163,14 @@ namespace NZip
                 return false;
             }
 
+            FileStream fileStream = null;
+            ZipOutputStream outputStream = null;
+            bool success = false;
             try
             {
                 
-                FileStream fileStream = File.Create(destinationZip);
-                ZipOutputStream outputStream = new ZipOutputStream(fileStream);                
+                fileStream = File.Create(destinationZip);
+                outputStream = new ZipOutputStream(fileStream);                
 
                 IEnumerator list = filesOrFoldersToZip.GetEnumerator();
                 while (list.MoveNext())
@@ -172,11 +182,27 @@ namespace NZip
                 
                 outputStream.Finish();
                 outputStream.Close();
+                success = true;
             }
             catch (Exception ex)
             {
                 LoggerClient.Log.LogWarning("NZip", "NZip: Exception: " + ex.ToString());
                 return false;
+            }
+            finally
+            {
+                if (!success && fileStream != null)
+                {
+                    try
+                    {
+                        if (outputStream != null) outputStream.Close();
+                        else fileStream.Close();
+                    }
+                    catch (Exception) { }
+                    fileStream.Close();
+                    try { File.Delete(destinationZip); }
+                    catch (Exception) { }
+                }
             }
 
             return true;
