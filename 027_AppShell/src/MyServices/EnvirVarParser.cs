@@ -153,8 +153,11 @@ namespace EnvironmentVariableParser
 			if (noMarker) {
 				return text;
 			}
-			while (text.IndexOf(cP, 0, text.Length) != -1 && text.IndexOf(cP, text.IndexOf(cP, 0, text.Length) + 1, text.Length - (text.IndexOf(cP, 0, text.Length) + 1)) != -1) {
-				string evariable = text.Substring(text.IndexOf(cP, 0, text.Length) + 1, text.IndexOf(cP, text.IndexOf(cP, 0, text.Length) + 1, text.Length - (text.IndexOf(cP, 0, text.Length) + 1)) - (text.IndexOf(cP, 0, text.Length) + 1));
+			int start = 0;
+			while (text.IndexOf(cP, start) != -1 && text.IndexOf(cP, text.IndexOf(cP, start) + 1) != -1) {
+				int open = text.IndexOf(cP, start);
+				int close = text.IndexOf(cP, open + 1);
+				string evariable = text.Substring(open + 1, close - open - 1);
 				string evariablevalue;
 				if (Environment.GetEnvironmentVariables().Contains(evariable)) {
 					evariablevalue = Environment.GetEnvironmentVariable(evariable);
@@ -162,7 +165,8 @@ namespace EnvironmentVariableParser
 				else {
 					evariablevalue = "";
 				}
-				text = text.Replace(Conversions.ToString(cP) + evariable + Conversions.ToString(cP), evariablevalue);
+				text = text.Substring(0, open) + evariablevalue + text.Substring(close + 1);
+				start = open + evariablevalue.Length;
 			}
 			return text;
 		}
