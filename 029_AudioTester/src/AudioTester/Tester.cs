@@ -256,9 +256,10 @@ namespace AudioTester
         }
         private void RaiseRecordingAudioLevel(float i1)
         {
-            if (recordingAudioLevelHandlers != null)
+            RecordingAudioLevelHandler handlers = recordingAudioLevelHandlers;
+            if (handlers != null)
             {
-                recordingAudioLevelHandlers(i1);
+                handlers(i1);
             }
         }
         #endregion
