@@ -643,15 +643,23 @@ internal unsafe partial class Module1
 		System.IO.FileStream oFileStream = null;
 		System.IO.BinaryReader oBinaryReader = null;
 		oFileStream = new System.IO.FileStream(strPath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-		oBinaryReader = new System.IO.BinaryReader((System.IO.Stream)(oFileStream));
-		oFileStream.Position = 22L;
-		*(int*)a_Channels = oBinaryReader.ReadInt16();
-		oFileStream.Position = 24L;
-		*(int*)a_SampleRate = oBinaryReader.ReadInt32();
-		oFileStream.Position = 34L;
-		*(int*)a_BitsPerSample = oBinaryReader.ReadInt16();
-		*(int*)a_Len = (int)(oFileStream.Length) - 44;
-		oFileStream.Position = 44L;
+		try
+		{
+			oBinaryReader = new System.IO.BinaryReader((System.IO.Stream)(oFileStream));
+			oFileStream.Position = 22L;
+			*(int*)a_Channels = oBinaryReader.ReadInt16();
+			oFileStream.Position = 24L;
+			*(int*)a_SampleRate = oBinaryReader.ReadInt32();
+			oFileStream.Position = 34L;
+			*(int*)a_BitsPerSample = oBinaryReader.ReadInt16();
+			*(int*)a_Len = (int)(oFileStream.Length) - 44;
+			oFileStream.Position = 44L;
+		}
+		catch
+		{
+			oFileStream.Close();
+			throw;
+		}
 		System.IO.BinaryReader __retval = oBinaryReader;
 		return __retval;
 	}
@@ -789,7 +797,7 @@ internal unsafe partial class Module1
 	{
 		if ((uint)((int*)(o))[26] < cBuffer)
 		{
-			delete((void*)((int*)(o))[25]);
+			DeleteArray((void*)((int*)(o))[25]);
 			uint s = (cBuffer <= 2147483647u ? cBuffer * 2u : 0xFFFFFFFFu);
 			short* cFrames = (short*)NewArray(s);
 			((int*)(o))[25] = (int)(cFrames);
