@@ -41,8 +41,8 @@ internal class BitmapProcessor
 
     public static Bitmap CopyRegion(Bitmap srcBitmap, Bitmap dstBitmap, Rectangle rect)
     {
-        var rectangle = new Rectangle(0, 0, srcBitmap.Width, srcBitmap.Height);
-        return CopyRectangle(srcBitmap, rectangle, dstBitmap, rect);
+        var rectangle = new Rectangle(0, 0, dstBitmap.Width, dstBitmap.Height);
+        return CopyRectangle(srcBitmap, rect, dstBitmap, rectangle);
     }
 
     /// <summary>
@@ -471,16 +471,18 @@ internal class BitmapProcessor
             var num6 = i * num5;
             var num7 = ((int)(i * num2)) * num4;
             var num8 = i * num2;
+            var num14 = ((int)(i * num2)) + 1 < bitmapData.Height ? num4 : 0;
             for (var j = 0; j < width; j++)
             {
                 var num9 = j * num;
-                var num10 = Math.Ceiling(num8) - num8;
-                var num11 = Math.Ceiling(num9) - num9;
+                var num10 = 1 - (num9 - Math.Floor(num9));
+                var num11 = 1 - (num8 - Math.Floor(num8));
                 var num12 = array[j];
+                var num15 = num12 + 1 < bitmapData.Width ? 1 : 0;
                 var ptr3 = (byte*)(ptr + (num7 + num12));
-                var ptr4 = (byte*)(ptr + (num7 + num12 + 1));
-                var ptr5 = (byte*)(ptr + (num7 + num4 + num12));
-                var ptr6 = (byte*)(ptr + (num7 + num4 + num12 + 1));
+                var ptr4 = (byte*)(ptr + (num7 + num12 + num15));
+                var ptr5 = (byte*)(ptr + (num7 + num14 + num12));
+                var ptr6 = (byte*)(ptr + (num7 + num14 + num12 + num15));
                 var num13 = 0;
                 for (var k = 0; k < 4; k++)
                 {
@@ -740,7 +742,7 @@ internal class BitmapProcessor
                     var array2 = new int[width3];
                     for (var num11 = 0; num11 < width3; num11++)
                     {
-                        array2[num11] = (((int)(num11 * width)) * 3) - (((int)((num11 - 1) * width)) * 3);
+                        array2[num11] = (((int)((num11 + 1) * width)) * 3) - (((int)(num11 * width)) * 3);
                     }
 
                     for (var num12 = 0; num12 < height2; num12++)
@@ -751,11 +753,11 @@ internal class BitmapProcessor
                         var ptr8 = ptr5 + num14;
                         for (var num15 = 0; num15 < width3 - 1; num15++)
                         {
-                            *(ptr7++) = *(int*)ptr8;
+                            *(ptr7++) = *(int*)ptr8 | unchecked((int)0xFF000000);
                             ptr8 += array2[num15];
                         }
 
-                        *ptr7 = (*ptr8) + ((*(ptr8 + 1)) << 8) + ((*(ptr8 + 2)) << 16);
+                        *ptr7 = ((*ptr8) + ((*(ptr8 + 1)) << 8) + ((*(ptr8 + 2)) << 16)) | unchecked((int)0xFF000000);
                     }
 
                     return;
