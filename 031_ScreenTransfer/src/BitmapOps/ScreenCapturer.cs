@@ -79,6 +79,22 @@ namespace BitmapOps {
 
 		public void Dispose() {
 			FreeADataBuffers();
+			if (m_gfx != null) {
+				m_gfx.Dispose();
+			}
+			m_gfx = null;
+			if (m_screenA != null) {
+				m_screenA.Dispose();
+			}
+			if (m_screenB != null) {
+				m_screenB.Dispose();
+			}
+			if (m_copyBuffer != null) {
+				m_copyBuffer.Dispose();
+			}
+			m_copyBuffer = null;
+			m_screenA = null;
+			m_screenB = null;
 		}
 
 		~ScreenCapturer() {
@@ -200,12 +216,12 @@ namespace BitmapOps {
 		}
 
 		public void Capture(out Size finalSize, Size receiverSize, Rectangle captureArea) {
+			finalSize = BitmapProcessor.FitSize(receiverSize, captureArea.Size);
+
 			if (m_screenA != null) {
-				if (!captureArea.Size.Equals(m_screenA.Size))
+				if (!captureArea.Size.Equals(m_screenA.Size) || m_screenB == null || !finalSize.Equals(m_screenB.Size))
 					Reset();
 			}
-
-			finalSize = BitmapProcessor.FitSize(receiverSize, captureArea.Size);
 
 			if (m_screenA == null) {
 				// Allocate put screen buffer
@@ -494,6 +510,9 @@ namespace BitmapOps {
 					int w = Math.Min(imgLen, maxImgW);
 
 					IntPtr ptr = new IntPtr((byte*)m_handleSection.AddrOfPinnedObject().ToPointer() + lastOffset * pixelSize);
+					if (m_bitmapSection != null) {
+						m_bitmapSection.Dispose();
+					}
 					m_bitmapSection = new Bitmap(w, stride, bitmapLen, bitmap.PixelFormat, ptr);
 					pos += 4;
 					SaveJpeg(m_bitmapSection, m_jpegCodec, imageQuality, saveTo, index + pos, length, out imageCount);
@@ -613,8 +632,13 @@ namespace BitmapOps {
 			encoderParameters.Param[0] = pQuality;
 
 			long pos = m.Position;
-			bmp.Save(m, encoder, encoderParameters);
-			used = (int)(m.Position - pos);
+			try {
+				bmp.Save(m, encoder, encoderParameters);
+				used = (int)(m.Position - pos);
+			} finally {
+				encoderParameters.Dispose();
+				pQuality.Dispose();
+			}
 		}
 
 		private static ImageCodecInfo GetEncoderInfo(string mimeType) {
