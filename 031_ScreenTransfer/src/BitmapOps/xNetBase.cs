@@ -29,7 +29,16 @@ namespace BitmapOps
 		public void ReadFrom(Stream stream)
 		{
 			byte[] tmp = new byte[sizeof(long)];
-			stream.Read(tmp, 0, tmp.Length);
+			int got = 0;
+			while (got < tmp.Length)
+			{
+				int n = stream.Read(tmp, got, tmp.Length - got);
+				if (n <= 0)
+				{
+					throw new EndOfStreamException("Stream ended before the chunk header was complete!");
+				}
+				got += n;
+			}
 			m_length = BitConverter.ToInt64(tmp, 0);
 
 			long remaining = Math.Max(m_length, 0L);
@@ -47,7 +56,7 @@ namespace BitmapOps
 					int read = stream.Read(buffer, 0, (int)Math.Min(remaining, (long)buffer.Length));
 					if (read <= 0)
 					{
-						break;
+						throw new EndOfStreamException("Stream ended before the chunk data was complete!");
 					}
 					received.Write(buffer, 0, read);
 					remaining -= read;
