@@ -49,7 +49,7 @@ namespace ScreenTransfer
         private Thread mScreenUpdateThread;
         private bool mIsReceiving;
         private ScreenView mScreen;               // window to show stuff in
-        private object mCloseLock = "ScreenTransfer.Client.mCloseLock";
+        private object mCloseLock = new object();
 
         private System.Threading.Timer mNoticeSendTimer = null;// timer to send connect notices
         private System.Threading.Timer mReceivingTimer = null;       // timer to detect a stopped input stream
@@ -249,7 +249,8 @@ namespace ScreenTransfer
 
                 if (mScreen != null)
                 {
-                    mScreen.OnScreenViewDisposing += new ScreenView.delegateScreenViewDisposing(mScreen_OnScreenViewDisposing);
+                    mScreenViewDisposing = new ScreenView.delegateScreenViewDisposing(mScreen_OnScreenViewDisposing);
+                    mScreen.OnScreenViewDisposing += mScreenViewDisposing;
                 }
             }
             Start2(aIp, aSenderIp, aMulticast, aProperties);
@@ -814,8 +815,15 @@ namespace ScreenTransfer
                                     // new bitmap received!                                    
                                     mCursor = null;
                                     mSize = screenUpdate.CaptureSize;                                    
+                                    if (mBasicPic != null)
+                                    {
+                                        mBasicPic.Dispose();
+                                    }
                                     mBasicPic = new Bitmap(screenUpdate.CaptureSize.Width, screenUpdate.CaptureSize.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-                                    mScreen.ImageSize = mBasicPic.Size;
+                                    if (mScreen != null)
+                                    {
+                                        mScreen.ImageSize = mBasicPic.Size;
+                                    }
                                 }
 
                                 try
@@ -930,10 +938,18 @@ namespace ScreenTransfer
         {
             lock (mQueue)
             {
+                foreach (CaptureState aUpdateSet in mQueue)
+                {
+                    aUpdateSet.Dispose();
+                }
                 mQueue.Clear();
             }
             lock (mUpdateSets)
             {
+                foreach (CaptureState aUpdateSet in mUpdateSets.Values)
+                {
+                    aUpdateSet.Dispose();
+                }
                 mUpdateSets.Clear();
             }
         }
@@ -1168,6 +1184,7 @@ namespace ScreenTransfer
                         else
                         {
                             LoggerClient.Log.LogInformation(LC.Screen_Client, "Screen is still broken!");
+                            updateSet.Dispose();
                             // ignore the update and request another full update
                             RequestFullUpdateAfterError();
                         }
