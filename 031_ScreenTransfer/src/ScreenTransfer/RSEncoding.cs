@@ -77,8 +77,10 @@ namespace ScreenTransfer {
 			public byte[] Data;
 
 			public override bool Equals(object obj) {
-				if (obj == null) return false;
-				return obj.GetHashCode() == this.GetHashCode();
+				Packet other = obj as Packet;
+				if (other == null) return false;
+				return other.MasterSequence == this.MasterSequence && other.Parity == this.Parity
+					&& other.PartNum == this.PartNum && other.Id == this.Id;
 			}
 
 			public override int GetHashCode() {
@@ -120,8 +122,9 @@ namespace ScreenTransfer {
 			if (System.IO.File.Exists(sCacheFile)) bUseCache = true;
 
 			if (bUseCache) {
+				System.IO.FileStream fsIn = null;
 				try {
-					System.IO.FileStream fsIn = new System.IO.FileStream(sCacheFile, System.IO.FileMode.Open,
+					fsIn = new System.IO.FileStream(sCacheFile, System.IO.FileMode.Open,
 						System.IO.FileAccess.Read, System.IO.FileShare.Read);
 					System.IO.BinaryReader bw = new System.IO.BinaryReader(fsIn);
 
@@ -145,7 +148,8 @@ namespace ScreenTransfer {
 					bw.Close();
 					fsIn.Close();
 				} catch (Exception) {
-					mMatrices.Clear();
+					if (fsIn != null) fsIn.Close();
+					if (mMatrices != null) mMatrices.Clear();
 					bUseCache = false;
 				}
 			}
@@ -157,8 +161,9 @@ namespace ScreenTransfer {
 					for (int i = 1; i <= mMaxPacketsPerEncode; i++) mMatrices.Add(Matrix.GetInformationDispersalMatrix(i, 256 - i));
 				}
 
+				System.IO.FileStream fsOut = null;
 				try {
-					System.IO.FileStream fsOut = new System.IO.FileStream(sCacheFile, System.IO.FileMode.Create,
+					fsOut = new System.IO.FileStream(sCacheFile, System.IO.FileMode.Create,
 						System.IO.FileAccess.Write, System.IO.FileShare.None);
 					System.IO.BinaryWriter bw = new System.IO.BinaryWriter(fsOut);
 					bw.Write(mMatrices.Count - 1);
@@ -176,7 +181,9 @@ namespace ScreenTransfer {
 					fsOut.Flush();
 					bw.Close();
 					fsOut.Close();
-				} catch (Exception) { }
+				} catch (Exception) {
+					if (fsOut != null) try { fsOut.Dispose(); } catch (Exception) { }
+				}
 			}
 		}
 
@@ -184,6 +191,10 @@ namespace ScreenTransfer {
 			EncodedBlock ret = new EncodedBlock(example.MasterSequence);
 
 			ushort[][] matrix = mMatrices[example.DataCount];
+
+			int fullCount = example.DataCount;
+			if (example.PartsTotal > 1 && example.PartNum == example.PartsTotal - 1)
+				fullCount = (logTable.Length / example.Length - example.DataCount) / (example.PartsTotal - 1);
 
 			fixed (int* intLog = logTable) {
 				int maxToEncodeCount = 256 - example.DataCount - alreadyEncodedCount;
@@ -201,7 +212,7 @@ namespace ScreenTransfer {
 					result.Length = example.Length;
 					result.TrailingZeros = example.TrailingZeros;
 
-					this.UnsafeParityPacket(result, matrix, intLog, example.DataCount);
+					this.UnsafeParityPacket(result, matrix, intLog, fullCount);
 
 					ret.Parity.Add(result);
 					ret.ParityBytes += example.Length + mHeaderLen;
@@ -212,6 +223,7 @@ namespace ScreenTransfer {
 
 		public EncodeResult UnsafeEncode(int aMasterSequence, byte[] aData, int aLength
 			, short aPacketSize, short aMaxPacketsPerEncode, double aParity) {
+			if (aMaxPacketsPerEncode > 192) aMaxPacketsPerEncode = 192;
 			if (aMaxPacketsPerEncode > mMaxPacketsPerEncode) InitMatrices(aMaxPacketsPerEncode);
 
 			EncodeResult eRet = new EncodeResult(aMasterSequence);
@@ -982,13 +994,13 @@ namespace ScreenTransfer {
 
 			aPacket.Data = null;
 			if (aPacket.Length < 0) return -1;
-			if (aCount < aIndex + aPacket.Length) return -1;
+			if (aCount < mHeaderLen + aPacket.Length) return -1;
 
 			aPacket.Data = new byte[aPacket.Length];
 			Buffer.BlockCopy(aData, aIndex, aPacket.Data, 0, aPacket.Length);
 
 
-			return aPacket.Length + aIndex;
+			return aPacket.Length + mHeaderLen;
 		}
 		#endregion
 
