@@ -75,14 +75,30 @@ namespace ScreenTransfer
             IPEndPoint iep = null;
             while (_Running)
             {
-                if (_Connection.Client.Available != 0)
+                Common.Connection conn = _Connection;
+                if (conn == null)
+                    break;
+                try
                 {
-                    r_data = _Connection.Client.Receive(ref iep);
+                    if (conn.Client.Available != 0)
+                    {
+                        r_data = conn.Client.Receive(ref iep);
+                    }
+                    else
+                    {
+                        Thread.Sleep(5);
+                        continue;
+                    }
                 }
-                else
+                catch (SocketException se)
                 {
+                    Trace.WriteLine("Error: " + se.ToString());
                     Thread.Sleep(5);
                     continue;
+                }
+                catch (ObjectDisposedException)
+                {
+                    break;
                 }
                 if ( _DataReceived != null )
                     _DataReceived( r_data, r_data.Length, iep );
@@ -420,6 +436,16 @@ namespace ScreenTransfer
                 _RecieveThread = null;
             }
 
+            if (_RecordedPlayback)
+            {
+                if (this._RecordFile != null)
+                {
+                    this._RecordFile.Close();
+                    this._RecordFile = null;
+                }
+                _RecordedPlayback = false;
+            }
+
             if (_Running)
             {
                 _Running = false;
@@ -518,6 +544,7 @@ namespace ScreenTransfer
 
                                 if (r_data == null)
                                 {
+                                    this._RecordFile.Close();
                                     break;
                                 }
                             }
@@ -546,7 +573,7 @@ namespace ScreenTransfer
                     catch (SocketException se)
                     {
                         Trace.WriteLine("Error: " + se.ToString());
-                        this._Connection = null;                       
+                        Thread.Sleep(5);
                         continue;
                     }
                     this._WatchDataSignal.Set();
@@ -726,14 +753,19 @@ namespace ScreenTransfer
         #region RECORD AND PLAYBACK
         private void RecordData(byte[] data)
         {
-            lock (_RecordFile)
+            System.IO.FileStream file = _RecordFile;
+            if (file == null)
+                return;
+            lock (file)
             {
+                if (!_Record || !file.CanWrite)
+                    return;
                 RecordBlock rb = new RecordBlock( (int)(DateTime.Now - this._RecordStart).TotalMilliseconds);
                 rb.AddData(data);
 
                 byte[] encoded = rb.Encode();
-                _RecordFile.Write(encoded, 0, encoded.Length);
-                _RecordFile.Flush();
+                file.Write(encoded, 0, encoded.Length);
+                file.Flush();
             }
         }
         private byte[] PlaybackRecord(byte[] tmpBuffer)
