@@ -247,6 +247,12 @@ namespace ButtonControl
 			// base.Dispose through the Controls collection.
 			if( disposing )
 			{
+				if (repeatTimer != null) 
+				{
+					repeatTimer.Stop();
+					repeatTimer.Dispose();
+					repeatTimer = null;
+				}
 				if (components != null) 
 				{
 					components.Dispose();
@@ -868,6 +874,7 @@ namespace ButtonControl
 			// Check locked
 			if (Locked)
 			{
+				DisposeTimer ();
 				return;
 			}
 
