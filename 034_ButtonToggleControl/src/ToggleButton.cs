@@ -49,6 +49,7 @@ namespace ButtonToggleControl
 		private  bool	dbBlinkingFlag		= false;		// Flag to set up when animation property is used
 		private  bool	blinkState			= false;		// When dbBlinkingFlag is Set, blinkState is used to toggle between 2 images for animation
 		private  bool	invisibleTouched	= false;		// Is the Show has been set?
+		private  bool	invisibleValue		= false;		// Last value given to Invisible
 
 		public   event MyEventHandler EventButton;		// Event handler delegate
 
@@ -130,6 +131,12 @@ namespace ButtonToggleControl
 		{
 			if (disposing)
 			{
+				if (myTimer != null)
+				{
+					myTimer.Stop();
+					myTimer.Dispose();
+					myTimer = null;
+				}
 				if (components != null)
 				{
 					components.Dispose();
@@ -296,15 +303,16 @@ namespace ButtonToggleControl
 		// Default to be Invisible
 		public bool Invisible
 		{
-			get {return !button.Visible;}
+			get {return invisibleTouched ? invisibleValue : !button.Visible;}
 			set 
 			{
 				// The Invisible has been touched
 				InvisibleTouched = true;
+				invisibleValue = value;
 
 				this.Visible = !value;
 
-				ChangeTooltip(button.Visible? ToggleButtonStatusType.Enabled : ToggleButtonStatusType.Disabled);
+				ChangeTooltip(!value ? ToggleButtonStatusType.Enabled : ToggleButtonStatusType.Disabled);
 			}
 		}
 
