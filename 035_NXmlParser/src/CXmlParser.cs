@@ -60,6 +60,13 @@ namespace NXmlParser
 
         public void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
+            if (disposing)
+            {
+                this.threadTimer.Stop();
+                this.threadTimer.Dispose();
+                this.processTimer.Stop();
+                this.processTimer.Dispose();
+            }
             return;
         }
 
@@ -173,6 +180,7 @@ namespace NXmlParser
             short partIndex = 0;
             long part = 0;
             long total = 0;
+            int pos = 0;
             string item = null;
             IEnumerator enumerator = null;
             string[] parts = null;
@@ -196,6 +204,15 @@ namespace NXmlParser
                 if (!item.Trim().Equals(""))
                 {
                     partIndex += 1;
+                    pos = aTime.IndexOf(item, pos) + item.Length;
+                    if (pos < aTime.Length && 'M' == aTime[pos] && partIndex < 2)
+                    {
+                        partIndex = 2;
+                    }
+                    if (pos < aTime.Length && ('S' == aTime[pos] || '.' == aTime[pos]) && partIndex < 3)
+                    {
+                        partIndex = 3;
+                    }
                     if (1 == partIndex)
                     {
                         part = Convert.ToInt64(item) * 3600L * 1000L;
@@ -216,7 +233,7 @@ namespace NXmlParser
                             {
                                 if (4 == partIndex)
                                 {
-                                    part = Convert.ToInt64(item);
+                                    part = Convert.ToInt64(item.PadRight(3, '0').Substring(0, 3));
                                 }
                             }
                         }
