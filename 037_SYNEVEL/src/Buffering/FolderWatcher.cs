@@ -184,6 +184,7 @@ namespace Buffering
     /// <param name="a_Client">Client to remove</param>
     public void RemoveEntryClient(object a_Classroom, object a_Dest, string a_Path, object a_Client)
     {
+      bool l_Stop = false;
       System.Threading.Monitor.Enter(this.syncRoot);
       try
       {
@@ -200,15 +201,25 @@ namespace Buffering
           /* Remove client from the array */
           l_CurrentWatch.RemoveClient(a_Client);
 
-          /* stop if array count is 0 */
+          /* stop if no watch has clients left */
           if(l_CurrentWatch.Count == 0)
-            this.Stop();
+          {
+            l_Stop = true;
+            for(int i = 0;i < this.entries.Count;i++)
+            {
+              if(((WatchEntry)this.entries[i]).Count != 0)
+                l_Stop = false;
+            }
+          }
         }
       }
       finally
       {
         System.Threading.Monitor.Exit(this.syncRoot);
       }
+
+      if(l_Stop)
+        this.Stop();
     }
 
 
@@ -334,32 +345,47 @@ namespace Buffering
     /// </summary>
     private void Stop()
     {
-      /* Cheap test for thread running, no need to lock */
-      if(this.RunThread)
+      /* Take the thread under the lock, so that a Start in between gets a thread of its own */
+      Thread l_Thread = null;
+      bool l_Running;
+      System.Threading.Monitor.Enter(this.syncRoot);
+      try
+      {
+        l_Running = this.runFlag;
+        if(l_Running)
+        {
+          /* Terminate thread */
+          this.runFlag = false;
+          l_Thread = this.watcherThread;
+
+          /* Stop this */
+          this.watcherThread = null;
+        }
+      }
+      finally
+      {
+        System.Threading.Monitor.Exit(this.syncRoot);
+      }
+
+      if(l_Running)
       {
         /* Log */
         Logger.LoggerClient.Log.LogInformation("File", "FILE: " + "Stopping watcher thread");
 
-        /* Terminate thread */
-        this.RunThread = false;
-
         /* Join thread */
-        if(this.watcherThread != null)
+        if(l_Thread != null)
         {
 
           /* Wait for thread to finish for 500 ms */
-          if (this.watcherThread.Join(500) == false)
+          if (l_Thread.Join(500) == false)
           {
             /* Has not responded, so abort it */
             Logger.LoggerClient.Log.LogInformation("File", "FILE: " + "Watcher thread did not respond to terminate command, aborting");
 
             /* Abort thread */
-            this.watcherThread.Abort();
+            l_Thread.Abort();
           }
         }
-
-        /* Stop this */
-        this.watcherThread = null;
       }
     }
 
@@ -437,7 +463,12 @@ namespace Buffering
               {
                 l_Files = FileList.Get(l_WatchData.Path);
               }
-              catch(System.IO.DirectoryNotFoundException)
+              catch(System.IO.IOException)
+              {
+                /* Ignore */
+                l_Files = new FileInfo[0];
+              }
+              catch(System.UnauthorizedAccessException)
               {
                 /* Ignore */
                 l_Files = new FileInfo[0];
@@ -515,14 +546,22 @@ namespace Buffering
                 l_WatchData = l_Sharp[l_Jdx] as WatchEntry;
 
                 /* Update clients */
-                for(l_Idx = 0;l_Idx < l_WatchData.Clients.Count;l_Idx++)
+                System.Threading.Monitor.Enter(this.syncRoot);
+                try
                 {
-                  /* Request a new listing for this client */
-                  this.owner.RequestListen(
-                    l_WatchData.Classroom,
-                    l_WatchData.Destination,
-                    l_WatchData.Clients[l_Idx],
-                    l_WatchData.Path);
+                  for(l_Idx = 0;l_Idx < l_WatchData.Clients.Count;l_Idx++)
+                  {
+                    /* Request a new listing for this client */
+                    this.owner.RequestListen(
+                      l_WatchData.Classroom,
+                      l_WatchData.Destination,
+                      l_WatchData.Clients[l_Idx],
+                      l_WatchData.Path);
+                  }
+                }
+                finally
+                {
+                  System.Threading.Monitor.Exit(this.syncRoot);
                 }
               }
             }
