@@ -299,17 +299,17 @@ namespace FileShares
         }
 
         /// <summary>
-        /// ReleaseResources runs first. Then, if the transfer has neither completed nor aborted,
-        /// AbortTransfer marks it Aborted and notifies the owner.
+        /// If the transfer has neither completed nor aborted, AbortTransfer first marks it Aborted
+        /// and notifies the owner. ReleaseResources runs after that.
         /// </summary>
         public virtual void Dispose()
         {
-            ReleaseResources();
             FileTransferStatus status = Status;
             if (status != FileTransferStatus.Aborted && status != FileTransferStatus.Completed)
             {
                 AbortTransfer(null, true);
             }
+            ReleaseResources();
         }
 
         /// <summary>
@@ -363,8 +363,12 @@ namespace FileShares
             }
             if (socket != null)
             {
-                // Only the reference is cleared here. In multicast mode this socket is
-                // udpClient.Client, which was closed just above.
+                // In multicast mode this socket is udpClient.Client, which was closed just above,
+                // so only the TCP socket of a non-multicast receive is closed here.
+                if (type == FileTransferType.Receive && !useMulticast)
+                {
+                    socket.Close();
+                }
                 socket = null;
             }
             FileStream stream1 = readStream;
