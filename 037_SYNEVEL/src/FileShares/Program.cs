@@ -73,9 +73,14 @@ namespace FileShares
 		public static string ComputeFileHashFromPath(string a_File)
 		{
 			FileStream fileStream = new FileStream(a_File, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-			string result = ComputeFileHash(fileStream);
-			fileStream.Close();
-			return result;
+			try
+			{
+				return ComputeFileHash(fileStream);
+			}
+			finally
+			{
+				fileStream.Close();
+			}
 		}
 
 		public static string GetFileName(string a_File)
