@@ -196,6 +196,9 @@ namespace FileShares
     {
       /* Create list of shares */
       ArrayList l_Shares = new ArrayList();
+      System.Threading.Monitor.Enter(SerializationHelper.SharedState);
+      try
+      {
       IEnumerator loopMe = this.shares.GetEnumerator();
 
       if (loopMe.MoveNext())
@@ -212,6 +215,11 @@ namespace FileShares
           }
         }
         while (loopMe.MoveNext());
+      }
+      }
+      finally
+      {
+        System.Threading.Monitor.Exit(SerializationHelper.SharedState);
       }
       
       /* Setup return value */
