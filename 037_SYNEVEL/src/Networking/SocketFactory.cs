@@ -40,7 +40,15 @@ namespace Networking
 		public static Socket CreateTcpClient(string a_IP, int a_Port)
 		{
 			Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-			socket.Connect(new IPEndPoint(IPAddress.Parse(a_IP), a_Port));
+			try
+			{
+				socket.Connect(new IPEndPoint(IPAddress.Parse(a_IP), a_Port));
+			}
+			catch
+			{
+				socket.Close();
+				throw;
+			}
 			return socket;
 		}
 
