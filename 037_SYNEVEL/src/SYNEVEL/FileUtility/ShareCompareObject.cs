@@ -72,7 +72,8 @@ namespace SYNEVEL.FileUtility
 			}
 			if (array2 == null)
 			{
-				return m_Value.Equals(a_O);
+				ShareCompareObject other = a_O as ShareCompareObject;
+				return m_Value.Equals(other != null ? other.m_Value : a_O);
 			}
 			return false;
 		}
