@@ -139,7 +139,7 @@ namespace NSubtitles
 		//
 		public void Seek (long milliseconds_from_beginning) {
 			if (m_BeginTimer != null)
-				m_BeginTimer.Change (0, -1);
+				m_BeginTimer.Change (Timeout.Infinite, Timeout.Infinite);
 
 			m_CurrentTimeMs =  milliseconds_from_beginning;
 		}
@@ -190,6 +190,8 @@ namespace NSubtitles
 
 		public void Pause () {
 			m_State = state.Paused;
+			if (m_BeginTimer != null)
+				m_BeginTimer.Change (Timeout.Infinite, Timeout.Infinite);
 			m_CurrentTimeMs = GetTickCount () - m_LastCheckTimeMs;
 		}
 
@@ -271,6 +273,8 @@ namespace NSubtitles
 		//	Privates
 		//
 		private	void RegisterTimer (long millis, SubtitleAction action) {
+			if (m_BeginTimer != null)
+				m_BeginTimer.Dispose ();
 			m_BeginTimer = new Timer (TimerEvent, action, millis, -1);
 		}
 
