@@ -42,6 +42,7 @@ namespace NSubtitles
 						char[] IndexDelimiterChars = {':',',',' '};
 						string[] Indexwords = line.Split (IndexDelimiterChars);
 						int IndexValue = System.Convert.ToInt32 (Indexwords [0], 10);
+						subTitle = IndexValue;
 						if (IndexValue == subTitle) {
 							subTitle++;
 							subTitleState = SubtitleState.Subtitle_Timing;
@@ -131,21 +132,21 @@ namespace NSubtitles
 				endTimespan = new System.TimeSpan (s.End.Time * 10000);
 
 				tw.WriteLine(subtitleIndex.ToString());
-				tw.Write (beginTimespan.Hours.ToString());
+				tw.Write (beginTimespan.Hours.ToString("00"));
 				tw.Write (":");
-				tw.Write (beginTimespan.Minutes.ToString());
+				tw.Write (beginTimespan.Minutes.ToString("00"));
 				tw.Write (":");
-				tw.Write (beginTimespan.Seconds.ToString());
+				tw.Write (beginTimespan.Seconds.ToString("00"));
 				tw.Write (",");
-				tw.Write (beginTimespan.Milliseconds.ToString());
+				tw.Write (beginTimespan.Milliseconds.ToString("000"));
 				tw.Write (" --> ");
-				tw.Write (endTimespan.Hours.ToString());
+				tw.Write (endTimespan.Hours.ToString("00"));
 				tw.Write (":");
-				tw.Write (endTimespan.Minutes.ToString());
+				tw.Write (endTimespan.Minutes.ToString("00"));
 				tw.Write (":");
-				tw.Write (endTimespan.Seconds.ToString());
+				tw.Write (endTimespan.Seconds.ToString("00"));
 				tw.Write (",");
-				tw.WriteLine (endTimespan.Milliseconds.ToString());
+				tw.WriteLine (endTimespan.Milliseconds.ToString("000"));
 				tw.WriteLine (s.Text);
 				tw.WriteLine ("");
 
