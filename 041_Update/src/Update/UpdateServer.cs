@@ -81,7 +81,15 @@ namespace Update
     {
       Assembly asm = Assembly.GetEntryAssembly();
       AssemblyName assemblyName = new AssemblyName(asm.FullName);
-      Version clientVersion = new Version(version);
+      Version clientVersion;
+      try
+      {
+        clientVersion = new Version(version);
+      }
+      catch
+      {
+        return false;
+      }
       LoggerClient.Log.LogInformation("Update", "IsVersionUpdateNeeded: assemblyName.Version = " + assemblyName.Version);
       LoggerClient.Log.LogInformation("Update", "IsVersionUpdateNeeded: clientVersion = " + clientVersion);
 
