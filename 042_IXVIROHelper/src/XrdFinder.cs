@@ -72,6 +72,7 @@ namespace IXVIRO.Helper
 					if( ( (XrdInfo)m_AvailableList[i] ).Name.ToUpper().Equals( a_strName.ToUpper() ) == true )
 					{
 						m_AvailableList.RemoveAt(i);
+						continue;
 					}
 					i++;
 
