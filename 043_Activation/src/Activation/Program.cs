@@ -371,14 +371,20 @@ return errorProcess+"\n"+errorDescription;
 public static void StopStudyServer() {
 try
 {
- System.ServiceProcess.ServiceController controller=new System.ServiceProcess.ServiceController("Pridelio Study Server");
+ using(System.ServiceProcess.ServiceController controller=new System.ServiceProcess.ServiceController("Pridelio Study Server"))
  if(controller.Status==System.ServiceProcess.ServiceControllerStatus.Running)
  {
   controller.Stop();
-  controller.WaitForStatus(System.ServiceProcess.ServiceControllerStatus.Stopped,new System.TimeSpan(0,0,20));
+  try
+  {
+   controller.WaitForStatus(System.ServiceProcess.ServiceControllerStatus.Stopped,new System.TimeSpan(0,0,20));
+  }
+  catch(System.ServiceProcess.TimeoutException)
+  {
+  }
   if(controller.Status==System.ServiceProcess.ServiceControllerStatus.Running || controller.Status==System.ServiceProcess.ServiceControllerStatus.StopPending)
    {
-    System.Diagnostics.Process[] processes=System.Diagnostics.Process.GetProcessesByName("StudyServer.exe");
+    System.Diagnostics.Process[] processes=System.Diagnostics.Process.GetProcessesByName("StudyServer");
     foreach(System.Diagnostics.Process process in processes)
     {
      process.Kill();
@@ -394,7 +400,7 @@ try
 public static void StartStudyServer() {
 try
 {
- System.ServiceProcess.ServiceController controller=new System.ServiceProcess.ServiceController("Pridelio Study Server");
+ using(System.ServiceProcess.ServiceController controller=new System.ServiceProcess.ServiceController("Pridelio Study Server"))
  if(controller.Status!=System.ServiceProcess.ServiceControllerStatus.Running)
  {
   controller.Start();
