@@ -58,6 +58,8 @@ namespace Logger
 					Object keyValue = loggerRegistrySubKey.GetValue(keyName);
                     
 					// Store keyValue in the output parameter if the GetValue method returns it.
+					loggerRegistrySubKey.Close();
+
 					if(keyValue != null)
 					{
 						try
@@ -106,10 +108,11 @@ namespace Logger
 					Object keyValue = loggerRegistrySubKey.GetValue(keyName);
                     
 					// Store keyValue in the output parameter if the GetValue method returns it.
+					loggerRegistrySubKey.Close();
+
 					if(keyValue != null)
 					{
 						s = (string) keyValue;
-						loggerRegistrySubKey.Close();
 				
 						b = true;
 					}
