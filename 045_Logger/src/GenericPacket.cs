@@ -33,6 +33,8 @@ namespace Logger
 			
 				if(mpi.Value != null)
 				{
+					if(mpi.Value.Length > ushort.MaxValue)
+						throw new System.InvalidOperationException("Member value is too long for the packet length field.");
 					mpi.Length = (ushort) mpi.Value.Length;
 					mpi.Key = key;
 					mpi.Serialize(bw);
