@@ -11,7 +11,7 @@ namespace Logger
 		#region Protected fields
 
 		protected static readonly string undefinedSource = "NoSourceModule";
-		protected static readonly string undefinedUser = "NoSourceModule";
+		protected static readonly string undefinedUser = "NoUser";
 
 		protected Dictionary<string, clsDayLog> dayLogs;
 		protected clsDayLog rawDayLog;
