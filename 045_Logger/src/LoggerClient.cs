@@ -117,7 +117,8 @@ namespace Logger
 
 		protected static string GetCurrentAssembly()
 		{
-			return Assembly.GetEntryAssembly().GetName().Name;
+			Assembly entryAssembly = Assembly.GetEntryAssembly();
+			return entryAssembly != null ? entryAssembly.GetName().Name : "DefaultLog";
 		}
 
 		protected static string GetAssembly(System.Type t)
