@@ -158,6 +158,10 @@ namespace Logger {
               Common.LogDebugMessage("Re-sending successful.");
             }
           }
+          else {
+            unsentPackets++;
+            return;
+          }
         }
         sentPackets++;
       }
