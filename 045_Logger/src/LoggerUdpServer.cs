@@ -63,8 +63,7 @@ namespace Logger {
     protected UdpClient InitSocket(int port) {
       UdpClient client = new UdpClient(port);
       client.Client.ReceiveBufferSize = 1048576;
-      // Ignore packets which are not from logger clients.
-      client.Connect(senderIpAddress, 0);
+      // Packets which are not from logger clients are ignored in ReceiveThread.
       return client;
     }
 
@@ -96,7 +95,7 @@ namespace Logger {
           try {
             IPEndPoint remoteEndPoint = new IPEndPoint(senderIpAddress, 0);
             byte[] receivedBytes = receivingUdpClient.Receive(ref remoteEndPoint);
-            if (receivedBytes != null) {
+            if (receivedBytes != null && remoteEndPoint.Address.Equals(senderIpAddress)) {
               packetsReceived++;
               PacketEventArgs ea = new PacketEventArgs(remoteEndPoint.Address.ToString(), receivedBytes);
               OnPacketReceived(ea);
@@ -113,6 +112,9 @@ namespace Logger {
             Common.LogDebugMessage("Unexpected SocketException (1) in LoggerUdpService.ReceiveThread: " + e.ToString());
             Common.LogDebugMessage("Socket error code: " + e.ErrorCode);
             Common.LogDebugMessage("Re-creating socket!");
+            if (receivingUdpClient != null) {
+              receivingUdpClient.Close();
+            }
             receivingUdpClient = InitSocket(receivingPort);
           }
           catch (ThreadAbortException) {
