@@ -141,10 +141,9 @@ internal partial class LogFiles : System.Object
     {
         if (fileStream != null) {
             char[] chars = a_strLine.ToCharArray();
-            int count = chars.Length;
-            byte[] lineData = new byte[count];
+            byte[] lineData = System.Text.Encoding.UTF8.GetBytes(chars);
+            int count = lineData.Length;
             for (int charIndex = 0; charIndex < count; charIndex++) {
-                lineData[charIndex] = (byte)chars[charIndex];
                 if (lineData[charIndex] == 10) {
                     lineCount = lineCount + 1;
                 }
