@@ -22,7 +22,8 @@ namespace MixerControl
 			}
 			else
 			{
-				result = obj.GetHashCode() == this.GetHashCode();
+				AudioDevice other = obj as AudioDevice;
+				result = other != null && string.Equals(this.FullName, other.FullName);
             }
 			return result;
 		}
