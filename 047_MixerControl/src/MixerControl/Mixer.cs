@@ -431,7 +431,9 @@ namespace MixerControl
 				if (watcher != null)
 				{
 					watcher.Stop();
+					watcher.Dispose();
 				}
+				this.managementEventWatcher = null;
 			}
 		}
 
@@ -449,6 +451,7 @@ namespace MixerControl
 					{
 						this.managementEventWatcher.EventArrived -= value;
 					}
+					watcher.Dispose();
 					Logger.LoggerClient.Log.LogInformation("MixerControl", "Device event handling disabled.");
 					this.managementEventWatcher = null;
 				}
