@@ -99,7 +99,7 @@ namespace NDxsPlay
 				Result = classenum.Next(1, pMonikerA, out pcFetched);
 
 				if (Result != S_OK)
-					return Result;
+					break;
 
 				object curObj = null;
 
@@ -166,6 +166,8 @@ namespace NDxsPlay
 
 				/*start of released COM objects before repeating cycle*/
 				while (Marshal.ReleaseComObject(curObj) > 0);
+				while (Marshal.ReleaseComObject(pMonikerA[0]) > 0);
+				pMonikerA[0] = null;
 				dispName = null;
 				sNewFilterName = null;
 			}
@@ -384,6 +386,7 @@ namespace NDxsPlay
 			catch (Exception)
 			{
 				DisposeSingleThreaded();
+				found_audio_device = false;
 				if ((AudioSoundDevice != null) && (AudioSoundDevice != ""))
 				{
 					for (int idx = 0; idx < nDevices.Count; idx++)
@@ -553,6 +556,7 @@ namespace NDxsPlay
 					dRateAdjust = 1.0;
 				}
 				Result = S_OK;
+				bool wasPlaying = Playing;
 				Result = mCtrl.Stop();
 				if (mPos != null)
 				{
@@ -560,7 +564,7 @@ namespace NDxsPlay
 					if (Result == S_OK)
 					{
 						double newRate = dRateAdjust;
-						Result = S_OK;
+						Result = mPos.put_Rate(newRate);
 
 						if (Result == S_OK)
 						{
@@ -570,6 +574,10 @@ namespace NDxsPlay
 							iplaybackRate *= (short)newRate;
 						}
 					}
+				}
+				if (wasPlaying)
+				{
+					Result = mCtrl.Run();
 				}
 			}
 		}
@@ -649,6 +657,7 @@ namespace NDxsPlay
 								Result = this.GetBaseFilter(FilterCategory.LegacyAmFilterCategory, "ACM Wrapper", out sampleGrabberFilter);
 								if (Result != S_OK)
 								{
+									mGraph.Connect(pAudioDemuxOut, pRenderPinFilter01);
 									return;
 								}
 								Logger.LoggerClient.Log.LogInformation("NDxsPlay", "Got ACM Wrapper now get pins too");
@@ -735,6 +744,7 @@ namespace NDxsPlay
 								t.nAvgBytesPerSec = checked(t.nSamplesPerSec * t.nBlockAlign);
 								t.wFormatTag = aFormat;
 								wfx = t;
+								Marshal.FreeCoTaskMem(pt.formatPtr);
 								p.formatPtr = Marshal.AllocHGlobal(Marshal.SizeOf(t));
 								Marshal.StructureToPtr(t, p.formatPtr, true);
 
@@ -744,6 +754,8 @@ namespace NDxsPlay
 								p.formatType = NDxNet.FormatType.WaveEx;
 
 								Result = pByeBye.SetFormat(p);
+								Marshal.FreeHGlobal(p.formatPtr);
+								p.formatPtr = IntPtr.Zero;
 								if (Result != S_OK)
 								{
 									return;
