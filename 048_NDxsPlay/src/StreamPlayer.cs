@@ -154,6 +154,7 @@ namespace NDxsPlay
 
 
 				WriteOffset = 0;
+				m_nLastPlayPos = 0;
 
 				CreateNotificationPositions ();
 
@@ -176,7 +177,7 @@ namespace NDxsPlay
 			applicationNotify.SetNotificationPositions(Notifications, NumberPlayNotifications);
 
 			// create a thread to monitor position 
-			if (PlayNotificationThread == null)
+			if (PlayNotificationThread == null || !PlayNotificationThread.IsAlive)
 			{
 				PlayNotificationThread = new System.Threading.Thread(new System.Threading.ThreadStart(PlayThreadFun));
 				stop = true;
@@ -231,7 +232,12 @@ namespace NDxsPlay
 					m_fs.Seek(m_nLastPlayPos,System.IO.SeekOrigin.Begin);
 					data = new byte[notifySize];
 					m_fs.Read(data,0,notifySize);
-					ApplicationBuffer.Write(WriteOffset, data, LockFlag.None);
+					lock(this)
+					{
+						if(!stop)
+							return;
+						ApplicationBuffer.Write(WriteOffset, data, LockFlag.None);
+					}
 					m_nLastPlayPos = m_nLastPlayPos + data.Length;
 					WriteOffset = WriteOffset + data.Length;
 
@@ -257,12 +263,17 @@ namespace NDxsPlay
 
 
 					
-					ApplicationBuffer.Write(WriteOffset, data, LockFlag.None);
+					lock(this)
+					{
+						if(!stop)
+							return;
+						ApplicationBuffer.Write(WriteOffset, data, LockFlag.None);
+					}
 					m_nLastPlayPos = m_nLastPlayPos + len;
 					WriteOffset = WriteOffset + len;
 
 
-					RipperDataChunk(data,(uint)data.Length,RecordingFormat);
+					RipperDataChunk(data,(uint)len,RecordingFormat);
 					
 
 				}
@@ -274,6 +285,7 @@ namespace NDxsPlay
 			catch(Exception ex)
 			{
 				Console.WriteLine("StreamPlayer : FillBuffer ("+ex.ToString()+")");
+				stop = false;
 			}
 		}
 
@@ -288,9 +300,11 @@ namespace NDxsPlay
 		public void StopPlaying()
 		{
 			stop = false;
-			NotificationEvent.Set(); //make the thread exit if its not out yet.
+			if (NotificationEvent != null)
+				NotificationEvent.Set(); //make the thread exit if its not out yet.
 
 
+			lock(this)
 			if (ApplicationBuffer != null) 
 			{
 				ApplicationBuffer.Stop();
@@ -310,8 +324,21 @@ namespace NDxsPlay
 
 		protected virtual void Dispose(bool disposing)
 		{
+			if (m_fs == null)
+				return;
 			if( disposing)
 			{
+				StopPlaying();
+				if (applicationNotify != null)
+				{
+					applicationNotify.Dispose();
+					applicationNotify = null;
+				}
+				if (NotificationEvent != null && (PlayNotificationThread == null || !PlayNotificationThread.IsAlive))
+				{
+					NotificationEvent.Close();
+					NotificationEvent = null;
+				}
 				applicationDevice.Dispose();
 				applicationDevice=null;
 				RecordingBufferDescription.Dispose();
