@@ -417,7 +417,7 @@ namespace NPlayerApi
 		{
 			if(disposing)
 			{
-				disposing = true;
+				this.disposing = true;
 				if(this.iDirectX != null)
 				{
 					this.iDirectX.Dispose();
@@ -727,7 +727,7 @@ namespace NPlayerApi
 			}
 			// When the application type begins with the drive, a DVD status update is raised and
 			// the DVD is closed.
-			if(appType.ToString().ToUpperInvariant().StartsWith(aDrive.ToUpperInvariant()) && this.iDirectX != null)
+			if(appType != null && aDrive != null && appType.ToString().ToUpperInvariant().StartsWith(aDrive.ToUpperInvariant()) && this.iDirectX != null)
 			{
 				DummyEventCallback(TEventCallback.EventCallback_DvdStatusUpdate);
 				this.iDirectX.CloseDvd();
