@@ -128,7 +128,14 @@ namespace App.Localization
         {
           return false;
         }
-        System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(sValue, true);
+        try
+        {
+          System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(sValue, true);
+        }
+        catch (System.Globalization.CultureNotFoundException)
+        {
+          return false;
+        }
         m_sCurrentCulture = sValue;
         return true;
       }
