@@ -373,9 +373,10 @@ namespace PollQuery
       //  (modal, must be own thread)
       //  
       if (m_fTutorView == null) {
-        m_fTutorView = new ApplicationHost.TutorView(Culture, m_oLocation);
-        m_fTutorView.ShowDialog();
-        m_fTutorView.Dispose();
+        ApplicationHost.TutorView fTutorView = new ApplicationHost.TutorView(Culture, m_oLocation);
+        m_fTutorView = fTutorView;
+        fTutorView.ShowDialog();
+        fTutorView.Dispose();
         m_fTutorView = null;
       }
 
@@ -390,11 +391,17 @@ namespace PollQuery
     {
       //  Close the tutor form on its own thread
       //  
-      if (m_fTutorView != null) {
-        if (m_fTutorView.InvokeRequired) {
-          m_fTutorView.BeginInvoke(new CloseTutorViewHandler(KillTutorResultView));
+      ApplicationHost.TutorView fTutorView = m_fTutorView;
+      if (fTutorView != null) {
+        if (fTutorView.InvokeRequired) {
+          try {
+            fTutorView.BeginInvoke(new CloseTutorViewHandler(KillTutorResultView));
+          } catch (InvalidOperationException) {
+            //  The form's handle has already gone, so it is already closed
+            //  
+          }
         } else {
-          m_fTutorView.Close();
+          fTutorView.Close();
         }
       }
     }
@@ -408,9 +415,10 @@ namespace PollQuery
       //  (modal, must be own thread)
       //  
       if (m_fStudentView == null) {
-        m_fStudentView = new ApplicationHost.StudentView(m_oPollData, Culture, m_oLocation);
-        m_fStudentView.ShowDialog();
-        m_fStudentView.Dispose();
+        ApplicationHost.StudentView fStudentView = new ApplicationHost.StudentView(m_oPollData, Culture, m_oLocation);
+        m_fStudentView = fStudentView;
+        fStudentView.ShowDialog();
+        fStudentView.Dispose();
         m_fStudentView = null;
       }
 
