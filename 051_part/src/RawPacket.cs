@@ -156,6 +156,7 @@ public partial class RawPacket
 			  m_Data = null;
 			  m_DataIndex = 0;
 			  m_DataLength = 0;
+			  m_Value = null;
 			}
 			else
               ValueString = value.ToString();
