@@ -107,9 +107,17 @@ namespace Buffering
         public void WaitUntilSent(Client c, int aWaitMs)
         {
             DateTime lStart = DateTime.Now;
-            while (mClientData.ContainsKey(c) && (DateTime.Now - lStart).TotalMilliseconds < aWaitMs)
+            while (HasPendingData(c) && (DateTime.Now - lStart).TotalMilliseconds < aWaitMs)
             {
                 Thread.Sleep(10);
+            }
+        }
+
+        private bool HasPendingData(Client c)
+        {
+            lock (mClientData)
+            {
+                return mClientData.ContainsKey(c);
             }
         }
 
