@@ -441,6 +441,7 @@ namespace Concurrency
                 case PacketProtocol.ClientMessageType.Bye:
                     LoggerClient.Log.LogInformation(LogSource, "Client (" + aClient.ToString() + ") sent 'bye'");
                     RemoveClient(aClient);
+                    RemoveUnknownClient(aClient, true);
                     handled = true;
                     break;
                 case PacketProtocol.ClientMessageType.KeepAlive:
