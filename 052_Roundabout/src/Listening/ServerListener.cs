@@ -258,6 +258,7 @@ namespace Listening
 
         private void OnClientAccepted(IAsyncResult ar)
         {
+            TcpClient client = null;
             try
             {
                 TcpListener listener = (TcpListener)ar.AsyncState;
@@ -265,7 +266,7 @@ namespace Listening
                 {
                     return;
                 }
-                TcpClient client = listener.EndAcceptTcpClient(ar);
+                client = listener.EndAcceptTcpClient(ar);
                 client.NoDelay = false;
                 client.Client.Blocking = true;
                 client.Client.LingerState = new LingerOption(true, 0);
@@ -277,6 +278,10 @@ namespace Listening
             catch (Exception ex)
             {
                 LoggerClient.Log.LogError(LogSource, "Client connection accept failed " + ex.ToString());
+                if (client != null)
+                {
+                    client.Close();
+                }
             }
             try
             {
@@ -287,6 +292,17 @@ namespace Listening
                 LoggerClient.Log.LogError(LogSource, "Client accept failed. Exception message: " + ex.ToString());
                 if (ListenForClients)
                 {
+                    TcpListener oldListener = tcpListener;
+                    if (oldListener != null)
+                    {
+                        try
+                        {
+                            oldListener.Stop();
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    }
                     ScheduleClientListenRetry();
                 }
             }
@@ -327,6 +343,13 @@ namespace Listening
                 LoggerClient.Log.LogError(LogSource, "Error on lookup receive. Exception message: " + ex.Message);
                 if (ListenForLookups)
                 {
+                    try
+                    {
+                        udp.Close();
+                    }
+                    catch (Exception)
+                    {
+                    }
                     ScheduleLookupListenRetry();
                 }
             }
