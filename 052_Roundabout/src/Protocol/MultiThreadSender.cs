@@ -227,11 +227,12 @@ namespace Protocol
                 for (int i = 0; (threadsNeeded > 0) && (i < cSenders.Count); i++)
                 {
                     cSenders[i].Signal(); // All idle thread will start sending
-                    if (!(lAllThreadsAreBusy = !(cSenders[i].IsAvailable)))
+                    if (cSenders[i].IsAvailable)
                     {
                         threadsNeeded--;
                     }
                 }
+                lAllThreadsAreBusy = lAllThreadsAreBusy || (threadsNeeded > 0);
                 // Check If any threads are available.
                 if (lAllThreadsAreBusy)
                 {
@@ -346,7 +347,8 @@ namespace Protocol
                                 Logger.LoggerClient.Log.LogInformation("Roundabout_Extensive_Log_Client", "MultiThreadSender.SenderProc() CanSend(dest)=false");
 
                                 //Destination is gone 
-                                break;
+                                lDest = null;
+                                continue;
                             }
                             lock (cCurrentlyHandling)
                             {
@@ -355,7 +357,8 @@ namespace Protocol
                                     Logger.LoggerClient.Log.LogInformation("Roundabout_Sender_" + msLogName, "Sender: client already in CurrentlyHandling list " + lDest.ToString());
                                     Logger.LoggerClient.Log.LogInformation("Roundabout_Extensive_Log_Client", "MultiThreadSender.SenderProc() mCurrentlyHandling.Contains(dest)=true -> bad");
                                     // Should never happen!!
-                                    break;
+                                    lDest = null;
+                                    continue;
                                 }
                                 cCurrentlyHandling.Add(lDest);
                             }
