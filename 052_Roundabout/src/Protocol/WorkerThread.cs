@@ -40,6 +40,7 @@ namespace Protocol
                 mthrSenderThread.Abort();
             }
             mthrSenderThread = null;
+            mbRunning = false;
         }
         /// <summary>
         /// called whenever there has been some activity. 
