@@ -127,6 +127,12 @@ namespace Roundabout
             }
             mReconnectTimeoutTimer = null;
 
+            if (mReconnectTimer != null)
+            {
+                mReconnectTimer.Dispose();
+            }
+            mReconnectTimer = null;
+
             if (mExtensions != null)
             {
                 ExtensionInterface[] extensions = mExtensions.ToArray();
@@ -245,6 +251,8 @@ namespace Roundabout
                 mClient.Status = ClientConnectionStatus.Offline;
             }
 
+            mDisconnectStopWatch.Reset();
+            mDisconnectStopWatch.Start();
             RaiseConnectionProblem();
             StopConnectionTimeoutTimer();
             if (!mShouldBeConnected)
@@ -743,6 +751,7 @@ namespace Roundabout
                         // Server didn't (or couldn't) tell last received sequence
                         LoggerClient.Log.LogInformation("Roundabout_Client", "Handshake: Server didn't tell last received sequence. I will disconnect now.");
                         Disconnect(true);
+                        mShouldBeConnected = true;
                         Reconnect();
                         handled = true;
                         break;
@@ -978,7 +987,12 @@ namespace Roundabout
         {
             try
             {
-                foreach (ExtensionInterface extension in mExtensions)
+                ExtensionInterface[] extensions;
+                lock (mExtensions)
+                {
+                    extensions = mExtensions.ToArray();
+                }
+                foreach (ExtensionInterface extension in extensions)
                 {
                     if (extension.Name == aExtensionName)
                     {
@@ -1075,9 +1089,9 @@ namespace Roundabout
         private PerClientSender mInternalSender;
         private Stopwatch mDisconnectStopWatch;
 
-        private object mConnectingSyncObj = "mConnectingSyncObj";
-        private object mConnectedSyncObj = "mConnectedSyncObj";
-        private object mDisconnectSyncObj = "mDisconnectSyncObj";
+        private object mConnectingSyncObj = new object();
+        private object mConnectedSyncObj = new object();
+        private object mDisconnectSyncObj = new object();
 
         private bool mDisposed;
         private bool mConnecting;
