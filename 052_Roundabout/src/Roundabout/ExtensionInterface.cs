@@ -49,12 +49,12 @@ namespace Roundabout {
             }
         }
         public override bool Equals(object obj) {
-            if(obj != null && ((ExtensionInterface)obj).GetHashCode() == this.GetHashCode())
+            if(obj != null && ((ExtensionInterface)obj).m_name == this.m_name)
                 return true;
             return false;
         }
         public override int GetHashCode() {
-            return m_name.GetHashCode();
+            return m_name == null ? 0 : m_name.GetHashCode();
         }
         public void SendDataToServer(byte[] aData, int aLength) {
             if(sendHandler == null)
