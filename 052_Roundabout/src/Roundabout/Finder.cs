@@ -71,8 +71,11 @@ namespace Roundabout {
                     } catch(Exception) {
                         Logger.LoggerClient.Log.LogError("Roundabout_Finder", "Could not close sockets!");
                     }
-                    if(m_stream != null)
-                        m_stream.Clear();
+                    if(m_stream != null) {
+                        lock(m_stream) {
+                            m_stream.Clear();
+                        }
+                    }
                     if(m_finderClients != null)
                         m_finderClients.Clear();
                 }
@@ -219,12 +222,15 @@ namespace Roundabout {
             try {
                 RawPacket p;
                 Byte[] part = client.EndReceive(ar, ref ip);
-                if(!m_stream.ContainsKey(ip)) {
-                    m_stream[ip] = new PacketProtocol.PacketBuffer();
-                }
-                m_stream[ip].Append(part, part.Length);
+                List<PacketProtocol.ReceivedPacket> recvedPackages;
+                lock(m_stream) {
+                    if(!m_stream.ContainsKey(ip)) {
+                        m_stream[ip] = new PacketProtocol.PacketBuffer();
+                    }
+                    m_stream[ip].Append(part, part.Length);
 
-                List<PacketProtocol.ReceivedPacket> recvedPackages = m_stream[ip].ExtractPackets();
+                    recvedPackages = m_stream[ip].ExtractPackets();
+                }
 
                 if(recvedPackages != null) {
                     foreach(PacketProtocol.ReceivedPacket mp in recvedPackages) {
@@ -235,7 +241,12 @@ namespace Roundabout {
                 if(m_running)
                     client.BeginReceive(new AsyncCallback(finderClientDataReceive), client);
             } catch(Exception) {
-                this.Run = false;
+                Logger.LoggerClient.Log.LogError("Roundabout_Finder", "Receiving failed on one interface!");
+                try {
+                    if(m_running)
+                        client.BeginReceive(new AsyncCallback(finderClientDataReceive), client);
+                } catch(Exception) {
+                }
             }
 
         }
