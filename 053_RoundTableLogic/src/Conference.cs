@@ -303,6 +303,11 @@ namespace RoundTableLogic
         e.Participant.OnRoleChanged += new ParticipantRoleChanged( On_ParticipantRoleChanged );
         e.Participant.OnAudioModeChanged += new ParticipantAudioModeChanged( On_ParticipantAudioModeChanged );
       }
+      else
+      {
+        e.Participant.OnRoleChanged -= new ParticipantRoleChanged( On_ParticipantRoleChanged );
+        e.Participant.OnAudioModeChanged -= new ParticipantAudioModeChanged( On_ParticipantAudioModeChanged );
+      }
     
       if( OnParticipantChanged != null )
       {
