@@ -75,9 +75,9 @@ namespace RoundTableLogic
     
     public void Remove( Conference c )
     {
-      m_cConferences.Remove( c );
+      bool bRemoved = m_cConferences.Remove( c );
       
-      if( OnConferenceChanged != null )
+      if( bRemoved && OnConferenceChanged != null )
       {
         OnConferenceChanged( this, new ConferenceChangedEventArgs( c, false ) );
       }
