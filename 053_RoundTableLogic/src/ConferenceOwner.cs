@@ -27,6 +27,30 @@ namespace RoundTableLogic
     private ConferenceList m_cConferences;
 
     private bool m_bIsConferenceCreator = false;
+
+    private static bool IsMasked( List<int> a_Mask )
+    {
+      lock( a_Mask )
+      {
+        return a_Mask.Contains( Thread.CurrentThread.ManagedThreadId );
+      }
+    }
+
+    private static void Mask( List<int> a_Mask )
+    {
+      lock( a_Mask )
+      {
+        a_Mask.Add( Thread.CurrentThread.ManagedThreadId );
+      }
+    }
+
+    private static void Unmask( List<int> a_Mask )
+    {
+      lock( a_Mask )
+      {
+        a_Mask.Remove( Thread.CurrentThread.ManagedThreadId );
+      }
+    }
     
     public ConferenceOwner( StateManager a_IXVIRO )
     {
@@ -144,7 +168,7 @@ namespace RoundTableLogic
 
     public void SendChatMessage( Conference c, string m )
     {
-      if( m_ChatMessageReceivedFromMask.Contains( Thread.CurrentThread.ManagedThreadId ) == true )
+      if( IsMasked( m_ChatMessageReceivedFromMask ) == true )
       {
         return;
       }
@@ -173,12 +197,12 @@ namespace RoundTableLogic
 
       try
       {
-        m_ChatMessageReceivedFromMask.Add( Thread.CurrentThread.ManagedThreadId );
+        Mask( m_ChatMessageReceivedFromMask );
         c.ChatItems.AddItem( pItem );
       }
       finally
       {
-        m_ChatMessageReceivedFromMask.Remove( Thread.CurrentThread.ManagedThreadId );
+        Unmask( m_ChatMessageReceivedFromMask );
       }
     }
 
@@ -189,7 +213,7 @@ namespace RoundTableLogic
         return;
       }
       
-      if( m_ChatEnabledChangedFromMask.Contains( Thread.CurrentThread.ManagedThreadId ) == false )
+      if( IsMasked( m_ChatEnabledChangedFromMask ) == false )
       {
         PropertyBag pBag = new PropertyBag();
         pBag.Add( States.ChatEnabled, b );
@@ -212,14 +236,14 @@ namespace RoundTableLogic
           {
             if( (m_bIsConferenceCreator == true) && (p.User.Equals( m_pMuUser ) == true) )
             {
-              m_RoleChangedFromMask.Add( Thread.CurrentThread.ManagedThreadId );
+              Mask( m_RoleChangedFromMask );
               try
               {
                 p.Role = Roles.Master;
               }
               finally
               {
-                m_RoleChangedFromMask.Remove( Thread.CurrentThread.ManagedThreadId );
+                Unmask( m_RoleChangedFromMask );
               }
             }
           
@@ -248,7 +272,7 @@ namespace RoundTableLogic
     {
       try
       {
-        if( m_AudioModeChangedFromMask.Contains( Thread.CurrentThread.ManagedThreadId ) == true )
+        if( IsMasked( m_AudioModeChangedFromMask ) == true )
         {
           return;
         }
@@ -282,7 +306,7 @@ namespace RoundTableLogic
 
     public void RoleChanged( Conference c, Participant p )
     {
-      if( m_RoleChangedFromMask.Contains( Thread.CurrentThread.ManagedThreadId ) == true )
+      if( IsMasked( m_RoleChangedFromMask ) == true )
       {
         return;
       }
@@ -478,7 +502,7 @@ namespace RoundTableLogic
       
       try
       {
-        m_ChatEnabledChangedFromMask.Add( Thread.CurrentThread.ManagedThreadId );
+        Mask( m_ChatEnabledChangedFromMask );
       
         if( a_StateOperation == StateOperation.SO_Add )
         {
@@ -491,7 +515,7 @@ namespace RoundTableLogic
       }
       finally
       {
-        m_ChatEnabledChangedFromMask.Remove( Thread.CurrentThread.ManagedThreadId );
+        Unmask( m_ChatEnabledChangedFromMask );
       }
     }
 
@@ -544,7 +568,7 @@ namespace RoundTableLogic
 
       try
       {
-        m_RoleChangedFromMask.Add( Thread.CurrentThread.ManagedThreadId );
+        Mask( m_RoleChangedFromMask );
       
         if( a_StateOperation == StateOperation.SO_Add )
         {
@@ -567,7 +591,7 @@ namespace RoundTableLogic
       }
       finally
       {
-        m_RoleChangedFromMask.Remove( Thread.CurrentThread.ManagedThreadId );
+        Unmask( m_RoleChangedFromMask );
       }
     }
 
@@ -582,7 +606,7 @@ namespace RoundTableLogic
 
       try
       {
-        m_AudioModeChangedFromMask.Add( Thread.CurrentThread.ManagedThreadId );
+        Mask( m_AudioModeChangedFromMask );
     
         if( a_StateOperation == StateOperation.SO_Add )
         {
@@ -605,7 +629,7 @@ namespace RoundTableLogic
       }
       finally
       {
-        m_AudioModeChangedFromMask.Remove( Thread.CurrentThread.ManagedThreadId );
+        Unmask( m_AudioModeChangedFromMask );
       }        
     }
 
