@@ -184,8 +184,7 @@ namespace RoundTableLogic
       }
       public void Remove ( Participant c )
       {
-         m_Participants.Remove (c);
-         if (OnParticipantChanged != null)
+         if (m_Participants.Remove (c) && OnParticipantChanged != null)
             OnParticipantChanged (this, new ParticipantChangedEventArgs (c, false));
       }
       public int Count {
