@@ -40,7 +40,7 @@ namespace Pridelio.Speech
                 }
                 catch
                 {
-                    return voices.ToArray();
+                    continue;
                 }
 
                 v.SentenceSplitReqexp = @"(\S.+?[.!?])(?=\s+|$)";
