@@ -51,6 +51,7 @@ namespace Pridelio.Speech
         Sentence[] _sentences;
         string _outputFile;
         bool _buildinginprogress;
+        bool _buildqueued;
 
         AutoResetEvent _buildingwaiter;
 
@@ -83,6 +84,7 @@ namespace Pridelio.Speech
                     throw new InvalidOperationException("Already buildig MFF");
 
                 _buildinginprogress = true;
+                _buildqueued = false;
             }
 
             try
@@ -112,7 +114,8 @@ namespace Pridelio.Speech
                         Thread thread = new Thread( new ParameterizedThreadStart( _WmaConvert ) );
                         thread.Start( new string[] { _sentences[ i ].FileName, filename } );
 
-                        thread.Join(1000 * 60);
+                        if( !thread.Join(1000 * 60) )
+                            throw new TimeoutException("WMA conversion did not finish in time");
                     }
                     
                     TAnnotation annotation1 = CCommon.AnnotationConstruct();
@@ -270,9 +273,10 @@ namespace Pridelio.Speech
         {
             lock( _customlock )
             {
-                if( _buildinginprogress )
+                if( _buildinginprogress || _buildqueued )
                     throw new InvalidOperationException("Already building MFF");
 
+                _buildqueued = true;
                 Thread t = new Thread( new ThreadStart( Build ) );
                 t.IsBackground = true;
                 t.Name = "MffBuilder";
