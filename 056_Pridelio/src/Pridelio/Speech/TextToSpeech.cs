@@ -80,8 +80,9 @@ namespace Pridelio.Speech
         {
             lock( this )
             {
-                if( _thread == null || !_thread.IsAlive )
-                    _thread = new Thread( new ParameterizedThreadStart(_PlayText) );
+                if( _thread != null && _thread.IsAlive )
+                    _thread.Abort();
+                _thread = new Thread( new ParameterizedThreadStart(_PlayText) );
 
                 _thread.IsBackground = true;
                 _thread.Name = "TTS";
@@ -112,7 +113,8 @@ namespace Pridelio.Speech
 
             GetAsOneSentenceAsync( text, null, delegate( SpeechCompletedEventArgs args )
             {
-                sentences = args.Sentences;
+                if( args != null )
+                    sentences = args.Sentences;
                 e.Set();
             } );
 
@@ -144,7 +146,8 @@ namespace Pridelio.Speech
 
             GetAsSeparateSentencesAsync( text, null, delegate( SpeechCompletedEventArgs args )
             {
-                sentences = args.Sentences;
+                if( args != null )
+                    sentences = args.Sentences;
                 e.Set();
             } );
 
@@ -189,28 +192,28 @@ namespace Pridelio.Speech
             SpeechProgressHandler progress = (SpeechProgressHandler)args[3];
             SpeechCompletedHandler completed = (SpeechCompletedHandler)args[4];
 
-            string[] words;
-            if( asSentences )
-                words = _GetSentences( text );
-            else
-                words = new string[] { text };
-
-            List<Sentence> sentences = new List<Sentence>();
-
-            if( progress != null )
-                progress( new SpeechProgressEventArgs( text, 0, words.Length ) );
-
-            Voice v = this.Voice;
-
-            SpVoice voice = v.CreateSpVoice();
-
-            if( !asAudible )
-                voice.AudioOutputStream = new SpMemoryStreamClass();
-
-            int accDuration = 0;
-
             try
             {
+                string[] words;
+                if( asSentences )
+                    words = _GetSentences( text );
+                else
+                    words = new string[] { text };
+
+                List<Sentence> sentences = new List<Sentence>();
+
+                if( progress != null )
+                    progress( new SpeechProgressEventArgs( text, 0, words.Length ) );
+
+                Voice v = this.Voice;
+
+                SpVoice voice = v.CreateSpVoice();
+
+                if( !asAudible )
+                    voice.AudioOutputStream = new SpMemoryStreamClass();
+
+                int accDuration = 0;
+
                 bool abort = false;
                 for(int i=0;i<words.Length && !abort;i++)
                 {
@@ -314,6 +317,8 @@ namespace Pridelio.Speech
 
                 if( abort )
                 {
+                    foreach( Sentence s in sentences )
+                        File.Delete( s.FileName );
                     args3.Sentences = null;
                     args3.Aborted = abort;
                 }
