@@ -501,6 +501,7 @@ namespace BorderedWindows
             gPath.CloseFigure();
 
             this.Region = new System.Drawing.Region(gPath);
+            gPath.Dispose();
         }
 
 		/// <summary>
@@ -733,6 +734,7 @@ namespace BorderedWindows
 			offset = (float)(sizeH - 1);
 			g.DrawLine(pen, 0, offset, sizeW, offset);
 			g.DrawArc(pen, 0, (float)(sizeH - 16), 16, 16, 90, 45);
+			pen.Dispose();
 		}
 		/// <summary>
 		/// With a 16-wide corner and 4-wide right grip, width is 12, so the clip region is the
@@ -794,6 +796,7 @@ namespace BorderedWindows
             // The region takes effect on later paints and mouse hit tests, so the cut-out part of
             // the square no longer receives grip clicks.
             CornerGrip.Region = new Region(gPath);
+            gPath.Dispose();
 
             Color colorDark = Color.Black;
             pen = new Pen( Module1.MixColor(mainH.BackColor, colorDark, 0.2f));
@@ -804,6 +807,7 @@ namespace BorderedWindows
 
             bw = height - 1;
 			g.DrawLine(pen, -1, bw, initial, bw);
+			pen.Dispose();
 
 		}
 		/// <summary>
@@ -841,6 +845,8 @@ namespace BorderedWindows
 			x = width - 1;
 			g.DrawLine(dark, x, 0, x, height);
 			g.DrawArc(dark, width - 16, 0, 16, 16, 315, 45);
+			pen.Dispose();
+			dark.Dispose();
 		}
 
 		/// <summary>
@@ -864,6 +870,7 @@ namespace BorderedWindows
 			pen = new Pen(Module1.MixColor(main.BackColor, color, 0.2f));
 			width = width - 1;
 			g.DrawLine(pen, width, 0, width, height);
+			pen.Dispose();
 		}
 
 		/// <summary>
@@ -889,6 +896,7 @@ namespace BorderedWindows
 			g.DrawLine(pen, 0, 0, 0, height);
             Size argvalue = BottomGrip.Size;
             g.DrawArc(pen, 0, argvalue.Height + (height - 16), 16, 16, 135, 45);
+            pen.Dispose();
 		}
 
 		/// <summary>
@@ -918,6 +926,7 @@ namespace BorderedWindows
 			gPath.AddArc(8, 6, 16, 16, 180, 90);
 			gPath.CloseFigure();
 			LogoBox.Region = new Region(gPath);
+			gPath.Dispose();
 		}
 	}
 }
