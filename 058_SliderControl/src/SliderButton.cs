@@ -97,6 +97,18 @@ namespace SliderControl
 				{
 					components.Dispose();
 				}
+				if (myTimer != null)
+				{
+					myTimer.Stop();
+					myTimer.Dispose();
+					myTimer = null;
+				}
+				if (myTimer3 != null)
+				{
+					myTimer3.Stop();
+					myTimer3.Dispose();
+					myTimer3 = null;
+				}
 			}
 			base.Dispose (disposing);
 		}
