@@ -154,6 +154,7 @@ namespace SoundDeviceManager
                         m_status = TestState.Idle;
                         lblExtraInfo.Text = "";
 					    StopRecord();
+					    StopPlay();
 				    }
                     else if(lblPlayed.Width >= pnlProgressBG.Width) {
                         StopPlay();
