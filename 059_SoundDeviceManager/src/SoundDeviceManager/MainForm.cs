@@ -349,6 +349,10 @@ namespace SoundDeviceManager
 					mixerViews.Add(mixerView);
 					tabIndex++;
 				}
+				else
+				{
+					mixer.Dispose();
+				}
 			}
 			return (tabMixers.TabPages.Count > 0);
 		} // end registerInstalledUsers
@@ -718,6 +722,10 @@ namespace SoundDeviceManager
 
 		private void OnSetHeadsetDefaultsClick(object sender, EventArgs e)
 		{
+			if (tabMixers.SelectedIndex < 0 || tabMixers.SelectedIndex >= mixerViews.Count)
+			{
+				return;
+			}
 			SoundDeviceControl mixerView = mixerViews[tabMixers.SelectedIndex];
 			// set aux volume to 25%
 			int auxValue = (int)(0.25 * mixerView.loopbackTrackBar.Maximum);
