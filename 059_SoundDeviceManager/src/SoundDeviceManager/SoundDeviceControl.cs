@@ -380,6 +380,7 @@ namespace SoundDeviceManager
             this.playbackLabel.Text = LOCAL.GetString("DEVICE_PLAYBACK", "Playback device");
             this.sidetoneEnabledText = LOCAL.GetString("CHK_SIDETONE_ENABLED", "Use sidetone");
             this.sidetoneDisabledText = LOCAL.GetString("CHK_SIDETONE_DISABLED", "Use sidetone (Not available)");
+            this.sidetoneCheckBox.Text = this.sidetoneCheckBox.Enabled ? this.sidetoneEnabledText : this.sidetoneDisabledText;
             this.micLabel.Text = LOCAL.GetString("DEVICE_MIC", "Microphone device");
             this.lineInLabel.Text = LOCAL.GetString("DEVICE_LINEIN", "LineIn device");
             this.loopbackLabel.Text = LOCAL.GetString("DEVICE_LOOPBACK", "Loopback device");
