@@ -255,7 +255,7 @@ namespace VisualPlayer
 
                 List<object> aCollection = GetCollection(ECollectionType.ProgramTrack);
 
-                if (aCollection != null)
+                if (aCollection != null && aCollection.Count > 0)
                 {
                     for (int i = 0; i < aCollection.Count; i++)
                     {
@@ -487,6 +487,7 @@ namespace VisualPlayer
             {
                 m_bShowAnnotations = value;
                 this.ShowVideo = value;
+                this.ShowImage = value;
                 this.ShowSubtitle = value;
                 this.ShowNote = value;
                 
@@ -827,7 +828,14 @@ namespace VisualPlayer
                 aAnnotation.iForm.MouseWheel += new MouseEventHandler(this.OnVideoFormMouseWheel);
                 aAnnotation.iForm.Activated += new EventHandler(this.OnVideoFormActivated);
                 aAnnotation.iForm.SizeChanged += new EventHandler(this.programTrackVideoForm_SizeChanged);
-                aAnnotation.iForm.LocationChanged += new EventHandler(this.videoStreamForm_LocationChanged);                
+                if (aAnnotation.iAVQTrackType == TAVQTrackType.EAVQTrackTypeVideo)
+                {
+                    aAnnotation.iForm.LocationChanged += new EventHandler(this.programTrackVideoForm_LocationChanged);
+                }
+                else
+                {
+                    aAnnotation.iForm.LocationChanged += new EventHandler(this.videoStreamForm_LocationChanged);
+                }
 
                 SetVideoFormSize(aAnnotation.iForm, (int)aAnnotation.VideoWidth, (int)aAnnotation.VideoHeight);                
                 
@@ -922,7 +930,7 @@ namespace VisualPlayer
 
                 if (m_subtitleForm != null)
                 {
-                    if (GetCollection(ECollectionType.ProgramTrack) == null)
+                    if (GetCollection(ECollectionType.ProgramTrack).Count == 0)
                     {
                         m_subtitleForm.SetProperty(SubtitleWinProperty.TitleText, m_subtitleText);
                     }
@@ -2283,8 +2291,6 @@ namespace VisualPlayer
                             object clonedImage = imageForBitmap.Clone();                           
                             localImageForm.Picture = (Image)clonedImage;                            
                             
-                            imageForBitmap.Dispose();
-                            imageForBitmap = null;
                             clonedImage = null;
   
                             localImageForm.Owner = m_parentForm;
@@ -2317,6 +2323,9 @@ namespace VisualPlayer
                                 localImageForm.Size = new Size(m_ImageFormWidth.Value, (int)(ratio * m_ImageFormWidth.Value)); 
                                 Trace.WriteLine(localImageForm.Size);
                             }
+
+                            imageForBitmap.Dispose();
+                            imageForBitmap = null;
 
                             // Shrink the image form when it reaches below the screen working area.
                             int newHeight;
