@@ -115,6 +115,7 @@ namespace VisualPlayer.Forms
 			set 
             {
                 pictureBox1.Image = value;
+                if (value == null) return;
                 Size size = ImageSize();
                 ClientSize = size;
                 pictureBox1.Size = new Size(ClientSize.Width, ClientSize.Height);
