@@ -33,10 +33,8 @@ namespace VisualPlayer.Forms
             subtitleUI            = new SubtitleControl();
             subtitleUI.Parent     = Owner;
 
-            if (styleGuide == null)
+            if (styleGuide != null)
             {
-                return;
-            }
 
             subtitleUI.SetProperty(SubtitlePropertyType.PanelColour,
                                                        styleGuide.GetPropertyColor(StyleGuideType.SubtitlePanelColor));
@@ -48,6 +46,7 @@ namespace VisualPlayer.Forms
                                                        styleGuide.GetPropertyInt(StyleGuideType.SubtitleMarginRight));
             subtitleUI.SetProperty(SubtitlePropertyType.MarginBottomTextBox, 
                                                        styleGuide.GetPropertyInt(StyleGuideType.SubtitleMarginBottom));
+            }
 
             subtitleUI.SetProperty(SubtitlePropertyType.Location, new Point(0, 0));
             subtitleUI.SetProperty(SubtitlePropertyType.Size, new Size(ClientSize.Width, ClientSize.Height));
