@@ -45,7 +45,7 @@ namespace ActivityData
 
 		public override int GetHashCode()
 		{
-			return ClassRoom.GetHashCode() + Item.GetHashCode();
+			return Info != null ? Info.GetHashCode() : 0;
 		}
 	}
 }
