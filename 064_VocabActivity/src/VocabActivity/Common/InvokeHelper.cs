@@ -35,8 +35,15 @@ namespace VocabActivity.Common
         }
         public void WaitAll()
         {
-            while (queue.Count != 0)
+            while (true)
+            {
+                lock (mre)
+                {
+                    if (queue.Count == 0)
+                        return;
+                }
                 Thread.Sleep(10);
+            }
         }
         public bool Invoke(Delegate d, params object[] args)
         {
