@@ -26,10 +26,14 @@ namespace VocabActivity.Common
             System.IO.FileStream fs = new System.IO.FileStream(file, System.IO.FileMode.Create, System.IO.FileAccess.Write);
             System.IO.StreamWriter sw = new System.IO.StreamWriter(fs);
             sw.WriteLine("@title=" + info.Name);
-            sw.WriteLine("@time=" + info.Time.TotalSeconds);
+            if (info.Time != TimeSpan.MinValue)
+                sw.WriteLine("@time=" + (int)info.Time.TotalSeconds);
             sw.WriteLine("@random=" + info.Random);
             sw.WriteLine("@instructions begin");
-            sw.Write(info.Instructions + "\r\n");
+            string instr = info.Instructions ?? "";
+            sw.Write(instr);
+            if (instr.Length > 0 && !instr.EndsWith("\n"))
+                sw.Write("\r\n");
             sw.WriteLine("@instructions end");
 
             foreach (TestEntry e in info.Words)
@@ -63,7 +67,7 @@ namespace VocabActivity.Common
                 if (line.IndexOf("@") == 0)
                 {
                     //@title,@id:
-                    string[] attr = line.Split(new char[] { '=' });
+                    string[] attr = line.Split(new char[] { '=' }, 2);
                     for (int i = 0; i < attr.Length; i++)
                         attr[i] = attr[i].Trim();
                     if (attr.Length == 2)
@@ -120,7 +124,7 @@ namespace VocabActivity.Common
         }
         public static TestInfo Load(string file)
         {
-            System.IO.FileStream fs = new System.IO.FileStream(file, System.IO.FileMode.Open);
+            System.IO.FileStream fs = new System.IO.FileStream(file, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             System.IO.StreamReader sr = new System.IO.StreamReader(fs);
             string total = "";
             string line;
