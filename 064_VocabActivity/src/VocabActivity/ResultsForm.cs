@@ -151,7 +151,7 @@ namespace VocabActivity
                 if (test != null && test.Time != new TimeSpan(0))
                 {
                     dtFinishTime = System.DateTime.Now + test.Time;
-                    countDownTimer = new System.Windows.Forms.Timer();
+                    countDownTimer = new System.Windows.Forms.Timer(components);
                     countDownTimer.Tick += new EventHandler(countDownTimer_Tick);
                     countDownTimer.Interval = 1000;
                     countDownTimer.Start();
@@ -293,12 +293,14 @@ namespace VocabActivity
                 PrintPageOutputLineF(st.Index + " / " + st.Code + " \t" + st.Result.StudentName, textFont, ref point, e);
             }
             e.HasMorePages = false;
+            textFont.Dispose();
+            titleFont.Dispose();
         }
 
         void PrintPageOutputLineF(string line, System.Drawing.Font f, ref System.Drawing.PointF point, System.Drawing.Printing.PrintPageEventArgs e)
         {
             System.Drawing.SizeF size = e.Graphics.MeasureString(line, f);
-            e.Graphics.DrawString(line, f, (System.Drawing.Brush)new System.Drawing.SolidBrush(System.Drawing.Color.Black), point);
+            e.Graphics.DrawString(line, f, System.Drawing.Brushes.Black, point);
             point = new System.Drawing.PointF(point.X, (float)(point.Y + (size.Height * 1.2)));
         }
 
@@ -359,8 +361,9 @@ namespace VocabActivity
             {
                 try
                 {
-                    System.IO.FileStream stream = new System.IO.FileStream(saveFileDialog.FileName, System.IO.FileMode.Create, System.IO.FileAccess.Write);
-                    System.IO.StreamWriter sw = new System.IO.StreamWriter(stream);
+                    using (System.IO.FileStream stream = new System.IO.FileStream(saveFileDialog.FileName, System.IO.FileMode.Create, System.IO.FileAccess.Write))
+                    using (System.IO.StreamWriter sw = new System.IO.StreamWriter(stream))
+                    {
                     sw.Write(Texts.Localization.GetString("VOCAB_RESULTSFILE_TEST", "Pridelio vocabulary test") + " ");
                     if (!studentSide) sw.Write("\"" + testInfo.Name + "\" ");
                     sw.WriteLine(Texts.Localization.GetString("VOCAB_RESULTSFILE_RESULTS", "results:"));
@@ -398,6 +401,7 @@ namespace VocabActivity
                     sw.Close();
                     sw.Dispose();
                     stream.Dispose();
+                    }
                 }
                 catch (Exception) { MessageBox.Show(Texts.Localization.GetString("VOCAB_RESSAVEFAIL", "Result saving failed!"), Texts.Localization.GetString("VOCAB_ERROR", "Error"), MessageBoxButtons.OK, MessageBoxIcon.Error); }
             }
@@ -409,7 +413,7 @@ namespace VocabActivity
         {
             groupBoxStudentList.Text = Texts.Localization.GetString("VOCAB_RESULTS", "Results");
             buttonEndTest.Text = Texts.Localization.GetString("VOCAB_ENDTEST", "End test");
-            buttonClose.Text = Texts.Localization.GetString("VOCAB_END", "End");
+            buttonClose.Text = studentSide ? Texts.Localization.GetString("VOCAB_CLOSE", "Close") : Texts.Localization.GetString("VOCAB_END", "End");
             buttonSave.Text = Texts.Localization.GetString("VOCAB_SAVE", "Save");
             buttonShowResults.Text = Texts.Localization.GetString("VOCAB_SHARE_INDIVIDUAL", "Share individual results");
             buttonPrint.Text = Texts.Localization.GetString("VOCAB_PRINT", "Print");
