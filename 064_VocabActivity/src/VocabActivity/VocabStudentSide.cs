@@ -65,6 +65,12 @@ namespace VocabActivity
 
 			test_helper.WaitAll();
 			test_helper.Close();
+
+			if (ixviro.Events != null)
+			{
+				ixviro.Events.UnhookProperty( States.TestInfo, new IXVIROUserPropertyChanged(User_eventStateChanged) );
+				ixviro.CommonOperationsInterface.Events.eventUserObjectReceived -= new IXVIROUserObjectReceived(testInterface_eventUserObjectReceived);
+			}
 		}
 
 		#endregion
@@ -186,6 +192,7 @@ namespace VocabActivity
 			}
 
 			TestResult results = form_test.GetTestResult();
+			form_test = null;
 			IClassRoom classRoom = ixviro.GetClassRoomInterface( pClassRoom.Name );
 
 			if (classRoom == null)
