@@ -65,12 +65,17 @@ namespace DRM
             string tempFolder = System.IO.Path.GetTempPath() + name + ".temp" + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(tempFolder);
 
-            foreach (ZipEntry e in file)
+            try
             {
-                string filename = Zip.ExtractZipEntry(file, e, tempFolder);
+                foreach (ZipEntry e in file)
+                {
+                    string filename = Zip.ExtractZipEntry(file, e, tempFolder);
+                }
             }
-
-            file.Close();
+            finally
+            {
+                file.Close();
+            }
 
             FileStream writeXml = File.Create(tempFolder + name);
             StreamWriter wConf = new StreamWriter(writeXml);
