@@ -549,7 +549,7 @@ namespace GraphDisplayControl
 				case EventTypeSlider.MouseDown:
 					lMouseMoved							= true;
 					upPositionSliderMouseDown( ref currentPositionSliderUpper );
-					OnMyEvent(new MyEventArgs(EventTypeDisplayGraph.SeekStart, DGControlType.CurrentPositionSliderUpper));
+					OnMyEvent(new MyEventArgs(EventTypeDisplayGraph.SeekStart, DGControlType.CurrentPositionSliderLower));
 					break;
 				case EventTypeSlider.MouseMove:
 					upPositionSliderMouseMove(ref currentPositionSliderLower, ref currentPositionSliderUpper);
