@@ -42,6 +42,55 @@ public class ContentPackageTests
         Directory.Delete(root, true);
     }
 
+    static DirectoryInfo Title(string root, params string[] entries)
+    {
+        DirectoryInfo title = Directory.CreateDirectory(Path.Combine(root, "Title1"));
+        using (ZipOutputStream zip = new ZipOutputStream(File.Create(Path.Combine(title.FullName, "lesson.mff"))))
+            foreach (string name in entries)
+            {
+                zip.PutNextEntry(new ZipEntry(name));
+                byte[] data = System.Text.Encoding.UTF8.GetBytes("<definitions><title>One</title></definitions>");
+                zip.Write(data, 0, data.Length);
+            }
+        return title;
+    }
+
+    [Fact]
+    public void LessonsWithNestedFoldersArePacked()
+    {
+        string root = Path.Combine(Path.GetTempPath(), "licensing-drm-" + Guid.NewGuid().ToString("N"));
+        DirectoryInfo title = Title(root, "lesson.mfx", "media/audio/take.wav");
+        PackageCreator creator = new PackageCreator();
+        PackageCreator.CreateProgressArgs created = null;
+        ManualResetEvent done = new ManualResetEvent(false);
+        creator.CreateProgressed += args => { if (args.IsCompleted || args.IsAborted) { created = args; done.Set(); } };
+
+        creator.CreatePackageAsync(new List<DirectoryInfo> { title }, Directory.CreateDirectory(Path.Combine(root, "out")).FullName + Path.DirectorySeparatorChar + "pack", null);
+        Assert.True(done.WaitOne(15000), "package not created");
+        Assert.Null(created.Exception);
+        Assert.True(File.Exists(created.FullFilePath), created.FullFilePath);
+        Directory.Delete(root, true);
+    }
+
+    [Fact]
+    public void StoppingAtTheFirstProgressAbortsThePackaging()
+    {
+        string root = Path.Combine(Path.GetTempPath(), "licensing-drm-" + Guid.NewGuid().ToString("N"));
+        DirectoryInfo title = Title(root, "lesson.mfx");
+        PackageCreator creator = new PackageCreator();
+        PackageCreator.CreateProgressArgs aborted = null;
+        ManualResetEvent done = new ManualResetEvent(false);
+        bool first = true;
+        creator.CreateProgressed += args => { if (first) { first = false; args.IsAborted = true; } else if (args.IsAborted) { aborted = args; done.Set(); } };
+
+        string package = Directory.CreateDirectory(Path.Combine(root, "out")).FullName + Path.DirectorySeparatorChar + "pack";
+        creator.CreatePackageAsync(new List<DirectoryInfo> { title }, package, null);
+        Assert.True(done.WaitOne(15000), "packaging not aborted");
+        Assert.NotNull(aborted.Exception);
+        Assert.False(File.Exists(aborted.FullFilePath));
+        Directory.Delete(root, true);
+    }
+
     [Fact]
     public void NoLicenceGivesNoContentKeys()
     {
