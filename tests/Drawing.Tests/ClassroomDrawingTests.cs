@@ -52,6 +52,26 @@ public class ClassroomDrawingTests
     }
 
     [Fact]
+    public void AWhiteboardJoinedTwiceOpensOnceAndOpensAgainAfterItsUserClosedIt()
+    {
+        using (TestClassroom c = new TestClassroom(29200, etUtilType.SYNEVEL_UTIL_MARKER, etUtilType.SYNEVEL_UTIL_WHITEBOARD))
+        {
+            int before = RoomOwner.OpenWhiteboards().Count;
+            Canvas board = NextWhiteboard(() => c.Tutor.WhiteboardOperations.Join(c.TutorRoom, c.TutorRoom));
+            c.Tutor.WhiteboardOperations.Join(c.TutorRoom, c.TutorRoom);
+            System.Threading.Thread.Sleep(3000);
+            Assert.Equal(before + 1, RoomOwner.OpenWhiteboards().Count);
+
+            Form window = (Form)board.Invoke((Func<Form>)board.FindForm);
+            window.Invoke((MethodInvoker)window.Close);
+            RoomOwner.WaitFor(() => !Open(board));
+            Canvas again = NextWhiteboard(() => c.Tutor.WhiteboardOperations.Join(c.TutorRoom, c.TutorRoom));
+            c.Tutor.WhiteboardOperations.Leave(c.TutorRoom, c.TutorRoom);
+            RoomOwner.WaitFor(() => !Open(again));
+        }
+    }
+
+    [Fact]
     public void TheTutorsMarkerOpensOverTheStudentsDesktopAndItsClosingIsReported()
     {
         using (TestClassroom c = new TestClassroom(29200, etUtilType.SYNEVEL_UTIL_MARKER, etUtilType.SYNEVEL_UTIL_WHITEBOARD))
