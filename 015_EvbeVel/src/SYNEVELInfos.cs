@@ -99,6 +99,9 @@ namespace EvbeVel
 
 		public SYNEVELPropertyBag(SYNEVELPropertyBag a_rrcSrcPropertyBag)
 		{
+			if (a_rrcSrcPropertyBag != null)
+				foreach (SYNEVELProperty property in a_rrcSrcPropertyBag)
+					CCMAdd(property);
 		}
 
 		public int CCMAdd(string a_PropertyName, SYNEVELPropertyValue a_Value)
