@@ -123,11 +123,13 @@ namespace CdRipTool
 
       if (result != DialogResult.OK)
       {
+        saveFileDialog.Dispose();
         return;
       }
 
       labelTargetFile.Text = saveFileDialog.FileName;
       toolTip.SetToolTip(labelTargetFile, labelTargetFile.Text);
+      saveFileDialog.Dispose();
     }
 
     private void radioButtonMFF_CheckedChanged(object sender, EventArgs e)
