@@ -515,10 +515,15 @@ namespace SubtitleEditor
 		private void picIcon_Remove_Click(object sender, System.EventArgs e)
 		{
 			SubtitleAnnotation anno = (SubtitleAnnotation)RowPanel.Tag;
+			System.Drawing.Image oldImage = anno.Image;
 			anno.Image = null;
 			anno.ImageFile = null;
 
 			UpdateIconBackground();
+			if(oldImage != null)
+			{
+				oldImage.Dispose();
+			}
 
 			this.Delegate_RemoveImage_Handler(anno);
 		}
