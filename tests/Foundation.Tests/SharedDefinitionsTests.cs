@@ -25,6 +25,30 @@ public class SharedDefinitionsTests
     }
 
     [Fact]
+    public void ABagMadeFromAnotherHoldsItsItemsAndAMissedRemovalSaysSo()
+    {
+        SYNEVELAddressBag bag = new SYNEVELAddressBag();
+        bag.CCMAdd("classroom", 3);
+        bag.CCMAddGroup("tutors");
+        SYNEVELAddressBag copy = new SYNEVELAddressBag(bag);
+        string clients = "", groups = "";
+        copy.CCMToString(ref clients);
+        copy.CCMToStringGrp(ref groups);
+        Assert.Equal("3:classroom", clients);
+        Assert.Equal("tutors", groups);
+        Assert.Equal(0, copy.CCMRemove("classroom", 3));
+        Assert.Equal(-80, copy.CCMRemove("classroom", 3));
+        Assert.Single(bag.m_list);
+
+        SYNEVELPropertyBag properties = new SYNEVELPropertyBag();
+        properties.CCMAdd("Language", new SYNEVELPropertyValue(etPropValueType.ptString, "en"));
+        SYNEVELPropertyBag propertiesCopy = new SYNEVELPropertyBag(properties);
+        Assert.Equal(-80, propertiesCopy.CCMRemove(new SYNEVELProperty("Volume", null)));
+        Assert.Equal(0, propertiesCopy.CCMRemove(new SYNEVELProperty("Language", null)));
+        Assert.Single(properties);
+    }
+
+    [Fact]
     public void PropertyValuesConvertAsTheirNamesSay()
     {
         Assert.Equal(5000000000L, new SYNEVELPropertyValue(etPropValueType.ptNumber, 5000000000L).op_long());
