@@ -2,7 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
 using EvbeVel;
 using Pridelio.ExternalApplicationUtil;
 using Xunit;
@@ -20,6 +23,52 @@ namespace Multimedia.Tests
 				object[] m;
 				if (!Got.TryTake(out m, 10000)) throw new TimeoutException();
 				return m;
+			}
+		}
+
+		class FailingSocketOwner : IExternalUtilSocketOwnerInterface
+		{
+			public int Opened;
+			public void ConnectionStatusChanged(ExtUtilConnectionCommons.ConnectionState conState) { if (conState == ExtUtilConnectionCommons.ConnectionState.Open) Interlocked.Increment(ref Opened); }
+			public void ReceiveData(DynamicByteQueue dataQueue, ref int utilId) { throw new InvalidOperationException("message the plug-in can't handle"); }
+		}
+
+		static TcpClient Accept(TcpListener listener)
+		{
+			var accept = listener.AcceptTcpClientAsync();
+			Assert.True(accept.Wait(10000));
+			return accept.Result;
+		}
+
+		[Fact]
+		public void APlugInsConnectionComesBackAfterAFailedMessageAndStaysClosedOnceStopped()
+		{
+			ExtUtilConnectionCommons.Port = 27442;
+			var listener = new TcpListener(IPAddress.Loopback, 27442);
+			listener.Start();
+			var owner = new FailingSocketOwner();
+			var handler = ClientSocketHandler.GetClientSocketHandler(owner);
+			try
+			{
+				handler.Start();
+				using (TcpClient first = Accept(listener))
+				{
+					first.GetStream().Write(new byte[] { 1, 2, 3 }, 0, 3);
+					using (TcpClient second = Accept(listener))
+					{
+						for (int i = 0; i < 100 && owner.Opened < 2; i++) Thread.Sleep(50);
+						Assert.Equal(2, owner.Opened);
+						Thread.Sleep(200);   // the new connection's receive is posted
+						handler.Stop();
+						Thread.Sleep(1000);
+						Assert.False(listener.Pending());
+					}
+				}
+			}
+			finally
+			{
+				listener.Stop();
+				ExtUtilConnectionCommons.Port = 2441;
 			}
 		}
 
