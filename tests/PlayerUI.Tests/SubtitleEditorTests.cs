@@ -97,6 +97,28 @@ namespace PlayerUI.Tests
 		}
 
 		[Fact]
+		public void EnterAtALinesStartAndALanguageChangeKeepTheEditorsText()
+		{
+			LessonPlayer player = Lesson();
+			var client = new Client(player, new Point(10, 10), "en");
+			Assert.True(Ui.Within(3000, () => Ui.All(client.View).OfType<TabControl>().Single().Visible));
+			TextBox separators = Ui.All(client.View).OfType<TextBox>().Single(t => t.Name == "txtSeparator");
+			string separatorText = separators.Text;
+			Assert.NotEqual("", separatorText);
+
+			// Enter with the caret at the start moves the whole line down and leaves this one empty.
+			RichTextBox first = Rows(client.View)[0].Controls.OfType<RichTextBox>().Single();
+			first.SelectionStart = 0;
+			Ui.Raise(first, "OnKeyDown", new KeyEventArgs(Keys.Return));
+			Ui.Raise(first, "OnKeyPress", new KeyPressEventArgs('\r'));
+			Assert.Equal("", first.Text);
+
+			client.View.Culture = "en";
+			Assert.Equal(separatorText, separators.Text);
+			client.Close(true);
+		}
+
+		[Fact]
 		public void PlayingALineStopsThePlayerAtItsEnd()
 		{
 			LessonPlayer player = Lesson();
