@@ -214,44 +214,50 @@ namespace AudioTester
         #region PrivRaisers
         private void RaiseAddDataToBuffer(int i1, double i2)
         {
-            if (addDataToBufferHandlers != null)
+            AddDataToBufferEventHandler handlers = addDataToBufferHandlers;
+            if (handlers != null)
             {
-                addDataToBufferHandlers(i1, i2);
+                handlers(i1, i2);
             }
         }
         private void RaiseRemoveDataFromBuffer(int i1, int i2)
         {
-            if (removeDataFromBufferHandlers != null)
+            RemoveDataFromBufferEventHandler handlers = removeDataFromBufferHandlers;
+            if (handlers != null)
             {
-                removeDataFromBufferHandlers(i1, i2);
+                handlers(i1, i2);
             }
         }
         private void RaisePlaybackStart()
         {
-            if (playbackStartHandlers != null)
+            PlaybackStartEventHandler handlers = playbackStartHandlers;
+            if (handlers != null)
             {
-                playbackStartHandlers();
+                handlers();
             }
         }
         private void RaisePlaybackStop()
         {
-            if (playbackStopHandlers != null)
+            PlaybackStopEventHandler handlers = playbackStopHandlers;
+            if (handlers != null)
             {
-                playbackStopHandlers();
+                handlers();
             }
         }
         private void RaiseRecordingStart()
         {
-            if (recordingStartHandlers != null)
+            RecordingStartEventHandler handlers = recordingStartHandlers;
+            if (handlers != null)
             {
-                recordingStartHandlers();
+                handlers();
             }
         }
         private void RaiseRecordingStop()
         {
-            if (recordingStopHandlers != null)
+            RecordingStopEventHandler handlers = recordingStopHandlers;
+            if (handlers != null)
             {
-                recordingStopHandlers();
+                handlers();
             }
         }
         private void RaiseRecordingAudioLevel(float i1)
