@@ -335,6 +335,7 @@ namespace ScreenTransfer {
 
 		public EncodeResult UnsafeEncodeAll(int aMasterSequence, byte[] aData, int aLength
 			, short aPacketSize, short aMaxPacketsPerEncode) {
+			if (aMaxPacketsPerEncode > 192) aMaxPacketsPerEncode = 192;
 			if (aMaxPacketsPerEncode > mMaxPacketsPerEncode) InitMatrices(aMaxPacketsPerEncode);
 
 			EncodeResult eRet = new EncodeResult(aMasterSequence);
