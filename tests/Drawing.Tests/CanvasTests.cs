@@ -119,6 +119,22 @@ public class CanvasTests
     }
 
     [Fact]
+    public void AMovedFreeHandLineKeepsItsBox()
+    {
+        TestCanvas canvas = new TestCanvas();
+        try
+        {
+            canvas.SetActiveUtil(Canvas.UtilType.FreeHand); canvas.Drag(300, 20, 350, 90);
+            GraphBase line = canvas.GraphList[0];
+            canvas.SetActiveUtil(Canvas.UtilType.Selection);
+            canvas.Drag(325, 55, 345, 75);        // grab the line in its middle and move it by (20,20)
+            Assert.Equal(new Point(320, 40), TestCanvas.Saved(line, "Start0"));
+            Assert.Equal(new Point(370, 110), TestCanvas.Saved(line, "End0"));
+        }
+        finally { canvas.Host.Dispose(); }
+    }
+
+    [Fact]
     public void ASavedBoardOpensWithTheSameShapes()
     {
         TestCanvas canvas = new TestCanvas();
