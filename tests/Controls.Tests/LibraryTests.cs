@@ -48,6 +48,9 @@ namespace Controls.Tests
 			Assert.Equal("/tmp/lab/lesson.mff", parser.SubstituteEnvironmentVariables("%CONTROLS_TESTS_DIR%/lesson.mff"));
 			Assert.Equal("/lesson.mff", parser.SubstituteEnvironmentVariables("%CONTROLS_TESTS_UNSET%/lesson.mff"));
 			Assert.Equal("100% sure", parser.SubstituteEnvironmentVariables("100% sure"));
+			// percent signs in a value are text, not markers
+			Environment.SetEnvironmentVariable("CONTROLS_TESTS_OFFER", "50% off, 20% more");
+			Assert.Equal("Offer: 50% off, 20% more", parser.SubstituteEnvironmentVariables("Offer: %CONTROLS_TESTS_OFFER%"));
 		}
 	}
 }
