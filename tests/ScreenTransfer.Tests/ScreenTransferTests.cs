@@ -7,6 +7,25 @@ namespace ScreenTransfer.Tests
     public class ScreenTransferTests
     {
         [Fact]
+        public void PacketsReadBackToBackDecodeToTheSentData()
+        {
+            RSEncoding encoding = new RSEncoding(16, 0.5);
+            byte[] data = new byte[1000];
+            for (int i = 0; i < data.Length; i++) data[i] = (byte)(i * 7 + 1);
+            RSEncoding.EncodeResult encoded = encoding.UnsafeEncode(5, data, data.Length, 200, 16, 0.5);
+
+            // the packets one after another in one buffer, the second data packet lost
+            System.IO.MemoryStream stream = new System.IO.MemoryStream();
+            foreach (RSEncoding.EncodedBlock block in encoded.Blocks)
+            {
+                for (int i = 0; i < block.Data.Count; i++)
+                    if (i != 1) stream.Write(block.Data[i].Data, 0, block.Data[i].Data.Length);
+                stream.Write(block.Parity[0].Data, 0, block.Parity[0].Data.Length);
+            }
+            Assert.Equal(data, encoding.Decode(stream.ToArray(), (int)stream.Length));
+        }
+
+        [Fact]
         public void ReceiverViewShowsTheSendersScreen()
         {
             using (Desktop d = new Desktop(38311))
