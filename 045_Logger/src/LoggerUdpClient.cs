@@ -137,6 +137,10 @@ namespace Logger {
               Common.LogDebugMessage("Re-sending successful.");
             }
           }
+          else {
+            unsentPackets++;
+            return;
+          }
         }
         catch (SocketException se) {
           raisedSocketExceptions++;
