@@ -102,6 +102,32 @@ namespace Multimedia.Tests
 	
 
 		[Fact]
+		public void AListenerLeavingOneWatchedShareKeepsTheOthersWatched()
+		{
+			using (var room = new Classroom())
+			{
+				var tutor = room.Join("tutor");
+				var student = room.Join("student");
+				string extra = Directory.CreateDirectory(Path.Combine(tutor.Folder, "extra")).FullName;
+				tutor.Files.Share(Classroom.Room, Classroom.Session, tutor.Folder, "material", 0);
+				tutor.Next("share");
+				tutor.Files.Share(Classroom.Room, Classroom.Session, extra, "extra", 0);
+				tutor.Next("share");
+				tutor.Files.WatchFolder(Classroom.Room, Classroom.Session, "material");
+				tutor.Files.WatchFolder(Classroom.Room, Classroom.Session, "extra");
+				tutor.PollEvery(100);
+				tutor.Files.ListenFolder(Classroom.Room, Classroom.Session, "student", "material");
+				tutor.Files.ListenFolder(Classroom.Room, Classroom.Session, "student", "extra");
+				var seen = new[] { student.Next("updated")[2], student.Next("updated")[2] };
+				Assert.Equal(new[] { "extra", "material" }, seen.Cast<string>().OrderBy(x => x));
+
+				tutor.Files.RemoveListenFolder(Classroom.Room, Classroom.Session, "student", "extra");
+				tutor.File("new.txt", "n");
+				Assert.Equal("material", student.Next("updated", 5000)[2]);
+			}
+		}
+
+		[Fact]
 		public void AFileOutsideTheShareIsRefusedAndTheRefusalDeletesNothingOnTheStudentsSide()
 		{
 			using (var room = new Classroom())
