@@ -60,6 +60,48 @@ namespace PlayerVocabulary.Tests
 		}
 
 		[Fact]
+		public void PlayAfterPauseOrSeekRunsOneChainOfLines()
+		{
+			string file = Path.Combine(folder, "lines.srt");
+			File.WriteAllText(file, "1\r\n00:00:00,300 --> 00:00:00,600\r\nFirst line\r\n\r\n2\r\n00:00:00,900 --> 00:00:01,200\r\nSecond line\r\n");
+			CSubtitles subtitles = new CSubtitles(file);
+			SubtitleRecorder recorder = new SubtitleRecorder();
+			subtitles.SetOwner(recorder);
+			subtitles.Play();
+			Thread.Sleep(100);
+			subtitles.Pause();
+			subtitles.Play();
+			Thread.Sleep(1500);
+			subtitles.Pause();
+			Assert.Equal(new[] { "SubtitleBegin First line", "SubtitleEnd First line", "SubtitleBegin Second line", "SubtitleEnd Second line" }, recorder.Actions);
+
+			recorder.Actions.Clear();
+			subtitles.Seek(0);
+			subtitles.Play();
+			Thread.Sleep(100);
+			subtitles.Seek(800);
+			subtitles.Play();
+			Thread.Sleep(800);
+			subtitles.Pause();
+			Assert.Equal(new[] { "SubtitleBegin Second line", "SubtitleEnd Second line" }, recorder.Actions);
+		}
+
+		[Fact]
+		public void SubRipFilesNumberedFromZeroReadWholeAndWriteWithPaddedTimes()
+		{
+			string file = Path.Combine(folder, "zero.srt");
+			File.WriteAllText(file, "0\r\n00:00:01,005 --> 00:00:02,050\r\nHello\r\n\r\n1\r\n00:01:02,500 --> 01:02:03,000\r\nGoodbye\r\n");
+			CSubtitles subtitles = new CSubtitles(file);
+			Assert.Equal(2, subtitles.Count);
+			Assert.Equal("Goodbye", subtitles[1].Text);
+
+			string copy = Path.Combine(folder, "copy.srt");
+			subtitles.ExportToSubRipFile(copy);
+			Assert.Equal("1\r\n00:00:01,005 --> 00:00:02,050\r\nHello\r\n\r\n2\r\n00:01:02,500 --> 01:02:03,000\r\nGoodbye\r\n\r\n",
+				File.ReadAllText(copy).Replace(Environment.NewLine, "\r\n"));
+		}
+
+		[Fact]
 		public void FolderZippedAndUnzippedComesBackTheSame()
 		{
 			string source = Path.Combine(folder, "lesson");
