@@ -52,10 +52,10 @@ namespace NDxNet
 			get { return Rate * BlockAlign; }
 		}
 
-		/// <summary>A WAVEFORMATEX in memory from AllocHGlobal.</summary>
+		/// <summary>A WAVEFORMATEX in memory from AllocCoTaskMem, as a media type's format block is.</summary>
 		public IntPtr ToWaveFormatEx()
 		{
-			IntPtr format = Marshal.AllocHGlobal(18);
+			IntPtr format = Marshal.AllocCoTaskMem(18);
 			Marshal.WriteInt16(format, 0, 1);
 			Marshal.WriteInt16(format, 2, Channels);
 			Marshal.WriteInt32(format, 4, Rate);
@@ -637,6 +637,7 @@ namespace NDxNet
 		private long start;
 		private long stop = -1;
 		private double position;
+		private double rate = 1.0;
 		private int volume;
 
 		public int AddFilter(IBaseFilter pFilter, string pName)
@@ -851,7 +852,17 @@ namespace NDxNet
 
 		public int get_Rate(out double pdRate)
 		{
-			pdRate = 1.0;
+			pdRate = rate;
+			return HResult.S_OK;
+		}
+
+		public int put_Rate(double dRate)
+		{
+			if (dRate <= 0)
+			{
+				return HResult.E_INVALIDARG;
+			}
+			rate = dRate;
 			return HResult.S_OK;
 		}
 

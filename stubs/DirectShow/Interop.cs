@@ -154,6 +154,7 @@ namespace NDxNet
 	{
 		int get_CurrentPosition(out double pllTime);
 		int get_Rate(out double pdRate);
+		int put_Rate(double dRate);
 	}
 
 	public interface IMediaSeeking
@@ -264,6 +265,16 @@ namespace NDxNet
 		public static IntPtr AllocHGlobal(int cb)
 		{
 			return Marshal.AllocHGlobal(cb);
+		}
+
+		public static void FreeHGlobal(IntPtr hglobal)
+		{
+			Marshal.FreeHGlobal(hglobal);
+		}
+
+		public static void FreeCoTaskMem(IntPtr ptr)
+		{
+			Marshal.FreeCoTaskMem(ptr);
 		}
 
 		public static int SizeOf(object structure)
