@@ -433,11 +433,17 @@ namespace PollQuery
     {
       //  Close the student form on its own thread
       //  
-      if (m_fStudentView != null) {
-        if (m_fStudentView.InvokeRequired) {
-          m_fStudentView.BeginInvoke(new CloseStudentViewHandler(KillStudentResultView));
+      ApplicationHost.StudentView fStudentView = m_fStudentView;
+      if (fStudentView != null) {
+        if (fStudentView.InvokeRequired) {
+          try {
+            fStudentView.BeginInvoke(new CloseStudentViewHandler(KillStudentResultView));
+          } catch (InvalidOperationException) {
+            //  The form's handle has already gone, so it is already closed
+            //  
+          }
         } else {
-          m_fStudentView.Close();
+          fStudentView.Close();
         }
       }
     }
