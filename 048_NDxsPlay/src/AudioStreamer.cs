@@ -516,6 +516,7 @@ namespace NDxsPlay
 					if(m_retVal == 0)
 					{    
 						double dbTemp = dRateAdjust;
+						m_retVal = m_mediaPos.put_Rate(dbTemp);
 
 						// keep the new playback speed
 						PlayRate = dbTemp;
