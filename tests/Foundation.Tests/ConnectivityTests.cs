@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Microsoft.Win32;
@@ -83,6 +85,55 @@ public class ConnectivityTests
         finally
         {
             a.Dispose(); server.Dispose();
+        }
+    }
+
+    [Fact]
+    public void TheServerClosesAClientThatSaysByeBeforeItsHandshake()
+    {
+        ConnectivityServer server = new ConnectivityServer();
+        server.ClientListenPort = 26340;
+        server.BroadcastListenPort = 26341;
+        server.Start();
+        try
+        {
+            using (TcpClient raw = new TcpClient("127.0.0.1", 26340))
+            {
+                NetworkStream stream = raw.GetStream();
+                stream.ReadTimeout = 10000;
+                byte[] buffer = new byte[4096];
+                Assert.True(stream.Read(buffer, 0, buffer.Length) > 0, "no 'who are you'");
+
+                // A framed packet: signature, sequence, length, sequence ^ length, then the payload
+                RawPacket bye = new RawPacket();
+                bye.Add(new RawPacket.Property(0, 1));
+                byte[] payload = bye.Data;
+                MemoryStream frame = new MemoryStream();
+                BinaryWriter writer = new BinaryWriter(frame);
+                writer.Write(new byte[] { 99, 199, 50, 218, 119 });
+                writer.Write(0);
+                writer.Write(payload.Length);
+                writer.Write(0 ^ payload.Length);
+                writer.Write(payload);
+                stream.Write(frame.ToArray(), 0, (int)frame.Length);
+
+                // The server closes (or resets) the connection at once, long before the read times out
+                int read;
+                System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+                try
+                {
+                    read = stream.Read(buffer, 0, buffer.Length);
+                }
+                catch (IOException)
+                {
+                    read = 0;
+                }
+                Assert.True(read == 0 && watch.ElapsedMilliseconds < 8000, "the server kept the connection open");
+            }
+        }
+        finally
+        {
+            server.Dispose();
         }
     }
 

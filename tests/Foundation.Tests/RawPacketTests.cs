@@ -22,4 +22,13 @@ public class RawPacketTests
         Assert.True(back.GetType(4).Get);
         Assert.Equal(p.DataLen, back.DataLen);
     }
+
+    [Fact]
+    public void APropertySetToNullNoLongerReadsItsOldValue()
+    {
+        RawPacket.Property property = new RawPacket.Property(1, "old");
+        Assert.Equal("old", property.ValueString);
+        property.Value = null;
+        Assert.Equal("", property.ValueString);
+    }
 }
