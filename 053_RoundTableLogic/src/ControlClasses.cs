@@ -184,8 +184,9 @@ namespace RoundTableLogic
       }
       public void Remove ( Participant c )
       {
-         if (m_Participants.Remove (c) && OnParticipantChanged != null)
-            OnParticipantChanged (this, new ParticipantChangedEventArgs (c, false));
+         int i = m_Participants.IndexOf (c);
+         if (i != -1)
+            RemoveAt (i);
       }
       public int Count {
          get {
