@@ -100,6 +100,16 @@ namespace Activities.Tests
 				studentConference.SendMessage("hello");
 				TestClassroom.WaitFor(() => conference.ChatItems.Any(i => i.Message == "hello"));
 				Assert.Equal(c.StudentUser, conference.ChatItems.Single().Participant.User);
+
+				// Taken out of the list (as one who leaves), the participant is reported once and its changes no more.
+				int removals = 0, modes = 0;
+				conference.OnParticipantChanged += delegate(object s, ParticipantChangedEventArgs p) { removals += p.Added ? 0 : 1; };
+				conference.OnParticipantAudioModeChanged += delegate { modes++; };
+				Participant left = new Participant(room.UserListInterface.GetUserInterface(c.StudentUser));
+				conference.Participants.Remove(left);
+				conference.Participants.Remove(left);
+				asking.AudioMode = AudioModes.Silent;
+				Assert.Equal(new[] { 1, 0 }, new[] { removals, modes });
 			}
 		}
 
