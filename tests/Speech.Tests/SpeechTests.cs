@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using NCommon;
 using NTimeline;
@@ -103,6 +104,19 @@ namespace Speech.Tests
 		}
 
 		[Fact]
+		public void SpeechWithoutAUsableVoiceEndsWithoutSentences()
+		{
+			TextToSpeech unknown = English();
+			unknown.Voice.Id = "none";
+			foreach (TextToSpeech speech in new[] { new TextToSpeech(), unknown })
+			{
+				Task<Sentence[]> sentences = Task.Run(() => speech.GetAsSeparateSentences("Hello there."));
+				Assert.True(sentences.Wait(20000));
+				Assert.Null(sentences.Result);
+			}
+		}
+
+		[Fact]
 		public void LessonIsBuiltFromTwoSentences()
 		{
 			Sentence[] sentences = English().GetAsSeparateSentences("Good morning. How are you today?");
@@ -113,6 +127,7 @@ namespace Speech.Tests
 			ManualResetEvent completed = new ManualResetEvent(false);
 			builder.Completed += delegate(MffBuilder sender, MffBuilder.MffCompletedEventArgs args) { result = args; completed.Set(); };
 			builder.BuildAsync();
+			Assert.Throws<InvalidOperationException>(() => builder.BuildAsync());
 			Assert.True(completed.WaitOne(20000));
 			Assert.False(result.Aborted);
 			Assert.Equal(lesson, result.Filename);
