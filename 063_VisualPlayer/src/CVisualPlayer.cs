@@ -319,7 +319,7 @@ namespace VisualPlayer
             set
             {
                 List<object> aCollection = GetCollection(ECollectionType.VideoStream);
-                if (aCollection != null)
+                if (aCollection != null && aCollection.Count > 0)
                 {
                     for (int i = 0; i < aCollection.Count; i++)
                     {
