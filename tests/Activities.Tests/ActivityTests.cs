@@ -152,5 +152,28 @@ namespace Activities.Tests
 				student.Close();
 			}
 		}
+
+		[Fact]
+		public void SavedWordListLoadsBackWithItsTitleTimeAndInstructions()
+		{
+			string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "vocab-" + Guid.NewGuid().ToString("N") + ".txt");
+			try
+			{
+				TestInfo info = Storing.LoadFromString("@title=Animals = Tiere\n@instructions begin\nTranslate the words.\n@instructions end\ndog=Hund\n");
+				info.Time = TimeSpan.FromSeconds(90.5);
+				Storing.Save(file, info);
+				TestInfo loaded = Storing.Load(file);
+				Storing.Save(file, loaded);
+				loaded = Storing.Load(file);
+				Assert.Equal("Animals = Tiere", loaded.Name);
+				Assert.Equal(TimeSpan.FromSeconds(90), loaded.Time);
+				Assert.Equal("Translate the words.\r\n", loaded.Instructions);
+				Assert.Equal("Hund", loaded.Words.Single().Answers.Single());
+			}
+			finally
+			{
+				System.IO.File.Delete(file);
+			}
+		}
 	}
 }
