@@ -109,5 +109,30 @@ namespace PlayerUI.Tests
 			Assert.False(player.ShowSubtitle);
 			video.Dispose();
 		}
+
+		[Fact]
+		public void HidingTheAnnotationsHidesAPlayingImageAndAVideoOpensWhereItsLocationWasSet()
+		{
+			TAnnotation picture = Annotation(TAnnotationType.EAnnotationTypeImage, 1, image, "");
+			Call(TAnnotationCallType.ECreated, picture);
+			Call(TAnnotationCallType.EStart, picture);
+			ImageControl imageWindow = Window<ImageControl>();
+			player.ShowAnnotations = false;
+			Assert.False(imageWindow.Visible);
+			player.ShowAnnotations = true;
+			Assert.True(imageWindow.Visible);
+
+			player.ProgramTrackVideoLocation = new Point(40, 30);
+			var video = new Form { StartPosition = FormStartPosition.Manual };
+			var box = new PictureBox();
+			video.Controls.Add(box);
+			TAnnotation clip = Annotation(TAnnotationType.EAnnotationTypeVideo, 5, "clip.avi", "");
+			clip.iAVQTrackType = TAVQTrackType.EAVQTrackTypeVideo;
+			clip.iForm = video;
+			clip.iOwner = box;
+			Call(TAnnotationCallType.ECreated, clip);
+			Assert.Equal(new Point(40, 30), video.Location);
+			video.Dispose();
+		}
 	}
 }
