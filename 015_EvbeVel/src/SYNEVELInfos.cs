@@ -99,6 +99,9 @@ namespace EvbeVel
 
 		public SYNEVELPropertyBag(SYNEVELPropertyBag a_rrcSrcPropertyBag)
 		{
+			if (a_rrcSrcPropertyBag != null)
+				foreach (SYNEVELProperty property in a_rrcSrcPropertyBag)
+					CCMAdd(property);
 		}
 
 		public int CCMAdd(string a_PropertyName, SYNEVELPropertyValue a_Value)
@@ -134,8 +137,7 @@ namespace EvbeVel
 
 		public int CCMRemove(SYNEVELProperty a_rrcProperty)
 		{
-			CCMRemove(a_rrcProperty.m_Name);
-			return 0;
+			return CCMRemove(a_rrcProperty.m_Name);
 		}
 
 		public int CCMGetProperty(string a_PropertyName, ref SYNEVELProperty a_rrcProperty)

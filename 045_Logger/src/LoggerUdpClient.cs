@@ -137,6 +137,10 @@ namespace Logger {
               Common.LogDebugMessage("Re-sending successful.");
             }
           }
+          else {
+            unsentPackets++;
+            return;
+          }
         }
         catch (SocketException se) {
           raisedSocketExceptions++;
@@ -157,6 +161,10 @@ namespace Logger {
               sendingUdpClient.Send(bytes, bytesLength);
               Common.LogDebugMessage("Re-sending successful.");
             }
+          }
+          else {
+            unsentPackets++;
+            return;
           }
         }
         sentPackets++;

@@ -100,6 +100,16 @@ namespace Activities.Tests
 				studentConference.SendMessage("hello");
 				TestClassroom.WaitFor(() => conference.ChatItems.Any(i => i.Message == "hello"));
 				Assert.Equal(c.StudentUser, conference.ChatItems.Single().Participant.User);
+
+				// Taken out of the list (as one who leaves), the participant is reported once and its changes no more.
+				int removals = 0, modes = 0;
+				conference.OnParticipantChanged += delegate(object s, ParticipantChangedEventArgs p) { removals += p.Added ? 0 : 1; };
+				conference.OnParticipantAudioModeChanged += delegate { modes++; };
+				Participant left = new Participant(room.UserListInterface.GetUserInterface(c.StudentUser));
+				conference.Participants.Remove(left);
+				conference.Participants.Remove(left);
+				asking.AudioMode = AudioModes.Silent;
+				Assert.Equal(new[] { 1, 0 }, new[] { removals, modes });
 			}
 		}
 
@@ -140,6 +150,29 @@ namespace Activities.Tests
 				});
 				teacher.Close();
 				student.Close();
+			}
+		}
+
+		[Fact]
+		public void SavedWordListLoadsBackWithItsTitleTimeAndInstructions()
+		{
+			string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "vocab-" + Guid.NewGuid().ToString("N") + ".txt");
+			try
+			{
+				TestInfo info = Storing.LoadFromString("@title=Animals = Tiere\n@instructions begin\nTranslate the words.\n@instructions end\ndog=Hund\n");
+				info.Time = TimeSpan.FromSeconds(90.5);
+				Storing.Save(file, info);
+				TestInfo loaded = Storing.Load(file);
+				Storing.Save(file, loaded);
+				loaded = Storing.Load(file);
+				Assert.Equal("Animals = Tiere", loaded.Name);
+				Assert.Equal(TimeSpan.FromSeconds(90), loaded.Time);
+				Assert.Equal("Translate the words.\r\n", loaded.Instructions);
+				Assert.Equal("Hund", loaded.Words.Single().Answers.Single());
+			}
+			finally
+			{
+				System.IO.File.Delete(file);
 			}
 		}
 	}

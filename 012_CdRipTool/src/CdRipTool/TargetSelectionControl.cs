@@ -32,7 +32,7 @@ namespace CdRipTool
         {
           labelTargetFile.Text += Path.DirectorySeparatorChar;
         }
-        labelTargetFile.Text += "MyRip.MFF";
+        labelTargetFile.Text += radioButtonWAV.Checked ? "MyRip.WAV" : radioButtonWMA.Checked ? "MyRip.WMA" : radioButtonMP3.Checked ? "MyRip.MP3" : "MyRip.MFF";
         toolTip.SetToolTip(labelTargetFile, labelTargetFile.Text);
       }
     }
@@ -123,11 +123,13 @@ namespace CdRipTool
 
       if (result != DialogResult.OK)
       {
+        saveFileDialog.Dispose();
         return;
       }
 
       labelTargetFile.Text = saveFileDialog.FileName;
       toolTip.SetToolTip(labelTargetFile, labelTargetFile.Text);
+      saveFileDialog.Dispose();
     }
 
     private void radioButtonMFF_CheckedChanged(object sender, EventArgs e)
