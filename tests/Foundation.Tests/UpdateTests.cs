@@ -9,7 +9,7 @@ using Xunit;
 public class UpdateTests
 {
     [Fact]
-    public void AClientCopiesTheFileTheServerNamesAndCanAskAgain()
+    public void AClientCopiesTheFileTheServerNamesAndCanAskAgainAfterAMalformedQuery()
     {
         string source = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "upd-src-" + Guid.NewGuid().ToString("N"))).FullName;
         string target = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "upd-dst-" + Guid.NewGuid().ToString("N"))).FullName;
@@ -27,7 +27,8 @@ public class UpdateTests
         ConnectivityClient client = ConnectivityTests.Connect(26340, "update");
         try
         {
-            UpdateClient update = new UpdateClient(client.GetExtensionInterface("Update"), "0.0.0.1", target);
+            ExtensionInterface ext = client.GetExtensionInterface("Update");
+            UpdateClient update = new UpdateClient(ext, "0.0.0.1", target);
             AutoResetEvent finished = new AutoResetEvent(false);
             string error = null;
             update.eUpdateReceiveStarted += (src, dst) => { };
@@ -40,51 +41,14 @@ public class UpdateTests
             Assert.Equal("new version", File.ReadAllText(Path.Combine(target, "Client.exe")));
 
             File.Delete(Path.Combine(target, "Client.exe"));
-            update.QueryVersionUpdate();
-            Assert.True(finished.WaitOne(10000), "the second query got no answer");
-            Assert.True(File.Exists(Path.Combine(target, "Client.exe")));
-        }
-        finally
-        {
-            client.Dispose(); updateServer.Dispose(); server.Dispose();
-            Registry.LocalMachine.DeleteSubKey("SOFTWARE\\Pridelio\\Shared Components\\Update");
-        }
-    }
-
-    [Fact]
-    public void AMalformedVersionQueryLeavesTheClientConnected()
-    {
-        string source = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "upd-src-" + Guid.NewGuid().ToString("N"))).FullName;
-        string target = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "upd-dst-" + Guid.NewGuid().ToString("N"))).FullName;
-        File.WriteAllText(Path.Combine(source, "Client.exe"), "new version");
-        using (RegistryKey key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Pridelio\\Shared Components\\Update"))
-        {
-            key.SetValue("UpdatePath", source);
-            key.SetValue("UpdateFile", "Client.exe");
-        }
-        ConnectivityServer server = new ConnectivityServer();
-        server.ClientListenPort = 26344;
-        server.BroadcastListenPort = 26345;
-        UpdateServer updateServer = new UpdateServer(server.GetExtensionInterface("Update"));
-        server.Start();
-        ConnectivityClient client = ConnectivityTests.Connect(26344, "update");
-        try
-        {
-            AutoResetEvent finished = new AutoResetEvent(false);
-            ExtensionInterface ext = client.GetExtensionInterface("Update");
             UpdateClient bad = new UpdateClient(ext, "1.x", Directory.CreateDirectory(target + "-bad").FullName);
             bad.eUpdateReceiveStarted += (src, dst) => { };
             bad.eUpdateReceiveFinished += (src, dst) => { };
             bad.eUpdateReceiveError += (src, dst, e) => { };
             bad.QueryVersionUpdate();
             Thread.Sleep(1000);
-
-            UpdateClient good = new UpdateClient(ext, "0.0.0.1", target);
-            good.eUpdateReceiveStarted += (src, dst) => { };
-            good.eUpdateReceiveFinished += (src, dst) => finished.Set();
-            good.eUpdateReceiveError += (src, dst, e) => finished.Set();
-            good.QueryVersionUpdate();
-            Assert.True(finished.WaitOne(10000), "the next query got no answer");
+            update.QueryVersionUpdate();
+            Assert.True(finished.WaitOne(10000), "the second query got no answer");
             Assert.True(File.Exists(Path.Combine(target, "Client.exe")));
         }
         finally
