@@ -58,26 +58,14 @@ namespace PlayerUI.Tests
 			Assert.Equal(EventTypeDisplayBasic.NewPosition, moved.Event);
 			Assert.InRange(moved.Parameter, 73000, 77000);
 			Assert.Equal(upper.GetProperty(PropertyGetSlider.SliderLocationX), lower.GetProperty(PropertyGetSlider.SliderLocationX));
-		}
-		[Fact]
-		public void TheLowerCursorsDragIsReportedAsTheLowerCursorsAndHandoutsDisable()
-		{
-			var display = Hosted(new CtrlDisplayBasic());
-			var thumb = new Bitmap(10, 10);
-			foreach (DBControlType slider in new[] { DBControlType.TabulatorLeft, DBControlType.TabulatorRight, DBControlType.CurPosUpper, DBControlType.CurPosLower })
-				display.SetControlImage(slider, thumb, thumb, thumb, thumb);
-			var events = new List<BasicDisplayControl.MyEventArgs>();
-			display.EventDisplayBasic += (s, e) => events.Add(e);
-			Drag(Slider(display, "Current position lower").Controls.OfType<PictureBox>().Single(), 40);
+
+			events.Clear();
+			Drag(lower.Controls.OfType<PictureBox>().Single(), 40);
 			Assert.Contains(events, e => e.Event == EventTypeDisplayBasic.SeekStart);
 			Assert.All(events, e => Assert.Equal(DBControlType.CurPosLower, e.Control));
-
-			var files = Hosted(new LessonFilesControl());
-			files.SetCommand(LFCommandType.DisableHandoutFiles);
-			Assert.Equal(ButtonControl.ButtonStateType.Disabled, Ui.All(files).OfType<ButtonControl.Button>().Single(b => b.Name == "handoutButton").Status);
 		}
 
-			[Fact]
+		[Fact]
 		public void LessonFilesListTheFilesAndAskForTheOneChosen()
 		{
 			var files = Hosted(new LessonFilesControl());
@@ -98,6 +86,8 @@ namespace PlayerUI.Tests
 			files.AddFileArea(System.IO.Path.Combine("handouts", "notes.pdf"));
 			Assert.Equal("notes.pdf", list.Items[0].ToString());
 			Assert.Equal(SelectionMode.MultiExtended, list.SelectionMode);
+			files.SetCommand(LFCommandType.DisableHandoutFiles);
+			Assert.Equal(ButtonControl.ButtonStateType.Disabled, Ui.All(files).OfType<ButtonControl.Button>().Single(b => b.Name == "handoutButton").Status);
 		}
 
 		[Fact]
