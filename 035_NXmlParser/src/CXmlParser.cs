@@ -99,14 +99,14 @@ namespace NXmlParser
                         {
                             if (this.pendingPath.Length > 0)
                             {
-                                error = this.C(this.pendingPath);
+                                error = this.DeletePackageFolder(this.pendingPath);
                                 this.pendingPath = "";
                             }
                         }
                     }
                     else
                     {
-                        error = this.b(this.GetPropertyString(TProperty.XML_FileName));
+                        error = this.StartWritePackage(this.GetPropertyString(TProperty.XML_FileName));
                     }
                 }
                 else
@@ -118,16 +118,16 @@ namespace NXmlParser
             {
                 if (this.pendingPath.Length > 0)
                 {
-                    error = this.C(this.pendingPath);
+                    error = this.DeletePackageFolder(this.pendingPath);
                     this.pendingPath = "";
                 }
-                error = this.er(this.GetPropertyString(TProperty.XML_FileName));
+                error = this.StartReadPackage(this.GetPropertyString(TProperty.XML_FileName));
             }
             if (error != 0)
             {
                 if (this.pendingPath.Length > 0)
                 {
-                    error = this.C(this.pendingPath);
+                    error = this.DeletePackageFolder(this.pendingPath);
                     this.pendingPath = "";
                 }
             }
@@ -359,8 +359,7 @@ namespace NXmlParser
 
         private void HandleError(TError aError)
         {
-            TError error = aError;
-            this.A(error);
+            this.ReportError(aError);
         }
 
         private short RandomNumber()

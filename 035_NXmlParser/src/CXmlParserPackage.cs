@@ -12,13 +12,13 @@ namespace NXmlParser
 {
     /// <summary>
     /// The package half: a lesson package is a zip of its XML descriptor (a .mfx whose root is
-    /// "definitions") and its media and subtitle files side by side. b writes the host's
-    /// annotations into one, er reads one into the timeline; both work on workerThread, answer the
+    /// "definitions") and its media and subtitle files side by side. StartWritePackage writes the host's
+    /// annotations into one, StartReadPackage reads one into the timeline; both work on workerThread, answer the
     /// host through the callback and end with ReEventCall(call_smccplugin_finished).
     /// </summary>
     public partial class CXmlParser
     {
-        private TError b(string aFilename)
+        private TError StartWritePackage(string aFilename)
         {
             if (aFilename == null || aFilename.Length == 0)
             {
@@ -31,7 +31,7 @@ namespace NXmlParser
             return TError.ENoError;
         }
 
-        private TError er(string aFilename)
+        private TError StartReadPackage(string aFilename)
         {
             if (aFilename == null || !File.Exists(aFilename))
             {
@@ -49,7 +49,7 @@ namespace NXmlParser
         /// <summary>
         /// Removes a package folder that is no longer needed.
         /// </summary>
-        private TError C(string aPath)
+        private TError DeletePackageFolder(string aPath)
         {
             try
             {
@@ -68,7 +68,7 @@ namespace NXmlParser
         /// <summary>
         /// Stores the error for the host and answers it; no finished call follows.
         /// </summary>
-        private void A(TError aError)
+        private void ReportError(TError aError)
         {
             this.processTimer.Enabled = false;
             this.callback(aError, this.eventCall);
@@ -109,13 +109,13 @@ namespace NXmlParser
                 files.Clear();
                 files.AddRange(Directory.GetFiles(this.tempPath));
                 CZip.Zip(this.targetPath, this.tempPath, files);
-                this.C(this.tempPath);
+                this.DeletePackageFolder(this.tempPath);
                 this.callback(TError.ENoError, this.eventCall);
             }
             catch (Exception e)
             {
                 System.Diagnostics.Trace.WriteLine(e.Message);
-                this.C(this.tempPath);
+                this.DeletePackageFolder(this.tempPath);
                 this.HandleError(TError.EFileErrorTempDir);
             }
         }
