@@ -702,7 +702,7 @@ namespace NPlayerApi
 			if(filepath != null && aDrive != null && this.iCDDevice != null && this.RippedFiles != null && filepath.ToString().ToUpperInvariant().StartsWith(aDrive.ToUpperInvariant()))
 			{
 				this.drive = this.iCDDevice.CurrentDrive;
-				this.b();
+				this.Stop();
 				this.iCDDevice.Closing();
                 DummyEventCallback(TEventCallback.EventCallback_FileClosed);
                 DummyEventCallback(TEventCallback.EventCallback_StopRecording);
@@ -745,7 +745,7 @@ namespace NPlayerApi
 			{
 				this.iTimeline.Init();
 			}
-			this.ip();
+			this.ResetState();
 			this.opening = false;
 			this.closing = false;
 			this.saving = false;

@@ -98,7 +98,7 @@ namespace NPlayerApi
 					this.iXmlParser.EventCall();
 					return TError.ENoError;
 				case TEventCall.EventCall_Close:
-					this.b();
+					this.Stop();
 					if (this.iTimeline != null)
 					{
 						this.iTimeline.DoFeatureClear();
@@ -120,7 +120,7 @@ namespace NPlayerApi
 					this.Pause();
 					return TError.ENoError;
 				case TEventCall.EventCall_Stop:
-					this.b();
+					this.Stop();
 					return TError.ENoError;
 				case TEventCall.EventCall_Record:
 					this.recording = true;
@@ -276,7 +276,7 @@ namespace NPlayerApi
 		/// <summary>
 		/// Stops: playing, the annotations' media and the recordings end, and the position goes back to the start.
 		/// </summary>
-		private void b()
+		private void Stop()
 		{
 			this.Pause();
 			foreach (short id in new ArrayList(this.iMedia.Keys))
@@ -295,9 +295,9 @@ namespace NPlayerApi
 		/// <summary>
 		/// The player's own state starts over: stopped at the start.
 		/// </summary>
-		private void ip()
+		private void ResetState()
 		{
-			this.b();
+			this.Stop();
 			this.iRecapPositions.Clear();
 		}
 
@@ -325,7 +325,7 @@ namespace NPlayerApi
 		private TError Load()
 		{
 			string file = GetPropertyString(TProperty.PropertyString_Filepath);
-			this.b();
+			this.Stop();
 			this.opening = true;
 			this.activity = true;
 			this.iOpened = false;
@@ -640,7 +640,7 @@ namespace NPlayerApi
 			string user = GetPropertyString(TProperty.PropertyString_userid);
 			this.iRecordedVoip = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(lesson)), Path.GetFileNameWithoutExtension(lesson) + "_" + (string.IsNullOrEmpty(user) ? "student" : user) + ".wav");
 			this.saving = true;
-			this.b();
+			this.Stop();
 			string target = this.iRecordedVoip;
 			CDirectX directx = this.iDirectX;
 			Thread save = new Thread(delegate() { directx.SaveRecording(target); });
