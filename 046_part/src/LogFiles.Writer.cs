@@ -10,7 +10,7 @@ using System.Collections;
 internal partial class LogFiles
 {
     // Queues a line for the writer thread, with the time since the log was opened when a_bTimeStamp is set.
-    internal bool A(System.String a_strLine, bool a_bTimeStamp)
+    internal bool QueueLine(System.String a_strLine, bool a_bTimeStamp)
     {
         lock (this) {
             if (pendingLines == null) {
@@ -26,7 +26,7 @@ internal partial class LogFiles
     }
 
     // Opens the log file; a_bRotating keeps the running writer thread.
-    private void B(bool a_bRotating)
+    private void OpenFile(bool a_bRotating)
     {
         lock (this) {
             if (fileStream != null) {
@@ -45,7 +45,7 @@ internal partial class LogFiles
     }
 
     // Closes the log file after the queued lines are written; a_bRotating keeps the writer thread.
-    private void b(bool a_bRotating)
+    private void CloseFile(bool a_bRotating)
     {
         Thread writer = null;
         lock (this) {
@@ -82,10 +82,10 @@ internal partial class LogFiles
                 foreach (string line in lines) {
                     WriteToFile(line);
                     if (lineCount >= Logging.MaxLogLines) {
-                        b(true);
+                        CloseFile(true);
                         File.Delete(oldLogPath);
                         File.Move(logPath, oldLogPath);
-                        B(true);
+                        OpenFile(true);
                     }
                 }
                 if (writerThread == null) {

@@ -104,10 +104,10 @@ internal partial class LogFiles : System.Object
             if (!forceNoWrite) {
                 writeFile = value;
                 if (value) {
-                    B(false);
+                    OpenFile(false);
                 }
                 else {
-                    b(false);
+                    CloseFile(false);
                 }
             }
         }
@@ -127,15 +127,15 @@ internal partial class LogFiles : System.Object
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     public bool WriteLine(System.String a_strLine)
     {
-        return A(a_strLine, true);
+        return QueueLine(a_strLine, true);
     }
     private void OpenLogFile()
     {
-        B(false);
+        OpenFile(false);
     }
     private void CloseLogFile()
     {
-        b(false);
+        CloseFile(false);
     }
     private void WriteToFile(System.String a_strLine)
     {
@@ -188,7 +188,7 @@ public class Log : System.Object
     {
         LogFiles curLog = FindLog(a_oClass);
         if (curLog != null) {
-            curLog.A(a_strLine, true);
+            curLog.QueueLine(a_strLine, true);
             return true;
         }
         return false;
