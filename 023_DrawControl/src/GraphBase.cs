@@ -119,7 +119,7 @@ namespace DrawControl
 		/// <summary>
 		/// Point of the grip with the given number.
 		/// </summary>
-		internal abstract Point c(int handleNumber);
+		internal abstract Point GripPoint(int handleNumber);
 
 		/// <summary>
 		/// Drags the grip with the given number to the point.
@@ -131,7 +131,7 @@ namespace DrawControl
 		/// <summary>
 		/// Sets the coordinates: (x, y, width, height) for boxes, (x1, y1, x2, y2) for lines.
 		/// </summary>
-		internal abstract void C(int x1, int y1, int x2, int y2);
+		internal abstract void SetCoordinates(int x1, int y1, int x2, int y2);
 
 		internal abstract Rectangle MyBounds();
 
@@ -157,7 +157,7 @@ namespace DrawControl
 		/// <summary>
 		/// Draws the grips of a selected shape.
 		/// </summary>
-		internal void G(Graphics g)
+		internal void DrawGrips(Graphics g)
 		{
 			SolidBrush brush = new SolidBrush(Color.Black);
 			for (int i = 1; i <= HandleCount; i++)
@@ -167,7 +167,7 @@ namespace DrawControl
 
 		private Rectangle GripRectangle(int handleNumber)
 		{
-			Point point = c(handleNumber);
+			Point point = GripPoint(handleNumber);
 			return new Rectangle(point.X - 3, point.Y - 3, 7, 7);
 		}
 
@@ -197,7 +197,7 @@ namespace DrawControl
 		/// <summary>
 		/// true when the shape's area meets the rectangle.
 		/// </summary>
-		internal bool f(Rectangle rectangle)
+		internal bool IntersectsWith(Rectangle rectangle)
 		{
 			CreateObjects();
 			return areaRegion.IsVisible(rectangle);

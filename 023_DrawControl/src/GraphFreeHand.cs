@@ -291,23 +291,23 @@ namespace DrawControl
 		/// <param name="y2">
 		/// not used
 		/// </param>
-		internal override void C(int x1, int y1, int x2, int y2)
+		internal override void SetCoordinates(int x1, int y1, int x2, int y2)
 		{
 			// Moves the whole curve so its first point lands on (x1, y1); with the first point at
 			// (10,20), a call with x1 40 and y1 50 shifts every point by (30,30). x2 and y2 play
 			// no part.
 			Point g = (Point)m_pointArray[0];
 			Move(x1 - g.X, y1 - g.Y);
-		} // C
+		} // SetCoordinates
 
-		internal override Point c(int handleNumber)
+		internal override Point GripPoint(int handleNumber)
 		{
 			// Handle 1 is the first point; any other number, including 0 or values above
 			// HandleCount, gives the last point.
 			if (handleNumber == 1)
 				return (Point)m_pointArray[0];
 			return (Point)m_pointArray[m_pointArray.Count - 1];
-		} // c
+		} // GripPoint
 
 		/// <summary>
 		/// This override does nothing, so dragging a handle leaves the curve unchanged.

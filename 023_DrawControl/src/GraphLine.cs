@@ -34,12 +34,12 @@ namespace DrawControl
 
 		internal Point StartPoint
 		{
-			get { return c(1); }
+			get { return GripPoint(1); }
 		}
 
 		internal Point EndPoint
 		{
-			get { return c(2); }
+			get { return GripPoint(2); }
 		}
 
 		internal override int HandleCount
@@ -47,7 +47,7 @@ namespace DrawControl
 			get { return 2; }
 		}
 
-		internal override Point c(int handleNumber)
+		internal override Point GripPoint(int handleNumber)
 		{
 			return handleNumber == 1 ? startPoint : endPoint;
 		}
@@ -68,7 +68,7 @@ namespace DrawControl
 			Invalidate();
 		}
 
-		internal override void C(int x1, int y1, int x2, int y2)
+		internal override void SetCoordinates(int x1, int y1, int x2, int y2)
 		{
 			startPoint = new Point(x1, y1);
 			endPoint = new Point(x2, y2);

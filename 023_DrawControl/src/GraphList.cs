@@ -85,7 +85,7 @@ namespace DrawControl
 		internal void PaintAllGraphs(Canvas canvas, Graphics g)
 		{
 			// Walking from the last index down to 0 paints back to front, so index 0 is drawn last
-			// and covers the rest. Each selected shape gets G right after it is drawn, so its
+			// and covers the rest. Each selected shape gets DrawGrips right after it is drawn, so its
 			// marks lie above it but below the shapes nearer the front.
 			int i = m_arrayGraphs.Count;
 			for (i --; i >= 0; i --)
@@ -93,7 +93,7 @@ namespace DrawControl
 				GraphBase tGraph = (GraphBase)m_arrayGraphs[i];
 				tGraph.Draw(canvas, g);
 				if (tGraph.Selected)
-					tGraph.G(g);
+					tGraph.DrawGrips(g);
 			}
 		} // PaintAllGraphs
 
@@ -213,11 +213,11 @@ namespace DrawControl
 		/// </summary>
 		internal void SelectionOn(Canvas canvas, Rectangle rectangle)
 		{
-			// The old selection is dropped first, so afterwards only shapes for which f returns
+			// The old selection is dropped first, so afterwards only shapes for which IntersectsWith returns
 			// true for the rectangle are selected.
 			UnSelect(canvas);
 			foreach (GraphBase graph in m_arrayGraphs)
-				if (graph.f(rectangle))
+				if (graph.IntersectsWith(rectangle))
 					graph.Selected = true;
 		} // SelectFromRectangle
 
@@ -329,16 +329,16 @@ namespace DrawControl
 		/// </param>
 		internal void ResizeGraph(Guid stamp, int x1, int y1, int x2, int y2)
 		{
-			// C is called on every shape with the stamp, and each shape decides how to use the
+			// SetCoordinates is called on every shape with the stamp, and each shape decides how to use the
 			// four coordinates; GraphFreeHand, for example, uses only x1 and y1.
 			int i = m_arrayGraphs.Count;
 			for (i --; i >= 0; i --)
 			{
 				GraphBase tGraph = (GraphBase)m_arrayGraphs[i];
 				if (tGraph.Stamp == stamp)
-					tGraph.C(x1, y1, x2, y2);
+					tGraph.SetCoordinates(x1, y1, x2, y2);
 			}
-		} // C
+		} // ResizeGraph
 
 		/// <summary> 
 		/// This is structural method, which change colour of selected array.

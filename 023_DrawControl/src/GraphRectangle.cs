@@ -55,7 +55,7 @@ namespace DrawControl
 			get { return 8; }
 		}
 
-		internal override Point c(int handleNumber)
+		internal override Point GripPoint(int handleNumber)
 		{
 			int xCenter = rectangle.X + rectangle.Width / 2, yCenter = rectangle.Y + rectangle.Height / 2;
 			switch (handleNumber)
@@ -90,7 +90,7 @@ namespace DrawControl
 			SetRectangle(rectangle.X + shiftX, rectangle.Y + shiftY, rectangle.Width, rectangle.Height);
 		}
 
-		internal override void C(int x, int y, int width, int height)
+		internal override void SetCoordinates(int x, int y, int width, int height)
 		{
 			SetRectangle(x, y, width, height);
 		}
