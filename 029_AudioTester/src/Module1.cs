@@ -633,7 +633,7 @@ internal unsafe partial class Module1
 		DestroyEvent((a.D*)o);
 	}
 
-	internal static unsafe void SetSession(B.NativeReader* o, k.NativeSession* b)
+	internal static unsafe void SetSession(TesterNative.NativeReader* o, TesterNative.NativeSession* b)
 	{
 		((int*)(o))[1] = (int)b;
 	}
@@ -702,7 +702,7 @@ internal unsafe partial class Module1
 		return __retval;
 	}
 
-	internal static unsafe int ReadAndResetSamples(k.NativeSession* o)
+	internal static unsafe int ReadAndResetSamples(TesterNative.NativeSession* o)
 	{
 		EnterCriticalSection((m.E*)((nint)(o) + 20));
 		int __retval;
@@ -714,7 +714,7 @@ internal unsafe partial class Module1
 		return __retval;
 	}
 
-	internal static unsafe int ReadSampleCount(k.NativeSession* o)
+	internal static unsafe int ReadSampleCount(TesterNative.NativeSession* o)
 	{
 		EnterCriticalSection((m.E*)((nint)(o) + 20));
 		int __retval;
@@ -724,17 +724,17 @@ internal unsafe partial class Module1
 		return __retval;
 	}
 
-	internal static unsafe void WriteCapturedData(B.NativeReader* o, D.F* aThis, sbyte* data, int bytes, int samplerate, uint bytesuntilprocess)
+	internal static unsafe void WriteCapturedData(TesterNative.NativeReader* o, D.F* aThis, sbyte* data, int bytes, int samplerate, uint bytesuntilprocess)
 	{
 		if (((int*)(o))[1] != 0)
 			zp(((int*)(o))[1], data, bytes);
 	}
 
-	internal static unsafe void HandlePlayedData(M.NativeWriter* o, D.F* aThis, sbyte* data, int bytes, int samplerate, uint bytesuntilprocess)
+	internal static unsafe void HandlePlayedData(TesterNative.NativeWriter* o, D.F* aThis, sbyte* data, int bytes, int samplerate, uint bytesuntilprocess)
 	{
 	}
 
-	internal static unsafe void* DeleteProcessor(K.NativeProcessor* o, uint p)
+	internal static unsafe void* DeleteProcessor(TesterNative.NativeProcessor* o, uint p)
 	{
 		DestroyProcessor(o);
 		if ((p & 1u) != 0u)
@@ -743,12 +743,12 @@ internal unsafe partial class Module1
 		return __retval;
 	}
 
-	internal static unsafe void DestroyReader(B.NativeReader* o)
+	internal static unsafe void DestroyReader(TesterNative.NativeReader* o)
 	{
 		ze((C.n*)(o));
 	}
 
-	internal static unsafe void DestroyWriter(M.NativeWriter* o)
+	internal static unsafe void DestroyWriter(TesterNative.NativeWriter* o)
 	{
 		ze((C.n*)(o));
 	}
@@ -793,7 +793,7 @@ internal unsafe partial class Module1
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	public static extern int CoInitialize(void* p0);
 
-	internal static unsafe void EnsureBufferCapacity(K.NativeProcessor* o, uint cBuffer)
+	internal static unsafe void EnsureBufferCapacity(TesterNative.NativeProcessor* o, uint cBuffer)
 	{
 		if ((uint)((int*)(o))[26] < cBuffer)
 		{
@@ -805,7 +805,7 @@ internal unsafe partial class Module1
 		}
 	}
 
-	internal static unsafe K.NativeProcessor* InitializeSpeexState(K.NativeProcessor* o)
+	internal static unsafe TesterNative.NativeProcessor* InitializeSpeexState(TesterNative.NativeProcessor* o)
 	{
 		((int*)(o))[5] = 0;
 		((int*)(o))[6] = 0;
@@ -818,7 +818,7 @@ internal unsafe partial class Module1
 		return o;
 	}
 
-	internal static unsafe void DestroyProcessor(K.NativeProcessor* o)
+	internal static unsafe void DestroyProcessor(TesterNative.NativeProcessor* o)
 	{
 		DisposeSpeexState(o);
 	}
@@ -828,7 +828,7 @@ internal unsafe partial class Module1
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	public static extern uint waveInUnprepareHeader(G.WaveInHandle* p0, M.WaveHeader* p1, uint p2);
 
-	internal static unsafe void DisposeSpeexState(K.NativeProcessor* o)
+	internal static unsafe void DisposeSpeexState(TesterNative.NativeProcessor* o)
 	{
 		((int*)(o))[26] = 0;
 		DeleteArray((void*)((int*)(o))[25]);
@@ -862,7 +862,7 @@ internal unsafe partial class Module1
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	public static extern double ceil(double p0);
 
-	internal static unsafe void ResetSpeexEncoders(K.NativeProcessor* o)
+	internal static unsafe void ResetSpeexEncoders(TesterNative.NativeProcessor* o)
 	{
 		if (0 != ((int*)(o))[5])
 		{
@@ -874,7 +874,7 @@ internal unsafe partial class Module1
 		}
 	}
 
-	internal static unsafe int IsProcessorReady(K.NativeProcessor* o)
+	internal static unsafe int IsProcessorReady(TesterNative.NativeProcessor* o)
 	{
 		int __retval = 1;
 		return __retval;
@@ -885,7 +885,7 @@ internal unsafe partial class Module1
 	[System.Security.SuppressUnmanagedCodeSecurity]
 	public static extern uint waveOutOpen(A.WaveOutHandle** p0, uint p1, A.WaveFormat* p2, uint p3, uint p4, uint p5);
 
-	internal static unsafe uint GetProcessorValue(K.NativeProcessor* o)
+	internal static unsafe uint GetProcessorValue(TesterNative.NativeProcessor* o)
 	{
 		uint i = (uint)(((int*)(o))[1]);
 		uint __retval = i;

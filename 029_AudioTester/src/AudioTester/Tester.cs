@@ -205,8 +205,8 @@ namespace AudioTester
         {
             if (processor != null)
             {
-                Module1.abz(processor, pInData, cbInSize, pOutData, cbOutSize, cbOutConsumed, bIsSilence);
-                Module1.aca(processor, pOutData, cbOutSize, pInData, cbInSize, cbOutConsumed, bIsSilence);
+                Module1.SpeexEncode(processor, pInData, cbInSize, pOutData, cbOutSize, cbOutConsumed, bIsSilence);
+                Module1.SpeexDecode(processor, pOutData, cbOutSize, pInData, cbInSize, cbOutConsumed, bIsSilence);
             }
         }
         #endregion
@@ -276,12 +276,12 @@ namespace AudioTester
             this.Finalize();
         }
 
-        private unsafe I.NativeContext* context;
-        private unsafe M.NativeStream* stream;
-        private unsafe B.NativeReader* reader;
-        private unsafe M.NativeWriter* writer;
-        private unsafe k.NativeSession* session;
-        private unsafe K.NativeProcessor* processor;
+        private unsafe TesterNative.NativeContext* context;
+        private unsafe TesterNative.NativeStream* stream;
+        private unsafe TesterNative.NativeReader* reader;
+        private unsafe TesterNative.NativeWriter* writer;
+        private unsafe TesterNative.NativeSession* session;
+        private unsafe TesterNative.NativeProcessor* processor;
         private volatile bool isReading;
         private int position;
         private string recordDevice;
