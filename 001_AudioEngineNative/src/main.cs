@@ -73,7 +73,7 @@ public class DebugStream
 
 public unsafe partial class CAudioInterface
 {
-	protected unsafe C.OwnerHandle* owner;
+	protected unsafe NativeHandles.OwnerHandle* owner;
 	protected unsafe MixerNative.MixerHandle.PlayerHandle* player;
 	private unsafe EngineCore.AudioEngine* engine;
 

@@ -17,15 +17,12 @@ namespace EngineCore
 	}
 }
 
-namespace C
+namespace NativeHandles
 {
 	public struct OwnerHandle
 	{
 	}
-}
 
-namespace NativeHandles
-{
 	public struct EngineContext
 	{
 	}
