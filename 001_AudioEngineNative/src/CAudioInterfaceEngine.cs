@@ -28,11 +28,11 @@ public unsafe partial class CAudioInterface
 
 	public int UnloadEngine()
 	{
-		var num = this.engine;
-		if (num != null)
+		var audioEngine = this.engine;
+		if (audioEngine != null)
 		{
-			NativeMethods.DestroyEngine(num);
-			NativeMethods.Free(num);
+			NativeMethods.DestroyEngine(audioEngine);
+			NativeMethods.Free(audioEngine);
 			this.engine = null;
 		}
 		return 0;
@@ -50,10 +50,10 @@ public unsafe partial class CAudioInterface
 	/// </summary>
 	public void StartRecord(uint a_ulRecordMode, string a_strDevice, bool a_bIsInput, IExternalAudioReceiver a_Receiver)
 	{
-		var num = this.engine;
-		if (num != null && a_Receiver != null)
+		var audioEngine = this.engine;
+		if (audioEngine != null && a_Receiver != null)
 		{
-			NativeMethods.StartRecord(num, (int)a_ulRecordMode, a_strDevice, a_bIsInput, a_Receiver);
+			NativeMethods.StartRecord(audioEngine, (int)a_ulRecordMode, a_strDevice, a_bIsInput, a_Receiver);
 		}
 	}
 
@@ -140,11 +140,11 @@ public unsafe partial class CAudioInterface
 
 	private int Set(string a_strDestAddress, string a_strName, object a_Value)
 	{
-		var num = this.engine;
-		if (num == null)
+		var audioEngine = this.engine;
+		if (audioEngine == null)
 		{
-			return 1003;
+			return (int)SYNEVEL_AUDIO_ERROR.AUDIOERR_INVALID_STATE;
 		}
-		return NativeMethods.SetStreamSetting(num, a_strDestAddress, a_strName, a_Value);
+		return NativeMethods.SetStreamSetting(audioEngine, a_strDestAddress, a_strName, a_Value);
 	}
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Microsoft.VisualC;
+using EvbeVel;
 
 namespace AudioEngineNative
 {
@@ -106,81 +107,81 @@ public unsafe partial class CAudioInterface
 
 	public unsafe void StopRecord(uint a_ulRecordMode)
 	{
-	    var num = this.engine;
-	    if (num != null)
+	    var audioEngine = this.engine;
+	    if (audioEngine != null)
 	    {
-	        NativeMethods.StopRecord(num, (int)a_ulRecordMode);
+	        NativeMethods.StopRecord(audioEngine, (int)a_ulRecordMode);
 	    }
 	}
 
 	public unsafe void DEBUG_RouteRecordToPlayback([MarshalAs(UnmanagedType.U1)] bool enable)
 	{
-	    var num = this.engine;
-	    if (num != null)
+	    var audioEngine = this.engine;
+	    if (audioEngine != null)
 	    {
-	        NativeMethods.RouteRecordToPlayback(num, enable);
+	        NativeMethods.RouteRecordToPlayback(audioEngine, enable);
 	    }
 	}
 
 	public unsafe void DEBUG_SetDelaySimulation(int delay, int jitter, float ploss)
 	{
-	    var num = this.engine;
-	    if (num != null)
+	    var audioEngine = this.engine;
+	    if (audioEngine != null)
 	    {
-	        NativeMethods.SetDelaySimulation(num, delay, jitter, ploss);
+	        NativeMethods.SetDelaySimulation(audioEngine, delay, jitter, ploss);
 	    }
 	}
 
 	public unsafe void DEBUG_SetPlayOwnNetworkData([MarshalAs(UnmanagedType.U1)] bool enable)
 	{
-	    var num = this.engine;
-	    if (num != null)
+	    var audioEngine = this.engine;
+	    if (audioEngine != null)
 	    {
-	        NativeMethods.SetPlayOwnNetworkData(num, enable);
+	        NativeMethods.SetPlayOwnNetworkData(audioEngine, enable);
 	    }
 	}
 
 	public unsafe int SetOutputGain(double a_pdGain)
 	{
-	    var num = this.engine;
-	    if (num == null)
+	    var audioEngine = this.engine;
+	    if (audioEngine == null)
 	    {
-	        return 1003;
+	        return (int)SYNEVEL_AUDIO_ERROR.AUDIOERR_INVALID_STATE;
 	    }
-	    NativeMethods.SetOutputGain(num, (float)a_pdGain);
+	    NativeMethods.SetOutputGain(audioEngine, (float)a_pdGain);
 	    return 0;
 	}
 
 	public unsafe int SetVUInterval(uint a_ulVUInterval)
 	{
-	    var num = this.engine;
-	    if (num == null)
+	    var audioEngine = this.engine;
+	    if (audioEngine == null)
 	    {
-	        return 1003;
+	        return (int)SYNEVEL_AUDIO_ERROR.AUDIOERR_INVALID_STATE;
 	    }
-	    NativeMethods.SetVUInterval(num, (int)a_ulVUInterval);
+	    NativeMethods.SetVUInterval(audioEngine, (int)a_ulVUInterval);
 	    return 0;
 	}
 
 	public unsafe int SetJitterBufferLength(uint a_ulJitterBufferLengthMsec)
 	{
-	    var num = this.engine;
-	    if (num == null)
+	    var audioEngine = this.engine;
+	    if (audioEngine == null)
 	    {
-	        return 1003;
+	        return (int)SYNEVEL_AUDIO_ERROR.AUDIOERR_INVALID_STATE;
 	    }
-	    NativeMethods.SetJitterBufferLength(num, (int)a_ulJitterBufferLengthMsec);
+	    NativeMethods.SetJitterBufferLength(audioEngine, (int)a_ulJitterBufferLengthMsec);
 	    return 0;
 	}
 
 	public unsafe int SetEchoCancellationLevel(int level)
 	{
-	    var num = this.engine;
-	    if (num == null)
+	    var audioEngine = this.engine;
+	    if (audioEngine == null)
 	    {
-	        return 1003;
+	        return (int)SYNEVEL_AUDIO_ERROR.AUDIOERR_INVALID_STATE;
 	    }
-	    NativeMethods.SetEchoCancellationLevel(num, level);
+	    NativeMethods.SetEchoCancellationLevel(audioEngine, level);
 	    return 0;
 	}
 
