@@ -212,20 +212,20 @@ namespace AudioTester
         #endregion
 
         #region PrivRaisers
-        private void RaiseAddDataToBuffer(int i1, double i2)
+        private void RaiseAddDataToBuffer(int bytesRead, double portionRead)
         {
             AddDataToBufferEventHandler handlers = addDataToBufferHandlers;
             if (handlers != null)
             {
-                handlers(i1, i2);
+                handlers(bytesRead, portionRead);
             }
         }
-        private void RaiseRemoveDataFromBuffer(int i1, int i2)
+        private void RaiseRemoveDataFromBuffer(int bytesTaken, int bytesRemaining)
         {
             RemoveDataFromBufferEventHandler handlers = removeDataFromBufferHandlers;
             if (handlers != null)
             {
-                handlers(i1, i2);
+                handlers(bytesTaken, bytesRemaining);
             }
         }
         private void RaisePlaybackStart()
@@ -260,12 +260,12 @@ namespace AudioTester
                 handlers();
             }
         }
-        private void RaiseRecordingAudioLevel(float i1)
+        private void RaiseRecordingAudioLevel(float decibels)
         {
             RecordingAudioLevelHandler handlers = recordingAudioLevelHandlers;
             if (handlers != null)
             {
-                handlers(i1);
+                handlers(decibels);
             }
         }
         #endregion
