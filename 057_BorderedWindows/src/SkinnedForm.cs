@@ -130,11 +130,11 @@ namespace BorderedWindows
 		/// Reads the field into a local first, so a concurrent remove cannot null it between the
 		/// check and the call; returns 0 when nobody is subscribed.
 		/// </summary>
-		protected int RaiseResizingChanged(bool i1)
+		protected int RaiseResizingChanged(bool resizing)
 		{
-			ResizingHandler eventResizingChangedEvent = this.resizingChangedHandlers;
-			if (eventResizingChangedEvent != null)
-				return eventResizingChangedEvent(i1);
+			ResizingHandler handler = this.resizingChangedHandlers;
+			if (handler != null)
+				return handler(resizing);
 			return 0;
 		}
 		/// <summary>
@@ -772,9 +772,9 @@ namespace BorderedWindows
             sqC = new Rectangle(nch + 0 , nch - 0 , thick + 0, thick + 0);
             gPath.AddArc(sqC, 0, 90);
             int pointY, pointX;
-            pointY = (int)(int)(height);
+            pointY = (int)height;
             Point ptTo = new Point(-1, pointY);
-            pointX = (int)(int)(width);
+            pointX = (int)width;
             Point ptFrom = new Point(-1, pointX);
             gPath.AddLine(ptFrom, ptTo);
 
