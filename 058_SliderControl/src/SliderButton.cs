@@ -97,17 +97,17 @@ namespace SliderControl
 				{
 					components.Dispose();
 				}
-				if (myTimer != null)
+				if (animationTimer != null)
 				{
-					myTimer.Stop();
-					myTimer.Dispose();
-					myTimer = null;
+					animationTimer.Stop();
+					animationTimer.Dispose();
+					animationTimer = null;
 				}
-				if (myTimer3 != null)
+				if (moveEventTimer != null)
 				{
-					myTimer3.Stop();
-					myTimer3.Dispose();
-					myTimer3 = null;
+					moveEventTimer.Stop();
+					moveEventTimer.Dispose();
+					moveEventTimer = null;
 				}
 			}
 			base.Dispose (disposing);
@@ -183,7 +183,7 @@ namespace SliderControl
 		/// MoveTimer setter sets to TimerMove, with the position including the uncommitted drag
 		/// offset.
 		/// </summary>
-		private void OnMouseUp3(Object obj, EventArgs args)
+		private void OnMoveTimerTick(Object obj, EventArgs args)
 		{
 			OnMyEvent(new MyEventArgs(
 				eventType,
@@ -193,10 +193,9 @@ namespace SliderControl
 		}
 
 		#region - about timer for AnimateTimer -
-		//Interval = 600 msec
-		System.Windows.Forms.Timer myTimer;
+		System.Windows.Forms.Timer animationTimer;
 		/// <summary>
-		/// True while animImage is shown; CreateTimer resets it to false whenever it builds a new
+		/// True while animImage is shown; CreateAnimationTimer resets it to false whenever it builds a new
 		/// timer.
 		/// </summary>
 		bool imageChange;
@@ -204,7 +203,7 @@ namespace SliderControl
 		/// Animation timer tick: every 600 ms it alternates between animImage and imageUp, and does
 		/// nothing once AnimateTimer is false.
 		/// </summary>
-		private void OnMouseUp2(Object obj, EventArgs args)
+		private void OnAnimationTimerTick(Object obj, EventArgs args)
 		{
 			if (!AnimateTimer) return;
 			if (imageChange == false)
@@ -250,13 +249,13 @@ namespace SliderControl
 			{
 				_AnimateTimer = value; 
 				// Animation cannot start before an image is given through SetProperty
-				// AnimationImageUE; the flag falls back to false and DisposeTimer restores
+				// AnimationImageUE; the flag falls back to false and DisposeAnimationTimer restores
 				// imageUp.
 				if (animImage == null) _AnimateTimer = false;
 				if (_AnimateTimer)
-					CreateTimer();
+					CreateAnimationTimer();
 				else
-					DisposeTimer();
+					DisposeAnimationTimer();
 			}
 		} 
 		#endregion
@@ -556,7 +555,7 @@ namespace SliderControl
 		private void pictureBox1_MouseUp(object sender, MouseEventArgs e)
 		{
 			// Any release stops the move timer, even with actions disabled.
-			DisposeTimer3();
+			DisposeMoveTimer();
 			if (!ActionEnabled) return;
 			// correct operation for pictureBox1
 			if ((e.Button == MouseButtons.Left) || (e.Button == MouseButtons.Middle) || (e.Button == MouseButtons.Right))
@@ -588,7 +587,7 @@ namespace SliderControl
 			if ((e.Button != MouseButtons.Left) && leftMouseDown) return;
 			if (!ActionEnabled) return;
 			// Starts the repeating move timer when MoveTimer is on, for any button.
-			CreateTimer3();
+			CreateMoveTimer();
 			// correct operation for pictureBox1
 			if (e.Button == MouseButtons.Left)                                                                    
 			{
@@ -831,79 +830,79 @@ namespace SliderControl
 		#region - Timer Delegates Create and Dispose for multithread purposes -
 		#region - about Move timer -
 		// Timer for Move events sender. condition - slider action in picter box
-		private void CreateTimer3()
+		private void CreateMoveTimer()
 		{
 			// Timers are created and disposed only on the UI thread; a call from another thread is
 			// queued with BeginInvoke and returns at once.
 			if (this.InvokeRequired)
 			{
-				this.BeginInvoke(new CreateTimerCallback(CreateTimer3));
+				this.BeginInvoke(new CreateTimerCallback(CreateMoveTimer));
 				return;
 			}
 			if (!MoveTimer) return;
-			// One timer serves the whole press; DisposeTimer3 drops it on release, so the next
+			// One timer serves the whole press; DisposeMoveTimer drops it on release, so the next
 			// press builds a new one.
-			if (myTimer3 == null)
+			if (moveEventTimer == null)
 			{
-				myTimer3 = new System.Windows.Forms.Timer();
-				myTimer3.Interval = 400;
-				myTimer3.Tick += new EventHandler(OnMouseUp3);
+				moveEventTimer = new System.Windows.Forms.Timer();
+				moveEventTimer.Interval = MoveTimerInterval;
+				moveEventTimer.Tick += new EventHandler(OnMoveTimerTick);
 			}
-			myTimer3.Start();
+			moveEventTimer.Start();
 		}
-		private void DisposeTimer3()
+		private void DisposeMoveTimer()
 		{
 			if (this.InvokeRequired)
 			{
-				this.BeginInvoke(new DisposeTimerCallback(DisposeTimer3));
+				this.BeginInvoke(new DisposeTimerCallback(DisposeMoveTimer));
 				return;
 			}
 			// Terminate the timer and Dispose of it.
-			if (myTimer3 != null)
+			if (moveEventTimer != null)
 			{
-				myTimer3.Stop();
-				myTimer3.Dispose();
-				myTimer3 = null;
+				moveEventTimer.Stop();
+				moveEventTimer.Dispose();
+				moveEventTimer = null;
 			}
 		}
 		#endregion
 		#region - about Animate timer -
 		// Timer for Animation. condition - slider action in picter box
 		public delegate void CreateTimerCallback();
-		private void CreateTimer()
+		private void CreateAnimationTimer()
 		{
 			// Checked before the thread hop, and again when the queued call runs.
 			if (!AnimateTimer) return;
 			if (this.InvokeRequired)
 			{
-				this.BeginInvoke(new CreateTimerCallback(CreateTimer));
+				this.BeginInvoke(new CreateTimerCallback(CreateAnimationTimer));
 				return;
 			}
-			if (myTimer == null)
+			if (animationTimer == null)
 			{
-				myTimer = new System.Windows.Forms.Timer();
-				myTimer.Interval = 600;
-				myTimer.Tick += new EventHandler(OnMouseUp2);
+				animationTimer = new System.Windows.Forms.Timer();
+				animationTimer.Interval = AnimateTimerInterval;
+				animationTimer.Tick += new EventHandler(OnAnimationTimerTick);
 				// A new timer shows animImage on its first tick.
 				imageChange = false; //property set init value
 			}
-			myTimer.Start();
+			animationTimer.Start();
 		}
 		//Timer dispose delegate
 		public delegate void DisposeTimerCallback();
-		private void DisposeTimer()
+		private void DisposeAnimationTimer()
 		{
 			if (this.InvokeRequired)
 			{
-				this.BeginInvoke(new DisposeTimerCallback(DisposeTimer));
+				this.BeginInvoke(new DisposeTimerCallback(DisposeAnimationTimer));
 				return;
 			}
 			// Terminate the timer and Dispose of it.
-			if (myTimer != null)
+			if (animationTimer != null)
 			{
-				myTimer.Stop();
-				myTimer.Dispose();
-				myTimer = null;
+				animationTimer.Stop();
+				animationTimer.Dispose();
+				animationTimer = null;
 			}
 			// The up image is restored even when no timer existed.
 			SetPictureBox1Image(imageUp);
@@ -918,7 +917,7 @@ namespace SliderControl
 		// Move timer period, msec
 		private const int MoveTimerInterval = 400;
 
-		private System.Windows.Forms.Timer myTimer3;
+		private System.Windows.Forms.Timer moveEventTimer;
 		private EventTypeSlider eventType;
 		private TypeSlider _Type;
 		/// <summary>
