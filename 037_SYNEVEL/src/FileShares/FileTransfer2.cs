@@ -195,10 +195,6 @@ namespace FileShares
         /// CompleteTransfer, PauseTransfer and SetMaxRate requests.
         /// </summary>
         private IFileTransferHost owner;
-        /// <summary>
-        /// The same values appear as literals at the call sites: 4 as the multicast time-to-live
-        /// argument of JoinMulticastGroup, and 1048576 as ReceiveBufferSize.
-        /// </summary>
         const int MulticastTimeToLive = 4;
         const int SocketBufferSize = 1048576; // Socket buffer size = 1 MB
 
@@ -979,8 +975,8 @@ namespace FileShares
                     client1 = new UdpClient(0);
                     client1.DontFragment = false;
                     client1.MulticastLoopback = true;
-                    client1.Client.ReceiveBufferSize = 1048576;
-                    client1.JoinMulticastGroup(IPAddress.Parse(ip), 4);
+                    client1.Client.ReceiveBufferSize = SocketBufferSize;
+                    client1.JoinMulticastGroup(IPAddress.Parse(ip), MulticastTimeToLive);
                     udpClient = client1;
                     socket = client1.Client;
                 }
@@ -1493,10 +1489,10 @@ namespace FileShares
             {
                 client1.MulticastLoopback = true;
             }
-            client1.Client.ReceiveBufferSize = 1048576;
+            client1.Client.ReceiveBufferSize = SocketBufferSize;
             if (aMulticast)
             {
-                client1.JoinMulticastGroup(IPAddress.Parse(aIp), 4);
+                client1.JoinMulticastGroup(IPAddress.Parse(aIp), MulticastTimeToLive);
             }
             return client1;
         }
