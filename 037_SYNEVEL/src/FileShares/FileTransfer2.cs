@@ -250,15 +250,9 @@ namespace FileShares
             bytesPerSec = 0;
             // DateTime(0L) serves as the "not yet" marker for all three times. ProcessedBytes,
             // CheckCollectPhase and DataBufferThreadProc test for exactly this value.
-            DateTime time1 = default;
-            time1 = new DateTime(0L);
-            lastRateUpdate = time1;
-            DateTime time2 = default;
-            time2 = new DateTime(0L);
-            lastActivity = time2;
-            DateTime time3 = default;
-            time3 = new DateTime(0L);
-            lastReceiverAdded = time3;
+            lastRateUpdate = new DateTime(0L);
+            lastActivity = new DateTime(0L);
+            lastReceiverAdded = new DateTime(0L);
             readStream = null;
             saveTo = null;
             filename = null;
@@ -437,12 +431,10 @@ namespace FileShares
         /// <summary>
         /// Transfers are equal when the other object's runtime type is exactly FileTransfer2. Send
         /// transfers then match on myId alone. Receive transfers match when remoteId is the same
-        /// and Sender.Equals holds; flag1 is always true, so the comparison just checks that Equals
-        /// returned true.
+        /// and Sender.Equals holds.
         /// </summary>
         public override bool Equals(object a_Compare)
         {
-            bool flag1 = true;
             if (a_Compare != null && a_Compare.GetType().Equals(typeof(FileTransfer2)))
             {
                 FileTransfer2 info1 = a_Compare as FileTransfer2;
@@ -450,7 +442,7 @@ namespace FileShares
                 {
                     return info1.myId == myId;
                 }
-                if (info1.remoteId == remoteId && info1.Sender.Equals(Sender) == flag1)
+                if (info1.remoteId == remoteId && info1.Sender.Equals(Sender))
                 {
                     return true;
                 }
@@ -897,11 +889,9 @@ namespace FileShares
                     return;
                 }
                 DateTime now1 = DateTime.Now;
-                DateTime time2 = default;
-                time2 = new DateTime(0L);
                 // The first call only starts the clock: elapsed time is 0, so no rate is computed
                 // unless the count already equals Length.
-                if (lastRateUpdate == time2)
+                if (lastRateUpdate == new DateTime(0L))
                 {
                     lastRateUpdate = now1;
                 }
@@ -1419,10 +1409,7 @@ namespace FileShares
                     if (phase == FileTransferPhase.CollectClients)
                     {
                         receivers.Add(info1);
-                        DateTime now1 = DateTime.Now;
-                        DateTime time1 = default;
-                        time1 = now1;
-                        lastReceiverAdded = time1;
+                        lastReceiverAdded = DateTime.Now;
                     }
                 }
                 else
@@ -1538,13 +1525,9 @@ namespace FileShares
         /// </summary>
         private void CheckCollectPhase()
         {
-            DateTime time1 = default;
-            time1 = new DateTime(0L);
             ArrayList list1 = ReceiverInfo.FilterExcludingStatus(receivers, FileTransferStatus.Aborted);
-            time1 = DateTime.Now;
-            DateTime time2 = default;
-            time2 = lastReceiverAdded;
-            if (time2 != new DateTime(0L))
+            DateTime time1 = DateTime.Now;
+            if (lastReceiverAdded != new DateTime(0L))
             {
                 TimeSpan num1 = time1 - lastReceiverAdded;
                 int num2 = (int)num1.TotalMilliseconds;
@@ -1615,8 +1598,6 @@ namespace FileShares
         /// </summary>
         private void CheckMissingPhase()
         {
-            DateTime time1;
-            time1 = default;
             bool flag1 = false;
             ArrayList list1 = ReceiverInfo.FilterExcludingStatus(receivers, FileTransferStatus.Aborted);
             if (list1.Count == 0)
@@ -1633,8 +1614,7 @@ namespace FileShares
                     ReleaseResources();
                     return;
                 }
-                time1 = DateTime.Now;
-                TimeSpan num1 = time1 - lastActivity;
+                TimeSpan num1 = DateTime.Now - lastActivity;
                 if ((int)num1.TotalMilliseconds > Timeout)
                 {
                     flag1 = true;
@@ -1698,11 +1678,10 @@ namespace FileShares
             }
             set
             {
-                bool flag1 = true;
                 if (sendingRunning != value)
                 {
                     sendingRunning = value;
-                    if (value == flag1)
+                    if (value)
                     {
                         Thread thread1 = new Thread(new ThreadStart(SendingThreadProc));
                         sendingThread = thread1;
@@ -1757,11 +1736,10 @@ namespace FileShares
             }
             set
             {
-                bool flag1 = true;
                 if (sending != value)
                 {
                     sending = value;
-                    if (value == flag1)
+                    if (value)
                     {
                         SetStatus(FileTransferStatus.Sending);
                     }
@@ -1808,7 +1786,6 @@ namespace FileShares
         /// </summary>
         private void ConnectThreadProc()
         {
-            bool flag1 = true;
             Exception exception1;
             int num1;
             string text1;
@@ -1817,7 +1794,7 @@ namespace FileShares
             try
             {
                 num1 = 0;
-                while (num1 < 10 && connecting == flag1)
+                while (num1 < 10 && connecting)
                 {
                     try
                     {
@@ -1891,7 +1868,6 @@ namespace FileShares
         /// </summary>
         private void DataBufferThreadProc()
         {
-            bool flag1 = true;
             PieceBuffer info1;
             int num1;
             ArrayList list1 = null;
@@ -1920,17 +1896,14 @@ namespace FileShares
                     }
                     // Once the queue is empty, the deferred check runs again. If pieces arrived in
                     // the meantime, CheckMissingPieces simply queues itself again.
-                    if (num2 == 0 && missingCheckQueued == flag1)
+                    if (num2 == 0 && missingCheckQueued)
                     {
                         missingCheckQueued = false;
                         CheckMissingPieces();
                     }
                     if (missingCheckQueued)
                     {
-                        DateTime time1 = default;
-                        DateTime time2 = default;
-                        time2 = new DateTime(0L);
-                        if (lastActivity != time2)
+                        if (lastActivity != new DateTime(0L))
                         {
                             TimeSpan num3 = DateTime.Now - lastActivity;
                             double obj1 = (int)num3.TotalMilliseconds;
@@ -1940,15 +1913,14 @@ namespace FileShares
                             // every loop.
                             if (obj1 > (Timeout * 0.666))
                             {
-                                time1 = DateTime.Now;
-                                lastActivity = time1;
+                                lastActivity = DateTime.Now;
                                 owner.CompleteTransfer(this);
                             }
                         }
                     }
                     // Pieces are written in the order they were queued, each at its own stored
                     // position.
-                    if (flag2 == flag1)
+                    if (flag2)
                     {
                         num1 = 0;
                         while (num1 < list1.Count)
