@@ -1190,7 +1190,7 @@ namespace FileShares
         /// </summary>
         public void ContinueTransfer(object a_Client, bool a_SendContinue)
         {
-            bool flag1;
+            bool hashFailed;
             string localHashString;
             string hashFromServerString;
             string text1;
@@ -1280,9 +1280,8 @@ namespace FileShares
                 }
                 else
                 {
-                    // flag1 records a hash mismatch or a hash error, either of which forces the
-                    // stream to be rewritten.
-                    flag1 = false;
+                    // A hash mismatch or a hash error forces the stream to be rewritten.
+                    hashFailed = false;
                     SetStatus(FileTransferStatus.Checking_Hash);
                     try
                     {
@@ -1293,16 +1292,16 @@ namespace FileShares
                             SetStatus(FileTransferStatus.Completed);
                             return;
                         }
-                        flag1 = true;
+                        hashFailed = true;
                     }
                     catch (Exception exception)
                     {
                         LoggerClient.Log.LogInformation("File", "FILE: " + "Exception (3):" + exception.Message + " " + exception.StackTrace);
-                        flag1 = true;
+                        hashFailed = true;
                     }
                     // Only a non-empty stream is reopened with FileMode.Create to truncate it. An
                     // empty stream is kept as is.
-                    if (flag1 && SaveTo.Length != 0L)
+                    if (hashFailed && SaveTo.Length != 0L)
                     {
                         try
                         {
@@ -1963,12 +1962,12 @@ namespace FileShares
         /// thread cannot null the field between the check and the call. Handlers run synchronously
         /// on the calling thread.
         /// </summary>
-        protected virtual void OnTransferUpdated(TransferUpdatedEventArgs i1)
+        protected virtual void OnTransferUpdated(TransferUpdatedEventArgs e)
         {
-            FileTransferUpdated local1 = transferUpdated;
-            if (local1 != null)
+            FileTransferUpdated handler = transferUpdated;
+            if (handler != null)
             {
-                local1(i1);
+                handler(e);
             }
         }
 
@@ -1989,12 +1988,12 @@ namespace FileShares
         /// <summary>
         /// Raised only from ReleaseResources, behind the ended flag.
         /// </summary>
-        protected virtual void OnTransferEnded(TransferEndedEventArgs i1)
+        protected virtual void OnTransferEnded(TransferEndedEventArgs e)
         {
-            FileTransferEnded local1 = transferEnded;
-            if (local1 != null)
+            FileTransferEnded handler = transferEnded;
+            if (handler != null)
             {
-                local1(i1);
+                handler(e);
             }
         }
 
