@@ -175,7 +175,7 @@ namespace ScreenTransfer
                     {
                         if (mScreenUpdateThread.IsAlive)
                         {
-                            mScreenUpdateThread.Join(200);
+                            mScreenUpdateThread.Join(Common.ThreadAbortTime);
                             if (mScreenUpdateThread.IsAlive)
                             {
                                 LoggerClient.Log.LogInformation(LC.Screen_Client, "Abort drawing thread");
@@ -646,7 +646,7 @@ namespace ScreenTransfer
                         if (mInputThread != null)
                         {
                             LoggerClient.Log.LogInformation(LC.Screen_Client, "Close remote control thread");
-                            if (!mInputThread.Join(200))
+                            if (!mInputThread.Join(Common.ThreadAbortTime))
                             {
                                 try
                                 {

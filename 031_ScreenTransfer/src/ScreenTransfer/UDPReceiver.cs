@@ -420,7 +420,7 @@ namespace ScreenTransfer
                 _RecordRunning = false;
                 if (_RecieveThread != null)
                 {
-                    if (!_RecieveThread.Join(200))
+                    if (!_RecieveThread.Join(Common.ThreadAbortTime))
                     {
                         Logger.LoggerClient.Log.LogWarning("Screen_Client", "Receive thread did not terminate in time. Abort.");
                         try
@@ -451,7 +451,7 @@ namespace ScreenTransfer
                 _Running = false;
                 if (_PacketHandlerThread != null)
                 {
-                    if (!_PacketHandlerThread.Join(200))
+                    if (!_PacketHandlerThread.Join(Common.ThreadAbortTime))
                     {
                         Logger.LoggerClient.Log.LogWarning("Screen_Client", "Packet handler thread did not terminate in time. Abort.");
                         try
