@@ -359,22 +359,21 @@ namespace CmdButton
 				if (bBorderLeft) {
 					if ((BorderLeft == null)) {
 						BorderLeft = new System.Windows.Forms.Panel();
-						var with_1 = BorderLeft;
 						//Size control to the picture box
-						with_1.Width = 1;
-						with_1.Height = picCanvas.Height;
+						BorderLeft.Width = 1;
+						BorderLeft.Height = picCanvas.Height;
 						//Make picturebox look like command
 						//button(rather than the default)
-						with_1.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+						BorderLeft.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 						//Position control on the picture box.
-						with_1.Location = new System.Drawing.Point(0, 0);
+						BorderLeft.Location = new System.Drawing.Point(0, 0);
 						//Add this puppy to the collection for the picture boxes
 						picCanvas.Controls.Add(BorderLeft);
 						//make it a child of the picture box(good idea to
 						//unparent it before disposing
-						with_1.Parent = picCanvas;
+						BorderLeft.Parent = picCanvas;
 						//Make these sure border is at the front of command button.
-						with_1.BringToFront();
+						BorderLeft.BringToFront();
 					}
 				} else {
 					if ((BorderLeft != null)) {
@@ -392,16 +391,15 @@ namespace CmdButton
 				if (bBorderRight) {
 					if ((BorderRight == null)) {
 						BorderRight = new System.Windows.Forms.Panel();
-						var with_2 = BorderRight;
 						//Size control to the picture box
-						with_2.Width = 1;
-						with_2.Height = picCanvas.Height;
-						with_2.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+						BorderRight.Width = 1;
+						BorderRight.Height = picCanvas.Height;
+						BorderRight.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 						//Position control on the picture box.
-						with_2.Location = new System.Drawing.Point(picCanvas.Width - with_2.Width, 0);
+						BorderRight.Location = new System.Drawing.Point(picCanvas.Width - BorderRight.Width, 0);
 						picCanvas.Controls.Add(BorderRight);
-						with_2.Parent = picCanvas;
-						with_2.BringToFront();
+						BorderRight.Parent = picCanvas;
+						BorderRight.BringToFront();
 					}
 				} else {
 					if ((BorderRight != null)) {
@@ -419,16 +417,15 @@ namespace CmdButton
 				if (bBorderTop) {
 					if ((BorderTop == null)) {
 						BorderTop = new System.Windows.Forms.Panel();
-						var with_3 = BorderTop;
 						//Size control to the picture box
-						with_3.Width = picCanvas.Width;
-						with_3.Height = 1;
-						with_3.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+						BorderTop.Width = picCanvas.Width;
+						BorderTop.Height = 1;
+						BorderTop.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 						//Position control on the picture box.
-						with_3.Location = new System.Drawing.Point(0, 0);
+						BorderTop.Location = new System.Drawing.Point(0, 0);
 						picCanvas.Controls.Add(BorderTop);
-						with_3.Parent = picCanvas;
-						with_3.BringToFront();
+						BorderTop.Parent = picCanvas;
+						BorderTop.BringToFront();
 					}
 				} else {
 					if ((BorderTop != null)) {
@@ -446,16 +443,15 @@ namespace CmdButton
 				if (bBorderBottom) {
 					if ((BorderBottom == null)) {
 						BorderBottom = new System.Windows.Forms.Panel();
-						var with_4 = BorderBottom;
 						//Size control to the picture box
-						with_4.Width = picCanvas.Width;
-						with_4.Height = 1;
-						with_4.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+						BorderBottom.Width = picCanvas.Width;
+						BorderBottom.Height = 1;
+						BorderBottom.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 						//Position control on the picture box.
-						with_4.Location = new System.Drawing.Point(0, picCanvas.Height - with_4.Height);
+						BorderBottom.Location = new System.Drawing.Point(0, picCanvas.Height - BorderBottom.Height);
 						picCanvas.Controls.Add(BorderBottom);
-						with_4.Parent = picCanvas;
-						with_4.BringToFront();
+						BorderBottom.Parent = picCanvas;
+						BorderBottom.BringToFront();
 					}
 				} else {
 					if ((BorderBottom != null)) {
@@ -503,10 +499,9 @@ namespace CmdButton
 			get { return sButtonText; }
 			set {
 				sButtonText = value;
-				var with_5 = lblText;
-				with_5.Text = sButtonText;
-				with_5.Location = GetLabelLocation;
-				with_5.Refresh();
+				lblText.Text = sButtonText;
+				lblText.Location = GetLabelLocation;
+				lblText.Refresh();
 			}
 		}
 
@@ -525,11 +520,10 @@ namespace CmdButton
 					toolTip.ShowAlways = true;
 				}
 				sButtonToolTip = value;
-				var with_6 = toolTip;
-				with_6.SetToolTip(this, sButtonToolTip);
-				with_6.SetToolTip(picIcon, sButtonToolTip);
-				with_6.SetToolTip(picCanvas, sButtonToolTip);
-				with_6.SetToolTip(lblText, sButtonToolTip);
+				toolTip.SetToolTip(this, sButtonToolTip);
+				toolTip.SetToolTip(picIcon, sButtonToolTip);
+				toolTip.SetToolTip(picCanvas, sButtonToolTip);
+				toolTip.SetToolTip(lblText, sButtonToolTip);
 			}
 		}
 
@@ -587,10 +581,9 @@ namespace CmdButton
 			get { return sButtonText; }
 			set {
 				sButtonText = value;
-				var with_7 = lblText;
-				with_7.Text = sButtonText;
-				with_7.Location = GetLabelLocation;
-				with_7.Refresh();
+				lblText.Text = sButtonText;
+				lblText.Location = GetLabelLocation;
+				lblText.Refresh();
 			}
 		}
 
@@ -602,12 +595,11 @@ namespace CmdButton
 			//so the entire button will be clickable :
 			this.Size = picCanvas.Size;
 			//Reposition the text here in case the user resizes this control.
-			var with_8 = lblText;
-			with_8.Text = sButtonText;
-			with_8.Parent = picCanvas;
+			lblText.Text = sButtonText;
+			lblText.Parent = picCanvas;
 			//Relocate the Label on the PictureBox
-			with_8.Location = GetLabelLocation;
-			with_8.Refresh();
+			lblText.Location = GetLabelLocation;
+			lblText.Refresh();
 		}
 
 		private void picCanvas_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
@@ -646,16 +638,14 @@ namespace CmdButton
 				//if the image is down then do this
 				NudgeOffset = 1;
 			}
-			var _with1 = lblText;
 			System.Drawing.Point pLabel = GetLabelLocation;
 			//And move the lable
-			_with1.Location = new System.Drawing.Point(pLabel.X, pLabel.Y + NudgeOffset);
+			lblText.Location = new System.Drawing.Point(pLabel.X, pLabel.Y + NudgeOffset);
 			//And refresh it maybe or not
-			_with1.Refresh();
+			lblText.Refresh();
 			if (ImgIconList != null) {
-				var _with2 = picIcon;
 				//And move the icon
-				_with2.Top = IconOffsetPoint.Y + NudgeOffset;
+				picIcon.Top = IconOffsetPoint.Y + NudgeOffset;
 			}
 			picCanvas.Refresh();
 		}
@@ -674,13 +664,11 @@ namespace CmdButton
 				picCanvas.Image = ImgButtonList.Images[((int)(ButtonImageIndex.UpEnabled))];
 				NudgeOffset = 0;
 			}
-			var _with3 = lblText;
 			System.Drawing.Point pLabel = GetLabelLocation;
-			_with3.Location = new System.Drawing.Point(pLabel.X, pLabel.Y + NudgeOffset);
-			_with3.Refresh();
+			lblText.Location = new System.Drawing.Point(pLabel.X, pLabel.Y + NudgeOffset);
+			lblText.Refresh();
 			if (ImgIconList != null) {
-				var _with4 = picIcon;
-				_with4.Top = IconOffsetPoint.Y + NudgeOffset;
+				picIcon.Top = IconOffsetPoint.Y + NudgeOffset;
 			}
 			iButtonState = State;
 			iButtonCon = ButtonStateType.ButtonUp;
@@ -718,8 +706,7 @@ namespace CmdButton
 					iButtonState = bLastButtonState;
 					iButtonCon = ButtonStateType.ButtonUp;
 					if (ImgIconList != null) {
-						var _with5 = picIcon;
-						_with5.Top = IconOffsetPoint.Y;
+						picIcon.Top = IconOffsetPoint.Y;
 					}
 				}
 			}
@@ -732,15 +719,13 @@ namespace CmdButton
 			if (iButtonClickBehave == ButtonClickBehaveType.Normal) {
 				iButtonState = ButtonStateType.ButtonUp;
 				picCanvas.Image = ImgButtonList.Images[((int)(ButtonImageIndex.UpEnabled))];
-				var _with6 = lblText;
 				//Backtrack the control to original location
-				_with6.Location = GetLabelLocation;
-				_with6.Refresh();
+				lblText.Location = GetLabelLocation;
+				lblText.Refresh();
 				picCanvas.Refresh();
 				if (ImgIconList != null) {
-					var _with7 = picIcon;
 					//Backtrack the control to original location
-					_with7.Top = IconOffsetPoint.Y;
+					picIcon.Top = IconOffsetPoint.Y;
 				}
 			}
 			iButtonCon = ButtonStateType.ButtonUp;
@@ -804,70 +789,66 @@ namespace CmdButton
 			switch (iButtonCornerStyle)
 			{
 				case ButtonCornersRoundingStyle.AllCornersRounded:
-					var _with8 = BuildPath;
 					//Path
-					_with8.AddLine(X + (TopMargin), Y, X + Width - (TopMargin * 2), Y);
+					BuildPath.AddLine(X + (TopMargin), Y, X + Width - (TopMargin * 2), Y);
 					//===================
 					//corner 1 : top right
-					_with8.AddArc(X + Width - (TopMargin * 2), Y, TopMargin * 2, TopMargin * 2, 270, 90);
+					BuildPath.AddArc(X + Width - (TopMargin * 2), Y, TopMargin * 2, TopMargin * 2, 270, 90);
 					//===================
-					_with8.AddLine(X + Width, Y + (TopMargin), X + Width, Y + Height - (TopMargin * 2));
+					BuildPath.AddLine(X + Width, Y + (TopMargin), X + Width, Y + Height - (TopMargin * 2));
 					//Corner 2 : the lower right corner
-					_with8.AddArc(X + Width - (TopMargin * 2), Y + Height - (TopMargin * 2), TopMargin * 2, TopMargin * 2, 0, 90);
+					BuildPath.AddArc(X + Width - (TopMargin * 2), Y + Height - (TopMargin * 2), TopMargin * 2, TopMargin * 2, 0, 90);
 					//===================
-					_with8.AddLine(X + Width - (TopMargin * 2), Y + Height, X + (TopMargin), Y + Height);
+					BuildPath.AddLine(X + Width - (TopMargin * 2), Y + Height, X + (TopMargin), Y + Height);
 					//This is the corner 3
-					_with8.AddArc(X, Y + Height - (TopMargin * 2), TopMargin * 2, TopMargin * 2, 90, 90);
+					BuildPath.AddArc(X, Y + Height - (TopMargin * 2), TopMargin * 2, TopMargin * 2, 90, 90);
 					//Corner 4 : the upper left corner
-					_with8.AddLine(X, Y + Height - (TopMargin * 2), X, Y + (TopMargin));
-					_with8.AddArc(X, Y, TopMargin * 2, TopMargin * 2, 180, 90);
-					_with8.CloseFigure();
+					BuildPath.AddLine(X, Y + Height - (TopMargin * 2), X, Y + (TopMargin));
+					BuildPath.AddArc(X, Y, TopMargin * 2, TopMargin * 2, 180, 90);
+					BuildPath.CloseFigure();
 					break;
 				case ButtonCornersRoundingStyle.LeftCornersRounded:
-					var _with9 = BuildPath;
 					//Path
-					_with9.AddLine(X + (TopMargin), Y, X + Width - (TopMargin), Y);
+					BuildPath.AddLine(X + (TopMargin), Y, X + Width - (TopMargin), Y);
 					//===================
 					//Top edge
-					_with9.AddLine(X + Width, Y, X + Width, Y + Height);
+					BuildPath.AddLine(X + Width, Y, X + Width, Y + Height);
 					//Right Edge
-					_with9.AddLine(X + (TopMargin), Y + Height, X + Width, Y + Height);
+					BuildPath.AddLine(X + (TopMargin), Y + Height, X + Width, Y + Height);
 					//corner 3 and Bottom edge combined together
-					_with9.AddArc(X, Y + Height - (TopMargin * 2), TopMargin * 2, TopMargin * 2, 90, 90);
+					BuildPath.AddArc(X, Y + Height - (TopMargin * 2), TopMargin * 2, TopMargin * 2, 90, 90);
 					//===================
-					_with9.AddLine(X, Y + Height - (TopMargin * 2), X, Y + (TopMargin));
+					BuildPath.AddLine(X, Y + Height - (TopMargin * 2), X, Y + (TopMargin));
 					//Corner 4 and Left edge Combined together
-					_with9.AddArc(X, Y, TopMargin * 2, TopMargin * 2, 180, 90);
-					_with9.CloseFigure();
+					BuildPath.AddArc(X, Y, TopMargin * 2, TopMargin * 2, 180, 90);
+					BuildPath.CloseFigure();
 					break;
 				case ButtonCornersRoundingStyle.RightCornersRounded:
-					var _with10 = BuildPath;
 					//Path
-					_with10.AddLine(X, Y, X + Width - (TopMargin), Y);
+					BuildPath.AddLine(X, Y, X + Width - (TopMargin), Y);
 					//Right LEft combine
-					_with10.AddArc(X + Width - (TopMargin * 2), Y, TopMargin * 2, TopMargin * 2, 270, 90);
+					BuildPath.AddArc(X + Width - (TopMargin * 2), Y, TopMargin * 2, TopMargin * 2, 270, 90);
 					//===================
-					_with10.AddLine(X + Width, Y + (TopMargin), X + Width, Y + Height - (TopMargin * 2));
-					_with10.AddArc(X + Width - (TopMargin * 2), Y + Height - (TopMargin * 2), TopMargin * 2, TopMargin * 2, 0, 90);
+					BuildPath.AddLine(X + Width, Y + (TopMargin), X + Width, Y + Height - (TopMargin * 2));
+					BuildPath.AddArc(X + Width - (TopMargin * 2), Y + Height - (TopMargin * 2), TopMargin * 2, TopMargin * 2, 0, 90);
 					//===================
-					_with10.AddLine(X + Width - TopMargin, Y + Height, X, Y + Height);
+					BuildPath.AddLine(X + Width - TopMargin, Y + Height, X, Y + Height);
 					//Corner 3,Lower left,
-					_with10.AddLine(X, Y, X, Y + Height);
+					BuildPath.AddLine(X, Y, X, Y + Height);
 					//Closed by left corner.
-					_with10.CloseFigure();
+					BuildPath.CloseFigure();
 					break;
 				case ButtonCornersRoundingStyle.NoCornersRounded:
-					var _with11 = BuildPath;
 					//Path
-					_with11.AddLine(X, Y, X + Width, Y);
+					BuildPath.AddLine(X, Y, X + Width, Y);
 					//Top
-					_with11.AddLine(X + Width, Y, X + Width, Y + Height);
+					BuildPath.AddLine(X + Width, Y, X + Width, Y + Height);
 					//Right
-					_with11.AddLine(X + Width, Y + Height, X, Y + Height);
+					BuildPath.AddLine(X + Width, Y + Height, X, Y + Height);
 					//Bottom
-					_with11.AddLine(X, Y, X, Y + Height);
+					BuildPath.AddLine(X, Y, X, Y + Height);
 					//Left
-					_with11.CloseFigure();
+					BuildPath.CloseFigure();
 					break;
 			}
 			//Build the final path :)
