@@ -283,10 +283,9 @@ namespace NDirectX
 		}
 	
 		public void PlayDvd() {
-			bool b = true;
 			TError iRet = TError.eNone;						
 			if (dvdplayer != null) {
-        			if (dvdplayer.IsDisposed != b) {
+        			if (!dvdplayer.IsDisposed) {
 					iRet = dvdplayer.Play();
 					}
 					else {
@@ -321,9 +320,8 @@ namespace NDirectX
 			}
 		
 		public void StopDvd() {
-			bool b = true;					
 			if (dvdplayer != null) {
-        			if (dvdplayer.IsDisposed != b) {
+        			if (!dvdplayer.IsDisposed) {
 					dvdplayer.stop();
 					}
 				}
@@ -338,9 +336,8 @@ namespace NDirectX
 		}
 		
 		public void PauseDvd() {
-					bool b = true;					
 			if (dvdplayer != null) {
-        			if (dvdplayer.IsDisposed != b) {
+        			if (!dvdplayer.IsDisposed) {
 					dvdplayer.pause();
 					}
 				}
@@ -356,9 +353,8 @@ namespace NDirectX
 		}
 		
 		public void FwDvd() {
-				bool b = true;					
 			if (dvdplayer != null) {
-        			if (dvdplayer.IsDisposed != b) {
+        			if (!dvdplayer.IsDisposed) {
 					dvdplayer.fw();
 					}
 				}
@@ -372,9 +368,8 @@ namespace NDirectX
 		}
 		
 		public void NextChDvd() {
-				bool b = true;					
 			if (dvdplayer != null) {
-        			if (dvdplayer.IsDisposed != b) {
+        			if (!dvdplayer.IsDisposed) {
 					dvdplayer.nextChapter();
 					}
 				}
@@ -388,9 +383,8 @@ namespace NDirectX
 		}
 
 		public void PrevChDvd() {
-				bool b = true;					
 			if (dvdplayer != null) {
-        			if (dvdplayer.IsDisposed != b) {
+        			if (!dvdplayer.IsDisposed) {
 					dvdplayer.prevChapter();
 					}
 				}
@@ -404,9 +398,8 @@ namespace NDirectX
 		}
 		
 		public void RootMenuDvd() {
-				bool b = true;					
 			if (dvdplayer != null) {
-        			if (dvdplayer.IsDisposed != b) {
+        			if (!dvdplayer.IsDisposed) {
 					dvdplayer.rootmenu();
 					}
 				}
@@ -420,9 +413,8 @@ namespace NDirectX
 		}
 		
 		public void TitleMenuDvd() {
-				bool b = true;					
 			if (dvdplayer != null) {
-        			if (dvdplayer.IsDisposed != b) {
+        			if (!dvdplayer.IsDisposed) {
 					dvdplayer.titlemenu();
 					}
 				}
@@ -436,9 +428,8 @@ namespace NDirectX
 		}
 		
 		public void CloseDvd() {
-			bool b = true;					
 			if (dvdplayer != null) {
-        			if (dvdplayer.IsDisposed != b) {
+        			if (!dvdplayer.IsDisposed) {
 					dvdplayer.close();
 					}
 				}
@@ -454,9 +445,8 @@ namespace NDirectX
 		}
 		
 		public void FullScreenDvd() {
-				bool b = true;					
 			if (dvdplayer != null) {
-        			if (dvdplayer.IsDisposed != b) {
+        			if (!dvdplayer.IsDisposed) {
 					dvdplayer.fullscreen();
 					}
 				}
