@@ -1,7 +1,7 @@
 /*
- * The rest of the shell event glue that a.cs uses: the event interfaces that the two event sources implement (the
- * runtime hands a COM object's event subscriptions to the source named by ComEventInterface), the folder-view
- * handler delegates, and each source's ReleaseSinks, which Dispose calls.
+ * The rest of the shell event glue that ShellEventSources.cs uses: the event interfaces that the two event
+ * sources implement (the runtime hands a COM object's event subscriptions to the source named by
+ * ComEventInterface), the folder-view handler delegates, and each source's ReleaseSinks, which Dispose calls.
  */
 using System;
 using System.Threading;
