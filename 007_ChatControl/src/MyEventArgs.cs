@@ -1,14 +1,21 @@
 using System;
+using System.Windows.Forms;
 
 namespace ChatControl
 {
-    /// <summary>
-    /// Delegate to define format of chat event handler
-    /// </summary>
-    /// <param name="sender">Object which makes an event occur</param>
-    /// <param name="e">Class of data</param>   
-    public delegate void MyChatEventHandler(object sender, MyEventArgs e);
+	//-------------------------
 
-   
-
+	public class MyEventArgs : EventArgs
+	{
+		private EventTypeChat event_;
+		public MyEventArgs(EventTypeChat type)
+		{
+			event_ = type;
+		}
+		public EventTypeChat Event
+		{
+			get {return event_;}
+			set {event_ = value;}
+		}
+	}
 }
