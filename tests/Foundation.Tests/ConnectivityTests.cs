@@ -92,12 +92,12 @@ public class ConnectivityTests
     public void TheServerClosesAClientThatSaysByeBeforeItsHandshake()
     {
         ConnectivityServer server = new ConnectivityServer();
-        server.ClientListenPort = 26340;
-        server.BroadcastListenPort = 26341;
+        server.ClientListenPort = 26360;
+        server.BroadcastListenPort = 26361;
         server.Start();
         try
         {
-            using (TcpClient raw = new TcpClient("127.0.0.1", 26340))
+            using (TcpClient raw = new TcpClient("127.0.0.1", 26360))
             {
                 NetworkStream stream = raw.GetStream();
                 stream.ReadTimeout = 10000;
