@@ -457,7 +457,7 @@ namespace VocabActivity
                 else cell.Style.SelectionBackColor = SystemColors.Highlight;
             }
 
-            if (((listResult.CurrentRow.Index + 1) % (testInfo.Words.Count + 1)) == 0 && listResult.CurrentRow.Index != 0)
+            if (listResult.CurrentRow == null || (((listResult.CurrentRow.Index + 1) % (testInfo.Words.Count + 1)) == 0 && listResult.CurrentRow.Index != 0))
                 buttonSwitchAnswer.Enabled = false;
             else
                 buttonSwitchAnswer.Enabled = true;
