@@ -83,18 +83,7 @@ namespace BitmapOps {
 				m_gfx.Dispose();
 			}
 			m_gfx = null;
-			if (m_screenA != null) {
-				m_screenA.Dispose();
-			}
-			if (m_screenB != null) {
-				m_screenB.Dispose();
-			}
-			if (m_copyBuffer != null) {
-				m_copyBuffer.Dispose();
-			}
-			m_copyBuffer = null;
-			m_screenA = null;
-			m_screenB = null;
+			ReleaseScreens();
 		}
 
 		~ScreenCapturer() {
@@ -112,6 +101,11 @@ namespace BitmapOps {
 		}
 
 		public void Reset() {
+			ReleaseScreens();
+			RefreshSettings();
+		}
+
+		private void ReleaseScreens() {
 			if (m_screenA != null) {
 				m_screenA.Dispose();
 			}
@@ -124,7 +118,6 @@ namespace BitmapOps {
 			m_copyBuffer = null;
 			m_screenA = null;
 			m_screenB = null;
-			RefreshSettings();
 		}
 
 		private bool CreateBitmap(Bitmap buffer, ref Graphics graphics) {
