@@ -153,10 +153,8 @@ namespace EnvironmentVariableParser
 			if (noMarker) {
 				return text;
 			}
-			int start = 0;
-			while (text.IndexOf(cP, start) != -1 && text.IndexOf(cP, text.IndexOf(cP, start) + 1) != -1) {
-				int open = text.IndexOf(cP, start);
-				int close = text.IndexOf(cP, open + 1);
+			int start = 0, open, close;
+			while ((open = text.IndexOf(cP, start)) != -1 && (close = text.IndexOf(cP, open + 1)) != -1) {
 				string evariable = text.Substring(open + 1, close - open - 1);
 				string evariablevalue;
 				if (Environment.GetEnvironmentVariables().Contains(evariable)) {
