@@ -196,7 +196,6 @@ namespace NZip
                     try
                     {
                         if (outputStream != null) outputStream.Close();
-                        else fileStream.Close();
                     }
                     catch (Exception) { }
                     fileStream.Close();
