@@ -677,7 +677,7 @@ namespace ContentWindow
             // first check if its a content xml file
             if (fileXml.ToLowerInvariant().EndsWith(".xml"))
             {
-                fileContent = GetXmlContent(fileXml);
+                fileContent = GetXmlContent(fileXml) ?? "";
             }
 
             // now edit the html to include the default stylesheets

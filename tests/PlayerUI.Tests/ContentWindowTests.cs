@@ -37,6 +37,10 @@ namespace PlayerUI.Tests
 			string page = Directory.GetFiles(Path.GetTempPath(), "StudyExercise_*.html").Single(p => File.ReadAllText(p).Contains(marker));
 			Assert.Contains("Exercise_normalize.css", File.ReadAllText(page).Split(new[] { "</HEAD>" }, StringSplitOptions.None)[0]);
 			File.Delete(page);
+
+			// A content file without a page opens as an empty page.
+			File.WriteAllText(content, "<PridelioContent><Images /></PridelioContent>");
+			window.OpenContent(content);
 			window.bClosing = true;
 			window.Close();
 		}
