@@ -447,7 +447,14 @@ namespace ContentWindow
                     continue;
                 byte[] _bytes = null;
                 string mime = "";
-                getImageDetails(url, out _bytes, out mime);
+                try
+                {
+                    getImageDetails(url, out _bytes, out mime);
+                }
+                catch (Exception e)
+                {
+                    Logger.LoggerClient.Log.LogError("Exerciseform", "SaveHtmlToFile() exception " + e.ToString());
+                }
                 if (_bytes == null || mime == null)
                 {
                     c++;
