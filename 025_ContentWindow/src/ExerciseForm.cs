@@ -548,7 +548,9 @@ namespace ContentWindow
                 try
                 {
                     IHTMLImgElement thisImage = (IHTMLImgElement)htmlEditor.Document.Images[i].DomElement;
-                    thisImage.src = GetLocalImage(i + 1);
+                    string localImage = GetLocalImage(i + 1);
+                    if (localImage != null)
+                        thisImage.src = localImage;
                 }
                 catch (Exception e)
                 {
@@ -564,7 +566,8 @@ namespace ContentWindow
                 if (url == null)
                     continue;
                 string backgroundImage = GetLocalBackgroundImage(c);
-                setStyleSource(element, backgroundImage);
+                if (backgroundImage != null)
+                    setStyleSource(element, backgroundImage);
                 c++;
             }
         }
