@@ -1992,7 +1992,8 @@ namespace VisualPlayer
                 for (int i = 0; i < m_videoAnnotationCollection.Count; i++)
                 {
                     aVideoFormData = (VisualPlayer.Class.VideoForm)m_videoAnnotationCollection.GetByIndex(i);
-                    aCollection.Add(aVideoFormData);
+                    if ((type == ECollectionType.ProgramTrack && aVideoFormData.IsProgramTrack()) || (type == ECollectionType.VideoStream && aVideoFormData.IsStream()))
+                        aCollection.Add(aVideoFormData);
                 }
             }
             catch 

@@ -132,6 +132,24 @@ namespace PlayerUI.Tests
 			clip.iOwner = box;
 			Call(TAnnotationCallType.ECreated, clip);
 			Assert.Equal(new Point(40, 30), video.Location);
+
+			// A stream video beside it: placing and sizing the stream leaves the lesson's video where it is.
+			var streamVideo = new Form { StartPosition = FormStartPosition.Manual };
+			var streamBox = new PictureBox();
+			streamVideo.Controls.Add(streamBox);
+			TAnnotation stream = Annotation(TAnnotationType.EAnnotationTypeVideo, 6, "stream", "");
+			stream.iAVQTrackType = TAVQTrackType.EAVQTrackTypeStreamVideo;
+			stream.iForm = streamVideo;
+			stream.iOwner = streamBox;
+			Call(TAnnotationCallType.ECreated, stream);
+			Size videoSize = video.Size;
+			player.StreamVideoLocation = new Point(300, 200);
+			player.VideoStreamWidth = 480;
+			Assert.Equal(new Point(300, 200), streamVideo.Location);
+			Assert.Equal(480, streamVideo.Width);
+			Assert.Equal(new Point(40, 30), video.Location);
+			Assert.Equal(videoSize, video.Size);
+			streamVideo.Dispose();
 			video.Dispose();
 		}
 	}

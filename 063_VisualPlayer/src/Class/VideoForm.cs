@@ -123,8 +123,8 @@ namespace VisualPlayer.Class
         {
             bool result = false;
 
-            if ( m_annotationType == TAnnotationType.AVQCartProgram
-                && m_trackType == TAVQTrackType.MMF)
+            if ( m_trackType == TAVQTrackType.EAVQTrackTypeStreamVideo
+                || m_trackType == TAVQTrackType.EAVQTrackTypeStreamVideoMovingRegion)
             {
                 result = true;
             }
@@ -135,7 +135,7 @@ namespace VisualPlayer.Class
         {
             bool result = false;
 
-            if(m_annotationType == TAnnotationType.ProgramTrack)
+            if(m_trackType == TAVQTrackType.EAVQTrackTypeVideo)
             {
                 result = true;
             }
