@@ -38,7 +38,15 @@ namespace NZip
 
         public void ThreadUnZip()
         {
-            TError err = UnZip(zipFileName, sourceFolder);
+            TError err;
+            try
+            {
+                err = UnZip(zipFileName, sourceFolder);
+            }
+            catch (Exception)
+            {
+                err = TError.EUnsupportedFileFormat;
+            }
 
             if (zipCallBackDelegate != null) zipCallBackDelegate(err);
             if (zipCallBackDelegateWithFile != null) zipCallBackDelegateWithFile(err, zipFileName);
@@ -46,7 +54,15 @@ namespace NZip
 
         public void ThreadZip()
         {
-            TError err = Zip(zipFileName, sourceFolder, arrayList);
+            TError err;
+            try
+            {
+                err = Zip(zipFileName, sourceFolder, arrayList);
+            }
+            catch (Exception)
+            {
+                err = TError.EFileErrorTempDir;
+            }
 
             if (zipCallBackDelegate != null) zipCallBackDelegate(err);
             if (zipCallBackDelegateWithFile != null) zipCallBackDelegateWithFile(err, zipFileName);

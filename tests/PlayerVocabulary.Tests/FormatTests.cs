@@ -124,6 +124,16 @@ namespace PlayerVocabulary.Tests
 			Assert.Equal(zip, unzipped);
 			Assert.Equal("<definitions />", File.ReadAllText(Path.Combine(target, "lesson", "lesson.mfx")));
 			Assert.Equal(File.ReadAllBytes(Path.Combine(source, "media", "a.wav")), File.ReadAllBytes(Path.Combine(target, "lesson", "media", "a.wav")));
+
+			done.Reset();
+			new CZip(Path.Combine(source, "lesson.mfx"), target, null, new ZipCallBack(delegate(TError e) { answer = e; done.Set(); })).AsyncUnZip();
+			Assert.True(done.WaitOne(10000));
+			Assert.NotEqual(TError.HI_SUCCESS, answer);
+			done.Reset();
+			answer = TError.HI_SUCCESS;
+			new CZip(Path.Combine(folder, "none.zip"), source, new[] { Path.Combine(folder, "none") }, new ZipCallBack(delegate(TError e) { answer = e; done.Set(); })).AsyncZip();
+			Assert.True(done.WaitOne(10000));
+			Assert.NotEqual(TError.HI_SUCCESS, answer);
 		}
 	}
 }
