@@ -186,7 +186,7 @@ namespace IXVIRO.Helper
 					catch( SocketException e )
 					{
 						Trace.WriteLine( "Network::CreateUDPListener() SocketException occured " + e.ToString() );
-						Thread.Sleep( 1000 );
+						Monitor.Wait( m_Monitor, 1000 );
 					}
 				}
 			}

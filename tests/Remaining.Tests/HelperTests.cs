@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using IXVIRO.Helper;
@@ -45,6 +47,27 @@ public class HelperTests
         finally
         {
             service.Stop();
+        }
+    }
+
+    [Fact]
+    public void ClosingStopsListeningWhileTheUdpPortIsTaken()
+    {
+        UdpClient taken = new UdpClient();
+        taken.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false);
+        taken.Client.Bind(new IPEndPoint(IPAddress.Any, 12718));
+        Network network = new Network();
+        try
+        {
+            network.ListenUDP = true;
+            Thread.Sleep(300);
+            Thread closer = new Thread(network.Close);
+            closer.Start();
+            Assert.True(closer.Join(5000));
+        }
+        finally
+        {
+            taken.Close();
         }
     }
 }
