@@ -1,4 +1,8 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -23,6 +27,36 @@ namespace ScreenTransfer.Tests
                 stream.Write(block.Parity[0].Data, 0, block.Parity[0].Data.Length);
             }
             Assert.Equal(data, encoding.Decode(stream.ToArray(), (int)stream.Length));
+        }
+
+        [Fact]
+        public void ScheduledPacketsAreRecoveredWithTheirData()
+        {
+            byte[][] blocks = { new byte[] { 1, 2, 3 }, new byte[] { 4, 5 }, new byte[] { 6 } };
+            Assert.Equal(blocks, Recover(Schedule(blocks)));
+        }
+
+        /// <summary>The packets that the packet scheduler makes of the blocks, serialized.</summary>
+        private static List<byte[]> Schedule(byte[][] aBlocks)
+        {
+            Type type = typeof(Client).Assembly.GetType("BitmapOps.PacketScheduler");
+            object scheduler = Activator.CreateInstance(type, true);
+            type.GetMethod("SendPackets").Invoke(scheduler, new object[] { aBlocks });
+            List<byte[]> packets = new List<byte[]>();
+            foreach (IEnumerable batch in ((IDictionary)type.GetField("pendingBatches", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(scheduler)).Values)
+                foreach (object packet in batch)
+                    packets.Add((byte[])packet.GetType().GetMethod("Serialize").Invoke(packet, null));
+            return packets;
+        }
+
+        /// <summary>The blocks that the packet decoder recovers from the packets.</summary>
+        private static byte[][] Recover(IEnumerable<byte[]> aPackets)
+        {
+            Type type = typeof(Client).Assembly.GetType("BitmapOps.FecDecoder");
+            object decoder = Activator.CreateInstance(type, true);
+            foreach (byte[] packet in aPackets)
+                type.GetMethod("AddPacket").Invoke(decoder, new object[] { packet });
+            return (byte[][])type.GetMethod("RecoverPackets").Invoke(decoder, null);
         }
 
         [Fact]

@@ -26,7 +26,8 @@ namespace BitmapOps
 			var queuingPacket = new Queue<FecPacket>(packetsToSend.Length);
 			
 			for (int i = 0; i < packetsToSend.Length; i++) {
-				FecPacket newPacket = new FecPacket(nextBatchId, curTime, i, packetsToSend.Length);
+				FecPacket newPacket = new FecPacket(curTime, nextBatchId, packetsToSend.Length, i);
+				newPacket.PacketData = packetsToSend[i];
 				queuingPacket.Enqueue(newPacket);
 			}
 
