@@ -34,6 +34,11 @@ namespace ScreenTransfer.Tests
         {
             byte[][] blocks = { new byte[] { 1, 2, 3 }, new byte[] { 4, 5 }, new byte[] { 6 } };
             Assert.Equal(blocks, Recover(Schedule(blocks)));
+
+            // the packets of a set arrive out of order
+            List<byte[]> packets = Schedule(blocks);
+            packets.Reverse();
+            Assert.Equal(blocks, Recover(packets));
         }
 
         /// <summary>The packets that the packet scheduler makes of the blocks, serialized.</summary>

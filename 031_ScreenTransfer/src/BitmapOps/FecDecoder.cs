@@ -37,6 +37,7 @@ namespace BitmapOps
 				{
 					// Result array
 					FecPacket[] pack = packMultiple.ToArray();
+					Array.Sort(pack, delegate(FecPacket a, FecPacket b) { return a.BlockId.CompareTo(b.BlockId); });
 					byte[][] result = new byte[pack.Length][];
 					for (int i = 0; i < pack.Length; ++i)
 					{

@@ -22,6 +22,11 @@ namespace BitmapOps
 			set { m_count = value; }
 		}
 
+		public int BlockId
+		{
+			get { return m_blockId; }
+		}
+
 		public byte[] PacketData
 		{
 			get { return m_data; }
