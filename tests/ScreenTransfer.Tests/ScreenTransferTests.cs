@@ -70,13 +70,19 @@ namespace ScreenTransfer.Tests
             using (Desktop d = new Desktop(38311))
             {
                 Rectangle red = new Rectangle(0, 0, d.Screen.Width / 2, d.Screen.Height / 2);
-                d.Area(red, Color.Red);
+                Form area = d.Area(red, Color.Red);
                 d.Start(Desktop.Properties(1000));
 
                 Point middle = new Point(red.Width / 2, red.Height / 2);
                 Assert.True(Desktop.Pump(() => Desktop.Near(d.View.ImageSize.IsEmpty ? Color.Empty : d.Seen(middle), Color.Red), 30000),
                     "the view shows " + d.Seen(middle));
                 Assert.Equal(d.Screen.Size, d.View.ImageSize);
+
+                // the stopped receiver starts again
+                d.Client.Stop();
+                d.Client.Start("127.0.0.1", "127.0.0.1", false, Desktop.Properties(1000), d.View);
+                area.BackColor = Color.Blue;
+                Assert.True(Desktop.Pump(() => Desktop.Near(d.Seen(middle), Color.Blue), 30000), "the view shows " + d.Seen(middle));
             }
         }
 

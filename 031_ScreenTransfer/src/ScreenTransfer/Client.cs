@@ -23,6 +23,7 @@ namespace ScreenTransfer
         private const int InputCommandBase = 3;         // input event types from this value on are commands
         private const int InputCommandLostFocus = 1;    // command offset of the lost focus command
 
+        private double mParity;
         private long mSleepTime;
         private Stopwatch mTimer;
         private ScreenDataReceiver mDataReceiver;
@@ -78,6 +79,7 @@ namespace ScreenTransfer
             uint wantedResolution = TimerNative.SetMinimumPeriod();
             LoggerClient.Log.LogInformation(LC.Screen_Client, "Set minimum sleep time to " + wantedResolution);
 
+            mParity = aParity;
             mEncoding = new RSEncoding(Common.MaxPacketsPerEncoding, aParity);
             mDataReceiver = new ScreenDataReceiver(aParity);
             mDataReceiver.DataReceived += new ScreenDataReceiver.OnDataReceived(DecodeData);
@@ -293,6 +295,15 @@ namespace ScreenTransfer
             {
                 LoggerClient.Log.LogInformation(LC.Screen_Client, "Data socket exists, break from initialize");
                 return;
+            }
+
+            if (mDataReceiver == null)
+            {
+                // a closed client gets a new receiver
+                mDataReceiver = new ScreenDataReceiver(mParity);
+                mDataReceiver.DataReceived += new ScreenDataReceiver.OnDataReceived(DecodeData);
+                mDataReceiver.DataCorrupted += new ScreenDataReceiver.OnDataCorrupted(mDataReceiver_DataCorrupted);
+                mDataReceiver.DataStreamActivated += new ScreenDataReceiver.OnDataStreamActivate(mDataReceiver_DataStreamActivated);
             }
            
             mSize = new Size(0, 0);
