@@ -12,6 +12,7 @@ namespace Tools.ScreenTool
         private const int ENUM_CURRENT_SETTINGS = -1;
         private const int DISP_CHANGE_SUCCESSFUL = 0;
         private object accelerationLevelObject;
+        private bool accelerationLevelSaved;
         private string keyName;
 
         public HardwareAccelerator()
@@ -70,10 +71,11 @@ namespace Tools.ScreenTool
             RegistryKey keyName = Registry.LocalMachine.OpenSubKey(this.keyName, true);
             if (keyName != null)
             {
-                if (!isReset)
+                if (!isReset && !this.accelerationLevelSaved)
                 {
                     this.accelerationLevelObject = keyName.GetValue("Acceleration.Level");
                 }
+                this.accelerationLevelSaved = !isReset;
                 if (accelerationLevel == null)
                 {
                     keyName.DeleteValue("Acceleration.Level");
