@@ -40,6 +40,18 @@ namespace Player.Tests
 			double[] recaps = (double[])call[3];
 			Assert.InRange(recaps[0], 1090, 1110);
 			Assert.Equal(0, recaps[1]);
+
+			// A window past the track's end captures nothing: the graph thread still ends, with no levels.
+			info.iSeekPos = 2000;
+			info.iPeriod = 500;
+			calls.Clear();
+			helper = new CDxShHelper(ref info, track, 8, delegate(TError e, short id, short[] data, double[] recaps2, TAnnotationGraphInfo gi) { calls.Add(new object[] { e, id, data, recaps2 }); });
+			graph = new Thread(helper.ThreadGraph) { IsBackground = true };
+			graph.Start();
+			Assert.True(graph.Join(10000));
+			call = Assert.Single(calls);
+			Assert.Equal(TError.ENoError, call[0]);
+			Assert.Null(call[2]);
 		}
 
 		[Fact]

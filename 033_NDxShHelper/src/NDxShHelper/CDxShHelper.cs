@@ -728,8 +728,8 @@ namespace NDxShHelper
 								// nonzero result stops and aborts the graph and leaves the loop.
 								// After completion the filter's total size is read and, since
 								// writLen stays 0, the whole buffer is copied: curLen 48000 yields
-								// 48000 shorts. An empty buffer keeps runthisloop at 1 and waits
-								// again.
+								// 48000 shorts. An empty buffer copies nothing; either way the
+								// loop waits only once.
 								while(runthisloop!=0 && len==0)
 								{
 									hr =this.iEvent.WaitForCompletion(-1,ref eventcode);
@@ -757,9 +757,9 @@ namespace NDxShHelper
 										this.iGraphDataObject.ReadData(ref this.m_pData,readLen);
 										this.iGraphDataObject.GetData(ref result);
 										System.Runtime.InteropServices.Marshal.Copy(result,this.m_pData,0,(int)readLen);
-										runthisloop=0;
 
 									}
+									runthisloop=0;
 								}
 								// Runs even when the wait loop broke early; GetWavHead returns at
 								// once when m_pData is null.
