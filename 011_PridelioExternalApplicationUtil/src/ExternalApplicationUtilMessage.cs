@@ -150,6 +150,7 @@ namespace Pridelio.ExternalApplicationUtil
         {
             ExternalApplicationUtilMessage returnMessage = null;
             System.Runtime.Serialization.Formatters.Binary.BinaryFormatter serializer = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            serializer.Binder = new MessageBinder();
             System.IO.MemoryStream mem = new System.IO.MemoryStream(bytes);
 
             try
@@ -189,6 +190,26 @@ namespace Pridelio.ExternalApplicationUtil
             }
 
             return msgWithHeader;
+        }
+
+        /// <summary>
+        /// Admits only the types a message holds: the message itself and the strings
+        /// that both sides put in Classroom and Destination
+        /// </summary>
+        private sealed class MessageBinder : System.Runtime.Serialization.SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                foreach (Type type in new Type[] { typeof(ExternalApplicationUtilMessage), typeof(string) })
+                {
+                    if (type.FullName == typeName && type.Assembly.GetName().Name == new System.Reflection.AssemblyName(assemblyName).Name)
+                    {
+                        return type;
+                    }
+                }
+
+                throw new System.Runtime.Serialization.SerializationException("Unexpected type in message: " + typeName);
+            }
         }
 
         #endregion // Methods

@@ -99,6 +99,9 @@ namespace Multimedia.Tests
 				Assert.Equal(2, fromApp[0]);
 				byte[] wire = (byte[])fromApp[1];
 				Assert.Equal(new byte[] { 9 }, ExternalApplicationUtilMessage.ParseMessage(ref wire).Payload);
+				// A message carries strings as its classroom and destination, no other objects.
+				byte[] other = new ExternalApplicationUtilMessage { Classroom = new Hashtable(), Destination = "lesson", Payload = new byte[] { 9 } }.GetBytes();
+				Assert.Throws<ApplicationException>(() => ExternalApplicationUtilMessage.ParseMessage(ref other));
 			}
 			finally
 			{

@@ -36,6 +36,10 @@ public class BrowserToolTests
                 { EvbeVelDefs.SYNEVEL_BROWSER_PROP_SHOW_TOOLBAR, EvbeVelDefs.SYNEVEL_BROWSER_VALUE_DONT_SHOW_TBAR } });
             WaitFor(() => browser.Url != null && browser.Strict && !browser.ToolbarVisible);
             Assert.Equal("http://127.0.0.1/lesson.html", browser.Receiver.GetFrameList().GetFrameURL(0));
+            // Data that is neither the client's table nor its command list is not read.
+            MemoryStream other = new MemoryStream();
+            new BinaryFormatter().Serialize(other, new Queue());
+            Assert.Throws<System.Runtime.Serialization.SerializationException>(() => browser.Receiver.ReceiveMessage(other.ToArray(), (int)other.Length, (int)ExtUtilConnectionCommons.MessageId.Data, "room", "lesson"));
 
             MemoryStream commands = new MemoryStream();
             new BinaryFormatter().Serialize(commands, new ArrayList {
