@@ -162,6 +162,32 @@ namespace Multimedia.Tests
 		}
 
 		[Fact]
+		public void AFileSentOutsideAnyShareArrivesByItsNameAloneForTheStudentToPlace()
+		{
+			using (var room = new Classroom())
+			{
+				var tutor = room.Join("tutor");
+				var student = room.Join("student");
+				string notes = tutor.File("notes.txt", "the tutor's notes");
+				student.OnTransfer = t => t.Continue();
+				// A sender that names the file by its whole path.
+				var packet = new RawPacket();
+				packet.Add(new RawPacket.Property(2, 0));
+				packet.Add(new RawPacket.Property(0, 1));
+				packet.Add(new RawPacket.Property(5, (int)FileTransferType.Send));
+				packet.Add(new RawPacket.Property(4, notes));
+				packet.Add(new RawPacket.Property(6, 17));
+				packet.Add(new RawPacket.Property(14, "127.0.0.1"));
+
+				student.Files.PassData(Classroom.Room, Classroom.Session, "tutor", packet.Data);
+
+				Assert.Equal("notes.txt", ((IFileTransfer)student.Next("start")[1]).Filename);
+				Assert.Equal(FileTransferError.StreamNotSet, ((IFileTransfer)student.Next("ended")[1]).Error);
+				Assert.Equal("the tutor's notes", File.ReadAllText(notes));
+			}
+		}
+
+		[Fact]
 		public void TheTrackerReportsTheGapsBetweenOverlappingPiecesInAWindow()
 		{
 			var tracker = new TransferTracker(100);

@@ -173,6 +173,9 @@ namespace App.FileTransfer {
                         } else {
                             path = "";
                         }
+                        if (path.Equals("")) {
+                            fileName = SerializationHelper.GetFileName(fileName);
+                        }
                         transfer = FileTransfer2.CreateReceiveTransfer(this, a_Classroom, a_Dest, a_Sender, path + fileName, fileSize, remoteId);
                         transfer.Hash = hash;
                         transfer.SetTag(tag);
