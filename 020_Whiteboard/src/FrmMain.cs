@@ -3409,6 +3409,7 @@ namespace Whiteboard
 					using (Stream _sFile = new FileStream(openFileDialog.FileName, FileMode.Open, FileAccess.Read))
 					{
 						IFormatter _iFmt = new BinaryFormatter();
+						_iFmt.Binder = new GraphBinder();
 						SerializationEventArgs _sea = new SerializationEventArgs(_iFmt, _sFile, openFileDialog.FileName);
 						try
 						{

@@ -715,6 +715,7 @@ namespace Whiteboard
 			try
 			{
 				BinaryFormatter formatter = new BinaryFormatter();
+				formatter.Binder = new GraphBinder();
 
 				object scrap = (object)formatter.Deserialize(objMemoryStream);
 

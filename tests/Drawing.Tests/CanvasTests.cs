@@ -6,6 +6,7 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using DrawControl;
+using WhiteboardClientGUI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -152,7 +153,7 @@ public class CanvasTests
                 new BinaryFormatter().Serialize(stream, canvas.GraphList);
             GraphList opened;
             using (Stream stream = new FileStream(file, FileMode.Open))
-                opened = (GraphList)new BinaryFormatter().Deserialize(stream);
+                opened = (GraphList)new BinaryFormatter { Binder = new GraphBinder() }.Deserialize(stream);
 
             Assert.Equal(canvas.GraphList.Count, opened.Count);
             for (int i = 0; i < opened.Count; i++)
@@ -166,6 +167,12 @@ public class CanvasTests
 
             canvas.GraphList = opened;
             Assert.True(TestCanvas.Inked(canvas.Picture(), 55, 20));   // top of the ellipse
+
+            // a file holding anything but a drawing is not read
+            using (Stream stream = new FileStream(file, FileMode.Create))
+                new BinaryFormatter().Serialize(stream, new Hashtable());
+            using (Stream stream = new FileStream(file, FileMode.Open))
+                Assert.Throws<SerializationException>(() => new BinaryFormatter { Binder = new GraphBinder() }.Deserialize(stream));
         }
         finally { canvas.Host.Dispose(); File.Delete(file); }
     }

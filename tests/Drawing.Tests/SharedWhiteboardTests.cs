@@ -1,8 +1,11 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.IO;
 using System.Runtime.InteropServices;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.Windows.Forms;
 using DrawControl;
@@ -114,6 +117,12 @@ public class SharedWhiteboardTests
             RoomOwner.WaitFor(() => atB.GraphList.Count == 1);
             Assert.IsType<GraphPicture>(atB.GraphList[0]);
             Assert.Equal(atA.GraphList[0].Stamp, atB.GraphList[0].Stamp);
+
+            // a message holding anything but whiteboard data is refused
+            MemoryStream message = new MemoryStream();
+            new BinaryFormatter().Serialize(message, new Hashtable());
+            LZO lzo = new LZO();
+            Assert.Equal(-1L, b.Client.DataReceived("Classroom1", "Session1", "a", lzo.Compress(message.ToArray())));
 
             // a picture too large for one message goes in parts (noise does not compress)
             Bitmap noise = new Bitmap(1000, 1000, PixelFormat.Format24bppRgb);
