@@ -25,10 +25,10 @@ namespace Whiteboard {
     private static extern int _lzo_init3();
 
     [DllImport("lzo.dll", EntryPoint = "lzo_version_string")]
-    private static extern string lzo_version_string();
+    private static extern IntPtr lzo_version_string();
 
     [DllImport("lzo.dll", EntryPoint = "lzo_version_date")]
-    private static extern string lzo_version_date();
+    private static extern IntPtr lzo_version_date();
 
     [DllImport("lzo.dll", EntryPoint = "lzo1x_1_compress")]
     private static extern int lzo1x_1_compress(byte[] src, IntPtr src_len, byte[] dst, ref IntPtr dst_len, byte[] wrkmem);
@@ -92,11 +92,11 @@ namespace Whiteboard {
     }
 
     public string Version {
-      get { return lzo_version_string(); }
+      get { return Marshal.PtrToStringAnsi(lzo_version_string()); }
     }
 
     public string VersionDate {
-      get { return lzo_version_date(); }
+      get { return Marshal.PtrToStringAnsi(lzo_version_date()); }
     }
 
     public byte[] CompressedData {

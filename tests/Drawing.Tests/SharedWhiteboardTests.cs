@@ -122,6 +122,7 @@ public class SharedWhiteboardTests
             MemoryStream message = new MemoryStream();
             new BinaryFormatter().Serialize(message, new Hashtable());
             LZO lzo = new LZO();
+            Assert.StartsWith("2.", lzo.Version);
             Assert.Equal(-1L, b.Client.DataReceived("Classroom1", "Session1", "a", lzo.Compress(message.ToArray())));
 
             // a picture too large for one message goes in parts (noise does not compress)
