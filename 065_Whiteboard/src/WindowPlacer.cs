@@ -155,8 +155,7 @@ namespace Whiteboard {
         if (RegKey != null) {
           Key = RegKey.OpenSubKey("SOFTWARE\\Pridelio\\Shared Components\\Whiteboard", false);
 
-          // If the subkey is missing, -1 is returned, yet SetWindowPlacement still runs with a
-          // structure that is all zero except length.
+          // If the subkey is missing, -1 is returned and the window is left as it is.
           if (Key != null) {
             // A missing value makes GetValue return null, and ToString then throws. The catch
             // returns -1, and the window is left unchanged.
@@ -207,7 +206,8 @@ namespace Whiteboard {
           wp.normalPosition.Bottom = 725;
         }
 
-        SetWindowPlacement(Handle, ref wp);
+        if (retVal == 0)
+          SetWindowPlacement(Handle, ref wp);
       } catch (Exception) {
         retVal = -1;
       } finally {
