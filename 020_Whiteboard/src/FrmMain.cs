@@ -2907,13 +2907,13 @@ namespace Whiteboard
 			MenuItem tpMI = (MenuItem)sender;
 			if(!canvas.IsRightMouseDown)
 			{
-				canvas.SetFontSize(tpMI.Index+9, true);
+				canvas.SetFontSize(tpMI.Index*2+8, true);
 				clearAllFontSizes();
 				tpMI.Checked = true;
 			}
 			else
 			{
-				canvas.SetFontSize(tpMI.Index+9, false);
+				canvas.SetFontSize(tpMI.Index*2+8, false);
 			}
 			resetMenuItemRightMouseButton();
 		}

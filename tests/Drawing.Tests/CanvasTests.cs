@@ -2,10 +2,12 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using DrawControl;
+using Whiteboard;
 using WhiteboardClientGUI;
 using Xunit;
 
@@ -133,6 +135,25 @@ public class CanvasTests
             Assert.Equal(new Point(370, 110), TestCanvas.Saved(line, "End0"));
         }
         finally { canvas.Host.Dispose(); }
+    }
+
+    [Fact]
+    public void TheSizeMenuSetsTheSizeItShows()
+    {
+        FrmMain whiteboard = new FrmMain();
+        TestCanvas canvas = null;
+        try
+        {
+            whiteboard.Show();
+            Application.DoEvents();
+            ((MenuItem)typeof(FrmMain).GetField("menuItemTextSize16", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(whiteboard)).PerformClick();
+
+            canvas = new TestCanvas();
+            canvas.SetActiveUtil(Canvas.UtilType.Text); canvas.Drag(20, 20, 120, 60);
+            canvas.SetActiveUtil(Canvas.UtilType.Selection);
+            Assert.Equal(16F, TestCanvas.Saved(canvas.GraphList[0], "FontSize0"));
+        }
+        finally { whiteboard.Dispose(); if (canvas != null) canvas.Host.Dispose(); }
     }
 
     [Fact]
