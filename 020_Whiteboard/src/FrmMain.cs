@@ -2346,7 +2346,7 @@ namespace Whiteboard
 						break;
 
 					case DialogResult.Yes:
-						SaveLoad(SaveLoadEnum.Save);
+						goOn = SaveLoad(SaveLoadEnum.Save);
 						break;
 
 					case DialogResult.No:
@@ -2391,7 +2391,7 @@ namespace Whiteboard
 						break;
 
 					case DialogResult.Yes:
-						SaveLoad(SaveLoadEnum.Save);
+						goOn = SaveLoad(SaveLoadEnum.Save);
 						break;
 
 					case DialogResult.No:

@@ -157,6 +157,35 @@ public class CanvasTests
     }
 
     [Fact]
+    public void NewKeepsTheDrawingWhenItsSaveIsCancelled()
+    {
+        FrmMain whiteboard = new FrmMain();
+        Timer answer = new Timer { Interval = 300 };
+        try
+        {
+            whiteboard.Show();
+            Application.DoEvents();
+            Canvas canvas = RoomOwner.FindCanvas(whiteboard);
+            canvas.SetPictureImage(new Bitmap(8, 8), 10, 10);
+            canvas.UndoStatus = true;
+
+            // Yes on the prompt to save the changes, then Cancel in the save dialog
+            DialogResult[] answers = { DialogResult.Yes, DialogResult.Cancel };
+            int answered = 0;
+            answer.Tick += delegate
+            {
+                foreach (Form form in Application.OpenForms)
+                    if (form.Modal && answered < answers.Length) { form.DialogResult = answers[answered++]; break; }
+            };
+            answer.Start();
+            ((MenuItem)typeof(FrmMain).GetField("MenuNew", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(whiteboard)).PerformClick();
+            Assert.Equal(2, answered);
+            Assert.Equal(1, canvas.GraphList.Count);
+        }
+        finally { answer.Dispose(); whiteboard.Dispose(); }
+    }
+
+    [Fact]
     public void ASavedBoardOpensWithTheSameShapes()
     {
         TestCanvas canvas = new TestCanvas();
