@@ -122,26 +122,25 @@ namespace PlayerUI.Tests
 			player.ShowAnnotations = true;
 			Assert.True(imageWindow.Visible);
 
+			Form Video(short id, string name, TAVQTrackType trackType)
+			{
+				var form = new Form { StartPosition = FormStartPosition.Manual };
+				var box = new PictureBox();
+				form.Controls.Add(box);
+				TAnnotation clip = Annotation(TAnnotationType.EAnnotationTypeVideo, id, name, "");
+				clip.iAVQTrackType = trackType;
+				clip.iForm = form;
+				clip.iOwner = box;
+				Call(TAnnotationCallType.ECreated, clip);
+				return form;
+			}
+
 			player.ProgramTrackVideoLocation = new Point(40, 30);
-			var video = new Form { StartPosition = FormStartPosition.Manual };
-			var box = new PictureBox();
-			video.Controls.Add(box);
-			TAnnotation clip = Annotation(TAnnotationType.EAnnotationTypeVideo, 5, "clip.avi", "");
-			clip.iAVQTrackType = TAVQTrackType.EAVQTrackTypeVideo;
-			clip.iForm = video;
-			clip.iOwner = box;
-			Call(TAnnotationCallType.ECreated, clip);
+			Form video = Video(5, "clip.avi", TAVQTrackType.EAVQTrackTypeVideo);
 			Assert.Equal(new Point(40, 30), video.Location);
 
 			// A stream video beside it: placing and sizing the stream leaves the lesson's video where it is.
-			var streamVideo = new Form { StartPosition = FormStartPosition.Manual };
-			var streamBox = new PictureBox();
-			streamVideo.Controls.Add(streamBox);
-			TAnnotation stream = Annotation(TAnnotationType.EAnnotationTypeVideo, 6, "stream", "");
-			stream.iAVQTrackType = TAVQTrackType.EAVQTrackTypeStreamVideo;
-			stream.iForm = streamVideo;
-			stream.iOwner = streamBox;
-			Call(TAnnotationCallType.ECreated, stream);
+			Form streamVideo = Video(6, "stream", TAVQTrackType.EAVQTrackTypeStreamVideo);
 			Size videoSize = video.Size;
 			player.StreamVideoLocation = new Point(300, 200);
 			player.VideoStreamWidth = 480;
