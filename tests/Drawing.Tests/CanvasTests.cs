@@ -169,13 +169,13 @@ public class CanvasTests
             canvas.SetPictureImage(new Bitmap(8, 8), 10, 10);
             canvas.UndoStatus = true;
 
-            // Yes on the prompt to save the changes, then Cancel in the save dialog
+            // Yes on the prompt to save the changes, then Cancel in the save dialog (other tests' boards may still be open)
             DialogResult[] answers = { DialogResult.Yes, DialogResult.Cancel };
             int answered = 0;
             answer.Tick += delegate
             {
                 foreach (Form form in Application.OpenForms)
-                    if (form.Modal && answered < answers.Length) { form.DialogResult = answers[answered++]; break; }
+                    if (form.Modal && !(form is FrmMain) && answered < answers.Length) { form.DialogResult = answers[answered++]; break; }
             };
             answer.Start();
             ((MenuItem)typeof(FrmMain).GetField("MenuNew", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(whiteboard)).PerformClick();
