@@ -56,11 +56,11 @@ public class ClassroomDrawingTests
     {
         using (TestClassroom c = new TestClassroom(29200, etUtilType.SYNEVEL_UTIL_MARKER, etUtilType.SYNEVEL_UTIL_WHITEBOARD))
         {
-            int before = RoomOwner.OpenWhiteboards().Count;
+            List<Form> before = RoomOwner.OpenWhiteboards();
             Canvas board = NextWhiteboard(() => c.Tutor.WhiteboardOperations.Join(c.TutorRoom, c.TutorRoom));
             c.Tutor.WhiteboardOperations.Join(c.TutorRoom, c.TutorRoom);
             System.Threading.Thread.Sleep(3000);
-            Assert.Equal(before + 1, RoomOwner.OpenWhiteboards().Count);
+            Assert.Single(RoomOwner.OpenWhiteboards().FindAll(f => !before.Contains(f)));   // boards of earlier tests may still be closing
 
             Form window = (Form)board.Invoke((Func<Form>)board.FindForm);
             window.Invoke((MethodInvoker)window.Close);
