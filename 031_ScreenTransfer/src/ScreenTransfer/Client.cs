@@ -81,10 +81,7 @@ namespace ScreenTransfer
 
             mParity = aParity;
             mEncoding = new RSEncoding(Common.MaxPacketsPerEncoding, aParity);
-            mDataReceiver = new ScreenDataReceiver(aParity);
-            mDataReceiver.DataReceived += new ScreenDataReceiver.OnDataReceived(DecodeData);
-            mDataReceiver.DataCorrupted += new ScreenDataReceiver.OnDataCorrupted(mDataReceiver_DataCorrupted);
-            mDataReceiver.DataStreamActivated += new ScreenDataReceiver.OnDataStreamActivate(mDataReceiver_DataStreamActivated);  
+            CreateDataReceiver();
             mSync = new AutoResetEvent(false);
             
             mScreenUpdateThread = null;
@@ -286,6 +283,14 @@ namespace ScreenTransfer
             mScreen = null;
         }
 
+        private void CreateDataReceiver()
+        {
+            mDataReceiver = new ScreenDataReceiver(mParity);
+            mDataReceiver.DataReceived += new ScreenDataReceiver.OnDataReceived(DecodeData);
+            mDataReceiver.DataCorrupted += new ScreenDataReceiver.OnDataCorrupted(mDataReceiver_DataCorrupted);
+            mDataReceiver.DataStreamActivated += new ScreenDataReceiver.OnDataStreamActivate(mDataReceiver_DataStreamActivated);
+        }
+
         private void Start2(string aIp, string aSenderIp, bool aMulticast, Dictionary<short, string> aProperties)
         {
             LoggerClient.Log.LogInformation(LC.Screen_Client, "Initializing start");
@@ -300,10 +305,7 @@ namespace ScreenTransfer
             if (mDataReceiver == null)
             {
                 // a closed client gets a new receiver
-                mDataReceiver = new ScreenDataReceiver(mParity);
-                mDataReceiver.DataReceived += new ScreenDataReceiver.OnDataReceived(DecodeData);
-                mDataReceiver.DataCorrupted += new ScreenDataReceiver.OnDataCorrupted(mDataReceiver_DataCorrupted);
-                mDataReceiver.DataStreamActivated += new ScreenDataReceiver.OnDataStreamActivate(mDataReceiver_DataStreamActivated);
+                CreateDataReceiver();
             }
            
             mSize = new Size(0, 0);
