@@ -150,7 +150,7 @@ namespace Pridelio.ExternalApplicationUtil
         {
             ExternalApplicationUtilMessage returnMessage = null;
             System.Runtime.Serialization.Formatters.Binary.BinaryFormatter serializer = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-            serializer.Binder = new MessageBinder();
+            serializer.Binder = new MessageBinder(typeof(ExternalApplicationUtilMessage), typeof(string));
             System.IO.MemoryStream mem = new System.IO.MemoryStream(bytes);
 
             try
@@ -193,14 +193,21 @@ namespace Pridelio.ExternalApplicationUtil
         }
 
         /// <summary>
-        /// Admits only the types a message holds: the message itself and the strings
-        /// that both sides put in Classroom and Destination
+        /// Admits only the types given: for a message, the message itself and the strings that
+        /// both sides put in Classroom and Destination
         /// </summary>
-        private sealed class MessageBinder : System.Runtime.Serialization.SerializationBinder
+        public sealed class MessageBinder : System.Runtime.Serialization.SerializationBinder
         {
+            private readonly Type[] types;
+
+            public MessageBinder(params Type[] types)
+            {
+                this.types = types;
+            }
+
             public override Type BindToType(string assemblyName, string typeName)
             {
-                foreach (Type type in new Type[] { typeof(ExternalApplicationUtilMessage), typeof(string) })
+                foreach (Type type in types)
                 {
                     if (type.FullName == typeName && type.Assembly.GetName().Name == new System.Reflection.AssemblyName(assemblyName).Name)
                     {

@@ -257,7 +257,8 @@ namespace Receiver
 			{
 				return;
 			}
-			object oData = new BinaryFormatter { Binder = new PayloadBinder() }.Deserialize(new MemoryStream(bData, 0, length));
+			// The client sends only the properties' table and the command list, of strings.
+			object oData = new BinaryFormatter { Binder = new ExternalApplicationUtilMessage.MessageBinder(typeof(Hashtable), typeof(ArrayList), typeof(string)) }.Deserialize(new MemoryStream(bData, 0, length));
 			if(msgid == (int)ExtUtilConnectionCommons.MessageId.Properties)
 			{
 				// Properties: the browser settings that the client sets (name to value).
@@ -312,22 +313,6 @@ namespace Receiver
 		public bool GetSettingsRefreshed()
 		{
 			return m_bSettingsRefreshed;
-		}
-
-		// Admits only what the client sends: the properties' table and the command list, of strings.
-		private sealed class PayloadBinder : System.Runtime.Serialization.SerializationBinder
-		{
-			public override Type BindToType(string assemblyName, string typeName)
-			{
-				foreach(Type type in new Type[] { typeof(Hashtable), typeof(ArrayList), typeof(string) })
-				{
-					if(type.FullName == typeName && type.Assembly.GetName().Name == new System.Reflection.AssemblyName(assemblyName).Name)
-					{
-						return type;
-					}
-				}
-				throw new System.Runtime.Serialization.SerializationException("Unexpected type in browser data: " + typeName);
-			}
 		}
 	}
 }
