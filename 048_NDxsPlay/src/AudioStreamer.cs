@@ -384,6 +384,10 @@ namespace NDxsPlay
 			
 
 				m_retVal = FindFilter(NDxNet.FilterCategory.LegacyAmFilterCategory, "PRIDELIO StreamDataPridelio", out m_StreamPridelio);
+				if (m_StreamPridelio == null)
+				{
+					throw new NotImplementedException("PRIDELIO StreamDataPridelio");
+				}
 				m_retVal = m_graphBuilder.AddFilter(m_StreamPridelio, null);
 
 				iPridelio = (IStreamDataPridelio)m_StreamPridelio;

@@ -84,5 +84,11 @@ namespace Player.Tests
 			Assert.InRange(MediaFolder.Milliseconds(joined), 1248, 1250);
 			helper.Dispose();
 		}
+
+		[Fact]
+		public void AStreamWithoutItsStreamFilterIsRefusedWhenItOpens()
+		{
+			Assert.Throws<System.NotImplementedException>(() => new NDxsPlay.AudioStreamer(media.Tones("stream.wav", 22050, 1, 500, 8000)));
+		}
 	}
 }
