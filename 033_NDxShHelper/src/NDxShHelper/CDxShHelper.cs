@@ -2438,8 +2438,8 @@ namespace NDxShHelper
                 iGraphBuilder = null;
                 try
                 {
-                    // A failed copy is only reported: the method still returns ENoError, and the
-                    // finally block deletes the temporary file.
+                    // A failed copy is reported and returns EFileErrorTempDir; the finally block
+                    // still deletes the temporary file.
                     File.Copy(tmpfilename, outfile, true);
                 }
                 catch (Exception e)
@@ -2448,6 +2448,7 @@ namespace NDxShHelper
                     iECallback(TEventCallback.EMessage);
                     iStCallback(TProperty.EMessage, e.Message);
                     iECallback(TEventCallback.EMessage);
+                    return TError.EFileErrorTempDir;
                 }
                 return TError.ENoError;
             }
