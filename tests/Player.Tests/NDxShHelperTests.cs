@@ -74,6 +74,12 @@ namespace Player.Tests
 				Assert.Equal(2, reader.Channels);
 				Assert.Equal(1000, reader.Length * 1000 / reader.BytesPerSecond);
 			}
+			// A track already in the format is cut to the window too.
+			helper.SetFormat(22050, 1, 16);
+			string window = helper.OutPutWav(ref annotation, ref error);
+			Assert.Equal(TError.ENoError, error);
+			Assert.Equal(1000, MediaFolder.Milliseconds(window));
+			helper.SetFormat(44100, 2, 16);
 
 			string silence = helper.SilenceWavFile(250);
 			string joined = Path.Combine(media.Folder, "joined.wav");

@@ -2872,9 +2872,9 @@ namespace NDxShHelper
 			string outfile=Path.Combine(this.iTempPath,this.iVFilterName+System.Convert.ToString(System.Diagnostics.Process.GetCurrentProcess().Id)+iCounter+".wav");
 			iCounter++;
 			// A .wav input whose header matches iFormat in channels, rate and bits is copied
-			// whole, and the window is ignored. Offsets 22, 24 and 34 assume the fmt chunk starts
-			// right after the 12-byte RIFF header. A mismatch falls through to the graph, and a
-			// read failure returns EWavFormatNotSupported.
+			// whole when the window is the whole file (a period of 0 or -1). Offsets 22, 24 and 34
+			// assume the fmt chunk starts right after the 12-byte RIFF header. A mismatch falls
+			// through to the graph, and a read failure returns EWavFormatNotSupported.
 			if(aAnnotation.iFilename.ToLower().EndsWith(".wav"))
             {
 				FileStream fs;
@@ -2891,7 +2891,7 @@ namespace NDxShHelper
 					int aSamplesPerSec=br.ReadInt32(); //for WaveFormatEx
 					br.Close();
 					fs.Close();
-					if(aSamplesPerSec==iFormat.SamplesPerSecond && aBitsPerSample==iFormat.BitsPerSample && channels==iFormat.Channels)
+					if(aSamplesPerSec==iFormat.SamplesPerSecond && aBitsPerSample==iFormat.BitsPerSample && channels==iFormat.Channels && (aAnnotation.iPeriod==0 || aAnnotation.iPeriod==-1))
 					{
 						File.Copy(aAnnotation.iFilename,outfile,true);
 						return outfile;
