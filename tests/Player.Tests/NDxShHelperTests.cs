@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using NCommon;
 using NDxShHelper;
@@ -52,6 +53,22 @@ namespace Player.Tests
 			call = Assert.Single(calls);
 			Assert.Equal(TError.ENoError, call[0]);
 			Assert.Null(call[2]);
+
+			// More than 1000 pauses in a segment are all found.
+			int[] stretches = new int[4 * 1100];
+			for (int i = 0; i < stretches.Length; i += 4)
+			{
+				stretches[i] = 20; stretches[i + 2] = 20; stretches[i + 3] = 12000;
+			}
+			track = media.Tones("pauses.wav", 8000, 1, stretches);
+			info.iSeekPos = 0;
+			info.iPeriod = 44000;
+			calls.Clear();
+			helper = new CDxShHelper(ref info, track, 9, delegate(TError e, short id, short[] data, double[] recaps3, TAnnotationGraphInfo gi) { calls.Add(new object[] { e, id, data, recaps3 }); });
+			helper.SetSilenceinMs(5);
+			helper.ThreadGraph();
+			call = Assert.Single(calls);
+			Assert.InRange(((double[])call[3]).Count(pause => pause > 0), 1090, 1100);
 		}
 
 		[Fact]

@@ -1070,7 +1070,7 @@ namespace NDxShHelper
 		private void GetWavHead(long astart,long aLen)
 		{
 			// A new 1000-slot array replaces the previous results through the recaps property; r
-			// indexes it directly.
+			// indexes it, and it grows by another 1000 slots when it is full.
 			recaps=new double[1000];
 			double ms=0;
 			double aMS;
@@ -1100,6 +1100,8 @@ namespace NDxShHelper
                 // samples is exactly 400 and is not recorded.
                 if (ms > iSilence)
                 {
+					if (r == iRecaps.Length)
+						Array.Resize(ref iRecaps, r + 1000);
 					iRecaps[r] = i * mspersample;
 					r++;
 					ms = 0;
