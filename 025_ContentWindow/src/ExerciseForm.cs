@@ -480,7 +480,7 @@ namespace ContentWindow
                 foreach (string style in allStyles)
                 {
                     string[] singleStyle = style.Split(new char[] { ':' });
-                    if (singleStyle[0].ToLowerInvariant() != "background-image")
+                    if (singleStyle[0].Trim().ToLowerInvariant() != "background-image")
                         continue;
                     string definition = "";
                     for (int i = 1; i < singleStyle.Length; i++)
@@ -590,7 +590,7 @@ namespace ContentWindow
                     string definition = "";
                     for (int i = 1; i < singleStyle.Length; i++)
                         definition = definition + ":" + singleStyle[i];
-                    if (singleStyle[0].ToLowerInvariant() != "background-image")
+                    if (singleStyle[0].Trim().ToLowerInvariant() != "background-image")
                         element.Style = element.Style + ";" + singleStyle[0] + " " + definition;
                     else
                         element.Style = element.Style + ";" + singleStyle[0] + ": url(" + url+")";

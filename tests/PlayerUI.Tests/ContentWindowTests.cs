@@ -41,6 +41,9 @@ namespace PlayerUI.Tests
 			// A content file without a page opens as an empty page.
 			File.WriteAllText(content, "<PridelioContent><Images /></PridelioContent>");
 			window.OpenContent(content);
+
+			// A background image after another declaration of the style is found, to be saved and restored.
+			Assert.Equal("pic.png", typeof(ExerciseForm).GetMethod("getStyleSource", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(window, new object[] { "color: red; background-image: url(pic.png)" }));
 			window.bClosing = true;
 			window.Close();
 		}
