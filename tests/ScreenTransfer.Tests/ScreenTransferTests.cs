@@ -39,6 +39,19 @@ namespace ScreenTransfer.Tests
             List<byte[]> packets = Schedule(blocks);
             packets.Reverse();
             Assert.Equal(blocks, Recover(packets));
+
+            // a set that lost too many packets is dropped when a later set is recovered
+            Type type = typeof(Client).Assembly.GetType("BitmapOps.FecDecoder");
+            object decoder = Activator.CreateInstance(type, 0.5f);
+            packets = Schedule(blocks);
+            type.GetMethod("AddPacket").Invoke(decoder, new object[] { packets[0] });
+            foreach (byte[] packet in Schedule(blocks))
+            {
+                BitConverter.GetBytes(1L).CopyTo(packet, 0);   // the next set
+                type.GetMethod("AddPacket").Invoke(decoder, new object[] { packet });
+            }
+            Assert.Equal(blocks, (byte[][])type.GetMethod("RecoverPackets").Invoke(decoder, null));
+            Assert.Equal(0, ((IDictionary)type.GetField("m_datas", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(decoder)).Count);
         }
 
         /// <summary>The packets that the packet scheduler makes of the blocks, serialized.</summary>

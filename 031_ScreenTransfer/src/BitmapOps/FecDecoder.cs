@@ -44,7 +44,9 @@ namespace BitmapOps
 						result[i] = pack[i].PacketData;
 					}
 
-					// Free memory
+					// Free memory: this set and the older ones, which were left incomplete
+					while (m_datas.Keys[0] != timestamp)
+						m_datas.RemoveAt(0);
 					m_datas.Remove(timestamp);
 
 					return result;
