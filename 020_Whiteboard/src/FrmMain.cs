@@ -3367,10 +3367,7 @@ namespace Whiteboard
 					{
 						changetext(this.Text.Substring(0, pos));
 					}
-					else
-					{
-						Thread.Sleep(1000);
-					}
+					Thread.Sleep(1000);
 				}
 			}
 			catch(ThreadAbortException){}

@@ -186,6 +186,23 @@ public class CanvasTests
     }
 
     [Fact]
+    public void ATitleWithTheFileNameShowsItsNameAndLeavesTheWhiteboardIdle()
+    {
+        FrmMain whiteboard = new FrmMain();
+        try
+        {
+            whiteboard.Text = "Whiteboard - lesson.swb";
+            whiteboard.Show();
+            TimeSpan used = System.Diagnostics.Process.GetCurrentProcess().TotalProcessorTime;
+            for (DateTime end = DateTime.Now.AddSeconds(2); DateTime.Now < end; System.Threading.Thread.Sleep(20))
+                Application.DoEvents();
+            Assert.InRange(System.Diagnostics.Process.GetCurrentProcess().TotalProcessorTime - used, TimeSpan.Zero, TimeSpan.FromSeconds(1));
+            Assert.Equal("Whiteboard", ((Label)typeof(FrmMain).GetField("labelTitel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(whiteboard)).Text);
+        }
+        finally { whiteboard.Dispose(); }
+    }
+
+    [Fact]
     public void ASavedBoardOpensWithTheSameShapes()
     {
         TestCanvas canvas = new TestCanvas();
