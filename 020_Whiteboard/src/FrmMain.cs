@@ -1599,7 +1599,7 @@ namespace Whiteboard
 			}
 			this.isRequestingClose = true;
 			LockForm = false;
-			if(canvas.Connected)
+			if(canvas != null && canvas.Connected)
 			{
 				Client_Disconnected();
 			}
