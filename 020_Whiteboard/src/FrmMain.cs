@@ -2401,9 +2401,8 @@ namespace Whiteboard
 						break;
 				}
 			}
-			if (goOn)
+			if (goOn && loadFile())
 			{
-				loadFile();
 				canvas.SendAll(); // send to clients
 				canvas.UndoStatus = false;
 				canvas.ReceivedStatus = false;
@@ -3393,14 +3392,14 @@ namespace Whiteboard
 		/// <summary>
 		/// Method for loading swb-file
 		/// </summary>
-		private  void loadFile()
+		private  bool loadFile()
 		{
+			bool loaded = false;
 			openFileDialog.FileName = "";
 			openFileDialog.Filter = this.fileFilterProject;
 			DialogResult _dlResult = openFileDialog.ShowDialog();
 			if (_dlResult == DialogResult.OK)
 			{
-				this.fileName = openFileDialog.FileName;
 				try
 				{
 					using (Stream _sFile = new FileStream(openFileDialog.FileName, FileMode.Open, FileAccess.Read))
@@ -3412,6 +3411,8 @@ namespace Whiteboard
 						{
 							this.canvas.GraphList = (GraphList)_sea.Formatter.Deserialize(_sea.SerializationStream);
 							canvas.ReceivedStatus = false;
+							this.fileName = openFileDialog.FileName;
+							loaded = true;
 						}
 						catch(Exception)
 						{
@@ -3424,6 +3425,7 @@ namespace Whiteboard
 				{
 				}
 			}
+			return loaded;
 		}
 
 		/// <summary>
