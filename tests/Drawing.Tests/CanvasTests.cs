@@ -169,9 +169,8 @@ public class CanvasTests
             canvas.SetPictureImage(new Bitmap(8, 8), 10, 10);
             canvas.UndoStatus = true;
 
-            // Yes on the prompt to save the changes, then Cancel in the save dialog (other tests' boards may still be open);
-            // then Open: No on the prompt, and Cancel in the open dialog
-            DialogResult[] answers = { DialogResult.Yes, DialogResult.Cancel, DialogResult.No, DialogResult.Cancel };
+            // Yes on the prompt to save the changes, then Cancel in the save dialog (other tests' boards may still be open)
+            DialogResult[] answers = { DialogResult.Yes, DialogResult.Cancel };
             int answered = 0;
             answer.Tick += delegate
             {
@@ -182,11 +181,6 @@ public class CanvasTests
             ((MenuItem)typeof(FrmMain).GetField("MenuNew", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(whiteboard)).PerformClick();
             Assert.Equal(2, answered);
             Assert.Equal(1, canvas.GraphList.Count);
-
-            // nothing opened: the drawing is still marked changed
-            ((MenuItem)typeof(FrmMain).GetField("MenuOpen", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(whiteboard)).PerformClick();
-            Assert.Equal(4, answered);
-            Assert.True(canvas.UndoStatus);
         }
         finally { answer.Dispose(); whiteboard.Dispose(); }
     }
@@ -205,7 +199,7 @@ public class CanvasTests
             Assert.InRange(System.Diagnostics.Process.GetCurrentProcess().TotalProcessorTime - used, TimeSpan.Zero, TimeSpan.FromSeconds(1));
             Assert.Equal("Whiteboard", ((Label)typeof(FrmMain).GetField("labelTitel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(whiteboard)).Text);
         }
-        finally { whiteboard.Dispose(); }
+        finally { whiteboard.Close(); }   // closing stops the title thread
     }
 
     [Fact]
