@@ -41,17 +41,13 @@ namespace ScreenTransfer.Tests
             Assert.Equal(blocks, Recover(packets));
 
             // a set that lost too many packets is dropped when a later set is recovered
-            Type type = typeof(Client).Assembly.GetType("BitmapOps.FecDecoder");
-            object decoder = Activator.CreateInstance(type, 0.5f);
             packets = Schedule(blocks);
-            type.GetMethod("AddPacket").Invoke(decoder, new object[] { packets[0] });
-            foreach (byte[] packet in Schedule(blocks))
-            {
+            foreach (byte[] packet in packets)
                 BitConverter.GetBytes(1L).CopyTo(packet, 0);   // the next set
-                type.GetMethod("AddPacket").Invoke(decoder, new object[] { packet });
-            }
-            Assert.Equal(blocks, (byte[][])type.GetMethod("RecoverPackets").Invoke(decoder, null));
-            Assert.Equal(0, ((IDictionary)type.GetField("m_datas", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(decoder)).Count);
+            packets.Insert(0, Schedule(blocks)[0]);
+            object decoder = Activator.CreateInstance(typeof(Client).Assembly.GetType("BitmapOps.FecDecoder"), 0.5f);
+            Assert.Equal(blocks, Recover(packets, decoder));
+            Assert.Equal(0, ((IDictionary)decoder.GetType().GetField("m_datas", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(decoder)).Count);
         }
 
         /// <summary>The packets that the packet scheduler makes of the blocks, serialized.</summary>
@@ -67,11 +63,11 @@ namespace ScreenTransfer.Tests
             return packets;
         }
 
-        /// <summary>The blocks that the packet decoder recovers from the packets.</summary>
-        private static byte[][] Recover(IEnumerable<byte[]> aPackets)
+        /// <summary>The blocks that the packet decoder (a new one by default) recovers from the packets.</summary>
+        private static byte[][] Recover(IEnumerable<byte[]> aPackets, object aDecoder = null)
         {
             Type type = typeof(Client).Assembly.GetType("BitmapOps.FecDecoder");
-            object decoder = Activator.CreateInstance(type, true);
+            object decoder = aDecoder ?? Activator.CreateInstance(type, true);
             foreach (byte[] packet in aPackets)
                 type.GetMethod("AddPacket").Invoke(decoder, new object[] { packet });
             return (byte[][])type.GetMethod("RecoverPackets").Invoke(decoder, null);
