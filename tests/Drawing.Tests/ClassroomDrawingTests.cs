@@ -8,6 +8,7 @@ using MarkerTool;
 using Whiteboard;
 using Xunit;
 
+[Collection("Marker")]
 public class ClassroomDrawingTests
 {
     /// <summary>The canvas of the whiteboard window that opens next.</summary>
@@ -79,8 +80,7 @@ public class ClassroomDrawingTests
             int closed = 0;
             c.Student.MultimediaClient.m_eMarkerClosed += delegate { closed++; return 0; };
             Assert.True(c.Tutor.MarkerOperations.StartMarker(c.TutorRoom, c.TutorUser, c.StudentUser));
-            RoomOwner.WaitFor(() => MarkerTests.OpenMarker() != null);
-            Assert.Equal(Screen.PrimaryScreen.Bounds, MarkerTests.OpenMarker().Bounds);
+            RoomOwner.WaitFor(() => MarkerTests.OpenMarker() != null && MarkerTests.OpenMarker().Bounds == Screen.PrimaryScreen.Bounds);
 
             Assert.True(c.Tutor.MarkerOperations.EndMarker(c.TutorRoom, c.TutorUser, c.StudentUser));
             RoomOwner.WaitFor(() => closed == 1 && MarkerTests.OpenMarker() == null);

@@ -6,6 +6,8 @@ using EvbeVel;
 using MarkerTool;
 using Xunit;
 
+// The marker tests find the open marker among all forms: they run one after the other.
+[Collection("Marker")]
 public class MarkerTests
 {
     class Owner : IMarkerOwner
@@ -37,9 +39,8 @@ public class MarkerTests
         Owner owner = new Owner();
         Marker marker = new Marker(owner);
         marker.Start();
-        RoomOwner.WaitFor(() => OpenMarker() != null);
+        RoomOwner.WaitFor(() => OpenMarker() != null && OpenMarker().Bounds == screen);   // its Load puts it over the screen
         MarkerToolCanvas form = OpenMarker();
-        Assert.Equal(screen, form.Bounds);
         Canvas canvas = null;
         foreach (Control control in form.Controls)
             if (control is Canvas)
