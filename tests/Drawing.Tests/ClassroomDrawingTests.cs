@@ -80,7 +80,7 @@ public class ClassroomDrawingTests
             int closed = 0;
             c.Student.MultimediaClient.m_eMarkerClosed += delegate { closed++; return 0; };
             Assert.True(c.Tutor.MarkerOperations.StartMarker(c.TutorRoom, c.TutorUser, c.StudentUser));
-            RoomOwner.WaitFor(() => MarkerTests.OpenMarker() != null && MarkerTests.OpenMarker().Bounds == Screen.PrimaryScreen.Bounds);
+            RoomOwner.WaitFor(MarkerTests.MarkerCoversTheScreen);
 
             Assert.True(c.Tutor.MarkerOperations.EndMarker(c.TutorRoom, c.TutorUser, c.StudentUser));
             RoomOwner.WaitFor(() => closed == 1 && MarkerTests.OpenMarker() == null);

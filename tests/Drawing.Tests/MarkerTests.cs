@@ -24,6 +24,13 @@ public class MarkerTests
         return null;
     }
 
+    /// <summary>Whether a marker is open over the whole screen, where its Load puts it after it shows.</summary>
+    internal static bool MarkerCoversTheScreen()
+    {
+        MarkerToolCanvas marker = OpenMarker();
+        return marker != null && marker.Bounds == Screen.PrimaryScreen.Bounds;
+    }
+
     [Fact]
     public void TheMarkerOpensOverTheDesktopAndReportsItsClosing()
     {
@@ -39,7 +46,7 @@ public class MarkerTests
         Owner owner = new Owner();
         Marker marker = new Marker(owner);
         marker.Start();
-        RoomOwner.WaitFor(() => OpenMarker() != null && OpenMarker().Bounds == screen);   // its Load puts it over the screen
+        RoomOwner.WaitFor(MarkerCoversTheScreen);
         MarkerToolCanvas form = OpenMarker();
         Canvas canvas = null;
         foreach (Control control in form.Controls)
