@@ -8,7 +8,6 @@ using MarkerTool;
 using Whiteboard;
 using Xunit;
 
-[Collection("Marker")]
 public class ClassroomDrawingTests
 {
     /// <summary>The canvas of the whiteboard window that opens next.</summary>

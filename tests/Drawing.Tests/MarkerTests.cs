@@ -6,8 +6,6 @@ using EvbeVel;
 using MarkerTool;
 using Xunit;
 
-// The marker tests find the open marker among all forms: they run one after the other.
-[Collection("Marker")]
 public class MarkerTests
 {
     class Owner : IMarkerOwner
