@@ -8,11 +8,15 @@ using Pridelio.Licensing.ServerClientCommon;
 using Roundabout;
 using Xunit;
 
+namespace System.Runtime.CompilerServices { [AttributeUsage(AttributeTargets.Method)] sealed class ModuleInitializerAttribute : Attribute { } }
+
 public class LicenceServerTests
 {
-    static LicenceServerTests()
+    // Mono keeps the machine registry in files, and reads their folder once, on the first registry use in the process:
+    // each run gets its own folder before any test of this assembly runs, so no trial date is there before.
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void UseARegistryOfThisRun()
     {
-        // Mono keeps the machine registry in files: each run gets its own, so no trial date is there before.
         Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "licensing-registry-" + Guid.NewGuid().ToString("N")));
     }
 
