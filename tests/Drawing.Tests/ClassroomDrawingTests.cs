@@ -11,12 +11,13 @@ using Xunit;
 public class ClassroomDrawingTests
 {
     /// <summary>The canvas of the whiteboard window that opens next.</summary>
+    /// <remarks>Mono gives a window its thread just after its handle: until then InvokeRequired is false on every thread, and a Stop would close it from the wrong one.</remarks>
     static Canvas NextWhiteboard(Action open)
     {
         List<Form> before = RoomOwner.OpenWhiteboards();
         open();
         Form opened = null;
-        RoomOwner.WaitFor(() => (opened = RoomOwner.OpenWhiteboards().Find(f => !before.Contains(f) && f.IsHandleCreated && f.Visible)) != null);
+        RoomOwner.WaitFor(() => (opened = RoomOwner.OpenWhiteboards().Find(f => !before.Contains(f) && f.IsHandleCreated && f.Visible && f.InvokeRequired)) != null);
         return RoomOwner.FindCanvas(opened);
     }
 
