@@ -46,7 +46,8 @@ namespace Activities.Tests
 				c.Tutor.CommonOperations.SetState(TestClassroom.Room(c.Tutor), c.TutorUser, target);
 
 				Form tutorView = TestClassroom.WaitFor(() => (Form)Field(tutor, "withEventsField_m_fTutorView"));
-				TestClassroom.WaitFor(() => tutorView.IsHandleCreated);
+				// A window is ready once Mono has given it its thread, just after its handle: until then InvokeRequired is false and Invoke runs on the caller's thread.
+				TestClassroom.WaitFor(() => tutorView.InvokeRequired);
 				tutorView.Invoke((MethodInvoker)delegate
 				{
 					TextBox[] boxes = tutorView.Controls.OfType<TextBox>().ToArray();
@@ -57,7 +58,7 @@ namespace Activities.Tests
 				});
 
 				Form studentView = TestClassroom.WaitFor(() => (Form)Field(student, "withEventsField_m_fStudentView"));
-				TestClassroom.WaitFor(() => studentView.IsHandleCreated && (bool)studentView.Invoke((Func<bool>)(() => studentView.Controls.OfType<CmdButton.CmdButton>().Any())));
+				TestClassroom.WaitFor(() => studentView.InvokeRequired && (bool)studentView.Invoke((Func<bool>)(() => studentView.Controls.OfType<CmdButton.CmdButton>().Any())));
 				studentView.Invoke((MethodInvoker)delegate
 				{
 					RadioButton[] choices = studentView.Controls.OfType<RadioButton>().ToArray();
@@ -124,7 +125,7 @@ namespace Activities.Tests
 				teacher.Start(TestClassroom.Room(c.Tutor), TestClassroom.Room(c.Tutor), info);
 
 				TesterForm test = TestClassroom.WaitFor(() => (TesterForm)Field(student, "form_test"));
-				TestClassroom.WaitFor(() => test.IsHandleCreated);
+				TestClassroom.WaitFor(() => test.InvokeRequired);
 				string[] asked = null;
 				test.Invoke((MethodInvoker)delegate
 				{
@@ -140,7 +141,7 @@ namespace Activities.Tests
 				IList sessions = (IList)Field(teacher, "list_start");
 				ResultsForm results = (ResultsForm)sessions[0].GetType().GetField("Form").GetValue(sessions[0]);
 				DataGridView grid = (DataGridView)Field(results, "listResult");
-				TestClassroom.WaitFor(() => results.IsHandleCreated && results.Visible && (int)results.Invoke((Func<int>)(() => grid.Rows.Count)) == 3);
+				TestClassroom.WaitFor(() => results.InvokeRequired && results.Visible && (int)results.Invoke((Func<int>)(() => grid.Rows.Count)) == 3);
 				results.Invoke((MethodInvoker)delegate
 				{
 					Assert.Equal(new[] { "student", "1/2", "" }, grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value));

@@ -462,7 +462,7 @@ namespace VocabActivity
             else
                 buttonSwitchAnswer.Enabled = true;
 
-            ButtonColourSwitcher();
+            if (listResult.CurrentRow != null) ButtonColourSwitcher();
         }
 
         private void buttonSwitchAnswer_Click(object sender, EventArgs e)
