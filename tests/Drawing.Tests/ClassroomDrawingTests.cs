@@ -17,7 +17,7 @@ public class ClassroomDrawingTests
         List<Form> before = RoomOwner.OpenWhiteboards();
         open();
         Form opened = null;
-        RoomOwner.WaitFor(() => (opened = RoomOwner.OpenWhiteboards().Find(f => !before.Contains(f) && f.IsHandleCreated && f.Visible && f.InvokeRequired)) != null);
+        RoomOwner.WaitFor(() => (opened = RoomOwner.OpenWhiteboards().Find(f => !before.Contains(f) && f.Visible && f.InvokeRequired)) != null);
         return RoomOwner.FindCanvas(opened);
     }
 
